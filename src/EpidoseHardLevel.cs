@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+[CreateAssetMenu(fileName = "EpidoseHardLevel", menuName = "GPScriptables/EpidoseHardLevel", order = 2)]
+public class EpidoseHardLevel : ScriptableObject
+{
+    public List<EpidoseHardLevelData> episodeHardLevelData;
+}
+
+
+[Serializable]
+public class EpidoseHardLevelData
+{
+    public string EpisodeNo;
+    public string hardLevel = "0";
+
+    public EpidoseHardLevelData(string _levelNos, string _hardLevel = "0")
+    {
+        EpisodeNo = _levelNos;
+        hardLevel = _hardLevel;
+    }
+}
