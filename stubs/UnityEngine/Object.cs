@@ -1,0 +1,187 @@
+// Stand-in for UnityEngine.Object: names, instance ids, Instantiate/Destroy and Unity's "fake null"
+// (a destroyed object compares equal to null).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId = 1;
+        readonly int id = nextId++;
+        string _name = "";
+        internal bool destroyed;
+
+        public virtual string name { get { return _name; } set { _name = value ?? ""; } }
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID() { return id; }
+        public override int GetHashCode() { return id; }
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && !IsAlive(this)); }
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+        internal static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
+
+        public static implicit operator bool(Object o) { return IsAlive(o); }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = !IsAlive(a), bNull = !IsAlive(b);
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (!IsAlive(obj)) return;
+            EngineLoop.ScheduleDestroy(obj, t);
+        }
+        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) EngineLoop.DestroyNow(obj); }
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+        }
+
+        internal virtual void OnDestroyed() { }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (GameObject go in EngineLoop.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (type == typeof(GameObject)) return go;
+                foreach (Component c in go.components)
+                    if (type.IsInstanceOfType(c) && IsAlive(c)) return c;
+            }
+            return null;
+        }
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in EngineLoop.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.components)
+                    if (c is T t && IsAlive(c)) found.Add(t);
+            }
+            return found.ToArray();
+        }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+        public static Object Instantiate(Object original) { return Instantiate(original, null, true); }
+        public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
+        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+        {
+            if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
+            if (srcGo == null)
+            {
+                Object copy = (Object)original.CloneShallow();
+                copy.name = original.name + "(Clone)";
+                return copy;
+            }
+            GameObject clone = Cloner.Clone(srcGo, parent, worldPositionStays);
+            if (original is Component comp)
+                return clone.components[srcGo.components.IndexOf(comp)];
+            return clone;
+        }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        {
+            Object o = Instantiate(original, parent, true);
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
+            return o;
+        }
+
+        internal object CloneShallow() { return MemberwiseClone(); }
+    }
+
+    // Copies a GameObject hierarchy with its components; references into the copied hierarchy are re-pointed
+    // at the copies, as Unity's Instantiate does. Awake/OnEnable run once the whole copy exists.
+    static class Cloner
+    {
+        public static GameObject Clone(GameObject src, Transform parent, bool worldPositionStays)
+        {
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            GameObject copy = CopyTree(src, map);
+            copy.name = src.name + "(Clone)";
+            foreach (KeyValuePair<Object, Object> pair in map)
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
+            if (parent != null) copy.transform.SetParentRaw(parent);
+            if (parent == null || worldPositionStays)
+            {
+                copy.transform.position = src.transform.position;
+                copy.transform.rotation = src.transform.rotation;
+            }
+            EngineLoop.Register(copy);
+            copy.AwakeTree();
+            return copy;
+        }
+
+        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            GameObject go = new GameObject(src.name, false);
+            go.tag = src.tag; go.layer = src.layer;
+            go.activeSelfInternal = src.activeSelf;
+            map[src] = go; map[src.transform] = go.transform;
+            go.transform.CopyLocal(src.transform);
+            foreach (Component c in src.components)
+            {
+                if (c is Transform) continue;
+                Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                nc.Attach(go);
+                map[c] = nc;
+            }
+            foreach (Transform child in src.transform.children)
+            {
+                GameObject cc = CopyTree(child.gameObject, map);
+                cc.transform.SetParentRaw(go.transform);
+            }
+            return go;
+        }
+
+        static object Remap(object v, Dictionary<Object, Object> map)
+        {
+            if (v is Object o && !ReferenceEquals(o, null) && map.TryGetValue(o, out Object mapped)) return mapped;
+            return v;
+        }
+
+        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        {
+            for (Type t = from.GetType(); t != null && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            {
+                if (t == typeof(MonoBehaviour)) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object v = f.GetValue(from);
+                    if (v is Array arr && !(v is string))
+                    {
+                        Array na = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
+                        for (int i = 0; i < arr.Length; i++) na.SetValue(Remap(arr.GetValue(i), map), i);
+                        v = na;
+                    }
+                    else if (v is System.Collections.IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        System.Collections.IList nl = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+                        foreach (object e in list) nl.Add(Remap(e, map));
+                        v = nl;
+                    }
+                    else v = Remap(v, map);
+                    f.SetValue(to, v);
+                }
+            }
+            if (from is Behaviour fb) ((Behaviour)to).enabledInternal = fb.enabled;
+        }
+    }
+
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+}
