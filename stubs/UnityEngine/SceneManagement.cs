@@ -1,0 +1,45 @@
+// Stand-in for UnityEngine.SceneManagement. The game runs in one scene here: loading a scene by name
+// destroys every object not kept with DontDestroyOnLoad and makes that scene the active one; its objects
+// come from whoever builds them (the host or a test), as no scene files exist.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded { get { return true; } }
+        public bool IsValid() { return name != null; }
+    }
+
+    public static class SceneManager
+    {
+        static Scene active = new Scene { name = "Main", buildIndex = 0 };
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static readonly List<string> LoadedScenes = new List<string>();
+
+        public static Scene GetActiveScene() { return active; }
+        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex.ToString(), LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            LoadedScenes.Add(sceneName);
+            if (mode == LoadSceneMode.Single)
+                foreach (GameObject go in EngineLoop.SceneObjects())
+                    if (go.transform.parentInternal == null && !go.dontDestroy) Object.Destroy(go);
+            active = new Scene { name = sceneName, buildIndex = LoadedScenes.Count };
+            sceneLoaded?.Invoke(active, mode);
+        }
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            LoadScene(sceneName);
+            AsyncOperation op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+    }
+}
