@@ -107,6 +107,8 @@ namespace UnityEngine
         }
     }
 
+    public class ParticleSystemRenderer : Renderer { }
+
     public class ParticleSystem : Component
     {
         public struct MinMaxCurve

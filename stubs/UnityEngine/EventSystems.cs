@@ -19,6 +19,40 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
+
+        // The UI graphics under the pointer, front to back: an active raycast target whose rect (in the
+        // screen-space canvas's units) holds the position; later in the hierarchy is drawn on top.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            List<RaycastResult> hits = new List<RaycastResult>();
+            int order = 0;
+            foreach (GameObject root in EngineLoop.SceneObjects())
+                if (root.transform.parent == null) Collect(root.transform, eventData.position, hits, ref order);
+            hits.Sort((a, b) => b.index.CompareTo(a.index));
+            raycastResults.AddRange(hits);
+        }
+
+        static void Collect(Transform t, Vector2 p, List<RaycastResult> hits, ref int order)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            order++;
+            UI.Graphic g = t.GetComponent<UI.Graphic>();
+            if (g != null && g.enabled && g.raycastTarget)
+            {
+                Vector3[] c = new Vector3[4];
+                ((RectTransform)t).GetWorldCorners(c);
+                if (p.x >= c[0].x && p.x <= c[2].x && p.y >= c[0].y && p.y <= c[2].y)
+                    hits.Add(new RaycastResult { gameObject = t.gameObject, index = order });
+            }
+            foreach (Transform child in t) Collect(child, p, hits, ref order);
+        }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public float index { get; set; }
     }
 
     public class BaseEventData

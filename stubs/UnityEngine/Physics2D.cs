@@ -5,6 +5,7 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
 
     public class Rigidbody2D : Component
@@ -17,6 +18,7 @@ namespace UnityEngine
         public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
         public RigidbodyType2D bodyType { get; set; }
         public bool simulated { get; set; } = true;
+        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
         public bool freezeRotation { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }

@@ -217,6 +217,7 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
+        public bool pixelPerfect { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
