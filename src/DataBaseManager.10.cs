@@ -12,7 +12,7 @@ using Amazon.Runtime;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>
 {
-    private void UploadUserLevelDataHelper(List<int> lstserverLevelNo, List<LevelData> lstLocalData, int loopStart)
+    private void UploadUserLevelDataHelper(List<int> lstserverLevelNo, List<LevelData> lstLocalData, int loopStart = 0)
     {
         if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Invalid)
         {

@@ -269,7 +269,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     /// true builds "SET #a = #a + :val, #b = #b + :val, #c = #c + :val, #z = #z + :val, #aa =
     /// :val1, #bb = :val2".
     /// </summary>
-    public void UpdateIndividualOfferTable(DataBaseManager.PurchaseType type, DataBaseManager.OfferPurchasedFrom screen, bool isPopupClicked)
+    public void UpdateIndividualOfferTable(DataBaseManager.PurchaseType type, DataBaseManager.OfferPurchasedFrom screen, bool isPopupClicked = false)
     {
         if (UserProfile.instance.isInternetAvailable() && Constants.AWSSync)
         {
@@ -639,7 +639,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     /// the purchase kind, it raises a per-screen TotalPurchaseFrom total and the counter named by
     /// the player's platform string. It writes no update timestamps.
     /// </summary>
-    public void UpdateAllUsersOfferTable(string offertitle, DataBaseManager.PurchaseType type, DataBaseManager.OfferPurchasedFrom screen, bool isPopupClicked)
+    public void UpdateAllUsersOfferTable(string offertitle, DataBaseManager.PurchaseType type, DataBaseManager.OfferPurchasedFrom screen, bool isPopupClicked = false)
     {
         if (UserProfile.instance.isInternetAvailable() && Constants.AWSSync)
         {

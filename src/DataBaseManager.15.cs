@@ -398,7 +398,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     /// </summary>
     void UploadSessionDataHelper(List<SessionData> lstNewAddedSessions, int loopStart)
     {
-        if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.none)
+        if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.None)
         {
             List<WriteRequest> writeRequestList = new List<WriteRequest>();
             int loopEnd = 0;
@@ -468,7 +468,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             // again, the upload is dropped.
             StartCoroutine(IpAddressManager.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser type)
             {
-                if (type != IpAddressManager.GameUser.none)
+                if (type != IpAddressManager.GameUser.None)
                 {
                     UploadSessionDataHelper(lstNewAddedSessions, loopStart);
                 }
@@ -519,7 +519,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             // below.
             if (updatedSession != null && !string.IsNullOrEmpty(UserProfile.uniqueId))
             {
-                if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.none)
+                if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.None)
                 {
                     // The row is loaded by hash key and range key. result.Result is null when no
                     // row matches, which leads to the insert path.
@@ -581,7 +581,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     // first.
                     StartCoroutine(IpAddressManager.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser type)
                     {
-                        if (type != IpAddressManager.GameUser.none)
+                        if (type != IpAddressManager.GameUser.None)
                         {
                             UpdateSessionData(updatedSession);
                         }
@@ -594,7 +594,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     #endregion
 
     #region Logs
-    public void DebugLogs(string functionName, string message = null)
+    public void DebugLogs(string methodName, string message = null)
     {
         if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.Live)
         {

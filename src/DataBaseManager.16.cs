@@ -20,7 +20,6 @@ using Amazon.DynamoDBv2.DataModel;
 using Amazon.DynamoDBv2.DocumentModel;
 using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
-using AssemblyCSharp;
 using System.Linq;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>
@@ -72,7 +71,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     // Error text is logged only when gameUserType is not Live, so live players
                     // produce no log.
                     if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                        DebugLogs(MethodName: "UpdateGiftEventUserCount", ErrorMessage: result.Exception.Message);
+                        DebugLogs(methodName: "UpdateGiftEventUserCount", message: result.Exception.Message);
                     return;
                 }
                 else
@@ -138,7 +137,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 if (result.Exception != null)
                 {
                     if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                        DebugLogs(MethodName: "UpdateGiftEventCompleteUser", ErrorMessage: result.Exception.Message);
+                        DebugLogs(methodName: "UpdateGiftEventCompleteUser", message: result.Exception.Message);
                     return;
                 }
                 else
@@ -197,7 +196,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 if (result.Exception != null)
                 {
                     if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                        DebugLogs(MethodName: "UpdateGiftButtonClick", ErrorMessage: result.Exception.Message);
+                        DebugLogs(methodName: "UpdateGiftButtonClick", message: result.Exception.Message);
                     return;
                 }
                 else
@@ -248,7 +247,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 if (result.Exception != null)
                 {
                     if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                        DebugLogs(MethodName: "UpdateUserTournamentCount", ErrorMessage: result.Exception.Message);
+                        DebugLogs(methodName: "UpdateUserTournamentCount", message: result.Exception.Message);
                     return;
                 }
                 else
@@ -677,7 +676,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     // An error logs for non-live users and cancels the whole run by clearing both
                     // flags.
                     if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                        DebugLogs(MethodName: "GetLevelScoreFronUIDHelper", ErrorMessage: result.Exception.Message);
+                        DebugLogs(methodName: "GetLevelScoreFronUIDHelper", message: result.Exception.Message);
                     isFetchingDataOnLevelComplete = false;
                     isFetchingDataOnLaunch = false;
                 }
@@ -748,7 +747,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                          if (res.Exception != null)
                          {
                              if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
-                                 DebugLogs(MethodName: "UpdateUserProfileData SaveAsync", ErrorMessage: res.Exception.Message);
+                                 DebugLogs(methodName: "UpdateUserProfileData SaveAsync", message: res.Exception.Message);
                              return;
                          }
                      });

@@ -10,7 +10,6 @@ using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.DocumentModel;
 using Amazon.Runtime;
 using Amazon.S3;
-using Realizer;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>
 {

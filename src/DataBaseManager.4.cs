@@ -236,7 +236,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
 
     #region Manage Sync UI
 
-    public void EnableCommonSync(bool ShouldCallDisableLoading, float delay = 0)
+    public void EnableCommonSync(bool ShouldCallDisableLoading = false, float delay = 0)
     {
         StopCoroutine("DisableCommonSycWithDelay");
         if (ShouldCallDisableLoading)

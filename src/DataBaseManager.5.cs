@@ -177,14 +177,14 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                         extraCoinsToAdd = profileData.CoinsToAdd;
                         if (extraCoinsToAdd > 0)
                         {
-                            UserProfile.AddCoins(extraCoinsToAdd, isSpent: false, source: "Purchased");
+                            UserProfile.AddCoins(extraCoinsToAdd, false, "Purchased");
                             extraCoinsToAdd = 0;
                             isExtraCoinsAdded = true;
                             UserProfile.instance.UpdateTotalInAppCount();
                         }
                         else if (extraCoinsToAdd<0)
                         {
-                            UserProfile.AddCoins(extraCoinsToAdd, isSpent: false, source: "Purchased");
+                            UserProfile.AddCoins(extraCoinsToAdd, false, "Purchased");
                             extraCoinsToAdd = 0;
                             isExtraCoinsAdded = true;
                         }

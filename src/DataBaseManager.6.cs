@@ -8,7 +8,6 @@ using Amazon.CognitoIdentity;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using Amazon.DynamoDBv2.DataModel;
-using SimpleJSON;
 using Firebase.RemoteConfig;
 using Firebase.Analytics;
 using Amazon.Runtime;

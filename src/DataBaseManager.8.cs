@@ -20,7 +20,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using System.Xml.Linq;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>

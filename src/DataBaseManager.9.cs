@@ -18,7 +18,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using Stores;
 using System.Xml.Linq;
 using Amazon.CognitoIdentity;
 

@@ -27,11 +27,11 @@ using DG.Tweening;
 using Amazon.S3;
 using Amazon.S3.Transfer;
 using Amazon.S3.Model;
-using Stores;
 using Facebook.Unity;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>
 {
+    public static DataBaseManager instance { get { return Instance; } }
     string FBDatabaseURL = "https://bubble-api.example/aws/bubble/bubble_api/";
     bool CalledFirstTime = true;
     int RequestCounter;

@@ -20,7 +20,6 @@ using Facebook.Unity;
 
 using Firebase;
 
-using MiniGamesUtilities;
 
 #region Tables
 // Level Data Table

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 [CreateAssetMenu(fileName = "EpidoseHardLevel", menuName = "GPScriptables/EpidoseHardLevel", order = 2)]
 public class EpidoseHardLevel : ScriptableObject

@@ -1,5 +1,3 @@
-using DarkTonic.MasterAudio;
-using LannoLin.Common;
 using LannoLin.Controllers;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using System.Linq;
 using UnityEngine.Purchasing;
-using LannoLin.Analytics;
 
 public class EpisodeScreenManager : MonoBehaviour
 {
@@ -2000,7 +1999,7 @@ public class EpisodeScreenManager : MonoBehaviour
         LannoLin.Controllers.InputController.Instance.EnableInput();
     }
 
-    public void DisplayOfferPopup(string lastScreen, bool ignoreCount, bool isPopupClicked)
+    public void DisplayOfferPopup(string lastScreen, bool ignoreCount = false, bool isPopupClicked = false)
     {
         if (OfferController.Instance.isOfferAvailable &&
             OfferController.Instance.CurrentOfferShowCount < OfferController.Instance.MaxOfferPopupShowCount &&

@@ -7,7 +7,6 @@ using DG.Tweening;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
-using Singleton;
 using Random = UnityEngine.Random;
 
 public class EpisodeScrollManager : MonoBehaviour

@@ -2,7 +2,6 @@ using DG.Tweening;
 using LannoLin.Controllers;
 using System.Collections;
 using UnityEngine;
-using RVScripts;
 
 
 public class EpisodeStarAnim : MonoBehaviour

@@ -1,10 +1,7 @@
-using AssemblyCSharp;
 using DG.Tweening;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
-using GameProgress2D;
-using RVScripts;
 
 public class ExtraMoves : MonoBehaviour
 {

@@ -1,8 +1,6 @@
-using AssemblyCSharp;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using RVScripts;
 
 public class FacebookEpisodeFriendsData : MonoBehaviour
 {

@@ -14,8 +14,6 @@ using Facebook.Unity;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using LannoLin.JSON;
-using AssemblyCSharp;
 //Attech this prefabs to the Gamesetup.
 public class FacebookManager : Singleton<FacebookManager>
 {	

@@ -1,4 +1,3 @@
-using LannoLin.Analytics;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;

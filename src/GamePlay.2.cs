@@ -1,13 +1,9 @@
 using DG.Tweening;
-using Extensions;
-using LannoLin.AdsManager;
-using LannoLin.Auth;
 using LannoLin.Controllers;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
-using LannoLin.Utils;
 
 
 

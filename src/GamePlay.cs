@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine.SocialPlatforms;
 using Facebook.Unity;
 
 public partial class GamePlay : MonoBehaviour {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 
-using UnityEngine.SocialPlatforms;
 
 public class GameServices : Singleton<GameServices>
 {

@@ -41,7 +41,7 @@ public class GetMoreLives : MonoBehaviour
 		if (InputController.canInput)
 		{
 			Singleton<InputController>.Instance.DisableInputForDelay();
-			GameUIController.instance.OnButtonTap(button, GameUIController.ButtonType.Blue_type_1, isLocal: true);
+			GameUIController.instance.OnButtonTap(button, GameUIController.ButtonType.Blue_type_1);
 			Invoke("OnAskfriend", 0.3f);
 		}
 	}

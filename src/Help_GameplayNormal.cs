@@ -1,7 +1,4 @@
 using UnityEngine;
-using LannoLin.Data;
-using LannoLin.Enums;
-using LannoLin.Utils;
 using LannoLin.Controllers;
 using DG.Tweening;
 using UnityEngine.UI;

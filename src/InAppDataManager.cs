@@ -12,6 +12,7 @@ using LannoLin.Controllers;
 
 public class InAppDataManager : Singleton<InAppDataManager>
 {
+    public static InAppDataManager instance { get { return Instance; } }
     public XDocument xDoc_InAppData;
     [HideInInspector]
     public int ProductListReceived;

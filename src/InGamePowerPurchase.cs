@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using LannoLin.Controllers;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -165,7 +164,7 @@ public class InGamePowerPurchase : MonoBehaviour
 		if (lastRequestStage == DataBaseManager.RequestStages.Updating)
 		{
 			lastRequestStage = DataBaseManager.RequestStages.Cancelled;
-			UserProfile.AddCoins(CoinsToPurcahse, assignAsBonus: true, "Purchased");
+			UserProfile.AddCoins(CoinsToPurcahse, true, "Purchased");
 			UserProfile.UpdateCoinBalance();
 			Singleton<DataBaseManager>.Instance.DisableCommonSync(false);
 			GameController.instance.SpawnUIScreen("NoInternetAvailable");
@@ -177,7 +176,7 @@ public class InGamePowerPurchase : MonoBehaviour
 		if (UserProfile.CoinBalance >= CoinsToPurcahse)
 		{
 			Singleton<InputController>.Instance.DisableInputForDelay();
-			UserProfile.DeductCoin(CoinsToPurcahse, assignAsBonus: false);
+			UserProfile.DeductCoin(CoinsToPurcahse, false);
 			UserProfile.UpdateCoinBalance();
 			if (Constants.AWSSync)
 			{

@@ -56,9 +56,9 @@ public class InstantOnfire : MonoBehaviour
 			int requiredCoinvalue = RequiredCoinvalue;
 			if (UserProfile.CoinBalance >= requiredCoinvalue)
 			{
-				UserProfile.DeductCoin(requiredCoinvalue, assignAsBonus: true);
+				UserProfile.DeductCoin(requiredCoinvalue, true);
 				UserProfile.UpdateCoinBalance();
-				GamePlay_UI.instance.StartCoroutine(GamePlay_UI.instance.UpdateOnFire(isDead: true, isInstantOnfire: true));
+				GamePlay_UI.instance.StartCoroutine(GamePlay_UI.instance.UpdateOnFire(isSuccess: true, isInstantOnfire: true));
 				switch (GamePlay_UI.OnFireId)
 				{
 				case 1:

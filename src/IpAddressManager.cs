@@ -16,7 +16,12 @@ public class IpAddressManager : Singleton<IpAddressManager>
     {
         NotDefined,
         Local,
-        Live
+        Live,
+        None,
+        Invalid,
+        Testlive,
+        Loading,
+        Internal
     }
 
     List<string> localIpAddress = new List<string>();

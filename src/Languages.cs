@@ -1,7 +1,4 @@
 using LannoLin.Controllers;
-using LannoLin.Managers;
-using SimpleFirebaseUnity.MiniJSON;
-using SimpleFirebaseUnity;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using LannoLin;
 using LannoLin.Controllers;
-using LannoLin.LevelDesigner;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +18,8 @@ public class LevelGiftEventController : Singleton<LevelGiftEventController>
         Wood,
         Silver,
         Gold,
-        None
+        None,
+        Bronze
     }
     bool doCheckGiftEvent;
 

@@ -8,7 +8,6 @@ public partial class LevelInfo : MonoBehaviour
 
     #region public fields
 
-    public static LevelInfo instance;
 
     #endregion
 

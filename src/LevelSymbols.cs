@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 [CreateAssetMenu(fileName = "LevelSymbols", menuName = "GPScriptables/LevelSymbols", order = 2)]
 public class LevelSymbols : ScriptableObject

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LannoLin.Analytics;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,7 +9,6 @@
  */
 using System;
 using LannoLin;
-using LannoLin.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -176,7 +175,7 @@ public class LifeController : Singleton<LifeController> {
     /// Adds the life.
     /// </summary>
     /// <param name="count">Count.</param>
-    public void AddLife( int count, bool isSaveTimerData ) {
+    public void AddLife( int count, bool isSaveTimerData = false ) {
         if ( _livesCount < _maxLivesCount ) {
             _livesCount += count;
             // Clamping keeps the count within 0 and the maximum, so a large catch-up adds only as

@@ -11,7 +11,6 @@ using System;
 using UnityEngine;
 using System.Linq;
 using System.Xml.Linq;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 /// <summary>

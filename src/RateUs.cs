@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LannoLin.Helpers;
 using LannoLin.Controllers;
 using UnityEngine.UI;
 

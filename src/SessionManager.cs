@@ -12,12 +12,12 @@ using LannoLin;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
-using LannoLin.Utils;
 
 /// <summary>
 /// Session manager.
 /// </summary>
 public class SessionManager : Singleton<SessionManager> {
+    public static SessionManager instance { get { return Instance; } }
     [HideInInspector]
     public int SessionCount;
     [HideInInspector]

@@ -6,6 +6,7 @@ using UnityEngine.Purchasing;
 
 public class StartupOfferController : Singleton<StartupOfferController>
 {
+    public static StartupOfferController instance { get { return Instance; } }
     public bool isStartupOfferAvailable;
     public bool doShowOnShopScreen;
     public bool doShowOnEpisodeScreen;

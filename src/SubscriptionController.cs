@@ -8,6 +8,7 @@ using UnityEngine.Purchasing;
 
 public class SubscriptionController : Singleton<SubscriptionController>
 {
+    public static SubscriptionController instance { get { return Instance; } }
 
     public bool isNeedToRestore
     {

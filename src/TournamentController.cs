@@ -7,7 +7,6 @@ using UnityEngine.Networking;
 using Facebook.MiniJSON;
 using RESTClient;
 using LannoLin.Controllers;
-using LannoLin.Helpers;
 
 public class TournamentController : Singleton<TournamentController>
 {

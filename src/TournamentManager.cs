@@ -257,8 +257,8 @@ public class TournamentManager : Singleton<TournamentManager> {
                                     List<int> temp1 = difficultiesdata.Where(o => o.Value == LevelDifficulty.EasyMedium).Select(k => k.Key).ToList();
                                     if (temp1.Count > 0)
                                     {
-                                        int data = UnityEngine.Random.Range(0, temp1.Count);
-                                        int levelNo = temp1[data];
+                                        int dataIndex = UnityEngine.Random.Range(0, temp1.Count);
+                                        int levelNo = temp1[dataIndex];
                                         
                                         int index = levelsData.FindIndex(o => o == levelNo);
                                         int itemToMove = levelsData[0];

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using LannoLin.Controllers;
-using DataBaseManager;
 using DG.Tweening;
 
 [Serializable]

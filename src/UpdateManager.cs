@@ -469,7 +469,7 @@ public class XMLParser
         None
     }
 
-    public static XDocument ParseXML(string fileName, FileLocation location, bool isEncrypted = false,string directoryName="None")
+    public static XDocument ParseXML(string fileName, FileLocation location = FileLocation.ApplicationResource, bool isEncrypted = false,string directoryName="None")
     {
         XDocument xdoc = null;
         switch (location)

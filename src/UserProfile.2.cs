@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Linq;
 using UnityEngine;
-using VoxelBusters.Utility;
 using UnityEngine.Purchasing;
 using Facebook.Unity;
 

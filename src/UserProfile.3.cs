@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using System.Text.RegularExpressions;
-using UnityEngine.Playables;
 using System.IO;
 using LannoLin.Controllers;
 

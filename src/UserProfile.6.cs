@@ -118,7 +118,7 @@ public partial class UserProfile : MonoBehaviour
 
 
 
-    public void CreatePurchaseDetailsNode(string sku, string price, int CoinsBalance, int ReasonId)
+    public void CreatePurchaseDetailsNode(string sku, string price, int CoinsBalance, int ReasonId = 0)
     {
         int totalLevelRetry = 0;
         LevelData data = GetLevelData(LastUnlokedLevel);

@@ -4,13 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine.UI;
-using TyStoreSdk;
 using UnityEngine.Purchasing;
-using ColorMatchConstants;
-using Constants = ColorMatchConstants.Constants;
-using ExtentionMethods = ColorMatchConstants.ExtentionMethods;
-using StringConstants = ColorMatchConstants.StringConstants;
-using FirebaseConstants = ColorMatchConstants.FirebaseConstants;
 
 /// <summary>
 /// Stores all the user related variables required by the game like coins, levels, powers, etc

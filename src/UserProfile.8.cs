@@ -8,11 +8,7 @@ using System.Xml.XPath;
 using DG.Tweening;
 using Amazon.S3.Model;
 using UnityEngine.Networking;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
-using Stores.Mad;
 using Firebase.Analytics;
-using GooglePlayGames;
 
 public partial class UserProfile : MonoBehaviour
 {

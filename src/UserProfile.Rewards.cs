@@ -1,12 +1,10 @@
 using LannoLin.Controllers;
-using LannoLin.Web;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
-using XmlData;
 
 public partial class UserProfile : MonoBehaviour
 {

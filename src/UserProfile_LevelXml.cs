@@ -7,7 +7,6 @@ using Amazon.S3.Model;
 using System.Security.AccessControl;
 
 using Facebook.MiniJSON;
-using Stores.Mad;
 using UnityEngine.Networking;
 
 

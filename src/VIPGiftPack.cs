@@ -2,7 +2,6 @@ using UnityEngine;
 using LannoLin.Controllers;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
 using System;
 using DG.Tweening;
 

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using LannoLin.BingoBlitz.Player;
-using LannoLin.BingoBlitz.Player.Alerts;
 using LannoLin.Controllers;
-using LannoLin.LevelConfig;
-using LannoLin.Network;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LannoLin.OnFireTournament;
 using UnityEngine.UI;
 
 public class ValentineTournament_TxtTimer : MonoBehaviour

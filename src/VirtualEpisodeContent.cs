@@ -1,4 +1,3 @@
-using RVScripts;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

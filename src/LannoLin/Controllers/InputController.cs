@@ -1,7 +1,5 @@
 namespace LannoLin.Controllers
 {
-    using PathologicalGames;
-    using LannoLin.ProgressBar;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -10,6 +8,7 @@ namespace LannoLin.Controllers
 
     public class InputController : Singleton<InputController>
     {
+        public static InputController instance { get { return Instance; } }
         private static bool _canInput = true;
         public static bool isLoading;
 

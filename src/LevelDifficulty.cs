@@ -1,0 +1,11 @@
+/*
+ * Difficulty of a level's variant (serialized in LevelDifficultiesData).
+ */
+public enum LevelDifficulty
+{
+    NotDefined,
+    EasyMedium,
+    Medium,
+    MediumPlus,
+    Hard
+}

@@ -1,0 +1,7 @@
+/*
+ * Currencies logged to analytics.
+ */
+public enum VirtualCurrency
+{
+    Coin
+}

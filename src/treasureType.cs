@@ -1,0 +1,9 @@
+/*
+ * Treasure chest of an episode-complete reward.
+ */
+public enum treasureType
+{
+    wood,
+    silver,
+    gold
+}
