@@ -1,0 +1,67 @@
+// The launch scene's objects, as the engine would load them: each is built inactive, given its components and
+// their inspector references, then activated, which runs Awake and OnEnable; Start follows on the first frame.
+using LannoLin.Controllers;
+using UnityEngine;
+
+public static class LaunchScene
+{
+    public static void Build()
+    {
+        GameObject canvas = Inactive("UICanvas");
+        Canvas uiCanvas = canvas.AddComponent<Canvas>();
+        GameObject uiCameraObject = Child(canvas, "UICamera");
+        Camera uiCamera = uiCameraObject.AddComponent<Camera>();
+        uiCanvas.worldCamera = uiCamera;
+        GameObject loading = Child(canvas, "LoadingEpisode");
+        loading.AddComponent<CanvasGroup>();
+        loading.AddComponent<LoadingEpisode>();
+        loading.SetActive(false);
+        foreach (string name in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
+            Child(canvas, name).SetActive(false);
+
+        GameObject controller = Inactive("GameController");
+        GameController game = controller.AddComponent<GameController>();
+        game.UICanvas = uiCanvas;
+        game.UICamera = uiCamera;
+
+        GameObject ui = Inactive("GameUIController");
+        GameUIController gameUI = ui.AddComponent<GameUIController>();
+        gameUI.loadingScreen = loading;
+        gameUI.UIBGMusic = ui.AddComponent<AudioSource>();
+        gameUI.BGMusic = new AudioClip[3];
+
+        GameObject camera = Inactive("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<MainMenuDataLoadAsync>();
+
+        GameObject profile = Inactive("UserProfile");
+        profile.AddComponent<UserProfile>().AvatarDetails = Resources.Load<UserAvatar>("UserAvatar");
+
+        GameObject firebase = Inactive("FirebaseController");
+        firebase.AddComponent<RemoteConfig>();
+        firebase.AddComponent<Analytics>();
+        firebase.AddComponent<Messaging>();
+        firebase.AddComponent<FirebaseController>();
+
+        GameObject input = Inactive("InputController");
+        input.AddComponent<InputController>();
+
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input })
+            root.SetActive(true);
+    }
+
+    static GameObject Inactive(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}

@@ -1,0 +1,62 @@
+// The start: does what the engine does when the game launches, and no more. It builds the launch scene's
+// objects, points the persistent data path at the folder given, starts the stand-in server for the game's
+// REST servers (unless GAME_SERVER_BASE already names one), runs the frame loop for the seconds given and
+// prints the top screen (GameController.PeekScreen) each time it changes. Everything else is the game's own code.
+//
+//   dotnet run --project host -- <data folder> <seconds> [age]
+//
+// With an age, the player answers the first run's age popup with it and presses OK.
+using System;
+using System.Globalization;
+using System.IO;
+using LannoLin.Controllers;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.Networking;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        if (args.Length < 2)
+        {
+            Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds> [age]");
+            return 2;
+        }
+        Directory.CreateDirectory(args[0]);
+        Application.persistentDataPath = Path.GetFullPath(args[0]);
+        float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
+        int age = args.Length > 2 ? int.Parse(args[2], CultureInfo.InvariantCulture) : -1;
+
+        GameServer server = null;
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(WebRequests.BaseSetting)))
+        {
+            server = GameServer.Start(0);
+            Environment.SetEnvironmentVariable(WebRequests.BaseSetting, server.BaseUrl);
+        }
+
+        LaunchScene.Build();
+        string shown = null;
+        while (Time.unscaledTime < seconds)
+        {
+            EngineLoop.Step();
+            GameObject top = GameController.instance != null ? GameController.instance.PeekScreen() : null;
+            string name = top != null ? top.name : "(none)";
+            if (name == shown) continue;
+            shown = name;
+            Console.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + name);
+            if (name == "PolicyPopupNew" && age >= 0) AnswerAgePopup(top, age);
+        }
+        EngineLoop.Quit();
+        if (server != null) server.Stop();
+        return 0;
+    }
+
+    // The player's part on the first run: the popup's script, the age given, then OK.
+    static void AnswerAgePopup(GameObject popup, int age)
+    {
+        PrivacyPop pop = popup.GetComponent<PrivacyPop>() ?? popup.AddComponent<PrivacyPop>();
+        PlayerPrefs.SetInt("userage", age);
+        pop.OKPressed(popup.transform);
+    }
+}
