@@ -117,8 +117,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
+        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
+        public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
         public bool IsInvoking() { return invokes.Count > 0; }
         public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
     }

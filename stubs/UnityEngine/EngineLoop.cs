@@ -116,6 +116,12 @@ namespace UnityEngine
             Input.KeysDown.Clear();
         }
 
+        internal static void CancelInvokes(MonoBehaviour target, string method)
+        {
+            foreach (PendingInvoke inv in target.invokes.ToArray())
+                if (method == null || inv.method == method) Remove(inv);
+        }
+
         static void Remove(PendingInvoke inv)
         {
             invokes.Remove(inv);

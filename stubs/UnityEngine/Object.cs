@@ -149,10 +149,45 @@ namespace UnityEngine
             return go;
         }
 
-        static object Remap(object v, Dictionary<Object, Object> map)
+        // A field's value in the copy: references into the copied hierarchy re-pointed, arrays, lists and
+        // [Serializable] classes copied member by member, as the engine's serializer does.
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
         {
-            if (v is Object o && !ReferenceEquals(o, null) && map.TryGetValue(o, out Object mapped)) return mapped;
+            if (v == null || depth > 8) return v;
+            if (v is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : v;
+            Type t = v.GetType();
+            if (v is Array arr)
+            {
+                Array na = Array.CreateInstance(t.GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) na.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
+                return na;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                System.Collections.IList nl = (System.Collections.IList)Activator.CreateInstance(t);
+                foreach (object e in (System.Collections.IList)v) nl.Add(CopyValue(e, map, depth + 1));
+                return nl;
+            }
+            if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate) && t.Namespace == null)
+            {
+                object copy = Activator.CreateInstance(t, true);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    f.SetValue(copy, CopyValue(f.GetValue(v), map, depth + 1));
+                return copy;
+            }
             return v;
+        }
+
+        // The fields the engine serializes in a script: public or [SerializeField], not readonly or [NonSerialized],
+        // of a type it can keep; the others start from their initial values in the copy. The engine's own
+        // components (this assembly) copy their whole state.
+        static bool Serialized(FieldInfo f)
+        {
+            if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) return false;
+            Type t = f.FieldType;
+            if (t.IsArray) t = t.GetElementType();
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsValueType && t.Namespace == "UnityEngine") || t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
@@ -161,23 +196,7 @@ namespace UnityEngine
             {
                 if (t == typeof(MonoBehaviour)) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object v = f.GetValue(from);
-                    if (v is Array arr && !(v is string))
-                    {
-                        Array na = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
-                        for (int i = 0; i < arr.Length; i++) na.SetValue(Remap(arr.GetValue(i), map), i);
-                        v = na;
-                    }
-                    else if (v is System.Collections.IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        System.Collections.IList nl = (System.Collections.IList)Activator.CreateInstance(v.GetType());
-                        foreach (object e in list) nl.Add(Remap(e, map));
-                        v = nl;
-                    }
-                    else v = Remap(v, map);
-                    f.SetValue(to, v);
-                }
+                    if (t.Assembly == typeof(Object).Assembly || Serialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
             }
             if (from is Behaviour fb) ((Behaviour)to).enabledInternal = fb.enabled;
         }

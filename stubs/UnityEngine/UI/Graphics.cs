@@ -94,5 +94,6 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
         public float matchWidthOrHeight { get; set; }
     }
+    [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : UIBehaviour { }
 }
