@@ -183,7 +183,7 @@ namespace UnityEngine
         // components (this assembly) copy their whole state.
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) return false;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) return false;
             Type t = f.FieldType;
             if (t.IsArray) t = t.GetElementType();
             else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
