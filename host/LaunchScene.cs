@@ -1,5 +1,6 @@
 // The launch scene's objects, as the engine would load them: each is built inactive, given its components and
 // their inspector references, then activated, which runs Awake and OnEnable; Start follows on the first frame.
+using System.Collections.Generic;
 using LannoLin.Controllers;
 using UnityEngine;
 
@@ -47,7 +48,15 @@ public static class LaunchScene
         GameObject input = Inactive("InputController");
         input.AddComponent<InputController>();
 
-        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input })
+        GameObject hardLevels = Inactive("SetHardLevelData");
+        SetHardLevelData hard = hardLevels.AddComponent<SetHardLevelData>();
+        hard.episodehardlevelinfo = Resources.Load<EpidoseHardLevel>("EpidoseHardLevel");
+        hard.HardThemeLevelList = new List<int>();
+
+        GameObject leaderBoard = Inactive("LeaderBoardManager_LC");
+        leaderBoard.AddComponent<LeaderBoardManager_LC>();
+
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard })
             root.SetActive(true);
     }
 

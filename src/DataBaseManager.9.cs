@@ -465,6 +465,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             PlayerPrefs.SetInt("Power_4_Status", 1);
         }
         CheckIfNewLevelExists();
+        GetUserSessionsData();
         CheckForTournaments();
         // Purchase details are requested only when the player has bought at least once.
         if (UserProfile.GetTotalInAppCount() > 0)
@@ -659,6 +660,11 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
         if (UserProfile.LastUnlokedLevel > Constants.StarTournament_MinLevel)
         {
             TournamentController.Instance.InitTournament();
+        }
+        if (Singleton<LeaderBoardManager_LC>.Instance.isLeaderboardEneabled)
+        {
+            Singleton<LeaderBoardManager_LC>.Instance.isSyncCompleted = true;
+            GetLeaderBoardScoreDetails();
         }
     }
 

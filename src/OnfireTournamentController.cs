@@ -26,24 +26,15 @@ public class OnfireTournamentController : Singleton<OnfireTournamentController>
     [HideInInspector] public bool isLeaderBoardDisplay;
 
     [HideInInspector] public string OnfireTournamentId = string.Empty;
-    [HideInInspector] public string OnfireTournamentStartTime = string.Empty;
-    [HideInInspector] public string OnfireTournamentEndTime = string.Empty;
-    [HideInInspector] public int OnfireTournamentSlotNo;
-    [HideInInspector] public int OnfireTournamentClaimStatus;
     [HideInInspector] public int OnfireTournamentTotalScore;
+    private string OnfireTournamentStartTime = string.Empty;
+    private int OnfireTournamentSlotNo;
     [HideInInspector] public int UserRank = 1;
-
-    /// <summary>
-    /// Points for each on-fire power used in a level, as the star tournament's ScoreMultiplier
-    /// gives points for each star.
-    /// </summary>
-    [HideInInspector] public int ScoreMultiplier = 5;
 
     [SerializeField] public List<OnFireTournamentPlayersDetails> TournamentPlayersDetails = new List<OnFireTournamentPlayersDetails>();
 
     public static event Action<OnFireTournamentScreen> OnFireTournamentScreenStatus;
     public static event Action<bool> OnFireTournamentDataFetched;
-    public static event Action OnTournamentUserListFetched;
     public static event Action OnTournamentRankUpdate;
     public static event Action OnTournamentScoreUpdate;
 
@@ -87,10 +78,8 @@ public class OnfireTournamentController : Singleton<OnfireTournamentController>
             {
                 OnfireTournamentId = PlayerPrefs.GetString("OnFireTournamentId", string.Empty);
                 OnfireTournamentStartTime = PlayerPrefs.GetString("OnFireTournamentStartTime", string.Empty);
-                OnfireTournamentEndTime = PlayerPrefs.GetString("OnFireTournamentEndTime", string.Empty);
                 OnfireTournamentTotalScore = PlayerPrefs.GetInt("OnFireTournamentScore", 0);
                 OnfireTournamentSlotNo = PlayerPrefs.GetInt("OnFireTournamentSlotNo", 1);
-                OnfireTournamentClaimStatus = PlayerPrefs.GetInt("OnFireTournamentClaimStatus", 0);
 
                 int index = TournamentPlayersDetails.FindIndex(f => f.Unique_Id == UserProfile.uniqueId);
                 if (index == -1)
@@ -139,18 +128,14 @@ public class OnfireTournamentController : Singleton<OnfireTournamentController>
     public void InvokeOnTournamentUserListFetched()
     {
         SaveUserRank();
-        if (OnTournamentUserListFetched != null)
-        {
-            OnTournamentUserListFetched();
-        }
     }
 
     /// <summary>
-    /// The points a level gives for the on-fire powers used in it.
+    /// The points a level gives: one for each on-fire power shot in it (GamePlay's OnFireUseCount).
     /// </summary>
     public int GetLevelScore(int onFireUseCount)
     {
-        return onFireUseCount * ScoreMultiplier;
+        return onFireUseCount;
     }
 
     /// <summary>
@@ -236,10 +221,8 @@ public class OnfireTournamentController : Singleton<OnfireTournamentController>
         PlayerPrefs.DeleteKey("OnFireTournamentClaimStatus");
         OnfireTournamentId = string.Empty;
         OnfireTournamentStartTime = string.Empty;
-        OnfireTournamentEndTime = string.Empty;
         OnfireTournamentTotalScore = 0;
         OnfireTournamentSlotNo = 1;
-        OnfireTournamentClaimStatus = 0;
         TournamentPlayersDetails.Clear();
         IsOnFireTournamentRunning = false;
         isOnFireTournamentCompleted = false;

@@ -89,6 +89,7 @@ public class TournamentManager : Singleton<TournamentManager> {
 
     public string GetNewLevelSlotId(TournamentTypes currentType)
     {
+        if (TournamentLevelSlotDetails == null) TournamentLevelSlotDetails = Resources.Load<TournamentLevelsManager>("TournamentLevelsManager");
         if (TournamentLevelSlotDetails != null)
         {
             int maxSeqId = TournamentLevelSlotDetails.lstAllSlots.Max(o => o.seqId);

@@ -1,10 +1,9 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Counts the season (valentine) tournament's remaining seconds down once per second, sends the
-/// time left as "hh:mm:ss" to the static event and an optional label, and at zero tells
+/// time left as "hh:mm:ss" to the static event, and at zero tells
 /// ValentineTournamentController that the tournament is over.
 /// </summary>
 public class ValentineTournamentTimerController : Singleton<ValentineTournamentTimerController>
@@ -14,8 +13,6 @@ public class ValentineTournamentTimerController : Singleton<ValentineTournamentT
     public double TournamentRemainingTime;
     private float pauseTime;
     private float resumeTime;
-
-    public Text txtTimer;
     public void StartTimer()
     {
         if (IsInvoking("CalculateTimer"))
@@ -50,9 +47,6 @@ public class ValentineTournamentTimerController : Singleton<ValentineTournamentT
     {
         if (OnTournamentTimerUpdateEvent != null)
             OnTournamentTimerUpdateEvent((((int)TournamentRemainingTime / 3600)).ToString("00") + ":" + (((int)TournamentRemainingTime % 3600) / 60).ToString("00") + ":" + (((int)TournamentRemainingTime % 3600) % 60).ToString("00"));
-
-        if (txtTimer != null)
-            txtTimer.text = (((int)TournamentRemainingTime / 3600)).ToString("00") + ":" + (((int)TournamentRemainingTime % 3600) / 60).ToString("00") + ":" + (((int)TournamentRemainingTime % 3600) % 60).ToString("00");
     }
 
     void OnApplicationFocus(bool isFocus)
