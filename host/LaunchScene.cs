@@ -56,7 +56,10 @@ public static class LaunchScene
         GameObject leaderBoard = Inactive("LeaderBoardManager_LC");
         leaderBoard.AddComponent<LeaderBoardManager_LC>();
 
-        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard })
+        GameObject inApp = Inactive("InAppDataManager");
+        inApp.AddComponent<InAppDataManager>();
+
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard, inApp })
             root.SetActive(true);
     }
 

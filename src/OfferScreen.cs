@@ -1,8 +1,9 @@
 /*
  * The sale offer popup on the episode map. Each showing counts toward the offer's daily show
  * limit. OK opens the coin shop with the offer, telling it which screen the offer came from;
- * close, or the end of the offer countdown, just closes it. On the way out the view (and the
- * countdown click, when the popup was opened from it) is reported to the offer tables.
+ * close, or the end of the offer (OnOfferCompleted, when its timer runs out), just closes it. On
+ * the way out the view (and the countdown click, when the popup was opened from it) is reported to
+ * the offer tables.
  */
 using LannoLin.Controllers;
 using UnityEngine;
@@ -21,15 +22,15 @@ public class OfferScreen : MonoBehaviour
     void OnEnable()
     {
         Singleton<OfferController>.Instance.UpdatePopupShowCount();
-        OfferController.OnOfferCountDownCompleted += OfferController_OnOfferCountDownCompleted;
+        OfferController.OnOfferCompleted += OfferController_OnOfferCompleted;
     }
 
     void OnDisable()
     {
-        OfferController.OnOfferCountDownCompleted -= OfferController_OnOfferCountDownCompleted;
+        OfferController.OnOfferCompleted -= OfferController_OnOfferCompleted;
     }
 
-    void OfferController_OnOfferCountDownCompleted()
+    void OfferController_OnOfferCompleted()
     {
         Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
         OnClose();

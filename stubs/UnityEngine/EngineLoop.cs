@@ -271,8 +271,11 @@ namespace UnityEngine
 
         static void Clear()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (Object.IsAlive(go) && go.transform.parentInternal == null) DestroyNow(go);
+            // Scripts' OnDisable/OnDestroy may make new objects while the scene goes: those go too.
+            for (int pass = 0; pass < 5 && objects.Exists(Object.IsAlive); pass++)
+                foreach (GameObject go in objects.ToArray())
+                    if (Object.IsAlive(go) && go.transform.parentInternal == null) DestroyNow(go);
+            foreach (GameObject go in objects) go.destroyed = true;
             objects.Clear();
             invokes.Clear();
             destroys.Clear();
