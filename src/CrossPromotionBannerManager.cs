@@ -55,7 +55,8 @@ public class CrossPromotionBannerManager : Singleton<CrossPromotionBannerManager
         DirectoryInfo directory = new DirectoryInfo(Application.persistentDataPath + "/" + folderName);
         if (directory.Exists)
         {
-            foreach (FileInfo file in directory.GetFiles().OrderBy(f => f.Name))
+            // Icons first, as they are downloaded: SpotAdButton.ChangeImage takes a game's first group for its icons.
+            foreach (FileInfo file in directory.GetFiles().OrderBy(f => f.Name.Contains("Icon") ? 0 : 1).ThenBy(f => f.Name))
             {
                 string[] nameParts = file.Name.Split('.')[0].Split('_');
                 if (nameParts.Length < 2)

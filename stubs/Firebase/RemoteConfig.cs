@@ -1,11 +1,18 @@
-// Stand-in for Firebase Remote Config (Firebase.RemoteConfig). There is no Remote Config server here,
-// so a fetch brings no values: FetchAsync's task fails on the next engine frame with Info reporting
-// LastFetchStatus.Failure / FetchFailureReason.Error, nothing is activated, and the game keeps its
-// defaults. (RemoteConfig.cs continues the fetch with a plain Task.ContinueWith, which runs on the
-// thread pool; on failure its continuation only reads Info, so nothing touches Unity objects off the
-// loop.) With no active values, GetValue gives the static default for any key: "", 0, false.
+// Stand-in for Firebase Remote Config (Firebase.RemoteConfig). The Remote Config server here is
+// FirebaseRemoteConfig.ServerValues (key -> value as text), empty unless a test fills it. FetchAsync answers on
+// the next engine frame: with no server values the fetch fails (Info: LastFetchStatus.Failure /
+// FetchFailureReason.Error, the task faults) and the game keeps its defaults; with values it succeeds (Info:
+// Success) and keeps them as fetched, and ActivateFetched makes them the active values that Keys and GetValue
+// give. A key with no active value gives the static default: "", 0, false.
+// RemoteConfig.cs continues the fetch with a plain Task.ContinueWith on a Task-typed variable, so the
+// continuation runs on the thread pool, as with the SDK; on success it starts a coroutine. A test that brings
+// values therefore waits for the task RemoteConfig.FetchDataAsync returns before it steps the loop again.
+// Reset() (tests) forgets the server values, the fetched and active values and the last fetch.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -27,43 +34,85 @@ namespace Firebase.RemoteConfig
         public FetchFailureReason LastFetchFailureReason { get; private set; }
     }
 
-    // A value as the SDK gives it for a key that no source holds: the static default.
+    // A value as the SDK gives it: the text the server holds for the key, read as the type asked for; a key
+    // with no value gives the static default.
     public struct ConfigValue
     {
-        public IEnumerable<byte> ByteArrayValue { get { return new byte[0]; } }
-        public string StringValue { get { return ""; } }
-        public bool BooleanValue { get { return false; } }
-        public long LongValue { get { return 0; } }
-        public double DoubleValue { get { return 0; } }
+        readonly string value;
+
+        internal ConfigValue(string value) { this.value = value; }
+
+        public IEnumerable<byte> ByteArrayValue { get { return Encoding.UTF8.GetBytes(StringValue); } }
+        public string StringValue { get { return value ?? ""; } }
+        public bool BooleanValue
+        {
+            get
+            {
+                if (value == null) return false;
+                switch (value.ToLowerInvariant())
+                {
+                    case "1": case "true": case "t": case "yes": case "y": case "on": return true;
+                    case "0": case "false": case "f": case "no": case "n": case "off": case "": return false;
+                }
+                throw new FormatException("Remote Config value is not a boolean: " + value);
+            }
+        }
+        public long LongValue { get { return value == null ? 0 : long.Parse(value, CultureInfo.InvariantCulture); } }
+        public double DoubleValue { get { return value == null ? 0 : double.Parse(value, CultureInfo.InvariantCulture); } }
     }
 
     public static class FirebaseRemoteConfig
     {
+        // The values the Remote Config server holds (tests fill it).
+        public static readonly Dictionary<string, string> ServerValues = new Dictionary<string, string>();
+
+        static Dictionary<string, string> fetched;
+        static Dictionary<string, string> active = new Dictionary<string, string>();
+
         public static ConfigInfo Info { get; private set; } = new ConfigInfo(LastFetchStatus.Pending, FetchFailureReason.Invalid);
 
-        // The active keys: none, as no fetch ever brings values.
-        public static IEnumerable<string> Keys { get { return new string[0]; } }
+        // The keys of the active values.
+        public static IEnumerable<string> Keys { get { return active.Keys.ToArray(); } }
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
             TaskCompletionSource<bool> fetch = new TaskCompletionSource<bool>();
             EngineLoop.Post(() =>
             {
-                Info = new ConfigInfo(LastFetchStatus.Failure, FetchFailureReason.Error);
-                fetch.SetException(new InvalidOperationException("Remote Config fetch failed: the server cannot be reached."));
+                if (ServerValues.Count == 0)
+                {
+                    Info = new ConfigInfo(LastFetchStatus.Failure, FetchFailureReason.Error);
+                    fetch.SetException(new InvalidOperationException("Remote Config fetch failed: the server cannot be reached."));
+                    return;
+                }
+                fetched = new Dictionary<string, string>(ServerValues);
+                Info = new ConfigInfo(LastFetchStatus.Success, FetchFailureReason.Invalid);
+                fetch.SetResult(true);
             });
             return fetch.Task;
         }
 
-        // Makes the last fetched values active; false, as no fetch has brought any.
+        // Makes the last fetched values active; false when no fetch has brought values since the last activation.
         public static bool ActivateFetched()
         {
-            return false;
+            if (fetched == null) return false;
+            active = fetched;
+            fetched = null;
+            return true;
         }
 
         public static ConfigValue GetValue(string key)
         {
-            return new ConfigValue();
+            string value;
+            return new ConfigValue(active.TryGetValue(key, out value) ? value : null);
+        }
+
+        public static void Reset()
+        {
+            ServerValues.Clear();
+            fetched = null;
+            active = new Dictionary<string, string>();
+            Info = new ConfigInfo(LastFetchStatus.Pending, FetchFailureReason.Invalid);
         }
     }
 }

@@ -156,6 +156,16 @@ namespace UnityEngine
             if (v == null || depth > 8) return v;
             if (v is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : v;
             Type t = v.GetType();
+            if (v is UnityEngine.Events.UnityEventBase)
+            {
+                // Each copy has its own event, starting with the listeners the original held.
+                object copy = Activator.CreateInstance(t, true);
+                for (Type b = t; b != typeof(object); b = b.BaseType)
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (f.GetValue(v) is System.Collections.IList listeners)
+                            foreach (object listener in listeners) ((System.Collections.IList)f.GetValue(copy)).Add(listener);
+                return copy;
+            }
             if (v is Array arr)
             {
                 Array na = Array.CreateInstance(t.GetElementType(), arr.Length);
@@ -170,7 +180,8 @@ namespace UnityEngine
             }
             if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate) && t.Namespace == null)
             {
-                object copy = Activator.CreateInstance(t, true);
+                object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                     f.SetValue(copy, CopyValue(f.GetValue(v), map, depth + 1));
                 return copy;
