@@ -78,7 +78,7 @@ public class IpAddressManager : Singleton<IpAddressManager>
 
     public IEnumerator CheckForLocalUser(Action<GameUser> callback = null)
     {
-        if (PlayerPrefs.GetInt("GetIpAddress", -1) > 0 && PlayerPrefs.HasKey("NonPersonalizedAds"))
+        if (PlayerPrefs.GetInt("GetIpAddress", 1) > 0 && PlayerPrefs.HasKey("NonPersonalizedAds"))
         {
             yield return GetIpAddress();
         }

@@ -2,6 +2,7 @@
 // AmazonDynamoDBClient) with the Unity SDK's callback forms. Each call is answered from the in-memory tables of
 // the client's region (InMemoryTables); the callback comes on the engine loop's next frame.
 using System.Collections.Generic;
+using System.Linq;
 using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
 
@@ -62,11 +63,23 @@ namespace Amazon.DynamoDBv2
             BatchWriteItemAsync(new BatchWriteItemRequest { RequestItems = requestItems }, callback, options);
         }
 
-        // Every put of the batch is written.
+        // Every put of the batch is written. As the service does, a batch of more than 25 puts, or one that names
+        // the same key twice in a table, is refused whole and nothing is written.
         public void BatchWriteItemAsync(BatchWriteItemRequest request, AmazonServiceCallback<BatchWriteItemRequest, BatchWriteItemResponse> callback, AsyncOptions options = null)
         {
             ServiceCall.Answer(request, () =>
             {
+                if (request.RequestItems.Sum(t => t.Value.Count) > 25)
+                    throw InMemoryTable.Invalid("Too many items requested for the BatchWriteItem call");
+                foreach (KeyValuePair<string, List<WriteRequest>> table in request.RequestItems)
+                {
+                    InMemoryTable t = Table(table.Key);
+                    List<WriteRequest> writes = table.Value;
+                    for (int i = 0; i < writes.Count; i++)
+                        for (int j = 0; j < i; j++)
+                            if (t.HashKey != null && t.SameKey(writes[i].PutRequest.Item, writes[j].PutRequest.Item))
+                                throw InMemoryTable.Invalid("Provided list of item keys contains duplicates");
+                }
                 foreach (KeyValuePair<string, List<WriteRequest>> table in request.RequestItems)
                 {
                     foreach (WriteRequest write in table.Value)
@@ -78,11 +91,23 @@ namespace Amazon.DynamoDBv2
             }, callback);
         }
 
-        // The rows found for the keys, each table's under its name, with only AttributesToGet when given.
+        // The rows found for the keys, each table's under its name, with only AttributesToGet when given. As the
+        // service does, more than 100 keys, or the same key twice in a table, is refused whole.
         public void BatchGetItemAsync(BatchGetItemRequest request, AmazonServiceCallback<BatchGetItemRequest, BatchGetItemResponse> callback, AsyncOptions options = null)
         {
             ServiceCall.Answer(request, () =>
             {
+                if (request.RequestItems.Sum(t => t.Value.Keys.Count) > 100)
+                    throw InMemoryTable.Invalid("Too many items requested for the BatchGetItem call");
+                foreach (KeyValuePair<string, KeysAndAttributes> table in request.RequestItems)
+                {
+                    InMemoryTable t = Table(table.Key);
+                    List<Dictionary<string, AttributeValue>> keys = table.Value.Keys;
+                    for (int i = 0; i < keys.Count; i++)
+                        for (int j = 0; j < i; j++)
+                            if (t.HashKey != null && t.SameKey(keys[i], keys[j]))
+                                throw InMemoryTable.Invalid("Provided list of item keys contains duplicates");
+                }
                 BatchGetItemResponse response = new BatchGetItemResponse();
                 foreach (KeyValuePair<string, KeysAndAttributes> table in request.RequestItems)
                 {

@@ -133,7 +133,7 @@ namespace Amazon.DynamoDBv2
             return Items.FindIndex(i => SameKey(i, key));
         }
 
-        bool SameKey(Dictionary<string, AttributeValue> a, Dictionary<string, AttributeValue> b)
+        internal bool SameKey(Dictionary<string, AttributeValue> a, Dictionary<string, AttributeValue> b)
         {
             return Same(Attr(a, HashKey), Attr(b, HashKey)) && (RangeKey == null || Same(Attr(a, RangeKey), Attr(b, RangeKey)));
         }

@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Amazon;
+using Amazon.DynamoDBv2;
+using Amazon.DynamoDBv2.Model;
+using LannoLin.Controllers;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// The launch objects the cloud sync runs through: the loader on "Main Camera", the game controller with its
+// canvas and the sync panels DataBaseManager finds there, the player's profile and Firebase. The IP lookup goes
+// to the stand-in server, whose address is not on the game's list of office addresses, so the player is Live
+// and the Live tables (us-west-2) are the ones synced. The buckets are folders under the test's data folder.
+public class CloudWorld : IDisposable
+{
+    public readonly GameServer Server;
+
+    public CloudWorld()
+    {
+        InMemoryTables.Reset();
+        Constants.AWSSync = false;
+        UserProfile.uniqueId = string.Empty;
+        UserProfile.SetCurrentLevel(1);
+        Server = GameServer.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", Server.BaseUrl);
+        Environment.SetEnvironmentVariable("GAME_S3_FOLDER", null);
+    }
+
+    public static InMemoryTable Table(string name, RegionEndpoint region = null)
+    {
+        return InMemoryTables.Table(region ?? RegionEndpoint.USWest2, name);
+    }
+
+    // A player who answered the age question before; `before` runs once the save data is loaded, before the
+    // loader starts.
+    public static void Launch(int age = 20, Action<UserProfile> before = null)
+    {
+        PlayerPrefs.SetInt("userage", age);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        GameObject canvas = new GameObject("UICanvas");
+        canvas.AddComponent<Canvas>();
+        foreach (string panel in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
+            new GameObject(panel).transform.SetParent(canvas.transform);
+        GameController controller = new GameObject("GameController").AddComponent<GameController>();
+        controller.UICanvas = canvas.GetComponent<Canvas>();
+        new GameObject("GameUIController").AddComponent<GameUIController>();
+        GameObject firebase = new GameObject("FirebaseController");
+        firebase.AddComponent<RemoteConfig>();
+        firebase.AddComponent<Analytics>();
+        firebase.AddComponent<Messaging>();
+        firebase.AddComponent<FirebaseController>();
+        GameObject go = new GameObject("UserProfile");
+        go.SetActive(false);
+        UserProfile profile = go.AddComponent<UserProfile>();
+        profile.AvatarDetails = ScriptableObject.CreateInstance<UserAvatar>();
+        profile.AvatarDetails.lst_avatarImages.Add(new AvatarImages { avatarId = 1 });
+        go.SetActive(true);
+        EngineLoop.Step();
+        if (before != null) before(profile);
+        new GameObject("Main Camera").AddComponent<MainMenuDataLoadAsync>();
+    }
+
+    // Runs the frames until the sync that the loader started has finished, and the one the sign-in service
+    // starts a second after its init.
+    public static void Synced()
+    {
+        Assert.True(EngineLoop.RunUntil(() => DataBaseManager.Instance.isSyncBefore, 10f), "the sync did not finish");
+        EngineLoop.Run(3f);
+    }
+
+    // Levels 1 to last-1 played with the score given, the last one unlocked.
+    public static void Played(UserProfile profile, int last, int score)
+    {
+        for (int i = 1; i < last; i++)
+        {
+            profile.CreatenodeWithDefaultValue(i);
+            LevelData level = profile.GetLevelData(i);
+            level.LevelStar = 3;
+            level.LevelScore = score;
+            profile.UpdateLevelData(level);
+        }
+        profile.CreatenodeWithDefaultValue(last);
+        UserProfile.SetLastUnlokedLevel(last);
+    }
+
+    public static Dictionary<string, AttributeValue> Row(string table, string uniqueId, string rangeName = null, int range = 0)
+    {
+        return Table(table).Items.Find(r => (r.ContainsKey("Unique_Id") ? r["Unique_Id"].S : r["UniqueId"].S) == uniqueId
+            && (rangeName == null || r[rangeName].N == range.ToString()));
+    }
+
+    public void Dispose()
+    {
+        Server.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
+        Constants.AWSSync = false;
+    }
+}
+
+public class CloudTests : GameTest, IDisposable
+{
+    readonly CloudWorld world = new CloudWorld();
+    readonly ITestOutputHelper output;
+
+    public CloudTests(ITestOutputHelper o) { output = o; }
+
+    void IDisposable.Dispose()
+    {
+        foreach (Exception e in EngineLoop.Exceptions) output.WriteLine(e.ToString());
+        world.Dispose();
+        Dispose();
+    }
+
+    static AttributeValue N(int n) { return new AttributeValue { N = n.ToString() }; }
+
+    // A level file as the game reads it from its data folder.
+    static void HasElement(System.Xml.Linq.XDocument level, string element)
+    {
+        Assert.NotNull(level);
+        Assert.NotNull(level.Root.Element(element));
+    }
+
+    [Fact]
+    public void TheFirstSyncWritesTheDevicesProfileAndARecordFurtherAheadWinsProgressAndCoins()
+    {
+        // The first start on an empty table: the device's own profile is written.
+        CloudWorld.Launch(before: profile => { UserProfile.AddCoins(30); UserProfile.DeductCoin(10); });
+        CloudWorld.Synced();
+        string uid = UserProfile.uniqueId;
+        Assert.StartsWith("us-west-2:", uid);
+        UsersProfileData written = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, uid);
+        Assert.Equal(20, written.Coin);
+        Assert.Equal(30, written.PurchasedCoin);
+        Assert.Equal(10, written.SpentCoin);
+        Assert.Equal(1, written.LastUnlockedLevel);
+
+        // Another device of the same player has reached level 12 with other coins.
+        written.LastUnlockedLevel = 12;
+        written.Coin = 500;
+        written.FreeCoin = 450;
+        written.PurchasedCoin = 50;
+        written.SpentCoin = 0;
+        InMemoryTables.Save(RegionEndpoint.USWest2, written);
+        for (int i = 1; i < 12; i++)
+            CloudWorld.Table("bubble_leveldata").Put(new Dictionary<string, AttributeValue> {
+                { "Unique_Id", new AttributeValue { S = uid } }, { "LevelNo", N(i) }, { "LevelScore", N(4000) }, { "LevelStar", N(2) } });
+        EngineLoop.Quit();
+
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        Assert.Equal(uid, UserProfile.uniqueId);
+        Assert.Equal(12, UserProfile.LastUnlokedLevel);
+        Assert.Equal(500, UserProfile.CoinBalance);
+        Assert.Equal(450, UserProfile.GetFreeCoin());
+        Assert.Equal(80, UserProfile.GetPurchasedCoin()); // purchases and spending of both devices add up
+        Assert.Equal(10, UserProfile.GetSpentCoin());
+        Assert.Equal(4000, UserProfile.instance.GetLevelData(11).LevelScore);
+        written = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, uid);
+        Assert.Equal(12, written.LastUnlockedLevel);
+        Assert.Equal(80, written.PurchasedCoin);
+    }
+
+    [Fact]
+    public void LevelsWaitingForUploadAreUploadedOnceEach()
+    {
+        // A device that synced before, with levels 1-5 played and two results (3 and 5, one noted twice) still
+        // to send; the server's profile is as far as the device, so only the waiting levels are compared.
+        string uid = "us-west-2:5e1f0c7a-0000-4000-8000-000000000016";
+        PlayerPrefs.SetString("UserUniqueId", uid);
+        PlayerPrefs.SetString("UploadRemainLevelNo", "3,5,3");
+        PlayerPrefs.SetInt("FirstTimeUserDataUpdate", 1);
+        InMemoryTables.Save(RegionEndpoint.USWest2, new UsersProfileData { Unique_Id = uid, LastUnlockedLevel = 6, FB_Id = "1" });
+        CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 6, 7000));
+        CloudWorld.Synced();
+
+        List<Dictionary<string, AttributeValue>> uploaded = CloudWorld.Table("bubble_leveldata").Items;
+        Assert.Equal(new[] { "3", "5" }, uploaded.Select(r => r["LevelNo"].N).OrderBy(n => n));
+        Assert.All(uploaded, r => Assert.Equal("7000", r["LevelScore"].N));
+    }
+
+    [Fact]
+    public void ALevelNewerThanTheLastVersionIsDownloadedAndTheVersionSavedOnceNothingIsLeft()
+    {
+        // Versions 4 and 5 are newer than the device's 3; version 5's file is broken, so it stays waiting.
+        string bucket = Path.Combine(DataPath, "S3", "bubble-shooter", "common-levels");
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-3"));
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-4"));
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-5"));
+        File.WriteAllText(Path.Combine(bucket, "Version-3", "Level-20.xml"), "<Level><Old/></Level>");
+        File.WriteAllText(Path.Combine(bucket, "Version-4", "Level-20.xml"), "<Level><New/></Level>");
+        File.WriteAllText(Path.Combine(bucket, "Version-5", "Level-21.xml"), "<Level");
+        PlayerPrefs.SetInt("LastXmlVersion", 3);
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+
+        HasElement(UserProfile.instance.CheckIfLevelExists("Level-20", "CommonLevels"), "New");
+        Assert.Null(UserProfile.instance.CheckIfLevelExists("Level-21", "CommonLevels"));
+        Assert.Equal(3, PlayerPrefs.GetInt("LastXmlVersion"));
+
+        // The broken file is mended on the server; the next start downloads what is still newer than version 3.
+        EngineLoop.Quit();
+        File.WriteAllText(Path.Combine(bucket, "Version-5", "Level-21.xml"), "<Level><Fixed/></Level>");
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        HasElement(UserProfile.instance.CheckIfLevelExists("Level-21", "CommonLevels"), "Fixed");
+        Assert.Equal(5, PlayerPrefs.GetInt("LastXmlVersion"));
+    }
+
+    [Fact]
+    public void ASessionMissingOnTheServerIsUploaded()
+    {
+        // The first start records session 1 on the device; the server has lost it by the next start.
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        string uid = UserProfile.uniqueId;
+        EngineLoop.Quit();
+        CloudWorld.Table("bubble_session_data").Items.Clear();
+
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        Assert.NotNull(CloudWorld.Row("bubble_session_data", uid, "SessionId", 1));
+    }
+
+    // A test player (office address) who has passed the game's own episodes comes back after a while: the
+    // session update asks the episode table of this version, and the new episode's files are downloaded from
+    // the test bucket and added to the map.
+    [Fact]
+    public void ANewEpisodeIsDownloadedWhenATestPlayerPastTheLastEpisodeComesBack()
+    {
+        string folder = Path.Combine(DataPath, "S3", "bubble-shooter-test", "runtime-episodes", "episode-26-xmls");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "Episode-26.xml"), "<Episode><TotalLevels value=\"40\"/><EpisodeNumber value=\"26\"/>"
+            + "<EpisodeName value=\"Isle\"/><Frequencies><RateButton value=\"1010\"/><RatePopup value=\"1020\"/><FbLogin value=\"1030\"/>"
+            + "</Frequencies><HardLevelDetails value=\"1005\"/><LevelSymbols><symbol LevelNos=\"1001\" id=\"1\" hardLevel=\"0\"/></LevelSymbols></Episode>");
+        for (int i = 1001; i <= 1040; i++)
+            File.WriteAllText(Path.Combine(folder, "Level-" + i + ".xml"), "<Level><No>" + i + "</No></Level>");
+        PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
+        int totalLevels = UserProfile.TotalLevels; // 1000: 25 episodes of 40 levels come with the game
+        try
+        {
+            CloudWorld.Launch();
+            CloudWorld.Synced();
+            InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
+                { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
+            UserProfile.SetLastUnlokedLevel(961);
+            EngineLoop.Pause(true);
+            EngineLoop.Run(400f);
+            EngineLoop.Pause(false);
+            EngineLoop.Run(5f);
+
+            Assert.Equal(1040, UserProfile.TotalLevels);
+            Assert.Equal("Isle", Assert.Single(UpdateManager.Instance.EpisodeDetails).EpisodeName);
+            HasElement(UserProfile.instance.CheckIfLevelExists("Level-1040", "Episodelevels"), "No");
+        }
+        finally { UserProfile.SetTotalLevel(totalLevels); }
+    }
+
+    // The IP lookup decides who plays Live: an address on the game's office list is a Local (test) player,
+    // whose profile goes to the test tables (ap-northeast-2) under an identity of the test pool; anyone else
+    // (here the stand-in server answering the lookup) is Live, on the Live tables and pool.
+    [Theory]
+    [InlineData(null, "us-west-2", "us-west-2:")]
+    [InlineData("203.0.113.226", "ap-northeast-2", "us-east-1:")]
+    public void TheUserTypeFromTheIpLookupPicksTheRegion(string storedAddress, string region, string identityPool)
+    {
+        if (storedAddress != null) PlayerPrefs.SetString("InternetIPAddress", storedAddress);
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+
+        Assert.StartsWith(identityPool, UserProfile.uniqueId);
+        foreach (RegionEndpoint r in new[] { RegionEndpoint.USWest2, RegionEndpoint.APNortheast2 })
+            Assert.Equal(r.SystemName == region ? 1 : 0, InMemoryTables.Table(r, "bubble_userprofile").Items.Count);
+    }
+
+    // The cloud is on only for players above the child age.
+    [Fact]
+    public void AChildsGameDoesNotSync()
+    {
+        CloudWorld.Launch(age: 12);
+        EngineLoop.Run(5f);
+
+        Assert.False(Constants.AWSSync);
+        Assert.Empty(CloudWorld.Table("bubble_userprofile").Items);
+        Assert.Empty(CloudWorld.Table("bubble_userprofile", RegionEndpoint.APNortheast2).Items);
+    }
+
+    // A profile the SDK cannot read fails the load: the failure is logged and nothing else happens, neither
+    // on the device nor on the server.
+    [Fact]
+    public void AFailedLoadIsOnlyLogged()
+    {
+        string uid = "us-west-2:5e1f0c7a-0000-4000-8000-000000000017";
+        PlayerPrefs.SetString("UserUniqueId", uid);
+        CloudWorld.Table("bubble_userprofile").Put(new Dictionary<string, AttributeValue> {
+            { "Unique_Id", new AttributeValue { S = uid } }, { "LastUnlockedLevel", new AttributeValue { S = "twelve" } }, { "Coin", N(900) } });
+        CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 3, 5000));
+        EngineLoop.Run(5f);
+
+        Assert.False(DataBaseManager.Instance.isSyncBefore);
+        Assert.Equal(3, UserProfile.LastUnlokedLevel);
+        Assert.Equal(0, UserProfile.CoinBalance);
+        Assert.Equal("twelve", CloudWorld.Row("bubble_userprofile", uid)["LastUnlockedLevel"].S);
+        Assert.Empty(CloudWorld.Table("bubble_leveldata").Items);
+        Assert.DoesNotContain(EngineLoop.Exceptions, e => e.StackTrace.Contains("DataBaseManager"));
+    }
+}
