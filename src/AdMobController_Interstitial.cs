@@ -5,7 +5,8 @@
  * every such start is counted, and the answer is yes once the count since the last interstitial
  * reaches the remote-config interval (inter_ads_interval). RequestInterstitial loads an ad and
  * shows it as soon as it is loaded, unless the player bought remove-ads or has a subscription.
- * The count starts again when an interstitial opens.
+ * The count starts again when an interstitial opens; like AdMobController's shown-ad counts it
+ * lives for the run of the app.
  */
 using UnityEngine;
 using System;
@@ -15,6 +16,7 @@ public class AdMobController_Interstitial : Singleton<AdMobController_Interstiti
 {
     string adUnitId = "unexpected_platform";
     private InterstitialAd interstitial;
+    int levelCount = 0;
 
     public void Init()
     {
@@ -40,8 +42,7 @@ public class AdMobController_Interstitial : Singleton<AdMobController_Interstiti
     /// </summary>
     public bool isShowInterstitialInLevel()
     {
-        int levelCount = PlayerPrefs.GetInt("InterstitialLevelCount", 0) + 1;
-        PlayerPrefs.SetInt("InterstitialLevelCount", levelCount);
+        levelCount++;
         return levelCount >= FirebaseController.remoteConfig.inter_ads_interval;
     }
 
@@ -106,7 +107,7 @@ public class AdMobController_Interstitial : Singleton<AdMobController_Interstiti
 
     public void HandleInterstitialOpened(object sender, EventArgs args)
     {
-        PlayerPrefs.SetInt("InterstitialLevelCount", 0);
+        levelCount = 0;
     }
 
     public void HandleInterstitialClosed(object sender, EventArgs args)

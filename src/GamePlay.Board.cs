@@ -32,7 +32,7 @@ public partial class GamePlay : MonoBehaviour
     IEnumerator ResolveShot(BubbleManager bubble, BubbleManager collidedBubble, List<BubbleManager> allDestroyableBubbles, List<BubbleManager> allPowerBubbles, bool isMovable)
     {
         isFire = false;
-        if (isMovable && collidedBubble != null && collidedBubble._Bubble != null && bubble != null && bubble._Bubble != null)
+        if (isMovable)
         {
             // A spider catches the shot; its block ends the turn itself.
             MovableBlock2 movable2 = collidedBubble._Bubble.GetComponentInChildren<MovableBlock2>();
@@ -68,8 +68,7 @@ public partial class GamePlay : MonoBehaviour
         {
             board = BoardOf(bubble);
             shotPosition = bubble._Bubble.transform.position;
-            SpriteRenderer shotSprite = bubble._Bubble.GetComponent<SpriteRenderer>();
-            spriteName = shotSprite != null && shotSprite.sprite != null ? shotSprite.sprite.name : "ball_";
+            spriteName = bubble._Bubble.GetComponent<SpriteRenderer>().sprite.name;
             int shotType = bubble._BubbleType;
             switch (shotType)
             {
@@ -392,8 +391,7 @@ public partial class GamePlay : MonoBehaviour
         {
             if (b._Bubble != null && b._RowID >= Constants.ACTIVE_ROW)
             {
-                SpriteRenderer renderer = b._Bubble.GetComponent<SpriteRenderer>();
-                if (renderer != null && renderer.sprite != null && renderer.sprite.name.Contains("Generator"))
+                if (b._Bubble.GetComponent<SpriteRenderer>().sprite.name.Contains("Generator"))
                 {
                     generators.Add(b);
                 }
@@ -456,7 +454,7 @@ public partial class GamePlay : MonoBehaviour
 
     List<List<BubbleManager>> BoardOf(BubbleManager b)
     {
-        return b._Bubble != null && b._Bubble.transform.parent != null && b._Bubble.transform.parent.name == "Board2" ? LevelInfo.instance._BubbleList2 : LevelInfo.instance._BubbleList;
+        return b._Bubble.transform.parent.name == "Board2" ? LevelInfo.instance._BubbleList2 : LevelInfo.instance._BubbleList;
     }
 
     static BubbleManager SlotAt(List<List<BubbleManager>> board, int row, int col)
@@ -573,7 +571,7 @@ public partial class GamePlay : MonoBehaviour
     /// <summary>A burst bubble of a colour the boss is weak to (boss2HealthList[8..12] for 1, 2, 4, 5, 6) takes that much health.</summary>
     void DamageBoss(int type)
     {
-        if (objectivesList.Count <= 10 || !objectivesList[10] || boss2HealthList.Count <= 12 || objectivesCountList[10] <= 0)
+        if (!objectivesList[10] || objectivesCountList[10] <= 0)
         {
             return;
         }
@@ -607,7 +605,7 @@ public partial class GamePlay : MonoBehaviour
         health.Find("healthBar").GetComponent<Image>().DOFillAmount(left, 0.3f);
         health.Find("healthBar1").GetComponent<Image>().DOFillAmount(left, 0.6f);
         health.Find("txtPer").GetComponent<Text>().text = Mathf.CeilToInt(left * 100) + "%";
-        if (bossHealth > 0 && BossAnimationVillan.instance != null)
+        if (bossHealth > 0)
         {
             if (damage >= boss2HealthList[0] / 10f)
             {

@@ -146,10 +146,6 @@ public partial class GamePlay : MonoBehaviour
     {
         // The pause panel opened by the back key skips the button tap.
         IsPauseFrombackbutton = Input.GetKeyDown(KeyCode.Escape);
-        if (DrawLine3.instance == null)
-        {
-            return;
-        }
         foreach (Touch touch in Input.touches)
         {
             if (touch.phase == TouchPhase.Began)
@@ -189,7 +185,7 @@ public partial class GamePlay : MonoBehaviour
     void LateUpdate()
     {
         // The aiming line is read a frame late: DrawLine3 hides it in the same frame the finger lifts.
-        lineWasVisible = DrawLine3.instance != null && DrawLine3.instance.linerenderer.gameObject.activeSelf;
+        lineWasVisible = DrawLine3.instance.linerenderer.gameObject.activeSelf;
     }
 
     #endregion
@@ -203,18 +199,6 @@ public partial class GamePlay : MonoBehaviour
         yield return null;
 
         objectivesCountList = new List<int>(objectivesCountListStatic);
-        while (objectivesList.Count < objectivesCountList.Count)
-        {
-            objectivesList.Add(false);
-        }
-        for (int i = 0; i < objectivesCountList.Count; i++)
-        {
-            if (objectivesCountList[i] > 0)
-            {
-                objectivesList[i] = true;
-            }
-        }
-        GameController.instance.objectivesList = objectivesList.ToArray();
         if (boss2HealthList.Count > 0)
         {
             bossHealth = boss2HealthList[0];
@@ -223,7 +207,7 @@ public partial class GamePlay : MonoBehaviour
             && Singleton<ValentineTournamentController>.Instance.IsValentineTournamentRunning;
         RetentionUnSuccessfullMovesList.Clear();
 
-        if (objectivesList[0] && LevelInfo.instance._BubbleList.Count > 0)
+        if (objectivesList[0])
         {
             // The top-row goal is the number of bubbles the level starts with in row 0.
             objectivesCountListStatic[0] = LevelInfo.instance._BubbleList[0].Count(b => b._Bubble != null);
@@ -266,19 +250,13 @@ public partial class GamePlay : MonoBehaviour
         {
             OnIntroScreenAnimation();
         }
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnLevelStartTakeOrderAnimation();
-        }
-        if (objectivesList.Count > 10 && (objectivesList[3] || objectivesList[10]) && BossAnimationVillan.instance != null)
+        GirlAnimationGameplayNew.instance.OnLevelStartTakeOrderAnimation();
+        if (objectivesList[3] || objectivesList[10])
         {
             BossAnimationVillan.instance.OnLevelStartAnimation();
         }
         yield return new WaitForSeconds(2.5f);
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnLevelStartAnimation2();
-        }
+        GirlAnimationGameplayNew.instance.OnLevelStartAnimation2();
     }
 
     /// <summary>Shows the goals again as the pause panel's animation (Pause listens).</summary>
@@ -298,10 +276,6 @@ public partial class GamePlay : MonoBehaviour
     IEnumerator ApplyBoosters()
     {
         var boosts = GameController.instance.boost_seq_list;
-        if (boosts == null)
-        {
-            yield break;
-        }
         isBooster = true;
         yield return new WaitForSeconds(0.5f);
         if (boosts[1] != null && boosts[1].Count > 0)
@@ -315,7 +289,7 @@ public partial class GamePlay : MonoBehaviour
             yield return StartCoroutine(BlowSurpriseBubbles());
             UserProfile.instance.updatePowerDataInLevelXml("SurpriseBubbleBlower", "BoostPowerUsed");
         }
-        if (boosts[3] != null && boosts[3].Count > 0 && boss2HealthList.Count > 0 && objectivesList.Count > 10 && objectivesList[10])
+        if (boosts[3] != null && boosts[3].Count > 0 && objectivesList[10])
         {
             HitBoss(boss2HealthList[0] / 4f);
             UserProfile.instance.updatePowerDataInLevelXml("BossRollingPin", "BoostPowerUsed");
@@ -331,15 +305,9 @@ public partial class GamePlay : MonoBehaviour
 
     IEnumerator BlowSurpriseBubbles()
     {
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnBubbleInitAnimation();
-        }
+        GirlAnimationGameplayNew.instance.OnBubbleInitAnimation();
         yield return new WaitForSeconds(0.5f);
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnBubbleGenerateAnimation();
-        }
+        GirlAnimationGameplayNew.instance.OnBubbleGenerateAnimation();
         List<BubbleManager> candidates = new List<BubbleManager>();
         LevelInfo.instance._BubbleList.ForEach(row => row.ForEach(b =>
         {
@@ -373,7 +341,7 @@ public partial class GamePlay : MonoBehaviour
         {
             ball = walls.Find("Ball1");
         }
-        if (ball == null || ball.GetComponent<Ball>() == null)
+        if (ball == null)
         {
             return;
         }
@@ -381,10 +349,7 @@ public partial class GamePlay : MonoBehaviour
         isFire = false;
         lastThrowSuccess = false;
         GamePlay_UI.instance.DespawnPowerHelp();
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnThrowBubbleAnimation();
-        }
+        GirlAnimationGameplayNew.instance.OnThrowBubbleAnimation();
 
         int typeID = ball.GetComponent<Block>().typeID;
         if (ball.name == "FirePower")
@@ -460,10 +425,7 @@ public partial class GamePlay : MonoBehaviour
         }
         first.name = "Ball" + last;
         MoveToCannonSlot(first, last);
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnSwapBubbleAnimation();
-        }
+        GirlAnimationGameplayNew.instance.OnSwapBubbleAnimation();
     }
 
     void MoveToCannonSlot(Transform ball, int slot)
@@ -555,10 +517,10 @@ public partial class GamePlay : MonoBehaviour
             RetentionUnSuccessfullMovesCount = 0;
             RetentionUnSuccessfullMovesList.Clear();
             // Objective 3, the old boss: every shot that bursts something hits him once.
-            if (objectivesList.Count > 3 && objectivesList[3] && objectivesCountList[3] > 0)
+            if (objectivesList[3] && objectivesCountList[3] > 0)
             {
                 objectivesCountList[3]--;
-                if (objectivesCountList[3] > 0 && BossAnimationVillan.instance != null)
+                if (objectivesCountList[3] > 0)
                 {
                     BossAnimationVillan.instance.OnBossSmallHitAnimation();
                 }
@@ -578,13 +540,9 @@ public partial class GamePlay : MonoBehaviour
 
         ScrollBoard();
         UpdateObjectives();
-        if (objectivesList.Count > 3 && objectivesList[3] && objectivesCountList[3] > 0)
+        if (objectivesList[3] && objectivesCountList[3] > 0)
         {
-            Boss boss = FindObjectOfType<Boss>();
-            if (boss != null)
-            {
-                boss.ThrowObstacles();
-            }
+            FindObjectOfType<Boss>().ThrowObstacles();
         }
 
         if (IsAllObjectivesDone())
@@ -658,16 +616,13 @@ public partial class GamePlay : MonoBehaviour
         {
             StartCoroutine(GamePlay_UI.instance.UpdateOnFire(isSuccess));
         }
-        if (GirlAnimationGameplayNew.instance != null)
+        if (!isSuccess)
         {
-            if (!isSuccess)
-            {
-                GirlAnimationGameplayNew.instance.OnWrongBubbleAnimationCall();
-            }
-            if (LevelInfo.instance.MovesCount == 3)
-            {
-                GirlAnimationGameplayNew.instance.OnLast3MoveAnimation();
-            }
+            GirlAnimationGameplayNew.instance.OnWrongBubbleAnimationCall();
+        }
+        if (LevelInfo.instance.MovesCount == 3)
+        {
+            GirlAnimationGameplayNew.instance.OnLast3MoveAnimation();
         }
     }
 
@@ -751,7 +706,7 @@ public partial class GamePlay : MonoBehaviour
     /// </summary>
     void UpdateObjectives()
     {
-        if (objectivesList.Count > 0 && objectivesList[0] && LevelInfo.instance._BubbleList.Count > 0)
+        if (objectivesList[0])
         {
             objectivesCountList[0] = LevelInfo.instance._BubbleList[0].Count(b => b._Bubble != null);
         }
@@ -798,7 +753,7 @@ public partial class GamePlay : MonoBehaviour
     void CountObjective(int bubbleType)
     {
         int objective = ObjectiveForBubble(bubbleType);
-        if (objective > 0 && objective < objectivesCountList.Count && objectivesList[objective] && objectivesCountList[objective] > 0)
+        if (objective > 0 && objectivesList[objective] && objectivesCountList[objective] > 0)
         {
             objectivesCountList[objective]--;
             if (objective == 2 || objective == 7)
@@ -837,29 +792,14 @@ public partial class GamePlay : MonoBehaviour
         GameController.instance.totalRemainingMovesLevelComplete = remainingMovesCount;
         GamePlay_UI.instance.RemainingObejctives = 0;
         ShowObjectives();
-        // The life taken when the level started comes back.
-        Singleton<LifeController>.Instance.AddLife(1, false);
-        Singleton<LifeController>.Instance.RefreshTimerData();
-        // A finished level earns at least one star.
-        if (GamePlay_UI.instance.starsInLevel < 1)
-        {
-            GamePlay_UI.instance.starsInLevel = 1;
-        }
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnLevelCompleteAnimation();
-        }
-        if (objectivesList.Count > 10 && (objectivesList[3] || objectivesList[10]) && BossAnimationVillan.instance != null)
+        GirlAnimationGameplayNew.instance.OnLevelCompleteAnimation();
+        if (objectivesList[3] || objectivesList[10])
         {
             BossAnimationVillan.instance.OnLevelCompleteAnimation();
         }
         yield return new WaitForSeconds(1.5f);
 
         string theme = UserProfile.instance.GetCurrentRunningSpecialTheme();
-        if (UserProfile.instance.GetLevelData(UserProfile.CurrentLevel, theme) == null)
-        {
-            UserProfile.instance.CreatenodeWithDefaultValue(UserProfile.CurrentLevel, theme);
-        }
         AddLevelDataToAWS();
         if (theme != string.Empty)
         {
@@ -901,11 +841,8 @@ public partial class GamePlay : MonoBehaviour
             }
         }
         GamePlay_UI.IsAnyPopCallOrLevelcomplete = true;
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnLevelFailAnimation();
-        }
-        if (objectivesList.Count > 10 && (objectivesList[3] || objectivesList[10]) && BossAnimationVillan.instance != null)
+        GirlAnimationGameplayNew.instance.OnLevelFailAnimation();
+        if (objectivesList[3] || objectivesList[10])
         {
             BossAnimationVillan.instance.OnLevelFailAnimation();
         }
@@ -942,14 +879,12 @@ public partial class GamePlay : MonoBehaviour
     /// <summary>Started by name from Rescue after moves were bought: shows them arriving on the cannon.</summary>
     IEnumerator OnRescueComplete(int moves)
     {
-        doShowTournamentRescue = true;
         yield return StartCoroutine(ShowMovesAdded(moves));
     }
 
     /// <summary>Started by name from Rescue when the rescue video paid three moves.</summary>
     IEnumerator OnWatchVideoComplete()
     {
-        doShowTournamentRescue = true;
         yield return StartCoroutine(ShowMovesAdded(3));
     }
 
@@ -996,10 +931,7 @@ public partial class GamePlay : MonoBehaviour
         setGamePlay();
         doShowTournamentRescue = true;
         yield return StartCoroutine(ShowMovesAdded(moves));
-        if (GirlAnimationGameplayNew.instance != null)
-        {
-            GirlAnimationGameplayNew.instance.OnLevelFailPurchaseAnimation();
-        }
+        GirlAnimationGameplayNew.instance.OnLevelFailPurchaseAnimation();
     }
 
     #endregion
@@ -1091,7 +1023,7 @@ public partial class GamePlay : MonoBehaviour
         {
             yield return new WaitForSeconds(delay);
         }
-        if (AudioManager.isSoundEnabled && clip != null)
+        if (AudioManager.isSoundEnabled)
         {
             transform.audioSource().PlayOneShot(clip);
         }
@@ -1107,11 +1039,7 @@ public partial class GamePlay : MonoBehaviour
     public void StartGameplayBGAfterPower()
     {
         transform.Find("BG/MiddlePanel/MovableBg").GetComponent<SpriteRenderer>().DOFade(1f, 0.3f);
-        Transform speedParticles = transform.Find("BG/BackGround/speed_particles_fire" + GamePlay_UI.OnFireId);
-        if (speedParticles != null)
-        {
-            speedParticles.gameObject.SetActive(false);
-        }
+        transform.Find("BG/BackGround/speed_particles_fire" + GamePlay_UI.OnFireId).gameObject.SetActive(false);
         GameUIController.instance.PlayGameMusic(GameUIController.ScreenType.GamePlay);
     }
 

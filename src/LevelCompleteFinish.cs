@@ -1,8 +1,9 @@
 /*
  * The level-complete screen ("LevelCompleteFinish"), spawned by GamePlay once the level's result
  * is saved. It shows the level, the score and stars the level earned and the best score kept for
- * it. Next goes back to the episode map with pressedNext set, and the map then opens the Boost
- * screen of the next level. Close only goes back to the map. Finishing the last level sets
+ * it, and gives back the life the level took at its start (as the level tournament's complete
+ * screen does). Next goes back to the episode map with pressedNext set, and the map then opens the
+ * Boost screen of the next level. Close only goes back to the map. Finishing the last level sets
  * IsCalledCongartulations, and the map then shows its congratulations.
  */
 using System.Collections;
@@ -31,6 +32,8 @@ public class LevelCompleteFinish : MonoBehaviour
         completedLevel = UserProfile.CurrentLevel;
         IsCalledCongartulations = completedLevel == UserProfile.TotalLevels;
         InputController.Instance.DisableInputForDelay(1f);
+        LifeController.Instance.AddLife(1);
+        LifeController.Instance.RefreshTimerData();
 
         StarCount = GamePlay_UI.instance.starsInLevel;
         LevelData data = UserProfile.instance.GetLevelData(completedLevel, string.Empty);
@@ -48,7 +51,7 @@ public class LevelCompleteFinish : MonoBehaviour
         {
             yield return new WaitForSeconds(0.4f);
             transform.Find("Main-Content/BannerContent/Stars/Star_" + i).gameObject.SetActive(true);
-            if (AudioManager.isSoundEnabled && sounds[i - 1] != null)
+            if (AudioManager.isSoundEnabled)
             {
                 GameUIController.instance.GetComponent<AudioSource>().PlayOneShot(sounds[i - 1]);
             }

@@ -5,8 +5,8 @@
  * instead of empty ones), and logs each selection and placement with SetLog; SeedGenerator and
  * SeedExplorer paint a block id with getBlockSpriteFromID. The ids and their sprites are those of
  * the palette pieces (the "Obj-" objects under ObjectsContent, each an Image with a Block typeID).
- * CurrentActiveContent is the editor panel in view; ShowContent, given to the panel buttons,
- * switches it, and BlockPlacer drags a seed preview only while the seed explorer panel is in view.
+ * CurrentActiveContent is the editor panel in view (as the scene sets it); BlockPlacer drags a seed
+ * preview only while that is the seed explorer panel.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,15 +58,5 @@ public class LevelCreator : MonoBehaviour
             }
         }
         return emptyBlockSprite;
-    }
-
-    public void ShowContent(GameObject content)
-    {
-        if (CurrentActiveContent != null && CurrentActiveContent != content)
-        {
-            CurrentActiveContent.SetActive(false);
-        }
-        CurrentActiveContent = content;
-        CurrentActiveContent.SetActive(true);
     }
 }

@@ -18,10 +18,6 @@ public class LockLevelRounded : Singleton<LockLevelRounded>
     /// </summary>
     public void Rotate(Vector3 hitPos, Vector3 ballPos)
     {
-        if (GamePlay.instance == null)
-        {
-            return;
-        }
         Transform roundLock = GamePlay.instance.transform.Find("Rotate");
         if (roundLock == null || !roundLock.gameObject.activeInHierarchy)
         {

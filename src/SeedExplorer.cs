@@ -95,7 +95,7 @@ public class SeedExplorer : MonoBehaviour
         }
         else
         {
-            document = XDocument.Load(seedLibraryPath.ToString());
+            document = XDocument.Parse(new WWW(seedLibraryPath.ToString()).text);
         }
 
         var seedElements = document.Root.Elements("Seed")
@@ -123,7 +123,7 @@ public class SeedExplorer : MonoBehaviour
         }
         else
         {
-            document = XDocument.Load(seedLibraryPath.ToString());
+            document = XDocument.Parse(new WWW(seedLibraryPath.ToString()).text);
         }
 
         if (document == null)
@@ -577,7 +577,7 @@ public class SeedExplorer : MonoBehaviour
         }
         else
         {
-            document = XDocument.Load(seedLibraryPath);
+            document = XDocument.Parse(new WWW(seedLibraryPath).text);
         }
         return document;
     }

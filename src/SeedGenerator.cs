@@ -233,7 +233,7 @@ public class SeedGenerator : MonoBehaviour
         }
         else
         {
-            xDocument = XDocument.Load(SeedExplorer.seedLibraryPath.ToString());
+            xDocument = XDocument.Parse(new WWW(SeedExplorer.seedLibraryPath.ToString()).text);
         }
         if (xDocument == null)
         {
@@ -587,7 +587,7 @@ public class SeedGenerator : MonoBehaviour
         }
         else
         {
-            result = XDocument.Load(SeedExplorer.seedLibraryPath);
+            result = XDocument.Parse(new WWW(SeedExplorer.seedLibraryPath).text);
         }
         return result;
     }

@@ -1,17 +1,24 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts on a fresh engine (no objects, clock at zero, empty PlayerPrefs) with its own data folder.
+// Each test starts on a fresh engine (no objects, clock at zero, empty PlayerPrefs) with its own data folder,
+// and with the static state of the game and the stand-ins as it was before any test ran, as at an app start.
 public abstract class GameTest : IDisposable
 {
+    static readonly List<KeyValuePair<FieldInfo, object>> initialStatics = Snapshot();
     protected readonly string DataPath;
 
     protected GameTest()
     {
         EngineLoop.Reset();
+        foreach (KeyValuePair<FieldInfo, object> f in initialStatics) Restore(f.Key, f.Value);
         DataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Application.persistentDataPath = DataPath;
@@ -21,5 +28,43 @@ public abstract class GameTest : IDisposable
     {
         EngineLoop.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    static List<KeyValuePair<FieldInfo, object>> Snapshot()
+    {
+        List<KeyValuePair<FieldInfo, object>> fields = new List<KeyValuePair<FieldInfo, object>>();
+        foreach (Assembly assembly in new[] { typeof(GameController).Assembly, typeof(EngineLoop).Assembly })
+            foreach (Type t in assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && (!f.IsInitOnly || f.GetValue(null) is IList || f.GetValue(null) is IDictionary))
+                        fields.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+            }
+        return fields;
+    }
+
+    // A readonly collection gets its first contents back; any other field its first value.
+    static void Restore(FieldInfo f, object first)
+    {
+        if (!f.IsInitOnly) { f.SetValue(null, Copy(first)); return; }
+        if (f.GetValue(null) is IDictionary dictionary)
+        {
+            dictionary.Clear();
+            foreach (DictionaryEntry e in (IDictionary)first) dictionary[e.Key] = e.Value;
+        }
+        else if (f.GetValue(null) is IList list && !(list is Array))
+        {
+            list.Clear();
+            foreach (object e in (IList)first) list.Add(e);
+        }
+    }
+
+    static object Copy(object value)
+    {
+        if (value is Array array) return array.Clone();
+        if ((value is IList || value is IDictionary) && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), value);
+        return value;
     }
 }

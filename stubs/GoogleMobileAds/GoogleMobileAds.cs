@@ -1,7 +1,8 @@
 // Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api), an ad service, plain: an ad
 // loads at once (OnAdLoaded on the next engine frame); shown, it opens, (a rewarded video) starts and
 // rewards, and closes, each on a following frame. A shown ad is used up: IsLoaded is false until the
-// next LoadAd.
+// next LoadAd. A rewarded video covers the app as it plays: the app is paused (OnApplicationPause)
+// from its opening until it closes.
 using System;
 using UnityEngine;
 
@@ -76,13 +77,14 @@ namespace GoogleMobileAds.Api
             EngineLoop.Post(() =>
             {
                 OnAdOpening?.Invoke(this, EventArgs.Empty);
+                EngineLoop.Pause(true);
                 EngineLoop.Post(() =>
                 {
                     OnAdStarted?.Invoke(this, EventArgs.Empty);
                     EngineLoop.Post(() =>
                     {
                         OnAdRewarded?.Invoke(this, reward);
-                        EngineLoop.Post(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+                        EngineLoop.Post(() => { OnAdClosed?.Invoke(this, EventArgs.Empty); EngineLoop.Pause(false); });
                     });
                 });
             });

@@ -1,0 +1,488 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static LevelScene;
+
+// The episode map as the game reaches it from the launch: the launch scene's objects, then the map's prefabs,
+// which have no files here, registered as templates with the parts its scripts find: the "EpisodeScreen" screen
+// (EpisodeScreen and EpisodeScreenManager), the map content it loads ("Prefabs/Episode/EpisodeScreen-Content-1",
+// with EpisodeScrollManager and the first episode's level buttons), the "Boost" screen, and the gameplay screen
+// (LevelScene's). A scene object holds the level symbols and difficulties, and the episode's hard levels (the launch
+// scene's SetHardLevelData asset) name level 9.
+public static class EpisodeMap
+{
+    public const int Buttons = 12;
+    static readonly int[] BoostPowers = { 8, 6, 9, 10 };
+
+    public static string Top { get { return GameController.instance.PeekScreen().name; } }
+
+    // Starts the game for a player who has played the levels before lastUnlocked and lets it come to the map.
+    public static void Launch(int lastUnlocked, LevelDifficultiesData[] difficulties = null)
+    {
+        PlayerPrefs.SetInt("userage", 17);
+        Constants.LOADRESOURCELEVEL = true;
+        GameController.IsfirstLevelUnlock = false;
+        EpisodeScrollManager.isStoryAnim = false;
+        LevelCompleteFinish.pressedNext = false;
+        Templates();
+        SceneData(difficulties ?? new LevelDifficultiesData[0]);
+        LaunchScene.Build();
+        EngineLoop.Run(0.5f);
+        for (int level = 1; level <= lastUnlocked; level++)
+        {
+            UserProfile.instance.CreatenodeWithDefaultValue(level);
+            if (level < lastUnlocked)
+                UserProfile.instance.UpdateLevelData(UserProfile.instance.GetLevelData(level));
+        }
+        UserProfile.SetLastUnlokedLevel(lastUnlocked);
+        UserProfile.SetCurrentLevel(lastUnlocked);
+        Assert.True(EngineLoop.RunUntil(() => GameController.instance.PeekScreen() != null && Top == "EpisodeScreen", 10f));
+        EngineLoop.Run(3f);
+    }
+
+    public static Boost Boost { get { return GameController.instance.PeekScreen().GetComponent<Boost>(); } }
+
+    public static Transform LevelButton(int level)
+    {
+        return EpisodeScrollManager.Instance.levelContainer.transform.Find("Level-" + level);
+    }
+
+    // The player taps a level button on the map (the buttons call the level container's handler).
+    public static void Press(int level)
+    {
+        EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f);
+        LevelButton(level).parent.GetComponent<EpisodeStarAnim>().OnLevelButtonPressed(LevelButton(level));
+        EngineLoop.Run(1.5f);
+    }
+
+    public static void PlayOnBoost()
+    {
+        Assert.True(EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f));
+        Boost.OnLevelPlay(null);
+        Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 5f));
+        EngineLoop.Run(1f);
+    }
+
+    // The map's, the booster screen's and the level loading's scripts threw nothing on the way.
+    public static void AssertRanClean()
+    {
+        string[] scripts = { "EpisodeScreen", "EpisodeScreenManager", "EpisodeScrollManager", "EpisodeScreenFrameMove", "EpisodeStarAnim",
+            "EpisodeFrameCurve", "FacebookEpisodeFriendsData", "Boost", "LevelInfo", "LevelRetryController", "LevelAverageRetryController",
+            "LevelDifficultiesGetter", "LevelSymbolGetter", "SetHardLevelData" };
+        Assert.DoesNotContain(EngineLoop.Exceptions, e => scripts.Contains(Regex.Match(e.StackTrace ?? "", @"at (\w+)[.+]").Groups[1].Value));
+    }
+
+    static void SceneData(LevelDifficultiesData[] difficulties)
+    {
+        GameObject scene = new GameObject("LevelData");
+        scene.SetActive(false);
+        LevelSymbolGetter symbols = scene.AddComponent<LevelSymbolGetter>();
+        symbols.levelSymbolsInfo = ScriptableObject.CreateInstance<LevelSymbols>();
+        symbols.levelSymbolsInfo.levelSymbolsData = new List<LevelSymbolData> { new LevelSymbolData("7,11", LevelSymbol.Mouse) };
+        symbols.themelevelSymbolsInfo = ScriptableObject.CreateInstance<LevelSymbols>();
+        symbols.themelevelSymbolsInfo.levelSymbolsData = new List<LevelSymbolData>();
+        LevelDifficultiesGetter getter = scene.AddComponent<LevelDifficultiesGetter>();
+        getter.levelDifficultiesInfo = ScriptableObject.CreateInstance<LevelDifficulties>();
+        getter.levelDifficultiesInfo.levelDifficultiesData = difficulties.ToList();
+        scene.SetActive(true);
+        EpidoseHardLevel hardLevels = ScriptableObject.CreateInstance<EpidoseHardLevel>();
+        hardLevels.episodeHardLevelData = new List<EpidoseHardLevelData> { new EpidoseHardLevelData("1", "9") };
+        Resources.Add("EpidoseHardLevel", hardLevels);
+    }
+
+    static void Templates()
+    {
+        Template("Prefabs/UIScreens 1/EpisodeScreen", EpisodeScreenPrefab);
+        Template("Prefabs/Episode/EpisodeScreen-Content-1", EpisodeContentPrefab);
+        Template("Prefabs/UIScreens 1/Boost", BoostPrefab);
+        LevelScene.Templates();
+    }
+
+    // The map screen: its buttons and panels, the level tournament buttons, the marker and "go to last level".
+    static void EpisodeScreenPrefab(Transform root)
+    {
+        EpisodeScreen screen = root.gameObject.AddComponent<EpisodeScreen>();
+        screen.FBBadge = Part<Text>(root, "right-side-panel-main/btn-inbox/FBBadge/txt-badge").transform.parent.gameObject;
+        screen.SpotAdContainer = Node(root, "SpotAdContainer").gameObject;
+        Node(root, "SpotAdContainer/spot ad animation/tear_bg/ParticleParent/spot_ad");
+        screen.OfferContainer = Node(root, "left-side-panel/offer-container").gameObject;
+        Node(root, "left-side-panel/sale-container");
+        screen.btn_tournament = Node(root, "left-side-panel/btn-tournament").gameObject;
+        screen.OnFireBtn_Tournamnet = Node(root, "left-side-panel/btn-onfire-tournament").gameObject;
+        screen.ValentineBtn_Tournamnet = Node(root, "left-side-panel/btn-valentine-tournament").gameObject;
+        Set(screen, "RemoveAds", Node(root, "left-side-panel/btn-removeads").gameObject);
+        Set(screen, "LivesFull_Text", Node(root, "Top-Panel/LivesFull"));
+        Set(screen, "Img_Vip", Node(root, "Top-Panel/img-vip"));
+
+        EpisodeScreenManager manager = root.gameObject.AddComponent<EpisodeScreenManager>();
+        FacebookEpisodeFriendsData friends = root.gameObject.AddComponent<FacebookEpisodeFriendsData>();
+        friends.MultipleFriendsFrame = Node(root, "FriendsFrames/Multiple").gameObject;
+        friends.SingleFriendFrame = Node(root, "FriendsFrames/Single").gameObject;
+        foreach (string name in new[] { "btn-level5-tournament", "btn-level10-tournament" })
+        {
+            Part<Image>(root, "left-side-panel/" + name + "/btn-offer");
+            Node(root, "left-side-panel/" + name + "/tournament_icon_effect");
+            Node(root, "left-side-panel/" + name + "/replay_icon");
+        }
+        manager.btn_5LevelTournament = Node(root, "left-side-panel/btn-level5-tournament").gameObject;
+        manager.btn_10LevelTournament = Node(root, "left-side-panel/btn-level10-tournament").gameObject;
+        manager.CrownTournamentButtom = Node(root, "left-side-panel/btn-crown").gameObject;
+        manager.btnStarTournament = Node(root, "left-side-panel/btn-star").gameObject;
+        manager.MovingObject_Episode = Node(root, "MovingObject_Episode");
+        manager.GoToLastUnlock = Node(root, "GoToLastUnlock");
+        manager.TournamentStarPrefab = Node(root, "TournamentStar").gameObject;
+        Part<Text>(root, "Top-Panel/Panel/life-button-panel/btn-life/Image-heart/Text-LivesCount");
+    }
+
+    // The scrolling map: the content with its background and level container, a button per level, and the
+    // moving frame that marks the player's level.
+    static void EpisodeContentPrefab(Transform root)
+    {
+        root.gameObject.AddComponent<Canvas>();
+        ScrollRect scroll = root.gameObject.AddComponent<ScrollRect>();
+        Transform content = Node(root, "EpisodeContainer");
+        scroll.content = content.GetComponent<RectTransform>();
+        Part<Image>(content, "Background/1-1");
+        Transform levels = Node(content, "LevelContainer");
+        EpisodeStarAnim stars = levels.gameObject.AddComponent<EpisodeStarAnim>();
+        Set(stars, "starAnim", new AudioClip[3]);
+        Set(stars, "starParticle", Node(levels, "star_particle"));
+        levels.Find("star_particle").gameObject.SetActive(false);
+        for (int level = 1; level <= Buttons; level++)
+        {
+            Transform button = Node(levels, "Level-" + level);
+            button.localPosition = new Vector3(level % 2 == 0 ? 120 : -120, level * 160, 0);
+            Transform levelContent = Node(button, "Level-Content");
+            Transform enable = Node(levelContent, "enable");
+            enable.gameObject.AddComponent<Image>();
+            for (int i = 1; i <= 3; i++)
+                Node(enable, "star/star-" + i).gameObject.SetActive(false);
+            Node(levelContent, "disable").gameObject.SetActive(false);
+            Part<Text>(levelContent, "txt-level").gameObject.AddComponent<Outline>();
+            Part<Image>(levelContent, "img-LevelSysmbol");
+        }
+        Transform moving = Node(levels, "MovingObject");
+        foreach (string part in new[] { "Content/user-tag", "Content/regular-frame", "Content/Frame" })
+            Node(moving, part);
+        Part<Image>(moving, "Content/user_fb_Image");
+        moving.gameObject.AddComponent<EpisodeFrameCurve>();
+        EpisodeScreenFrameMove frame = moving.gameObject.AddComponent<EpisodeScreenFrameMove>();
+        Set(frame, "LevelUnlockParticle", Node(levels, "level_unlock_particle"));
+        foreach (string part in new[] { "level_disactive", "level_selected", "last_level_stars", "CurrentLevelParticle" })
+            Node(levels, part).gameObject.SetActive(false);
+
+        EpisodeScrollManager manager = root.gameObject.AddComponent<EpisodeScrollManager>();
+        manager.episodeContent = content.gameObject;
+        manager.episodeScroll = scroll;
+        manager.levelContainer = levels.gameObject;
+        manager.episodeData = new List<VirtualEpisodeContent> { new VirtualEpisodeContent
+        {
+            episodeNo = "1", startLevel = 1, endLevel = UserProfile.EpisodeTotalLevels,
+            levelButtons = Enumerable.Range(1, Buttons).Select(level => levels.Find("Level-" + level).gameObject).ToList(),
+            episodeBg = new List<GameObject> { content.Find("Background/1-1").gameObject }
+        } };
+        manager.CurrentLevelParticle = levels.Find("CurrentLevelParticle");
+        Set(manager, "VIP_Object", Node(root, "VIP").gameObject);
+        Set(manager, "CrownObject", Part<Image>(root, "Crown").gameObject);
+        Set(manager, "starParticle", levels.Find("star_particle"));
+    }
+
+    // The booster screen: the level title and stars, the level's goal board, and the four boosters (fire pumper 8,
+    // rainbow fusion 6, surprise blower 9, boss rolling pin 10) with their lock, count, add and check marks.
+    static void BoostPrefab(Transform root)
+    {
+        Boost boost = root.gameObject.AddComponent<Boost>();
+        Part<Image>(root, "Main-Content");
+        Part<Image>(root, "Main-Content/img-Header");
+        boost.levelTitle = Part<Text>(root, "Main-Content/img-Header/txt-Title");
+        Node(root, "Main-Content/img-Header/Hard-level");
+        Node(root, "Main-Content/txt-selectbooster").gameObject.SetActive(false);
+        for (int i = 1; i <= 3; i++)
+        {
+            Node(root, "Main-Content/Stars/Disable_" + i);
+            Part<DOTweenAnimation>(root, "Main-Content/Stars/Star_" + i).gameObject.SetActive(false);
+        }
+        for (int i = 1; i <= 11; i++)
+            Node(root, "Main-Content/TargetBord/Content_" + i).gameObject.SetActive(false);
+        Part<Text>(root, "Main-Content/TargetBord/txt");
+        Set(boost, "ListOfTargetText", Enumerable.Range(1, 11).Select(i => "txt_target_" + i).ToArray());
+        Part<DOTweenAnimation>(root, "TotalCoin");
+        Part<DOTweenAnimation>(root, "FaceBook-FriendList");
+
+        Transform powers = Node(root, "Main-Content/PowerContainer");
+        boost.powerContainer = powers;
+        boost.powerDetails = new List<PowerDetails>();
+        foreach (int id in BoostPowers)
+        {
+            Transform power = Node(powers, "power-" + id);
+            power.gameObject.AddComponent<Animator>();
+            power.gameObject.AddComponent<Button>();
+            Part<Image>(power, "img-locked");
+            Node(power, "img-locked/img-power");
+            Node(power, "img-locked/Img-LevelLock");
+            Node(power, "checkmark");
+            Node(power, "add-button");
+            Part<Text>(power, "count-button/txt-count");
+            Node(power, "img-power/boost_power_active");
+            Part<Image>(power, "CrownImage").gameObject.SetActive(false);
+            power.gameObject.SetActive(false);
+            boost.powerDetails.Add(new PowerDetails(id, 0, true, 0, false, 1));
+        }
+        Transform help = Node(powers, "blackbg");
+        Part<Animator>(help, "WatchVideoHelp").gameObject.SetActive(false);
+        Part<Animator>(help, "BoostHelpBox/Btn-Continue").gameObject.AddComponent<ButtonUIState>();
+        Part<Animator>(help, "BoostHelpBox/HandAnimObj/HandAnim");
+        help.gameObject.SetActive(false);
+
+        boost.btnVideo = Part<Canvas>(root, "Main-Content/btn-video").gameObject;
+        boost.btnWatchVideo = boost.btnVideo;
+        boost.btnVideo.AddComponent<Button>();
+        boost.btnVideo.AddComponent<Animator>();
+        boost.btnVideo.AddComponent<ButtonUIState>();
+    }
+}
+
+public class EpisodeTests : GameTest, System.IDisposable
+{
+    void System.IDisposable.Dispose()
+    {
+        Constants.LOADRESOURCELEVEL = true;
+        Dispose();
+    }
+
+    static XElement LevelFile(string path)
+    {
+        return XDocument.Parse(Resources.Load(path).ToString()).Root.Element("Level-Main");
+    }
+
+    [Fact]
+    public void PressingALevelWithLivesOpensTheBoosterScreenAndPlayLoadsThatLevel()
+    {
+        EpisodeMap.Launch(5);
+
+        EpisodeMap.Press(3);
+        Assert.Equal("Boost", EpisodeMap.Top);
+        Assert.Equal(3, UserProfile.CurrentLevel);
+
+        EpisodeMap.PlayOnBoost();
+        Assert.Equal("GamePlayParent", EpisodeMap.Top);
+        Assert.Equal(int.Parse(LevelFile("Level-3").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        EpisodeMap.AssertRanClean();
+    }
+
+    [Fact]
+    public void PressingALevelWithNoLivesLeftOpensTheOutOfLivesScreen()
+    {
+        EpisodeMap.Launch(5);
+        LifeController.Instance.ReduceLife(LifeController.Instance.livesCount);
+
+        EpisodeMap.Press(3);
+
+        Assert.Equal("NoLifeLeft", EpisodeMap.Top);
+    }
+
+    // The map shows the levels the player has reached; a later one is locked and opens nothing.
+    [Fact]
+    public void ALevelPastTheLastOneReachedIsLockedOnTheMap()
+    {
+        EpisodeMap.Launch(3);
+
+        EpisodeMap.Press(5);
+        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.False(EpisodeMap.LevelButton(5).Find("Level-Content/enable").gameObject.activeSelf);
+
+        EpisodeMap.Press(2);
+        Assert.Equal("Boost", EpisodeMap.Top);
+        Assert.Equal(2, UserProfile.CurrentLevel);
+    }
+
+    [Fact]
+    public void ABoosterPickedOnTheBoosterScreenGoesIntoTheLevel()
+    {
+        EpisodeMap.Launch(5);
+        EpisodeMap.Press(3);
+
+        EpisodeMap.Boost.OnPowerClick(6);
+        EpisodeMap.PlayOnBoost();
+
+        Assert.Equal(new[] { 0, 1, 0, 0 }, GameController.instance.boost_seq_list.Select(b => b.Count));
+        Assert.Equal(BoostPowerFrom.IsFromDirectBoost, GameController.instance.boost_seq_list[1].boostpowerfrom);
+        Assert.Equal(3, UserProfile.CurrentLevel);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // The booster screen's video (served past the level "AdLastUnlockedLevel" names): once it has played, the level
+    // starts under the loading cover with a free booster.
+    [Fact]
+    public void WatchingTheVideoOnTheBoosterScreenStartsTheLevelWithAFreeBooster()
+    {
+        PlayerPrefs.SetInt("AdLastUnlockedLevel", 2);
+        EpisodeMap.Launch(5);
+        EngineLoop.Run(3f); // the booster video loads 5 s after the ads start
+        EpisodeMap.Press(3);
+        Assert.True(EpisodeMap.Boost.btnVideo.activeSelf);
+
+        EpisodeMap.Boost.OnWatchAddButton(EpisodeMap.Boost.btnVideo.GetComponent<Button>());
+        Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 10f));
+
+        Assert.Equal("GamePlayParent", EpisodeMap.Top);
+        Assert.Single(GameController.instance.boost_seq_list, b => b.Count == 1 && b.boostpowerfrom == BoostPowerFrom.IsFromWatchVideo);
+        Assert.Equal(1, UserProfile.instance.GetLevelData(3).TotalAdSeen);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // A booster the player has none of is bought for its coins when it is picked (6 for the rainbow fusion); without
+    // the coins the booster screen closes and the coin shop opens.
+    [Theory]
+    [InlineData(20, 14, "Boost")]
+    [InlineData(0, 0, "SilverCoinShop_2")]
+    public void ABoosterOutOfStockIsBoughtWithCoinsOrOpensTheShop(int coins, int coinsLeft, string top)
+    {
+        EpisodeMap.Launch(5);
+        UserProfile.instance.SetPowerCount(6, 0);
+        UserProfile.AddCoins(coins, false, "free");
+        EpisodeMap.Press(3);
+
+        EpisodeMap.Boost.OnPowerClick(6);
+        EngineLoop.Run(1f);
+
+        Assert.Equal(top, EpisodeMap.Top);
+        Assert.Equal(coinsLeft, UserProfile.CoinBalance);
+        Assert.Equal(coins > 0 ? 1 : 0, UserProfile.instance.GetPowerCount(6));
+    }
+
+    // Every slot of the board holds the file's bubble: a colour id (1-6) or object id as it is, an empty slot (0)
+    // empty, and a random-colour id (7-12) one of the level's colours, the same for the same id.
+    [Theory]
+    [InlineData(3)]
+    [InlineData(10)]
+    public void TheLevelsFileBecomesABoardWithItsRowsMovesAndColours(int level)
+    {
+        XElement file = LevelFile("Level-" + level);
+        List<int> colours = file.Element("UsedIDs").Value.Split(',').Select(int.Parse).ToList();
+        List<List<int>> rows = file.Element("Blocks").Elements("Row").Select(r => r.Value.Split(',').Select(int.Parse).ToList()).ToList();
+        EpisodeMap.Launch(level);
+
+        EpisodeMap.Press(level);
+        EpisodeMap.PlayOnBoost();
+
+        LevelInfo board = LevelInfo.instance;
+        Assert.Equal(int.Parse(file.Element("MovesCount").Value), board.MovesCount);
+        Assert.Equal(colours.OrderBy(c => c), board.usedIDs.OrderBy(c => c));
+        Dictionary<int, int> randomColour = new Dictionary<int, int>();
+        for (int r = 0; r < rows.Count; r++)
+        {
+            Assert.Equal(r % 2 == 0 ? 11 : 10, board._BubbleList[r].Count);
+            for (int c = 0; c < rows[r].Count; c++)
+            {
+                int id = rows[r][c];
+                BubbleManager slot = board._BubbleList[r][c];
+                if (id == 0)
+                    Assert.Null(slot._Bubble);
+                else if (id >= 7 && id <= 12)
+                {
+                    Assert.Contains(slot._BubbleType, colours);
+                    Assert.Equal(randomColour.TryGetValue(id, out int seen) ? seen : randomColour[id] = slot._BubbleType, slot._BubbleType);
+                }
+                else
+                    Assert.Equal(id, slot._BubbleType);
+            }
+        }
+        Assert.Equal(randomColour.Count, randomColour.Values.Distinct().Count());
+        Assert.All(board._BubbleList.Skip(rows.Count), row => Assert.All(row, slot => Assert.Null(slot._Bubble)));
+        EpisodeMap.AssertRanClean();
+    }
+
+    // LevelRetryController: a level retried as often as its range allows (2 up to level 20), or one of the
+    // "Special" type, is played in its alternate version (_SPL); before that, the level as it is.
+    [Theory]
+    [InlineData(1, "", "Level-2")]
+    [InlineData(2, "", "Xmls/Levels/Level-2_SPL")]
+    [InlineData(0, "Special", "Xmls/Levels/Level-2_SPL")]
+    public void APlayerWhoKeepsFailingALevelGetsTheVersionTheRetryControllerPicks(int retries, string type, string expected)
+    {
+        EpisodeMap.Launch(2);
+        LevelData data = UserProfile.instance.GetLevelData(2);
+        data.TotalLevelRetry = retries;
+        data.LevelType = type;
+        UserProfile.instance.UpdateLevelData(data);
+
+        EpisodeMap.Press(2);
+        EpisodeMap.PlayOnBoost();
+
+        XElement file = LevelFile(expected);
+        Assert.Equal(int.Parse(file.Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        Assert.Equal(file.Element("Blocks").Elements("Row").Count(), LevelInfo.instance.BlockData.Count);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // LevelAverageRetryController: past the level it last checked, a player who needed few powers and rescues in the
+    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard.
+    [Fact]
+    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel()
+    {
+        PlayerPrefs.SetInt("LastCheckedLevelForDifficulty", 1);
+        EpisodeMap.Launch(2, new[] { new LevelDifficultiesData("3", LevelDifficulty.Medium) });
+        UserProfile.AddCoins(20, false, "free");
+
+        EpisodeMap.Press(2);
+        EpisodeMap.PlayOnBoost();
+
+        XElement file = LevelFile("Xmls/Levels/Level-2_H");
+        Assert.Equal(int.Parse(file.Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        Assert.Equal(6, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty"));
+    }
+
+    // The hard levels of the episode data are marked on the booster screen.
+    [Theory]
+    [InlineData(9, true)]
+    [InlineData(8, false)]
+    public void AHardLevelsBoosterScreenShowsItIsHard(int level, bool hard)
+    {
+        EpisodeMap.Launch(level);
+
+        EpisodeMap.Press(level);
+
+        Assert.Equal(hard, GameController.instance.PeekScreen().transform.Find("Main-Content/img-Header/Hard-level").gameObject.activeSelf);
+    }
+
+    // Arriving on the map, a player from level 6 on who has not taken the day's reward gets the daily reward popup.
+    [Theory]
+    [InlineData(6, "DailyRewards")]
+    [InlineData(5, "EpisodeScreen")]
+    public void TheMapOffersTheDailyRewardFromLevelSix(int level, string top)
+    {
+        EpisodeMap.Launch(level);
+
+        Assert.Equal(top, EpisodeMap.Top);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // Back on the map after the first level: Next brings up the next level's booster screen, Close leaves the map.
+    [Theory]
+    [InlineData(true, "Boost")]
+    [InlineData(false, "EpisodeScreen")]
+    public void AfterTheFirstLevelNextOpensTheSecondLevelsBoosterScreenOnTheMap(bool next, string top)
+    {
+        EpisodeMap.Launch(1);
+        EpisodeMap.Press(1);
+        EpisodeMap.PlayOnBoost();
+
+        GamePlay.instance.StartCoroutine("LevelComplete");
+        Assert.True(EngineLoop.RunUntil(() => EpisodeMap.Top == "LevelCompleteFinish", 10f));
+        EngineLoop.Run(2f);
+        LevelCompleteFinish screen = GameController.instance.PeekScreen().GetComponent<LevelCompleteFinish>();
+        if (next) screen.OnNextButtonPressed(null); else screen.OnCloseButtonPressed(null);
+        Assert.True(EngineLoop.RunUntil(() => EpisodeMap.Top == "EpisodeScreen", 5f));
+        EngineLoop.Run(8f);
+
+        Assert.Equal(top, EpisodeMap.Top);
+        Assert.Equal(2, UserProfile.LastUnlokedLevel);
+        EpisodeMap.AssertRanClean();
+    }
+}
