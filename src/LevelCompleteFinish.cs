@@ -68,6 +68,10 @@ public class LevelCompleteFinish : MonoBehaviour
             {
                 pressedNext = true;
                 UserProfile.SetCurrentLevel(completedLevel + 1);
+                if (EpisodeScreenManager.instance != null)
+                {
+                    EpisodeScreenManager.instance.EpisodeData._callBoostScreen = true;
+                }
             }
             Invoke("OnClose", 0.5f);
         }

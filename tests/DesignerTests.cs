@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using StandInServer;
@@ -18,18 +17,12 @@ using Xunit;
 // find by path and their inspector references; the level server is the stand-in server.
 public class DesignerTests : GameTest, IDisposable
 {
-    // Constants' settings as they were (the build switch, the level type, and the services UserProfile switches
-    // off in the creator build), restored after the test.
-    readonly Dictionary<FieldInfo, object> constants = typeof(Constants).GetFields(BindingFlags.Public | BindingFlags.Static)
-        .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
-    readonly int currentLevel = UserProfile.CurrentLevel;
-    readonly Vector3 mousePosition = Input.mousePosition;
+    readonly bool withCreator = Constants.withCreator;
     GameServer server;
 
     public DesignerTests()
     {
         Constants.withCreator = true;
-        Constants.level_adder = string.Empty;
     }
 
     public new void Dispose()
@@ -40,9 +33,7 @@ public class DesignerTests : GameTest, IDisposable
             Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
         }
         Environment.SetEnvironmentVariable(LevelDesignerFiles.FolderSetting, null);
-        foreach (KeyValuePair<FieldInfo, object> setting in constants) setting.Key.SetValue(null, setting.Value);
-        UserProfile.SetCurrentLevel(currentLevel);
-        Input.mousePosition = mousePosition;
+        Constants.withCreator = withCreator;
         base.Dispose();
     }
 

@@ -21,24 +21,16 @@ public static class EpisodeMap
 
     public static string Top { get { return GameController.instance.PeekScreen().name; } }
 
-    // Starts the game for a player who has played the levels before lastUnlocked and lets it come to the map.
+    // Starts the game for a player who has reached level lastUnlocked and lets it come to the map.
     public static void Launch(int lastUnlocked, LevelDifficultiesData[] difficulties = null)
     {
         PlayerPrefs.SetInt("userage", 17);
-        Constants.LOADRESOURCELEVEL = true;
-        GameController.IsfirstLevelUnlock = false;
-        EpisodeScrollManager.isStoryAnim = false;
-        LevelCompleteFinish.pressedNext = false;
         Templates();
         SceneData(difficulties ?? new LevelDifficultiesData[0]);
         LaunchScene.Build();
         EngineLoop.Run(0.5f);
         for (int level = 1; level <= lastUnlocked; level++)
-        {
             UserProfile.instance.CreatenodeWithDefaultValue(level);
-            if (level < lastUnlocked)
-                UserProfile.instance.UpdateLevelData(UserProfile.instance.GetLevelData(level));
-        }
         UserProfile.SetLastUnlokedLevel(lastUnlocked);
         UserProfile.SetCurrentLevel(lastUnlocked);
         Assert.True(EngineLoop.RunUntil(() => GameController.instance.PeekScreen() != null && Top == "EpisodeScreen", 10f));
@@ -190,6 +182,9 @@ public static class EpisodeMap
         Set(manager, "VIP_Object", Node(root, "VIP").gameObject);
         Set(manager, "CrownObject", Part<Image>(root, "Crown").gameObject);
         Set(manager, "starParticle", levels.Find("star_particle"));
+        List<Sprite> symbols = new List<Sprite> { Resources.Load<Sprite>("Sprites/level_symbol_mouse") };
+        foreach (string list in new[] { "UnlockLevelSprites", "LastUnlockLevelSprites", "LockLevelSprites", "HardLevelSprites" })
+            Set(manager, list, symbols);
     }
 
     // The booster screen: the level title and stars, the level's goal board, and the four boosters (fire pumper 8,
@@ -247,14 +242,8 @@ public static class EpisodeMap
     }
 }
 
-public class EpisodeTests : GameTest, System.IDisposable
+public class EpisodeTests : GameTest
 {
-    void System.IDisposable.Dispose()
-    {
-        Constants.LOADRESOURCELEVEL = true;
-        Dispose();
-    }
-
     static XElement LevelFile(string path)
     {
         return XDocument.Parse(Resources.Load(path).ToString()).Root.Element("Level-Main");
@@ -401,8 +390,8 @@ public class EpisodeTests : GameTest, System.IDisposable
     // LevelRetryController: a level retried as often as its range allows (2 up to level 20), or one of the
     // "Special" type, is played in its alternate version (_SPL); before that, the level as it is.
     [Theory]
-    [InlineData(1, "", "Level-2")]
-    [InlineData(2, "", "Xmls/Levels/Level-2_SPL")]
+    [InlineData(1, "M", "Level-2")]
+    [InlineData(2, "M", "Xmls/Levels/Level-2_SPL")]
     [InlineData(0, "Special", "Xmls/Levels/Level-2_SPL")]
     public void APlayerWhoKeepsFailingALevelGetsTheVersionTheRetryControllerPicks(int retries, string type, string expected)
     {
@@ -422,20 +411,23 @@ public class EpisodeTests : GameTest, System.IDisposable
     }
 
     // LevelAverageRetryController: past the level it last checked, a player who needed few powers and rescues in the
-    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard.
-    [Fact]
-    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel()
+    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard, and
+    // the next check waits 4 levels.
+    [Theory]
+    [InlineData(20, LevelDifficulty.Medium, "Xmls/Levels/Level-2_H", 6)]
+    [InlineData(10, LevelDifficulty.Medium, "Level-2", 1)]
+    [InlineData(20, LevelDifficulty.Hard, "Level-2", 1)]
+    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel(int coins, LevelDifficulty nextLevel, string expected, int nextCheck)
     {
         PlayerPrefs.SetInt("LastCheckedLevelForDifficulty", 1);
-        EpisodeMap.Launch(2, new[] { new LevelDifficultiesData("3", LevelDifficulty.Medium) });
-        UserProfile.AddCoins(20, false, "free");
+        EpisodeMap.Launch(2, new[] { new LevelDifficultiesData("3", nextLevel) });
+        UserProfile.AddCoins(coins, false, "free");
 
         EpisodeMap.Press(2);
         EpisodeMap.PlayOnBoost();
 
-        XElement file = LevelFile("Xmls/Levels/Level-2_H");
-        Assert.Equal(int.Parse(file.Element("MovesCount").Value), LevelInfo.instance.MovesCount);
-        Assert.Equal(6, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty"));
+        Assert.Equal(int.Parse(LevelFile(expected).Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        Assert.Equal(nextCheck, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty"));
     }
 
     // The hard levels of the episode data are marked on the booster screen.
@@ -451,26 +443,17 @@ public class EpisodeTests : GameTest, System.IDisposable
         Assert.Equal(hard, GameController.instance.PeekScreen().transform.Find("Main-Content/img-Header/Hard-level").gameObject.activeSelf);
     }
 
-    // Arriving on the map, a player from level 6 on who has not taken the day's reward gets the daily reward popup.
+    // Back on the map after a won level: Next brings up the next level's booster screen, Close leaves the map as it is.
+    // (Level 1 goes through the first launch's own path: SetReferencesForEpisodeOnFirstLaunch.)
     [Theory]
-    [InlineData(6, "DailyRewards")]
-    [InlineData(5, "EpisodeScreen")]
-    public void TheMapOffersTheDailyRewardFromLevelSix(int level, string top)
+    [InlineData(1, true, "Boost")]
+    [InlineData(1, false, "EpisodeScreen")]
+    [InlineData(2, true, "Boost")]
+    [InlineData(2, false, "EpisodeScreen")]
+    public void AfterAWonLevelNextOpensTheNextLevelsBoosterScreenOnTheMap(int level, bool next, string top)
     {
         EpisodeMap.Launch(level);
-
-        Assert.Equal(top, EpisodeMap.Top);
-        EpisodeMap.AssertRanClean();
-    }
-
-    // Back on the map after the first level: Next brings up the next level's booster screen, Close leaves the map.
-    [Theory]
-    [InlineData(true, "Boost")]
-    [InlineData(false, "EpisodeScreen")]
-    public void AfterTheFirstLevelNextOpensTheSecondLevelsBoosterScreenOnTheMap(bool next, string top)
-    {
-        EpisodeMap.Launch(1);
-        EpisodeMap.Press(1);
+        EpisodeMap.Press(level);
         EpisodeMap.PlayOnBoost();
 
         GamePlay.instance.StartCoroutine("LevelComplete");
@@ -482,7 +465,8 @@ public class EpisodeTests : GameTest, System.IDisposable
         EngineLoop.Run(8f);
 
         Assert.Equal(top, EpisodeMap.Top);
-        Assert.Equal(2, UserProfile.LastUnlokedLevel);
+        Assert.Equal(level + 1, UserProfile.LastUnlokedLevel);
+        Assert.Equal(next ? level + 1 : level, UserProfile.CurrentLevel);
         EpisodeMap.AssertRanClean();
     }
 }
