@@ -38,6 +38,7 @@ public static class LaunchScene
 
         GameObject profile = Inactive("UserProfile");
         profile.AddComponent<UserProfile>().AvatarDetails = Resources.Load<UserAvatar>("UserAvatar");
+        profile.GetComponent<UserProfile>().levelSequenceScriptable = Resources.Load<LevelSequenceManager>("LevelSequenceManager");
 
         GameObject firebase = Inactive("FirebaseController");
         firebase.AddComponent<RemoteConfig>();

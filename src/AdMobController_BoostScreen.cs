@@ -2,8 +2,11 @@ using UnityEngine;
 using System;
 using GoogleMobileAds.Api;
 
-public class AdMobController_BoostScreen : Singleton<AdMobController_BoostScreen>
+public class AdMobController_BoostScreen : AdMobController_BoostScreen<AdMobController_BoostScreen> { }
+
+public class AdMobController_BoostScreen<T> : Singleton<T> where T : Component
 {
+    protected virtual string adUnitKey { get { return "adUnitId_boost"; } }
     string adUnitId = "unexpected_platform";
     private RewardBasedVideoAd rewardBasedVideo;
     bool PauseCalled=false;
@@ -24,7 +27,7 @@ public class AdMobController_BoostScreen : Singleton<AdMobController_BoostScreen
     {
         if (Constants.isAdMobAdsEnable)
         {
-            adUnitId = KeyManager.Instance.GetPlugInKey("AdMob", "adUnitId_boost", string.Empty);
+            adUnitId = KeyManager.Instance.GetPlugInKey("AdMob", adUnitKey, string.Empty);
 
             rewardBasedVideo = RewardBasedVideoAd.Instance;
             rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;

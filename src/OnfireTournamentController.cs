@@ -84,7 +84,7 @@ public class OnfireTournamentController : Singleton<OnfireTournamentController>
                 int index = TournamentPlayersDetails.FindIndex(f => f.Unique_Id == UserProfile.uniqueId);
                 if (index == -1)
                 {
-                    TournamentPlayersDetails.Add(new OnFireTournamentPlayersDetails(UserProfile.uniqueId, OnfireTournamentId.TryParseInt(0), OnfireTournamentSlotNo, OnfireTournamentTotalScore, UserName));
+                    TournamentPlayersDetails.Add(new OnFireTournamentPlayersDetails { Unique_Id = UserProfile.uniqueId, Tournament_Id = OnfireTournamentId.TryParseInt(0), SlotNo = OnfireTournamentSlotNo, Score = OnfireTournamentTotalScore, Name = UserName });
                 }
                 else
                 {

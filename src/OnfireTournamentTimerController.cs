@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class OnfireTournamentTimerController : Singleton<OnfireTournamentTimerController>
+public class OnfireTournamentTimerController : OnfireTournamentTimerController<OnfireTournamentTimerController> { }
+
+public class OnfireTournamentTimerController<T> : Singleton<T> where T : Component
 {
     public static event Action<string> OnTournamentTimerUpdateEvent;
 
@@ -37,8 +39,13 @@ public class OnfireTournamentTimerController : Singleton<OnfireTournamentTimerCo
 
             CancelInvoke("CalculateTimer");
 
-            Singleton<OnfireTournamentController>.Instance.CallAfterTimerStop();
+            TimerStopped();
         }
+    }
+
+    protected virtual void TimerStopped()
+    {
+        Singleton<OnfireTournamentController>.Instance.CallAfterTimerStop();
     }
 
     void UpdateTimer()

@@ -33,7 +33,6 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
     public static event Action<Product[]> OnProductRequestSuccess;
     public static event Action<bool> OnInitialized;
 
-    private bool isInitializing = false;
     private bool showRestoreMessage = false;
 
     public bool IsInitialized()
@@ -43,7 +42,7 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
 
     public void Init()
     {
-        if (IsInitialized() || isInitializing)
+        if (IsInitialized())
         {
             return;
         }
@@ -52,10 +51,6 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
         ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         foreach (SkuData skuData in Singleton<InAppDataManager>.Instance.InAppData)
         {
-            if (skuData == null)
-            {
-                continue;
-            }
             ProductType type = ProductType.NonConsumable;
             if (skuData.sku.Contains("subscription"))
             {
@@ -67,7 +62,6 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
             }
             builder.AddProduct(skuData.sku, type);
         }
-        isInitializing = true;
         UnityPurchasing.Initialize(this, builder);
     }
 
@@ -76,23 +70,10 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
         if (IsInitialized())
         {
             Product product = m_StoreController.products.WithID(productId);
-            if (product != null && product.availableToPurchase)
+            if (product != null)
             {
                 m_StoreController.InitiatePurchase(product);
             }
-            else if (product != null)
-            {
-                OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-            }
-            else
-            {
-                Debug.Log("IAP Purchase: product not found " + productId);
-            }
-        }
-        else
-        {
-            Debug.Log("IAP Purchase: store not initialized");
-            Init();
         }
     }
 
@@ -147,40 +128,13 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
     /// </summary>
     public GooglePurchaseReceipt GetGooglePurchaseData(string receipt)
     {
+        Dictionary<string, object> receiptWrapper = (Dictionary<string, object>)MiniJson.JsonDecode(receipt);
+        Dictionary<string, object> payload = (Dictionary<string, object>)MiniJson.JsonDecode((string)receiptWrapper["Payload"]);
+        Dictionary<string, object> purchaseJson = (Dictionary<string, object>)MiniJson.JsonDecode((string)payload["json"]);
         GooglePurchaseReceipt purchaseReceipt = new GooglePurchaseReceipt();
-        if (string.IsNullOrEmpty(receipt))
-        {
-            return purchaseReceipt;
-        }
-        Dictionary<string, object> receiptWrapper = MiniJson.JsonDecode(receipt) as Dictionary<string, object>;
-        if (receiptWrapper == null || !receiptWrapper.ContainsKey("Payload"))
-        {
-            return purchaseReceipt;
-        }
-        Dictionary<string, object> payload = MiniJson.JsonDecode((string)receiptWrapper["Payload"]) as Dictionary<string, object>;
-        if (payload == null)
-        {
-            return purchaseReceipt;
-        }
-        if (payload.ContainsKey("signature") && payload["signature"] != null)
-        {
-            purchaseReceipt.signature = payload["signature"].ToString();
-        }
-        if (payload.ContainsKey("json") && payload["json"] != null)
-        {
-            Dictionary<string, object> purchaseJson = MiniJson.JsonDecode((string)payload["json"]) as Dictionary<string, object>;
-            if (purchaseJson != null)
-            {
-                if (purchaseJson.ContainsKey("orderId") && purchaseJson["orderId"] != null)
-                {
-                    purchaseReceipt.orderId = purchaseJson["orderId"].ToString();
-                }
-                if (purchaseJson.ContainsKey("purchaseToken") && purchaseJson["purchaseToken"] != null)
-                {
-                    purchaseReceipt.purchaseToken = purchaseJson["purchaseToken"].ToString();
-                }
-            }
-        }
+        purchaseReceipt.orderId = (string)purchaseJson["orderId"];
+        purchaseReceipt.purchaseToken = (string)purchaseJson["purchaseToken"];
+        purchaseReceipt.signature = (string)payload["signature"];
         return purchaseReceipt;
     }
 
@@ -189,7 +143,6 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
     // Implemented explicitly: the class's own name OnInitialized is the static event.
     void IStoreListener.OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
-        isInitializing = false;
         m_StoreController = controller;
         m_StoreExtensionProvider = extensions;
 
@@ -210,7 +163,6 @@ public class UnityPurchaseManager : Singleton<UnityPurchaseManager>, IStoreListe
 
     public void OnInitializeFailed(InitializationFailureReason error)
     {
-        isInitializing = false;
         Debug.Log("IAP OnInitializeFailed: " + error);
         if (OnInitialized != null)
         {

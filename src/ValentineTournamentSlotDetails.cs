@@ -1,33 +1,10 @@
 using Amazon.DynamoDBv2.DataModel;
 
 /// <summary>
-/// A player's entry in a season (valentine) tournament: the slot the player was put in, the
-/// slot's window, the score and whether the reward was claimed.
+/// A player's entry in a season (valentine) tournament: the same row as an on-fire tournament slot,
+/// in the season tournament's slot table.
 /// </summary>
 [DynamoDBTable("bubble_seasontournament_slots")]
-public class ValentineTournamentSlotDetails
+public class ValentineTournamentSlotDetails : OnFireTournamentSlotDetails
 {
-	[DynamoDBHashKey]
-	public string Unique_Id;
-
-	[DynamoDBRangeKey]
-	public string Tournament_Id;
-
-	[DynamoDBProperty]
-	public string UserName;
-
-	[DynamoDBProperty]
-	public string StartTime;
-
-	[DynamoDBProperty]
-	public string EndTime;
-
-	[DynamoDBProperty]
-	public int isClaim;
-
-	[DynamoDBProperty]
-	public int SlotNo;
-
-	[DynamoDBProperty]
-	public int Score;
 }

@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DG.Tweening;
+using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -428,6 +430,41 @@ public class EpisodeTests : GameTest
 
         Assert.Equal(int.Parse(LevelFile(expected).Element("MovesCount").Value), LevelInfo.instance.MovesCount);
         Assert.Equal(nextCheck, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty"));
+    }
+
+    // A/B level sequences: on a first start the server's counter (its first answer is 1) picks the sequence, 1 modulo
+    // the two the profile holds, which is kept as "LevelSequence"; its levels (3 and 4) come from its own folder, on
+    // the booster screen and on the board.
+    [Fact]
+    public void WithLevelSequencesOnTheServersCounterPicksTheSequenceWhoseLevelsArePlayed()
+    {
+        LevelSequenceManager sequences = ScriptableObject.CreateInstance<LevelSequenceManager>();
+        sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 1, startLevel = 2, endLevel = 3 });
+        sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 2, startLevel = 3, endLevel = 4 });
+        Resources.Add("LevelSequenceManager", sequences);
+        GameServer server = GameServer.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
+        Constants.isLevelSequenceEnable = true;
+        try
+        {
+            EpisodeMap.Launch(5);
+            Assert.Equal(2, PlayerPrefs.GetInt("LevelSequence"));
+
+            EpisodeMap.Press(3);
+            Assert.True(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_2").gameObject.activeSelf);
+            Assert.False(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_1").gameObject.activeSelf);
+            EpisodeMap.PlayOnBoost();
+
+            Assert.Equal(int.Parse(LevelFile("Sequence2/Level-3").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+            Assert.Equal(260, LevelInfo.instance._BubbleList[0][5]._BubbleType);
+            EpisodeMap.AssertRanClean();
+        }
+        finally
+        {
+            Constants.isLevelSequenceEnable = false;
+            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
+            server.Stop();
+        }
     }
 
     // The hard levels of the episode data are marked on the booster screen.

@@ -160,4 +160,29 @@ public class SettingsTests : GameTest
         EngineLoop.Pause(false);
         NotificationManager.CancelAll();
     }
+
+    // The bubble shape setting: the next level's cannon bubble and board bubbles wear the other (round) shine.
+    [Fact]
+    public void TheBubbleShapeToggleGivesTheNextLevelsBubblesTheOtherShine()
+    {
+        Profile.Launch();
+        Singleton<InputController>.Instance.EnableInput();
+        Settings_Screen settings = OpenSettings();
+        GameObject checkmark = settings.btnShapeOfBubble.transform.Find("Image-icon-1/img-checkmark").gameObject;
+        Assert.False(checkmark.activeSelf);
+
+        Press(settings.btnShapeOfBubble);
+        Assert.True(checkmark.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("ShapeOfBubbleEnabled"));
+        EngineLoop.Quit();
+
+        Sprite round = new Sprite();
+        try
+        {
+            LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4, gamePlay: prefab => prefab.GetComponent<GamePlay>().bubble_red_shine1 = round);
+            Assert.Same(round, LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
+            Assert.Same(round, LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
+        }
+        finally { Constants.LOADRESOURCELEVEL = true; }
+    }
 }

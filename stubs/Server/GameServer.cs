@@ -1,6 +1,6 @@
 // Stand-in for the game's REST servers (the star tournament API, the offers server's clock, the purchase check,
-// the IP lookup, the comments, campaign and level-sequence APIs, the level designer's test-level server, and the
-// sign-in service's picture and image-post addresses): one plain HTTP server on 127.0.0.1 (System.Net.HttpListener).
+// the IP lookup, the campaign and level-sequence APIs, the level designer's test-level server, and the
+// sign-in service's picture address): one plain HTTP server on 127.0.0.1 (System.Net.HttpListener).
 // The engine stand-in's WWW/UnityWebRequest send every request here when GAME_SERVER_BASE is this server's
 // BaseUrl; only the request's path and query reach it, so the endpoints are told apart by path. State is kept in
 // memory for the server's life. Started by a test or the host:
@@ -106,11 +106,6 @@ namespace StandInServer
                 // The IP lookup answers the caller's own address.
                 Reply(context, 200, "text/plain", context.Request.RemoteEndPoint.Address.ToString());
             }
-            else if (path == "/serverdata/usercomments.php")
-            {
-                Records.AddComment(fields);
-                Reply(context, 200, "text/plain", "true");
-            }
             else if (path == "/api/insertfbcampaign.php")
             {
                 Reply(context, 200, "text/plain", Records.InsertCampaign(fields) ? "true" : "false");
@@ -138,9 +133,9 @@ namespace StandInServer
                 if (file == null) NotFound(context);
                 else Reply(context, 200, ContentType(path), file);
             }
-            else if (path == "/serverdata/icecreamparadise/image-post.php" || graphPicture.IsMatch(path))
+            else if (graphPicture.IsMatch(path))
             {
-                // The sign-in service's pictures and image posts: nobody is signed in, so there are none.
+                // The sign-in service's pictures: nobody is signed in, so there are none.
                 Reply(context, 401, "application/json", "{\"error\":{\"message\":\"No signed-in user\",\"type\":\"OAuthException\"}}");
             }
             else
