@@ -93,10 +93,7 @@ public class AdMobController_Interstitial : Singleton<AdMobController_Interstiti
     public void HandleInterstitialLoaded(object sender, EventArgs args)
     {
         Debug.Log(" AdMob :: _Interstitial :: Loaded event received");
-        if (interstitial != null && interstitial.IsLoaded())
-        {
-            interstitial.Show();
-        }
+        interstitial.Show();
     }
 
     public void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)

@@ -8,10 +8,8 @@
  * reads the game name from; a name holding "Icon" is an icon, any other a banner. Once loaded,
  * SpotAdsManager is told the banners are there and OnSpotAdBannerDownloaded is raised.
  * CheckForBannerCount says whether every image of the list is on disk and loaded, which the spot
- * ad needs before it is shown. DownloadSpotAdbannerInfoFromFirebase picks, for each game, which of
- * its banners the popup shows (ImageToDisplay, 1-based): a remote-config value
- * "spotad_banner_<GameName>" when the fetch brought one, otherwise the next banner in turn, so the
- * banner shown rotates each time the list is refreshed.
+ * ad needs before it is shown. DownloadSpotAdbannerInfoFromFirebase takes, for each game, which of
+ * its banners the popup shows (ImageToDisplay, 1-based) from the remote config, the first by default.
  */
 using System;
 using System.Collections.Generic;
@@ -41,11 +39,7 @@ public class CrossPromotionBannerManager : Singleton<CrossPromotionBannerManager
 
     public void SaveBannerToPath(Texture2D texture, string bannerName)
     {
-        string folderPath = Application.persistentDataPath + "/" + BannerFolder;
-        if (!Directory.Exists(folderPath))
-        {
-            Directory.CreateDirectory(folderPath);
-        }
+        Directory.CreateDirectory(Application.persistentDataPath + "/" + BannerFolder);
         File.WriteAllBytes(GetBannerPath(bannerName), texture.EncodeToPNG());
     }
 
@@ -58,12 +52,7 @@ public class CrossPromotionBannerManager : Singleton<CrossPromotionBannerManager
             // Icons first, as they are downloaded: SpotAdButton.ChangeImage takes a game's first group for its icons.
             foreach (FileInfo file in directory.GetFiles().OrderBy(f => f.Name.Contains("Icon") ? 0 : 1).ThenBy(f => f.Name))
             {
-                string[] nameParts = file.Name.Split('.')[0].Split('_');
-                if (nameParts.Length < 2)
-                {
-                    continue;
-                }
-                string gameName = nameParts[1];
+                string gameName = file.Name.Split('.')[0].Split('_')[1];
                 string imageType = file.Name.Contains("Icon") ? "Icon" : "Banner";
 
                 SpotAdIconAndBanner images = spotAdSpriteList.Find(f => f.GameName == gameName && f.ImageType == imageType);
@@ -114,24 +103,9 @@ public class CrossPromotionBannerManager : Singleton<CrossPromotionBannerManager
 
     public void DownloadSpotAdbannerInfoFromFirebase()
     {
-        List<OtherGamesBanner> games = UserProfile.SpotAdPriorityList;
-        if (games == null)
+        foreach (OtherGamesBanner game in UserProfile.SpotAdPriorityList)
         {
-            return;
-        }
-        foreach (OtherGamesBanner game in games)
-        {
-            int bannerCount = string.IsNullOrEmpty(game.BannerName) ? 1 : game.BannerName.Split(',').Length;
-            string indexKey = "SpotAdBannerIndex_" + game.GameName;
-            int nextIndex = PlayerPrefs.GetInt(indexKey, 0) % bannerCount + 1;
-            PlayerPrefs.SetInt(indexKey, nextIndex);
-
-            int imageIndex = nextIndex;
-            if (FirebaseController.remoteConfig != null)
-            {
-                imageIndex = (int)FirebaseController.remoteConfig.GetLongValue("spotad_banner_" + game.GameName, nextIndex);
-            }
-            ImageToDisplay[game.GameName] = imageIndex;
+            ImageToDisplay[game.GameName] = (int)FirebaseController.remoteConfig.GetLongValue("spotad_banner_" + game.GameName, 1);
         }
     }
 }

@@ -12,16 +12,6 @@ using UnityEngine;
 [RequireComponent(typeof(appsFlyerManager))]
 public class MainMenuDataLoadAsync : MonoBehaviour
 {
-    /// <summary>
-    /// Seconds the title screen stays up once loading is done.
-    /// </summary>
-    public float MainScreenTime = 1.5f;
-
-    /// <summary>
-    /// Loading time of the cover over the move to the episode map.
-    /// </summary>
-    public float EpisodeLoadingTime = 0.8f;
-
     bool isAgeFetched;
 
     IEnumerator Start()
@@ -64,10 +54,10 @@ public class MainMenuDataLoadAsync : MonoBehaviour
         // The popup closes itself a moment after it reports the age.
         yield return new WaitUntil(() => GameController.instance.PeekScreen() == mainScreen);
         MainScreen.isGameLoaded = true;
-        yield return new WaitForSeconds(MainScreenTime);
+        yield return new WaitForSeconds(1.5f);
 
         // The episode map is a full screen: it takes the title screen's place.
-        GameController.instance.SpawnUIScreen("EpisodeScreen", true, EpisodeLoadingTime);
+        GameController.instance.SpawnUIScreen("EpisodeScreen", true, 0.8f);
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ public class AdTests : GameTest
     public void RewardedVideosStayOffUpToTheRemoteConfigLevelCap(int level, bool offered)
     {
         Rewards.Launch(12);
-        Rewards.Unlock(level);
+        Scene.Unlock(level);
         Rewards.WaitForVideo();
         Assert.Equal(12, FirebaseController.remoteConfig.video_ads_cap_level);
 
@@ -25,7 +25,7 @@ public class AdTests : GameTest
     public void TheLifeVideoIsOfferedAsOftenAsTheSessionAllows()
     {
         Rewards.Launch(12);
-        Rewards.Unlock(13);
+        Scene.Unlock(13);
         Rewards.WaitForVideo();
         AdMobController ads = AdMobController.Instance;
         for (int i = 0; i < FirebaseController.remoteConfig.life_ads_per_session; i++)

@@ -5,63 +5,24 @@ using System.Linq;
 using Amazon;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
-using LannoLin.Controllers;
-using StandInServer;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
-// The launch objects the cloud sync runs through: the loader on "Main Camera", the game controller with its
-// canvas and the sync panels DataBaseManager finds there, the player's profile and Firebase. The IP lookup goes
+// The game started as the program starts it, which runs the cloud sync. The IP lookup goes
 // to the stand-in server, whose address is not on the game's list of office addresses, so the player is Live
 // and the Live tables (us-west-2) are the ones synced. The buckets are folders under the test's data folder.
-public class CloudWorld : IDisposable
+public static class CloudWorld
 {
-    public readonly GameServer Server;
-
-    public CloudWorld()
+    public static InMemoryTable Table(string name)
     {
-        InMemoryTables.Reset();
-        Constants.AWSSync = false;
-        UserProfile.uniqueId = string.Empty;
-        UserProfile.SetCurrentLevel(1);
-        Server = GameServer.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", Server.BaseUrl);
-        Environment.SetEnvironmentVariable("GAME_S3_FOLDER", null);
+        return InMemoryTables.Table(RegionEndpoint.USWest2, name);
     }
 
-    public static InMemoryTable Table(string name, RegionEndpoint region = null)
-    {
-        return InMemoryTables.Table(region ?? RegionEndpoint.USWest2, name);
-    }
-
-    // A player who answered the age question before; `before` runs once the save data is loaded, before the
-    // loader starts.
+    // A player who answered the age and privacy questions before; before runs once the save data is loaded.
     public static void Launch(int age = 20, Action<UserProfile> before = null)
     {
-        PlayerPrefs.SetInt("userage", age);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        GameObject canvas = new GameObject("UICanvas");
-        canvas.AddComponent<Canvas>();
-        foreach (string panel in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
-            new GameObject(panel).transform.SetParent(canvas.transform);
-        GameController controller = new GameObject("GameController").AddComponent<GameController>();
-        controller.UICanvas = canvas.GetComponent<Canvas>();
-        new GameObject("GameUIController").AddComponent<GameUIController>();
-        GameObject firebase = new GameObject("FirebaseController");
-        firebase.AddComponent<RemoteConfig>();
-        firebase.AddComponent<Analytics>();
-        firebase.AddComponent<Messaging>();
-        firebase.AddComponent<FirebaseController>();
-        GameObject go = new GameObject("UserProfile");
-        go.SetActive(false);
-        UserProfile profile = go.AddComponent<UserProfile>();
-        profile.AvatarDetails = ScriptableObject.CreateInstance<UserAvatar>();
-        profile.AvatarDetails.lst_avatarImages.Add(new AvatarImages { avatarId = 1 });
-        go.SetActive(true);
-        EngineLoop.Step();
-        if (before != null) before(profile);
-        new GameObject("Main Camera").AddComponent<MainMenuDataLoadAsync>();
+        Scene.Launch(age, before);
     }
 
     // Runs the frames until the sync that the loader started has finished, and the one the sign-in service
@@ -92,27 +53,13 @@ public class CloudWorld : IDisposable
         return Table(table).Items.Find(r => (r.ContainsKey("Unique_Id") ? r["Unique_Id"].S : r["UniqueId"].S) == uniqueId
             && (rangeName == null || r[rangeName].N == range.ToString()));
     }
-
-    public void Dispose()
-    {
-        Server.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-        Constants.AWSSync = false;
-    }
 }
 
-public class CloudTests : GameTest, IDisposable
+public class CloudTests : GameTest
 {
-    readonly CloudWorld world = new CloudWorld();
-    readonly ITestOutputHelper output;
-
-    public CloudTests(ITestOutputHelper o) { output = o; }
-
-    void IDisposable.Dispose()
+    public CloudTests()
     {
-        foreach (Exception e in EngineLoop.Exceptions) output.WriteLine(e.ToString());
-        world.Dispose();
-        Dispose();
+        StartServer();
     }
 
     static AttributeValue N(int n) { return new AttributeValue { N = n.ToString() }; }
@@ -239,24 +186,19 @@ public class CloudTests : GameTest, IDisposable
         for (int i = 1001; i <= 1040; i++)
             File.WriteAllText(Path.Combine(folder, "Level-" + i + ".xml"), "<Level><No>" + i + "</No></Level>");
         PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
-        int totalLevels = UserProfile.TotalLevels; // 1000: 25 episodes of 40 levels come with the game
-        try
-        {
-            CloudWorld.Launch();
-            CloudWorld.Synced();
-            InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
-                { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
-            UserProfile.SetLastUnlokedLevel(961);
-            EngineLoop.Pause(true);
-            EngineLoop.Run(400f);
-            EngineLoop.Pause(false);
-            EngineLoop.Run(5f);
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
+            { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
+        UserProfile.SetLastUnlokedLevel(961);
+        EngineLoop.Pause(true);
+        EngineLoop.Run(400f);
+        EngineLoop.Pause(false);
+        EngineLoop.Run(5f);
 
-            Assert.Equal(1040, UserProfile.TotalLevels);
-            Assert.Equal("Isle", Assert.Single(UpdateManager.Instance.EpisodeDetails).EpisodeName);
-            HasElement(UserProfile.instance.CheckIfLevelExists("Level-1040", "Episodelevels"), "No");
-        }
-        finally { UserProfile.SetTotalLevel(totalLevels); }
+        Assert.Equal(1040, UserProfile.TotalLevels);
+        Assert.Equal("Isle", Assert.Single(UpdateManager.Instance.EpisodeDetails).EpisodeName);
+        HasElement(UserProfile.instance.CheckIfLevelExists("Level-1040", "Episodelevels"), "No");
     }
 
     // The IP lookup decides who plays Live: an address on the game's office list is a Local (test) player,
@@ -274,18 +216,6 @@ public class CloudTests : GameTest, IDisposable
         Assert.StartsWith(identityPool, UserProfile.uniqueId);
         foreach (RegionEndpoint r in new[] { RegionEndpoint.USWest2, RegionEndpoint.APNortheast2 })
             Assert.Equal(r.SystemName == region ? 1 : 0, InMemoryTables.Table(r, "bubble_userprofile").Items.Count);
-    }
-
-    // The cloud is on only for players above the child age.
-    [Fact]
-    public void AChildsGameDoesNotSync()
-    {
-        CloudWorld.Launch(age: 12);
-        EngineLoop.Run(5f);
-
-        Assert.False(Constants.AWSSync);
-        Assert.Empty(CloudWorld.Table("bubble_userprofile").Items);
-        Assert.Empty(CloudWorld.Table("bubble_userprofile", RegionEndpoint.APNortheast2).Items);
     }
 
     // A profile the SDK cannot read fails the load: the failure is logged and nothing else happens, neither

@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 // The level designer's tools, in the build made with Constants.withCreator: the creator panel on the UI canvas,
 // and the "LevelCreator" scene's editor: its palette (LevelCreator), the staggered grid BlockPlacer edits, the
@@ -17,9 +18,6 @@ using Xunit;
 // find by path and their inspector references; the level server is the stand-in server.
 public class DesignerTests : GameTest, IDisposable
 {
-    readonly bool withCreator = Constants.withCreator;
-    GameServer server;
-
     public DesignerTests()
     {
         Constants.withCreator = true;
@@ -27,13 +25,7 @@ public class DesignerTests : GameTest, IDisposable
 
     public new void Dispose()
     {
-        if (server != null)
-        {
-            server.Stop();
-            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-        }
         Environment.SetEnvironmentVariable(LevelDesignerFiles.FolderSetting, null);
-        Constants.withCreator = withCreator;
         base.Dispose();
     }
 
@@ -75,10 +67,8 @@ public class DesignerTests : GameTest, IDisposable
     [Fact]
     public void PlayFromTheMainMenuOpensTheTypedLevelsBoosterScreen()
     {
-        PlayerPrefs.SetInt("userage", 17);
-        LaunchScene.Build();
-        EngineLoop.Run(3f);
-        Transform canvas = GameController.instance.UICanvas.transform;
+        Scene.Launch();
+        Transform canvas = Scene.Canvas;
         Node(canvas, "MainScreen");
         CreatorUI panel = Panel(canvas, out InputField level, out Dropdown type);
         EngineLoop.Step();
@@ -90,7 +80,7 @@ public class DesignerTests : GameTest, IDisposable
 
         Assert.Equal(12, UserProfile.CurrentLevel);
         Assert.Equal("_H", Constants.level_adder);
-        Assert.Equal("Boost", GameController.instance.PeekScreen().name);
+        Assert.Equal("Boost", Top);
         Assert.False(canvas.Find("MainScreen").gameObject.activeSelf);
     }
 
@@ -505,16 +495,9 @@ public class DesignerTests : GameTest, IDisposable
         return panel.gameObject.AddComponent<CreatorUI>();
     }
 
-    GameServer StartServer()
-    {
-        server = GameServer.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
-        return server;
-    }
-
     XDocument ServedLibrary()
     {
-        return XDocument.Parse(Encoding.UTF8.GetString(server.LevelFiles.Get(LevelDesignerFiles.SeedLibraryPath)));
+        return XDocument.Parse(Encoding.UTF8.GetString(Server.LevelFiles.Get(LevelDesignerFiles.SeedLibraryPath)));
     }
 
     static string Library(params XElement[] seeds)
@@ -526,25 +509,5 @@ public class DesignerTests : GameTest, IDisposable
     {
         return new XElement("Seed", new XAttribute("ID", id), new XAttribute("TYPE", type),
             new XElement("Blocks", rows.Select(r => new XElement("Row", r))));
-    }
-
-    static Transform Node(Transform parent, string path)
-    {
-        foreach (string name in path.Split('/'))
-        {
-            Transform child = parent.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(parent, false);
-            }
-            parent = child;
-        }
-        return parent;
-    }
-
-    static T Part<T>(Transform parent, string path) where T : Component
-    {
-        return Node(parent, path).gameObject.AddComponent<T>();
     }
 }

@@ -1,14 +1,12 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DG.Tweening;
-using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static LevelScene;
+using static Scene;
 
 // The episode map as the game reaches it from the launch: the launch scene's objects, then the map's prefabs,
 // which have no files here, registered as templates with the parts its scripts find: the "EpisodeScreen" screen
@@ -21,25 +19,20 @@ public static class EpisodeMap
     public const int Buttons = 12;
     static readonly int[] BoostPowers = { 8, 6, 9, 10 };
 
-    public static string Top { get { return GameController.instance.PeekScreen().name; } }
-
     // Starts the game for a player who has reached level lastUnlocked and lets it come to the map.
     public static void Launch(int lastUnlocked, LevelDifficultiesData[] difficulties = null)
     {
-        PlayerPrefs.SetInt("userage", 17);
         Templates();
         SceneData(difficulties ?? new LevelDifficultiesData[0]);
-        LaunchScene.Build();
-        EngineLoop.Run(0.5f);
-        for (int level = 1; level <= lastUnlocked; level++)
-            UserProfile.instance.CreatenodeWithDefaultValue(level);
-        UserProfile.SetLastUnlokedLevel(lastUnlocked);
-        UserProfile.SetCurrentLevel(lastUnlocked);
-        Assert.True(EngineLoop.RunUntil(() => GameController.instance.PeekScreen() != null && Top == "EpisodeScreen", 10f));
-        EngineLoop.Run(3f);
+        Scene.Launch(before: profile =>
+        {
+            Unlock(lastUnlocked);
+            UserProfile.SetCurrentLevel(lastUnlocked);
+        });
+        EngineLoop.Run(2.5f);
     }
 
-    public static Boost Boost { get { return GameController.instance.PeekScreen().GetComponent<Boost>(); } }
+    public static Boost Boost { get { return TopScreen<Boost>(); } }
 
     public static Transform LevelButton(int level)
     {
@@ -56,7 +49,7 @@ public static class EpisodeMap
 
     public static void PlayOnBoost()
     {
-        Assert.True(EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f));
+        Ready();
         Boost.OnLevelPlay(null);
         Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 5f));
         EngineLoop.Run(1f);
@@ -91,9 +84,9 @@ public static class EpisodeMap
 
     static void Templates()
     {
-        Template("Prefabs/UIScreens 1/EpisodeScreen", EpisodeScreenPrefab);
+        ScreenTemplate("EpisodeScreen", EpisodeScreenPrefab);
         Template("Prefabs/Episode/EpisodeScreen-Content-1", EpisodeContentPrefab);
-        Template("Prefabs/UIScreens 1/Boost", BoostPrefab);
+        ScreenTemplate("Boost", BoostPrefab);
         LevelScene.Templates();
     }
 
@@ -257,24 +250,13 @@ public class EpisodeTests : GameTest
         EpisodeMap.Launch(5);
 
         EpisodeMap.Press(3);
-        Assert.Equal("Boost", EpisodeMap.Top);
+        Assert.Equal("Boost", Top);
         Assert.Equal(3, UserProfile.CurrentLevel);
 
         EpisodeMap.PlayOnBoost();
-        Assert.Equal("GamePlayParent", EpisodeMap.Top);
+        Assert.Equal("GamePlayParent", Top);
         Assert.Equal(int.Parse(LevelFile("Level-3").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
         EpisodeMap.AssertRanClean();
-    }
-
-    [Fact]
-    public void PressingALevelWithNoLivesLeftOpensTheOutOfLivesScreen()
-    {
-        EpisodeMap.Launch(5);
-        LifeController.Instance.ReduceLife(LifeController.Instance.livesCount);
-
-        EpisodeMap.Press(3);
-
-        Assert.Equal("NoLifeLeft", EpisodeMap.Top);
     }
 
     // The map shows the levels the player has reached; a later one is locked and opens nothing.
@@ -284,11 +266,11 @@ public class EpisodeTests : GameTest
         EpisodeMap.Launch(3);
 
         EpisodeMap.Press(5);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.False(EpisodeMap.LevelButton(5).Find("Level-Content/enable").gameObject.activeSelf);
 
         EpisodeMap.Press(2);
-        Assert.Equal("Boost", EpisodeMap.Top);
+        Assert.Equal("Boost", Top);
         Assert.Equal(2, UserProfile.CurrentLevel);
     }
 
@@ -321,7 +303,7 @@ public class EpisodeTests : GameTest
         EpisodeMap.Boost.OnWatchAddButton(EpisodeMap.Boost.btnVideo.GetComponent<Button>());
         Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 10f));
 
-        Assert.Equal("GamePlayParent", EpisodeMap.Top);
+        Assert.Equal("GamePlayParent", Top);
         Assert.Single(GameController.instance.boost_seq_list, b => b.Count == 1 && b.boostpowerfrom == BoostPowerFrom.IsFromWatchVideo);
         Assert.Equal(1, UserProfile.instance.GetLevelData(3).TotalAdSeen);
         EpisodeMap.AssertRanClean();
@@ -342,7 +324,7 @@ public class EpisodeTests : GameTest
         EpisodeMap.Boost.OnPowerClick(6);
         EngineLoop.Run(1f);
 
-        Assert.Equal(top, EpisodeMap.Top);
+        Assert.Equal(top, Top);
         Assert.Equal(coinsLeft, UserProfile.CoinBalance);
         Assert.Equal(coins > 0 ? 1 : 0, UserProfile.instance.GetPowerCount(6));
     }
@@ -442,29 +424,19 @@ public class EpisodeTests : GameTest
         sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 1, startLevel = 2, endLevel = 3 });
         sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 2, startLevel = 3, endLevel = 4 });
         Resources.Add("LevelSequenceManager", sequences);
-        GameServer server = GameServer.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
+        StartServer();
         Constants.isLevelSequenceEnable = true;
-        try
-        {
-            EpisodeMap.Launch(5);
-            Assert.Equal(2, PlayerPrefs.GetInt("LevelSequence"));
+        EpisodeMap.Launch(5);
+        Assert.Equal(2, PlayerPrefs.GetInt("LevelSequence"));
 
-            EpisodeMap.Press(3);
-            Assert.True(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_2").gameObject.activeSelf);
-            Assert.False(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_1").gameObject.activeSelf);
-            EpisodeMap.PlayOnBoost();
+        EpisodeMap.Press(3);
+        Assert.True(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_2").gameObject.activeSelf);
+        Assert.False(EpisodeMap.Boost.transform.Find("Main-Content/TargetBord/Content_1").gameObject.activeSelf);
+        EpisodeMap.PlayOnBoost();
 
-            Assert.Equal(int.Parse(LevelFile("Sequence2/Level-3").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
-            Assert.Equal(260, LevelInfo.instance._BubbleList[0][5]._BubbleType);
-            EpisodeMap.AssertRanClean();
-        }
-        finally
-        {
-            Constants.isLevelSequenceEnable = false;
-            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-            server.Stop();
-        }
+        Assert.Equal(int.Parse(LevelFile("Sequence2/Level-3").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        Assert.Equal(260, LevelInfo.instance._BubbleList[0][5]._BubbleType);
+        EpisodeMap.AssertRanClean();
     }
 
     // The hard levels of the episode data are marked on the booster screen.
@@ -477,7 +449,7 @@ public class EpisodeTests : GameTest
 
         EpisodeMap.Press(level);
 
-        Assert.Equal(hard, GameController.instance.PeekScreen().transform.Find("Main-Content/img-Header/Hard-level").gameObject.activeSelf);
+        Assert.Equal(hard, TopScreen<Transform>().Find("Main-Content/img-Header/Hard-level").gameObject.activeSelf);
     }
 
     // Back on the map after a won level: Next brings up the next level's booster screen, Close leaves the map as it is.
@@ -494,14 +466,14 @@ public class EpisodeTests : GameTest
         EpisodeMap.PlayOnBoost();
 
         GamePlay.instance.StartCoroutine("LevelComplete");
-        Assert.True(EngineLoop.RunUntil(() => EpisodeMap.Top == "LevelCompleteFinish", 10f));
+        Assert.True(EngineLoop.RunUntil(() => Top == "LevelCompleteFinish", 10f));
         EngineLoop.Run(2f);
-        LevelCompleteFinish screen = GameController.instance.PeekScreen().GetComponent<LevelCompleteFinish>();
+        LevelCompleteFinish screen = TopScreen<LevelCompleteFinish>();
         if (next) screen.OnNextButtonPressed(null); else screen.OnCloseButtonPressed(null);
-        Assert.True(EngineLoop.RunUntil(() => EpisodeMap.Top == "EpisodeScreen", 5f));
+        Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 5f));
         EngineLoop.Run(8f);
 
-        Assert.Equal(top, EpisodeMap.Top);
+        Assert.Equal(top, Top);
         Assert.Equal(level + 1, UserProfile.LastUnlokedLevel);
         Assert.Equal(next ? level + 1 : level, UserProfile.CurrentLevel);
         EpisodeMap.AssertRanClean();

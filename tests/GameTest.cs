@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using StandInServer;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +15,7 @@ public abstract class GameTest : IDisposable
 {
     static readonly List<KeyValuePair<FieldInfo, object>> initialStatics = Snapshot();
     protected readonly string DataPath;
+    protected GameServer Server { get; private set; }
 
     protected GameTest()
     {
@@ -24,9 +26,22 @@ public abstract class GameTest : IDisposable
         Application.persistentDataPath = DataPath;
     }
 
+    // The stand-in server, which the game's web requests reach through GAME_SERVER_BASE until the test ends.
+    protected GameServer StartServer()
+    {
+        Server = GameServer.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", Server.BaseUrl);
+        return Server;
+    }
+
     public void Dispose()
     {
         EngineLoop.Reset();
+        if (Server != null)
+        {
+            Server.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
+        }
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 

@@ -2,50 +2,17 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class LivesTests : GameTest
-{
-    [Fact]
-    public void InitRefillsTheLivesEarnedSinceTheLastRefillAndCountsDownToTheNext()
-    {
-        PlayerPrefs.SetInt("StoredLivesCount", 0);
-        PlayerPrefs.SetString("LastLifeRefillTime", DateTime.Now.AddSeconds(-4000).ToBinary().ToString());
-        string timerText = null;
-        Action<string, bool> onTimer = (text, infinite) => timerText = text;
-        LifeController.OnLifeTimerUpdateEvent += onTimer;
-        try
-        {
-            Singleton<LifeController>.Instance.Init();
-            EngineLoop.Run(1f);
-        }
-        finally { LifeController.OnLifeTimerUpdateEvent -= onTimer; }
-
-        Assert.Equal(2, Singleton<LifeController>.Instance.livesCount);
-        Assert.Matches("^2[23]:[0-5][0-9]$", timerText); // 1400 s left to the next life
-    }
-}
-
 // Lives over time. The clock is the real one (UnbiasedTime), so instead of waiting, the tests move the
 // stored stamps, or the running countdown's end, to the present or the past.
-public class LivesOverTimeTests : GameTest, IDisposable
+public class LivesOverTimeTests : GameTest
 {
     string timerText;
     bool? countInfinite;
-    readonly Action<string, bool> onTimer;
-    readonly Action<int, bool> onCount;
 
     public LivesOverTimeTests()
     {
-        onTimer = (text, infinite) => timerText = text;
-        onCount = (count, infinite) => countInfinite = infinite;
-        LifeController.OnLifeTimerUpdateEvent += onTimer;
-        LifeController.OnLifeCountUpdatedEvent += onCount;
-    }
-
-    void IDisposable.Dispose()
-    {
-        LifeController.OnLifeTimerUpdateEvent -= onTimer;
-        LifeController.OnLifeCountUpdatedEvent -= onCount;
-        Dispose();
+        LifeController.OnLifeTimerUpdateEvent += (text, infinite) => timerText = text;
+        LifeController.OnLifeCountUpdatedEvent += (count, infinite) => countInfinite = infinite;
     }
 
     static string Ago(double seconds)

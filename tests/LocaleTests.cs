@@ -1,32 +1,26 @@
-using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 // Changing the language from the language screen, and the labels that follow it.
 public class LocaleTests : GameTest
 {
-    // The language screen as its script finds it: the panel inside a scroll view, and the button
-    // template with its name label and toggle. Start builds one button per language.
+    // The game started, and the language screen as its script finds it: the panel inside a scroll view, and the
+    // button template with its name label and toggle. Start builds one button per language.
     static Languages OpenLanguageScreen()
     {
-        new GameObject("GameUIController").AddComponent<GameUIController>();
-        new GameObject("FirebaseController").AddComponent<FirebaseController>();
+        Profile.Launch();
+        Transform screen = new GameObject("LanguageScreen").transform;
+        Part<ScrollRect>(screen, "Scroll View");
+        Transform template = Part<Button>(screen, "btn-Language").transform;
+        Part<Text>(template, "Text-LangName");
+        Part<Toggle>(template, "Toggle");
+        template.gameObject.SetActive(false);
 
-        GameObject screen = new GameObject("LanguageScreen");
-        GameObject scrollView = new GameObject("Scroll View", typeof(ScrollRect));
-        scrollView.transform.SetParent(screen.transform);
-        GameObject panel = new GameObject("Content");
-        panel.transform.SetParent(scrollView.transform);
-        GameObject template = new GameObject("btn-Language", typeof(Button));
-        new GameObject("Text-LangName", typeof(Text)).transform.SetParent(template.transform);
-        new GameObject("Toggle", typeof(Toggle)).transform.SetParent(template.transform);
-        template.transform.SetParent(screen.transform);
-        template.SetActive(false);
-
-        Languages languages = screen.AddComponent<Languages>();
-        languages.languagePanel = panel.transform;
-        languages.langaugeButtonTemplate = template.transform;
+        Languages languages = screen.gameObject.AddComponent<Languages>();
+        languages.languagePanel = Node(screen, "Scroll View/Content");
+        languages.langaugeButtonTemplate = template;
         EngineLoop.Step();
         return languages;
     }

@@ -1,33 +1,18 @@
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using LannoLin.Controllers;
 using UnityEngine;
 using Xunit;
 
-// The launch objects UserProfile reaches while it loads the save data, and UserProfile itself with
-// the avatar list the scene gives it.
+// The game started as the program starts it, with the save data loaded; no age is stored, so the start waits at
+// the age gate.
 public static class Profile
 {
     public static UserProfile Launch()
     {
-        Constants.AWSSync = false;
-        new GameObject("GameController").AddComponent<GameController>();
-        new GameObject("GameUIController").AddComponent<GameUIController>();
-        GameObject firebase = new GameObject("FirebaseController");
-        firebase.AddComponent<RemoteConfig>();
-        firebase.AddComponent<Analytics>();
-        firebase.AddComponent<Messaging>();
-        firebase.AddComponent<FirebaseController>();
-
-        GameObject go = new GameObject("UserProfile");
-        go.SetActive(false);
-        UserProfile profile = go.AddComponent<UserProfile>();
-        profile.AvatarDetails = ScriptableObject.CreateInstance<UserAvatar>();
-        profile.AvatarDetails.lst_avatarImages.Add(new AvatarImages { avatarId = 1 });
-        go.SetActive(true);
+        LaunchScene.Build();
         EngineLoop.Run(1f);
-        return profile;
+        return UserProfile.instance;
     }
 
     // A save file as the game reads it: decrypted from the data folder.

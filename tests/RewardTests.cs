@@ -5,22 +5,20 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static LevelScene;
+using static Scene;
 
 // The reward, out-of-lives and video screens on the episode map, as the game reaches them from the launch
 // (EpisodeMap). Their prefabs have no files here: they are registered as templates with the parts their
 // scripts find.
 public static class Rewards
 {
-    public static GameObject Top { get { return GameController.instance.PeekScreen(); } }
-
     // Starts the game for a player at the given level and lets the map come up with its popups.
     public static void Launch(int level)
     {
-        Template("Prefabs/UIScreens 1/DailyRewards", DailyRewardsPrefab);
-        Template("Prefabs/UIScreens 1/FreeGiftRewardPopup", FreeGiftPrefab);
-        Template("Prefabs/UIScreens 1/NoLifeLeft", NoLifeLeftPrefab);
-        Template("Prefabs/UIScreens 1/video_gift", root =>
+        ScreenTemplate("DailyRewards", DailyRewardsPrefab);
+        ScreenTemplate("FreeGiftRewardPopup", FreeGiftPrefab);
+        ScreenTemplate("NoLifeLeft", NoLifeLeftPrefab);
+        ScreenTemplate("video_gift", root =>
         {
             Part<CanvasGroup>(root, "Image");
             Node(root, "PlusOne/plus_one_collect").gameObject.SetActive(false);
@@ -39,8 +37,8 @@ public static class Rewards
         LifeController.Instance.ReduceLife(LifeController.Instance.livesCount);
         WaitForVideo();
         EpisodeMap.Press(Math.Min(level, EpisodeMap.Buttons));
-        Assert.Equal("NoLifeLeft", Top.name);
-        return Top.GetComponent<NoLifeLeft>();
+        Assert.Equal("NoLifeLeft", Top);
+        return TopScreen<NoLifeLeft>();
     }
 
     // The ad controllers ask for their first video 5 s after the start (AdMobController.Init).
@@ -50,16 +48,9 @@ public static class Rewards
         Assert.True(GoogleMobileAds.Api.RewardBasedVideoAd.Instance.IsLoaded());
     }
 
-    public static void Unlock(int level)
-    {
-        for (int i = UserProfile.LastUnlokedLevel + 1; i <= level; i++)
-            UserProfile.instance.CreatenodeWithDefaultValue(i);
-        UserProfile.SetLastUnlokedLevel(Math.Max(level, UserProfile.LastUnlokedLevel));
-    }
-
     // "DailyRewards": nine boxes "Box-n", each a wrapper around the box button "Box-n" (closed "Image",
     // opened "box"), and "powerbg" holding one icon per reward kind, named after it, that the opened boxes take.
-    static void DailyRewardsPrefab(Transform root)
+    public static void DailyRewardsPrefab(Transform root)
     {
         Node(root, "Main-Content/Top-Panel/btn-close");
         Part<DOTweenAnimation>(root, "Main-Content/Bottom-Panel");
@@ -150,12 +141,12 @@ public class RewardTests : GameTest
     public void TheMapOffersTheDailyRewardOnceADayFromLevelSixAndItGrantsWhatThePickedBoxHolds()
     {
         Rewards.Launch(5);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         EngineLoop.Quit();
 
         Rewards.Launch(6);
-        Assert.Equal("DailyRewards", EpisodeMap.Top);
-        DailyRewards daily = Rewards.Top.GetComponent<DailyRewards>();
+        Assert.Equal("DailyRewards", Top);
+        DailyRewards daily = TopScreen<DailyRewards>();
         daily.OnBoxpressed(daily.BoxContainer.Find("Box-3/Box-3"));
         EngineLoop.Run(5f);
 
@@ -165,17 +156,17 @@ public class RewardTests : GameTest
         Assert.InRange((LifeController.Instance.refillTimer - DateTime.Now).TotalSeconds, 1790, 1800);
         daily.OnClosePressed(daily.transform.Find("Main-Content/Top-Panel/btn-close"));
         EngineLoop.Run(1f);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.Empty(EngineLoop.Exceptions);
         EngineLoop.Quit();
 
         // Later the same day the map has no daily reward; a day later (the collection's day one back) it has.
         Rewards.Launch(6);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         PlayerPrefs.SetInt("LastDailyRewardCollectedDay", PlayerPrefs.GetInt("LastDailyRewardCollectedDay") - 1);
         EngineLoop.Quit();
         Rewards.Launch(6);
-        Assert.Equal("DailyRewards", EpisodeMap.Top);
+        Assert.Equal("DailyRewards", Top);
     }
 
     // A VIP player's pool at level 6 (no powers unlocked yet) holds only the coins: 7 the first time,
@@ -185,7 +176,7 @@ public class RewardTests : GameTest
     {
         Rewards.Launch(6);
         Singleton<SubscriptionController>.Instance.isSubscriptionAvailable = true; // as a subscription sets it
-        DailyRewards daily = Rewards.Top.GetComponent<DailyRewards>();
+        DailyRewards daily = TopScreen<DailyRewards>();
         int coins = UserProfile.CoinBalance;
 
         daily.OnBoxpressed(daily.BoxContainer.Find("Box-5/Box-5"));
@@ -205,7 +196,7 @@ public class RewardTests : GameTest
     {
         PlayerPrefs.SetInt("LastDailyRewardCollectedDay", 700000); // collected on some earlier day
         Rewards.Launch(12);
-        DailyRewards daily = Rewards.Top.GetComponent<DailyRewards>();
+        DailyRewards daily = TopScreen<DailyRewards>();
         UserProfile profile = UserProfile.instance;
         int coins = UserProfile.CoinBalance;
         int[] powers = Enumerable.Range(1, 10).Select(profile.GetPowerCount).ToArray();
@@ -228,20 +219,20 @@ public class RewardTests : GameTest
     public void TheFreeCoinsOfLevelFourAreGrantedOnce()
     {
         Rewards.Launch(4);
-        Assert.Equal("FreeGiftRewardPopup", EpisodeMap.Top);
-        FreeGiftRewardPopup popup = Rewards.Top.GetComponent<FreeGiftRewardPopup>();
+        Assert.Equal("FreeGiftRewardPopup", Top);
+        FreeGiftRewardPopup popup = TopScreen<FreeGiftRewardPopup>();
         EngineLoop.Run(5f);
         Assert.Equal(20, UserProfile.CoinBalance);
         Assert.True(popup.PowerPanel.transform.Find("Coin").gameObject.activeSelf);
 
         popup.OnOkPressed(popup.transform);
         EngineLoop.Run(1f);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.Empty(EngineLoop.Exceptions);
         EngineLoop.Quit();
 
         Rewards.Launch(4);
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.Equal(20, UserProfile.CoinBalance);
     }
 
@@ -250,8 +241,8 @@ public class RewardTests : GameTest
     public void AMilestoneLevelRevealsItsPowerOnceWithoutCoins()
     {
         Rewards.Launch(7);
-        Assert.Equal("FreeGiftRewardPopup", EpisodeMap.Top);
-        FreeGiftRewardPopup popup = Rewards.Top.GetComponent<FreeGiftRewardPopup>();
+        Assert.Equal("FreeGiftRewardPopup", Top);
+        FreeGiftRewardPopup popup = TopScreen<FreeGiftRewardPopup>();
         EngineLoop.Run(3f);
 
         Assert.True(popup.PowerPanel.transform.Find("Power-1").gameObject.activeSelf);
@@ -261,7 +252,7 @@ public class RewardTests : GameTest
         EngineLoop.Quit();
 
         Rewards.Launch(7);
-        Assert.NotEqual("FreeGiftRewardPopup", EpisodeMap.Top);
+        Assert.NotEqual("FreeGiftRewardPopup", Top);
     }
 }
 
@@ -281,7 +272,7 @@ public class OutOfLivesTests : GameTest
 
         Assert.Equal(lives, LifeController.Instance.livesCount);
         Assert.Equal(coinsLeft, UserProfile.CoinBalance);
-        Assert.Equal(shown, EpisodeMap.Top);
+        Assert.Equal(shown, Top);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -297,7 +288,7 @@ public class OutOfLivesTests : GameTest
 
         Assert.Equal(1, LifeController.Instance.livesCount);
         Assert.Equal(1, AdMobController.Instance.GetTotalAdsShown());
-        Assert.Equal("EpisodeScreen", EpisodeMap.Top);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -307,15 +298,11 @@ public class OutOfLivesTests : GameTest
     public void AskingFriendsForLivesWithoutFacebookOpensTheConnectScreen(bool online, bool connectionError)
     {
         NoLifeLeft screen = Rewards.OutOfLives(5);
-        try
-        {
-            Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-            screen.OnAskFriendButton(Rewards.ButtonAt(screen, "btn-askfriend"));
-            EngineLoop.Run(1f);
-        }
-        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        screen.OnAskFriendButton(Rewards.ButtonAt(screen, "btn-askfriend"));
+        EngineLoop.Run(1f);
 
-        Assert.Equal("FacebookConnection", EpisodeMap.Top);
+        Assert.Equal("FacebookConnection", Top);
         Assert.Equal(connectionError, PlayerPrefs.GetInt("FBConnectionError", 0) == 1);
         Assert.Empty(EngineLoop.Exceptions);
     }

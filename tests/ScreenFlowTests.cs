@@ -14,9 +14,7 @@ public class ScreenFlowTests : GameTest
 
     GameObject OnTheMap(params string[] screens)
     {
-        PlayerPrefs.SetInt("userage", 17);
-        LaunchScene.Build();
-        EngineLoop.Run(3f);
+        Scene.Launch();
         GameObject top = null;
         foreach (string screen in screens) top = Game.SpawnUIScreen(screen);
         return top;
@@ -30,12 +28,12 @@ public class ScreenFlowTests : GameTest
 
         PressBack();
         Assert.False(languages.activeSelf);
-        Assert.Equal("Setting", Game.PeekScreen().name);
+        Assert.Equal("Setting", Scene.Top);
 
         PressBack();
-        Assert.Equal("EpisodeScreen", Game.PeekScreen().name);
+        Assert.Equal("EpisodeScreen", Scene.Top);
         PressBack();
-        Assert.Equal("QuitConfirmGame", Game.PeekScreen().name);
+        Assert.Equal("QuitConfirmGame", Scene.Top);
     }
 
     [Fact]
@@ -44,9 +42,9 @@ public class ScreenFlowTests : GameTest
         OnTheMap("Setting");
         Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
         PressBack();
-        Assert.Equal("Setting", Game.PeekScreen().name);
+        Assert.Equal("Setting", Scene.Top);
         EngineLoop.Run(0.6f);
         PressBack();
-        Assert.Equal("EpisodeScreen", Game.PeekScreen().name);
+        Assert.Equal("EpisodeScreen", Scene.Top);
     }
 }

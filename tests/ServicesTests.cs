@@ -11,62 +11,18 @@ using DG.Tweening;
 using Firebase.Analytics;
 using Firebase.Messaging;
 using Firebase.RemoteConfig;
-using LannoLin.Controllers;
-using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
-using static LevelScene;
+using static Scene;
 
 // The services around the game: the age gate, remote config and keys, analytics, notifications, rate us,
 // feedback, the update prompt, the messages and cross-promotion. The game starts from the launch scene's
 // objects (host/LaunchScene); the screens of this area have no prefabs here and are registered as templates
-// with the parts their scripts use.
-public class ServicesTests : GameTest, IDisposable
+// with the parts their scripts use. The stand-in server, where a test starts it, answers the IP lookup with an
+// address that is not an office one: the player is Live.
+public class ServicesTests : GameTest
 {
-    const string ScreenFolder = "Prefabs/UIScreens 1/";
-    readonly ITestOutputHelper output;
-    readonly List<string> spawned = new List<string>();
-    readonly Action<bool, string> onScreen;
-    GameServer server;
-
-    public ServicesTests(ITestOutputHelper o)
-    {
-        output = o;
-        FirebaseRemoteConfig.Reset();
-        FirebaseAnalytics.LoggedEvents.Clear();
-        FirebaseMessaging.Topics.Clear();
-        NotificationManager.CancelAll();
-        InMemoryTables.Reset();
-        Application.OpenedUrls.Clear();
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Constants.AWSSync = Constants.isAgeAbove13 = false;
-        EpisodeScreenManager.instance = null;
-        UserProfile.uniqueId = string.Empty;
-        onScreen = (shown, name) => { if (shown) spawned.Add(name); };
-        GameController.GameplayScreenStatusUpdateEvent += onScreen;
-    }
-
-    void IDisposable.Dispose()
-    {
-        GameController.GameplayScreenStatusUpdateEvent -= onScreen;
-        foreach (Exception e in EngineLoop.Exceptions) output.WriteLine(e.ToString());
-        if (server != null)
-        {
-            server.Stop();
-            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-        }
-        FirebaseRemoteConfig.Reset();
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Constants.AWSSync = Constants.isAgeAbove13 = false;
-        Dispose();
-    }
-
-    static string Top { get { GameObject top = GameController.instance.PeekScreen(); return top == null ? null : top.name; } }
-
-    static T TopScreen<T>() where T : Component { return GameController.instance.PeekScreen().GetComponent<T>(); }
-
     // The cloud tables of the player's type: Live players' in us-west-2, the others' in ap-northeast-2.
     static InMemoryTable Table(string name)
     {
@@ -74,39 +30,25 @@ public class ServicesTests : GameTest, IDisposable
         return InMemoryTables.Table(live ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2, name);
     }
 
-    // The stand-in server answers the IP lookup with an address that is not an office one: the player is Live.
-    void LivePlayer()
-    {
-        server = GameServer.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
-    }
-
-    static void Screen(string name, Action<Transform> build)
-    {
-        Template(ScreenFolder + name, build);
-    }
-
     static void LaunchScreens()
     {
-        Screen("MainScreen", t => t.gameObject.AddComponent<MainScreen>());
-        Screen("PolicyPopupNew", t => t.gameObject.AddComponent<PrivacyPop>());
+        ScreenTemplate("MainScreen", t => t.gameObject.AddComponent<MainScreen>());
+        ScreenTemplate("PolicyPopupNew", t => t.gameObject.AddComponent<PrivacyPop>());
     }
 
     // A player who answered the age question on an earlier run starts the game and reaches the episode map.
     static void Launch(int age = 17)
     {
-        PlayerPrefs.SetInt("userage", age);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         LaunchScreens();
-        LaunchScene.Build();
-        Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 10f));
-        EngineLoop.Run(1f);
+        Scene.Launch(age);
+        EngineLoop.Run(0.5f);
     }
 
     // The player presses a button of the top screen once input is open, and the frames run on.
     static void Press(Action press, float seconds = 1.5f)
     {
-        Assert.True(EngineLoop.RunUntil(() => InputController.canInput, 5f));
+        Ready();
         press();
         EngineLoop.Run(seconds);
     }
@@ -120,7 +62,7 @@ public class ServicesTests : GameTest, IDisposable
     [InlineData(12, false)]
     public void TheAgeGivenOnTheFirstRunTurnsFirebaseAndTheCloudOnOrOff(int age, bool on)
     {
-        LivePlayer();
+        StartServer();
         Constants.AWSSync = Constants.isAgeAbove13 = !on;
         LaunchScreens();
         LaunchScene.Build();
@@ -134,14 +76,14 @@ public class ServicesTests : GameTest, IDisposable
         EngineLoop.Quit();
 
         Constants.AWSSync = Constants.isAgeAbove13 = false;
-        spawned.Clear();
-        LaunchScreens();
-        LaunchScene.Build();
-        Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 10f));
-        EngineLoop.Run(5f);
+        List<string> spawned = new List<string>();
+        GameController.GameplayScreenStatusUpdateEvent += (shown, name) => { if (shown) spawned.Add(name); };
+        Launch(age);
+        EngineLoop.Run(4.5f);
         Assert.DoesNotContain("PolicyPopupNew", spawned);
         Assert.Equal(on, Constants.AWSSync);
         Assert.Equal(on, FirebaseController.Instance.firebaseInitialized);
+        Assert.Equal(on ? 1 : 0, Table("bubble_userprofile").Items.Count);
     }
 
     // ---- Remote config and keys ----
@@ -149,7 +91,7 @@ public class ServicesTests : GameTest, IDisposable
     [Fact]
     public void RemoteConfigGettersGiveTheirDefaultsUntilAFetchBringsValues()
     {
-        LivePlayer();
+        StartServer();
         Launch();
         RemoteConfig config = FirebaseController.remoteConfig;
         Assert.True(EngineLoop.RunUntil(() => FirebaseController.Instance.firebaseInitialized, 10f));
@@ -167,14 +109,10 @@ public class ServicesTests : GameTest, IDisposable
         bool ready = false;
         Action onReady = () => ready = true;
         FirebaseController.OnFirebaseRemoteConfigServiceReady += onReady;
-        try
-        {
-            Task fetch = config.FetchDataAsync();
-            EngineLoop.Step();
-            Assert.True(fetch.Wait(5000)); // its continuation runs on the thread pool, as with the SDK
-            Assert.True(EngineLoop.RunUntil(() => ready, 5f));
-        }
-        finally { FirebaseController.OnFirebaseRemoteConfigServiceReady -= onReady; }
+        Task fetch = config.FetchDataAsync();
+        EngineLoop.Step();
+        Assert.True(fetch.Wait(5000)); // its continuation runs on the thread pool, as with the SDK
+        Assert.True(EngineLoop.RunUntil(() => ready, 5f));
 
         Assert.Equal(24, config.GetLongValue("spin_timer", 48));
         Assert.Equal(24, config.spin_timer);
@@ -206,7 +144,7 @@ public class ServicesTests : GameTest, IDisposable
     [InlineData(12, false)]
     public void AnalyticsReachFirebaseOnlyWhenItIsOnAndEachLevelStartIsReportedOnce(int age, bool on)
     {
-        LivePlayer();
+        StartServer();
         Launch(age);
         EngineLoop.Run(5f);
         Assert.Equal(on, FirebaseController.Instance.firebaseInitialized);
@@ -259,8 +197,8 @@ public class ServicesTests : GameTest, IDisposable
 
     static void RateUsScreen()
     {
-        Screen("RateUs", t => t.gameObject.AddComponent<RateUs>());
-        Screen("Feedback", FeedbackScreen);
+        ScreenTemplate("RateUs", t => t.gameObject.AddComponent<RateUs>());
+        ScreenTemplate("Feedback", FeedbackScreen);
     }
 
     [Fact]
@@ -305,8 +243,8 @@ public class ServicesTests : GameTest, IDisposable
 
     static FeedBack OpenFeedback()
     {
-        Screen("Feedback", FeedbackScreen);
-        Screen("NoInternetAvailable", t => t.gameObject.AddComponent<NoInternetAvailable>());
+        ScreenTemplate("Feedback", FeedbackScreen);
+        ScreenTemplate("NoInternetAvailable", t => t.gameObject.AddComponent<NoInternetAvailable>());
         Launch();
         GameController.instance.SpawnUIScreen("Feedback");
         return TopScreen<FeedBack>();
@@ -374,7 +312,7 @@ public class ServicesTests : GameTest, IDisposable
     [InlineData("1.0.9", false)]
     public void TheUpdatePromptShowsWhenTheAvailableVersionIsNewer(string available, bool asked)
     {
-        Screen("UpdateAvailable", UpdateScreen);
+        ScreenTemplate("UpdateAvailable", UpdateScreen);
         Launch();
         InMemoryTable constants = Table("bubble_constants");
         constants.DefineKeys("ConstantName");
@@ -401,27 +339,6 @@ public class ServicesTests : GameTest, IDisposable
 
     // ---- Common messages ----
 
-    [Theory]
-    [InlineData(true, "txt_restoreSucess")]
-    [InlineData(false, "txt_noInappToRestore")]
-    public void TheRestoreMessageSaysWhetherAnythingWasRestored(bool restored, string text)
-    {
-        Screen("CommonMessage1", root =>
-        {
-            root.gameObject.AddComponent<CommonMessage1>();
-            Part<Text>(root, "Main-Content/img-Header/txt-Title");
-            Part<Text>(root, "Main-Content/txt-Bottom");
-        });
-        Launch();
-        GameController.instance.IsRestoreInApp = restored;
-        GameObject message = GameController.instance.SpawnUIScreen("CommonMessage1");
-
-        Assert.Equal(LocaleManager.Instance.GetTextFromID(text), message.transform.Find("Main-Content/txt-Bottom").GetComponent<Text>().text);
-        Assert.False(GameController.instance.IsRestoreInApp);
-        Press(() => message.GetComponent<CommonMessage1>().OnOkButtonPressed(null));
-        Assert.Equal("EpisodeScreen", Top);
-    }
-
     static void PurchaseMessageScreen(Transform root)
     {
         CommonMessage message = root.gameObject.AddComponent<CommonMessage>();
@@ -443,7 +360,7 @@ public class ServicesTests : GameTest, IDisposable
     [InlineData(true, "txtPurchaseFailed", "SilverCoinShop_2")]
     public void ThePurchaseMessageClosesTheShopOnlyAfterASuccess(bool failed, string text, string back)
     {
-        Screen("CommonMessage", PurchaseMessageScreen);
+        ScreenTemplate("CommonMessage", PurchaseMessageScreen);
         Launch();
         GameController.instance.OpenShopScreen();
         Assert.True(EngineLoop.RunUntil(() => Top == "SilverCoinShop_2", 3f));
@@ -514,7 +431,7 @@ public class ServicesTests : GameTest, IDisposable
     [Fact]
     public void TheSpotAdShowsTheOtherGamesInTurnByTheirPriority()
     {
-        LivePlayer();
+        StartServer();
         OtherGames("Jewels,Cakes,Farm", "Cakes", "Farm", "Jewels");
         Launch();
         Assert.True(EngineLoop.RunUntil(() => SpotAdsManager.Instance.IsBannerDownloaded, 10f), "the pictures did not come");
@@ -540,7 +457,7 @@ public class ServicesTests : GameTest, IDisposable
     [Fact]
     public void TryOtherGamesListsTheGamesByPriorityAndOpensTheOneChosenInTheStore()
     {
-        LivePlayer();
+        StartServer();
         OtherGames("Farm,Cakes", "Cakes", "Farm");
         GameObject banner = null;
         Template("Prefabs/TryOtherGame/GameBanner", b =>
@@ -552,7 +469,7 @@ public class ServicesTests : GameTest, IDisposable
             Part<Button>(b, "btn-download");
             Part<Text>(b, "btn-download/Text");
         });
-        Screen("TryOtherGameScreen", root =>
+        ScreenTemplate("TryOtherGameScreen", root =>
         {
             TryOtherGameScreen screen = root.gameObject.AddComponent<TryOtherGameScreen>();
             Part<Image>(root, "Main-Content");

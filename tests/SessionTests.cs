@@ -36,24 +36,20 @@ public class SessionTests : GameTest
         int announced = 0;
         Action<int> onCount = count => announced = count;
         SessionManager.OnSessionCountUpdate += onCount;
-        try
-        {
-            SessionManager sessions = Start();
-            Assert.Equal(1, sessions.SessionCount);
-            Assert.Single(SavedSessions());
+        SessionManager sessions = Start();
+        Assert.Equal(1, sessions.SessionCount);
+        Assert.Single(SavedSessions());
 
-            AwayFor(30f);
-            Assert.Equal(1, sessions.SessionCount);
+        AwayFor(30f);
+        Assert.Equal(1, sessions.SessionCount);
 
-            AwayFor(61f);
-            Assert.Equal(2, sessions.SessionCount);
-            Assert.Equal(2, announced);
-            XElement[] saved = SavedSessions();
-            Assert.Equal(new[] { "1", "2" }, saved.Select(s => s.Attribute("id").Value));
-            Assert.NotEqual("0", saved[0].Attribute("CompTime").Value);
-            Assert.Equal("0", saved[1].Attribute("CompTime").Value);
-        }
-        finally { SessionManager.OnSessionCountUpdate -= onCount; }
+        AwayFor(61f);
+        Assert.Equal(2, sessions.SessionCount);
+        Assert.Equal(2, announced);
+        XElement[] saved = SavedSessions();
+        Assert.Equal(new[] { "1", "2" }, saved.Select(s => s.Attribute("id").Value));
+        Assert.NotEqual("0", saved[0].Attribute("CompTime").Value);
+        Assert.Equal("0", saved[1].Attribute("CompTime").Value);
     }
 
     [Fact]

@@ -1,26 +1,13 @@
-using System.Reflection;
 using Assets.SimpleAndroidNotifications;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 // The settings screen's toggles: each flips its PlayerPrefs flag, and the game follows the flag.
 public class SettingsTests : GameTest
 {
-    static T Child<T>(Transform parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name, typeof(T));
-        go.transform.SetParent(parent);
-        return go.GetComponent<T>();
-    }
-
-    // A field the inspector fills in.
-    static void Inspector(object script, string field, object value)
-    {
-        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(script, value);
-    }
-
     static GameUIController Launch()
     {
         GameUIController ui = new GameObject("GameUIController").AddComponent<GameUIController>();
@@ -44,10 +31,10 @@ public class SettingsTests : GameTest
         GameObject go = new GameObject("btn-Sound", typeof(Button));
         go.SetActive(false);
         SoundButton sound = go.AddComponent<SoundButton>();
-        sound.img_Icon = Child<Image>(go.transform, "Image-icon");
-        Inspector(sound, "btn_Sound", go.GetComponent<Button>());
-        Inspector(sound, "OnSound", on);
-        Inspector(sound, "OffSound", off);
+        sound.img_Icon = Part<Image>(go.transform, "Image-icon");
+        Set(sound, "btn_Sound", go.GetComponent<Button>());
+        Set(sound, "OnSound", on);
+        Set(sound, "OffSound", off);
         go.SetActive(true);
         go.GetComponent<Button>().onClick.AddListener(sound.OnSoundbuttonPress);
 
@@ -75,14 +62,14 @@ public class SettingsTests : GameTest
         Sprite on = new Sprite(), off = new Sprite();
         GameObject go = new GameObject("Setting");
         go.SetActive(false);
-        VibrateButton vibrate = Child<Button>(go.transform, "btn-Vibrate").gameObject.AddComponent<VibrateButton>();
+        VibrateButton vibrate = Part<Button>(go.transform, "btn-Vibrate").gameObject.AddComponent<VibrateButton>();
         vibrate.btnVibrate = vibrate.GetComponent<Button>();
-        vibrate.btnVibrateImage = Child<Image>(vibrate.transform, "Image-icon");
+        vibrate.btnVibrateImage = Part<Image>(vibrate.transform, "Image-icon");
         vibrate.vibrateOnSprite = on;
         vibrate.vibrateOffSprite = off;
-        Touch3DButton touch = Child<Button>(go.transform, "btn-3DTouch").gameObject.AddComponent<Touch3DButton>();
+        Touch3DButton touch = Part<Button>(go.transform, "btn-3DTouch").gameObject.AddComponent<Touch3DButton>();
         touch.btn3dTouch = touch.GetComponent<Button>();
-        touch.btnTouchImage = Child<Image>(touch.transform, "Image-icon");
+        touch.btnTouchImage = Part<Image>(touch.transform, "Image-icon");
         touch.touch3dOnSprite = on;
         touch.touch3dOffSprite = off;
         go.SetActive(true);
@@ -104,27 +91,29 @@ public class SettingsTests : GameTest
         Assert.True(AudioManager.is3DTouchEnabled);
     }
 
-    // The settings screen as its script finds it, on top of the loaded profile.
+    // The settings screen as its script finds it, on top of the game started with the save data loaded.
     static Settings_Screen OpenSettings()
     {
+        Profile.Launch();
+        Singleton<InputController>.Instance.EnableInput();
         Constants.isAgeAbove13 = true;
         GameObject screen = new GameObject("Setting");
         screen.SetActive(false);
         Settings_Screen settings = screen.AddComponent<Settings_Screen>();
-        settings.version = Child<Text>(screen.transform, "txt-Version");
-        settings.UserId = Child<Text>(Child<RectTransform>(screen.transform, "UserId"), "txt-UserId");
-        settings.AvatarPanel = Child<RectTransform>(screen.transform, "Avatar");
-        Child<Image>(settings.AvatarPanel, "Image-icon");
-        Child<Text>(settings.AvatarPanel, "txt-userName");
-        Inspector(settings, "BtnSupport", Child<Button>(screen.transform, "btn-Support").gameObject);
-        Transform facebook = Child<Button>(screen.transform, "btn-Facebook").transform;
-        Child<Text>(facebook, "txt-ConnectTofb");
-        Inspector(settings, "BtnFacebookConnect", facebook);
-        settings.btnNotification = Child<Button>(screen.transform, "btn-Notification");
-        settings.btnShapeOfBubble = Child<Button>(screen.transform, "btn-ShapeOfBubble");
+        settings.version = Part<Text>(screen.transform, "txt-Version");
+        settings.UserId = Part<Text>(Part<RectTransform>(screen.transform, "UserId"), "txt-UserId");
+        settings.AvatarPanel = Part<RectTransform>(screen.transform, "Avatar");
+        Part<Image>(settings.AvatarPanel, "Image-icon");
+        Part<Text>(settings.AvatarPanel, "txt-userName");
+        Set(settings, "BtnSupport", Part<Button>(screen.transform, "btn-Support").gameObject);
+        Transform facebook = Part<Button>(screen.transform, "btn-Facebook").transform;
+        Part<Text>(facebook, "txt-ConnectTofb");
+        Set(settings, "BtnFacebookConnect", facebook);
+        settings.btnNotification = Part<Button>(screen.transform, "btn-Notification");
+        settings.btnShapeOfBubble = Part<Button>(screen.transform, "btn-ShapeOfBubble");
         foreach (Button toggle in new[] { settings.btnNotification, settings.btnShapeOfBubble })
         {
-            Child<RectTransform>(Child<RectTransform>(toggle.transform, "Image-icon-1"), "img-checkmark");
+            Part<RectTransform>(Part<RectTransform>(toggle.transform, "Image-icon-1"), "img-checkmark");
             toggle.onClick.AddListener(toggle == settings.btnNotification
                 ? (UnityEngine.Events.UnityAction)(() => settings.OnNotificationButtonPressed(toggle))
                 : () => settings.OnShapeOfBubbleButtonPressed(toggle));
@@ -137,10 +126,8 @@ public class SettingsTests : GameTest
     [Fact]
     public void NotificationsTurnedOffInTheSettingsAreNotScheduledWhenTheGameGoesToTheBackground()
     {
-        Profile.Launch();
-        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        Singleton<InputController>.Instance.EnableInput();
         Settings_Screen settings = OpenSettings();
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         GameObject checkmark = settings.btnNotification.transform.Find("Image-icon-1/img-checkmark").gameObject;
         Assert.True(checkmark.activeSelf);
 
@@ -165,8 +152,6 @@ public class SettingsTests : GameTest
     [Fact]
     public void TheBubbleShapeToggleGivesTheNextLevelsBubblesTheOtherShine()
     {
-        Profile.Launch();
-        Singleton<InputController>.Instance.EnableInput();
         Settings_Screen settings = OpenSettings();
         GameObject checkmark = settings.btnShapeOfBubble.transform.Find("Image-icon-1/img-checkmark").gameObject;
         Assert.False(checkmark.activeSelf);
@@ -177,12 +162,8 @@ public class SettingsTests : GameTest
         EngineLoop.Quit();
 
         Sprite round = new Sprite();
-        try
-        {
-            LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4, gamePlay: prefab => prefab.GetComponent<GamePlay>().bubble_red_shine1 = round);
-            Assert.Same(round, LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
-            Assert.Same(round, LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
-        }
-        finally { Constants.LOADRESOURCELEVEL = true; }
+        LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4, gamePlay: prefab => prefab.GetComponent<GamePlay>().bubble_red_shine1 = round);
+        Assert.Same(round, LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
+        Assert.Same(round, LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
     }
 }

@@ -1,153 +1,64 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using DG.Tweening;
-using LannoLin.Controllers;
-using StandInServer;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
-// The launch objects the shop and the store reach, and the screens as their scripts find them.
+// The game started for the shop and the store, and the screens as their scripts find them.
 public static class Shop
 {
-    public static Transform Canvas { get { return GameController.instance.UICanvas.transform; } }
-
-    public static string Top { get { return GameController.instance.PeekScreen() == null ? null : GameController.instance.PeekScreen().name; } }
-
-    // The scene's objects, with the managers of purchases and the VIP subscription, and a saved
-    // player (an adult: cloud sync on, as the age gate sets it) at a level. The store is connected
-    // once InAppDataManager asks for it, 1.5 s after it starts.
+    // The game started for a saved player (an adult: cloud sync on, as the age gate sets it) at a level. The store
+    // is connected once InAppDataManager asks for it, 1.5 s after it starts.
     public static void Launch(int lastUnlockedLevel = 1)
     {
-        Constants.AWSSync = true;
-        Constants.isAgeAbove13 = true;
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        InputController.isLoading = false;
         UnityPurchaseManager.m_StoreController = null; // a new app process: not yet connected to the store
-        GameObject canvas = new GameObject("UICanvas", typeof(Canvas));
-        foreach (string panel in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
-            Inactive(canvas.transform, panel);
-        GameController controller = new GameObject("GameController").AddComponent<GameController>();
-        controller.UICanvas = canvas.GetComponent<Canvas>();
-        GameUIController ui = new GameObject("GameUIController").AddComponent<GameUIController>();
-        ui.Button = new AudioClip();
-        GameObject firebase = new GameObject("FirebaseController");
-        firebase.AddComponent<RemoteConfig>();
-        firebase.AddComponent<Analytics>();
-        firebase.AddComponent<Messaging>();
-        firebase.AddComponent<FirebaseController>();
-        new GameObject("appsFlyerManager").AddComponent<appsFlyerManager>();
-        Assert.NotNull(Singleton<SubscriptionController>.Instance);
-        GameObject go = new GameObject("UserProfile");
-        go.SetActive(false);
-        UserProfile profile = go.AddComponent<UserProfile>();
-        profile.AvatarDetails = ScriptableObject.CreateInstance<UserAvatar>();
-        profile.AvatarDetails.lst_avatarImages.Add(new AvatarImages { avatarId = 1 });
-        go.SetActive(true);
-        EngineLoop.Run(1f);
-        for (int level = 2; level <= lastUnlockedLevel; level++)
-            profile.CreatenodeWithDefaultValue(level);
-        UserProfile.SetLastUnlokedLevel(lastUnlockedLevel);
-        EpisodeScrollManager.isStoryAnim = false;
-        Singleton<InputController>.Instance.EnableInput();
-        Assert.NotNull(Singleton<InAppDataManager>.Instance);
+        Assert.NotNull(Singleton<SubscriptionController>.Instance); // up before the store answers
+        Scene.Launch(before: profile => Unlock(lastUnlockedLevel));
         Assert.True(EngineLoop.RunUntil(() => Singleton<UnityPurchaseManager>.Instance.IsInitialized(), 5f));
-    }
-
-    public static Transform Inactive(Transform parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
-        return go.transform;
-    }
-
-    // The object at the path under root, made with its parents where missing.
-    public static Transform Path(Transform root, string path)
-    {
-        Transform at = root;
-        foreach (string part in path.Split('/'))
-        {
-            Transform next = at.Find(part);
-            if (next == null)
-            {
-                next = new GameObject(part).transform;
-                next.SetParent(at, false);
-            }
-            at = next;
-        }
-        return at;
-    }
-
-    public static T Add<T>(Transform root, string path) where T : Component
-    {
-        Transform at = Path(root, path);
-        return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
-    }
-
-    // A field the inspector fills in.
-    public static void Inspector(object script, string field, object value)
-    {
-        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(script, value);
-    }
-
-    // A screen prefab as GameController finds it: an inactive child of the canvas, its objects
-    // built (a StoreSKU with the SKU its prefab names), with its script.
-    public static T Screen<T>(string name, Action<Transform> build = null) where T : Component
-    {
-        Transform screen = Inactive(Canvas, name);
-        if (build != null) build(screen);
-        return screen.gameObject.AddComponent<T>();
-    }
-
-    // The script's inspector fields filled in.
-    public static T With<T>(this T script, Action<T> set)
-    {
-        set(script);
-        return script;
     }
 
     // The coin shop "SilverCoinShop_2": six coin rows (StoreSKU on the row, the buy button inside),
     // the remove-ads row and the VIP panel.
     public static SilverCoinShopScreen2 CoinShop()
     {
-        return Screen<SilverCoinShopScreen2>("SilverCoinShop_2", s =>
+        return Scene.Screen<SilverCoinShopScreen2>("SilverCoinShop_2", s =>
         {
-            Transform rows = Path(s, "Main-Content/Purchasecontent/Bg-Contain");
+            Transform rows = Node(s, "Main-Content/Purchasecontent/Bg-Contain");
             BuyRow(rows, "RemoveAds").GetComponent<StoreSKU>().sku = RemoveAds;
             for (int i = 1; i <= 6; i++)
             {
                 Transform row = BuyRow(rows, "Coin-" + i);
                 row.GetComponent<StoreSKU>().sku = "com.lannolin.bubble.pop.coins" + i;
-                Add<Text>(row, "txt-NoOfCoins");
-                Add<Text>(row, "vip/txt-NoOfCoins (1)");
+                Part<Text>(row, "txt-NoOfCoins");
+                Part<Text>(row, "vip/txt-NoOfCoins (1)");
             }
-            BuyRow(Path(s, "Main-Content"), "RemoveAds").GetComponent<StoreSKU>().sku = RemoveAds;
-            Add<DOTweenAnimation>(s, "Coins");
-            Add<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward1/Text");
-            Add<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward2/Text");
-            Add<Text>(s, "txt-subscription");
-        }).With(shop =>
+            BuyRow(Node(s, "Main-Content"), "RemoveAds").GetComponent<StoreSKU>().sku = RemoveAds;
+            Part<DOTweenAnimation>(s, "Coins");
+            Part<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward1/Text");
+            Part<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward2/Text");
+            Part<Text>(s, "txt-subscription");
+        }, shop =>
         {
             Transform s = shop.transform;
             shop.lstShopTransforms.AddRange(Enumerable.Range(1, 6).Select(i => s.Find("Main-Content/Purchasecontent/Bg-Contain/Coin-" + i)));
-            Inspector(shop, "SubscriptionShop", s.Find("SubscriptionShop"));
-            Inspector(shop, "subscriptiontxt", s.Find("txt-subscription").GetComponent<Text>());
+            Set(shop, "SubscriptionShop", s.Find("SubscriptionShop"));
+            Set(shop, "subscriptiontxt", s.Find("txt-subscription").GetComponent<Text>());
         });
     }
 
     static Transform BuyRow(Transform parent, string name)
     {
-        Transform row = Path(parent, name);
+        Transform row = Node(parent, name);
         row.gameObject.AddComponent<StoreSKU>();
-        Add<Animator>(row, "btn-BuyCoin");
-        Add<ButtonUIState>(row, "btn-BuyCoin");
-        Add<Button>(row, "btn-BuyCoin");
-        Add<Text>(row, "btn-BuyCoin/txt-price");
+        Part<Animator>(row, "btn-BuyCoin");
+        Part<ButtonUIState>(row, "btn-BuyCoin");
+        Part<Button>(row, "btn-BuyCoin");
+        Part<Text>(row, "btn-BuyCoin/txt-price");
         return row;
     }
 
@@ -165,12 +76,9 @@ public static class Shop
     {
         Button button = shop.transform.Find(row + "/btn-BuyCoin").GetComponent<Button>();
         StandInStore.Paid = paid;
-        try
-        {
-            shop.OnPurchaseButtonPressed(button);
-            EngineLoop.Run(3f);
-        }
-        finally { StandInStore.Paid = false; }
+        shop.OnPurchaseButtonPressed(button);
+        EngineLoop.Run(3f);
+        StandInStore.Paid = false;
     }
 
     // What the store keeps of a purchase made on the player's account (Unity IAP's Google Play
@@ -196,25 +104,8 @@ public static class Shop
     public const string RemoveAds = "com.lannolin.bubble.pop.removeads";
 }
 
-public class ShopTests : GameTest, IDisposable
+public class ShopTests : GameTest
 {
-    public ShopTests()
-    {
-        StandInStore.Paid = false;
-        StandInStore.Owned.Clear();
-    }
-
-    void IDisposable.Dispose()
-    {
-        StandInStore.Paid = false;
-        StandInStore.Owned.Clear();
-        // The screens left open close first, while the singletons they call on still exist: a
-        // singleton made during the engine's teardown would outlive it (notes/P8-needs-from-unity.md).
-        if (GameController.instance != null && GameController.instance.UICanvas != null)
-            GameController.instance.UICanvas.gameObject.SetActive(false);
-        Dispose();
-    }
-
     [Theory]
     [InlineData(true, 110, false)]
     [InlineData(false, 0, true)]
@@ -231,37 +122,28 @@ public class ShopTests : GameTest, IDisposable
 
         Assert.Equal(coins, UserProfile.CoinBalance);
         Assert.Equal(paid ? 1 : 0, UserProfile.GetTotalInAppCount());
-        Assert.Equal("CommonMessage", Shop.Top);
+        Assert.Equal("CommonMessage", Top);
         Assert.Equal(failed, UserProfile.instance.purchaseFailed);
     }
 
     [Fact]
     public void ALivePlayersPaidPurchaseIsCheckedByTheServerWhichDoesNotVerifyItSoNoCoinsAreAdded()
     {
-        GameServer server = GameServer.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
-        try
-        {
-            // After the privacy answer the IP lookup runs and finds an address outside the office's.
-            PlayerPrefs.SetInt("GetIpAddress", 1);
-            PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-            Shop.Launch();
-            Assert.Equal(IpAddressManager.GameUser.Live, Singleton<IpAddressManager>.Instance.gameUserType);
-            SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
+        StartServer();
+        // After the privacy answer the IP lookup runs and finds an address outside the office's.
+        PlayerPrefs.SetInt("GetIpAddress", 1);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        Shop.Launch();
+        Assert.Equal(IpAddressManager.GameUser.Live, Singleton<IpAddressManager>.Instance.gameUserType);
+        SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
 
-            Shop.Buy(shop, "Main-Content/Purchasecontent/Bg-Contain/Coin-3", true);
+        Shop.Buy(shop, "Main-Content/Purchasecontent/Bg-Contain/Coin-3", true);
 
-            Assert.False(Singleton<InAppDataManager>.Instance.isVerifiedInApp);
-            Assert.Equal(0, UserProfile.CoinBalance);
-            Assert.Equal(0, UserProfile.GetTotalInAppCount());
-            Assert.Equal("CommonMessage", Shop.Top);
-            Assert.True(UserProfile.instance.purchaseFailed);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-            server.Stop();
-        }
+        Assert.False(Singleton<InAppDataManager>.Instance.isVerifiedInApp);
+        Assert.Equal(0, UserProfile.CoinBalance);
+        Assert.Equal(0, UserProfile.GetTotalInAppCount());
+        Assert.Equal("CommonMessage", Top);
+        Assert.True(UserProfile.instance.purchaseFailed);
     }
 
     [Fact]
@@ -275,12 +157,11 @@ public class ShopTests : GameTest, IDisposable
         bool removed = false;
         Action<bool> onRemoved = ok => removed = ok;
         UserProfile.RemoveAdsSuccess += onRemoved;
-        try { Shop.Buy(shop, "Main-Content/RemoveAds", true); }
-        finally { UserProfile.RemoveAdsSuccess -= onRemoved; }
+        Shop.Buy(shop, "Main-Content/RemoveAds", true);
 
         Assert.True(removed);
         Assert.Equal(1, PlayerPrefs.GetInt("RemoveAdsPref"));
-        Assert.Equal("RemoveAdsSuccess", Shop.Top);
+        Assert.Equal("RemoveAdsSuccess", Top);
         Assert.Equal(0, UserProfile.CoinBalance);
         Assert.Contains(Shop.RemoveAds, StandInStore.Owned.Keys);
     }
@@ -292,22 +173,27 @@ public class ShopTests : GameTest, IDisposable
     {
         if (ownsRemoveAds) StandInStore.Owned[Shop.RemoveAds] = Shop.Receipt(Shop.RemoveAds, DateTime.UtcNow.AddDays(-3));
         Shop.Launch();
-        Text title = null;
-        Shop.Screen<CommonMessage1>("CommonMessage1", s =>
+        Text title = null, message = null;
+        Scene.Screen<CommonMessage1>("CommonMessage1", s =>
         {
-            title = Shop.Add<Text>(s, "Main-Content/img-Header/txt-Title");
-            Shop.Add<Text>(s, "Main-Content/txt-Bottom");
+            title = Part<Text>(s, "Main-Content/img-Header/txt-Title");
+            message = Part<Text>(s, "Main-Content/txt-Bottom");
         });
 
         Singleton<UnityPurchaseManager>.Instance.RestorePurchases(true);
         EngineLoop.Run(3f);
 
-        Assert.Equal("CommonMessage1", Shop.Top);
+        Assert.Equal("CommonMessage1", Top);
         Assert.Equal(ownsRemoveAds, title.text == "Congratulations!");
+        Assert.Equal(LocaleManager.Instance.GetTextFromID(ownsRemoveAds ? "txt_restoreSucess" : "txt_noInappToRestore"), message.text);
+        Assert.False(GameController.instance.IsRestoreInApp);
         Assert.Equal(ownsRemoveAds ? 1 : 0, PlayerPrefs.GetInt("RemoveAdsPref"));
         Assert.False(Singleton<SubscriptionController>.Instance.isSubscriptionAvailable);
         Assert.Equal(0, UserProfile.CoinBalance);
         Assert.False(Singleton<InAppDataManager>.Instance.IsFromRestore);
+        TopScreen<CommonMessage1>().OnOkButtonPressed(null);
+        EngineLoop.Run(1.5f);
+        Assert.Equal("EpisodeScreen", Top);
     }
 
     [Theory]
@@ -337,19 +223,19 @@ public class ShopTests : GameTest, IDisposable
     // from the first) or the bundle.
     static StartupScreen StarterPackScreen()
     {
-        return Shop.Screen<StartupScreen>("StartupScreen", s =>
+        return Scene.Screen<StartupScreen>("StartupScreen", s =>
         {
             foreach (string pack in new[] { "Coins", "Bundle" })
             {
-                Transform content = Shop.Path(s, pack + "/Content");
+                Transform content = Node(s, pack + "/Content");
                 content.gameObject.SetActive(false);
-                Shop.Add<Text>(content, "Text");
-                Shop.Add<StoreSKU>(content.parent, "btn-buy").sku = "com.lannolin.bubble.pop.startoffer" + (pack == "Coins" ? "coins1" : "bundle1");
-                Shop.Add<Text>(content.parent, "btn-buy/Text");
-                Shop.Inactive(content.parent.Find("btn-buy"), "previous-discount");
-                Shop.Add<Text>(content.parent, "Sale-Container/Image-sale-tag/Text-offer");
+                Part<Text>(content, "Text");
+                Part<StoreSKU>(content.parent, "btn-buy").sku = "com.lannolin.bubble.pop.startoffer" + (pack == "Coins" ? "coins1" : "bundle1");
+                Part<Text>(content.parent, "btn-buy/Text");
+                Inactive(content.parent.Find("btn-buy"), "previous-discount");
+                Part<Text>(content.parent, "Sale-Container/Image-sale-tag/Text-offer");
             }
-        }).With(screen =>
+        }, screen =>
         {
             screen.CoinsContent = screen.transform.Find("Coins/Content");
             screen.BundleContent = screen.transform.Find("Bundle/Content");
@@ -365,10 +251,10 @@ public class ShopTests : GameTest, IDisposable
         StartupScreen starter = StarterPackScreen();
         SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
 
-        shop.OnCloseButtonPressed(Shop.Add<Button>(shop.transform, "btn-close"));
+        shop.OnCloseButtonPressed(Part<Button>(shop.transform, "btn-close"));
         EngineLoop.Run(2f);
 
-        Assert.Equal("StartupScreen", Shop.Top);
+        Assert.Equal("StartupScreen", Top);
         Assert.Equal(1, startup.GetOfferShowCount());
         Assert.False(startup.doShowOnShopScreen);
         Transform buy = starter.transform.Find("Coins/btn-buy");
@@ -377,16 +263,13 @@ public class ShopTests : GameTest, IDisposable
         Assert.Equal("50%", starter.transform.Find("Coins/Sale-Container/Image-sale-tag/Text-offer").GetComponent<Text>().text);
 
         StandInStore.Paid = true;
-        try
-        {
-            starter.OnBuyButtonPressed(buy);
-            EngineLoop.Run(3f);
-        }
-        finally { StandInStore.Paid = false; }
+        starter.OnBuyButtonPressed(buy);
+        EngineLoop.Run(3f);
+        StandInStore.Paid = false;
 
         Assert.Equal(40, UserProfile.CoinBalance);
         Assert.False(starter.gameObject.activeSelf);
-        Assert.Equal("CommonMessage", Shop.Top);
+        Assert.Equal("CommonMessage", Top);
         Assert.False(startup.isStartupOfferAvailable);
         startup.CheckforStartupOffer();
         Assert.False(startup.isStartupOfferAvailable);
@@ -401,50 +284,46 @@ public class ShopTests : GameTest, IDisposable
         List<string> shown = new List<string>();
         Action<string> onTimer = shown.Add;
         TimerController.OfferTimerUpdateEvent += onTimer;
-        try
-        {
-            // The countdown as DataBaseManager starts it: three seconds to an offer of two.
-            offers.OfferStartDate = DateTime.Now.ToString();
-            offers.OfferHours = 2f / 3600f;
-            TimerController countdown = new GameObject("OfferTimerController").AddComponent<TimerController>();
-            countdown.OfferRemainingTime = 3;
-            countdown.StartTimer();
-            offers.CallOfferCountDownStartedEvent();
-            Shop.Screen<PreviousOfferScreen>("PreviousOfferScreen");
-            GameController.instance.SpawnUIScreen("PreviousOfferScreen");
-            EngineLoop.Run(1.5f);
-            Assert.Equal("PreviousOfferScreen", Shop.Top);
+        // The countdown as DataBaseManager starts it: three seconds to an offer of two.
+        offers.OfferStartDate = DateTime.Now.ToString();
+        offers.OfferHours = 2f / 3600f;
+        TimerController countdown = new GameObject("OfferTimerController").AddComponent<TimerController>();
+        countdown.OfferRemainingTime = 3;
+        countdown.StartTimer();
+        offers.CallOfferCountDownStartedEvent();
+        Scene.Screen<PreviousOfferScreen>("PreviousOfferScreen");
+        GameController.instance.SpawnUIScreen("PreviousOfferScreen");
+        EngineLoop.Run(1.5f);
+        Assert.Equal("PreviousOfferScreen", Top);
 
-            Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 3f));
-            Assert.Null(Shop.Top);
-            Assert.Equal("00:00:00", shown.Last());
+        Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 3f));
+        Assert.Equal("EpisodeScreen", Top);
+        Assert.Equal("00:00:00", shown.Last());
 
-            OfferScreen popup = Shop.Screen<OfferScreen>("OfferScreen");
-            GameController.instance.SpawnUIScreen("OfferScreen");
-            EngineLoop.Step();
-            Assert.Equal("OfferScreen", Shop.Top);
-            Assert.Equal(1, offers.CurrentOfferShowCount);
+        OfferScreen popup = Scene.Screen<OfferScreen>("OfferScreen");
+        GameController.instance.SpawnUIScreen("OfferScreen");
+        EngineLoop.Step();
+        Assert.Equal("OfferScreen", Top);
+        Assert.Equal(1, offers.CurrentOfferShowCount);
 
-            Assert.True(EngineLoop.RunUntil(() => !offers.isOfferAvailable, 4f));
-            EngineLoop.Step();
-            Assert.Null(Shop.Top);
-            Assert.False(popup.gameObject.activeSelf);
-        }
-        finally { TimerController.OfferTimerUpdateEvent -= onTimer; }
+        Assert.True(EngineLoop.RunUntil(() => !offers.isOfferAvailable, 4f));
+        EngineLoop.Step();
+        Assert.Equal("EpisodeScreen", Top);
+        Assert.False(popup.gameObject.activeSelf);
     }
 
     // A VIP offer screen with its buy button.
     static SubscriptionFreeScreen VipOffer(string name)
     {
-        return Shop.Screen<SubscriptionFreeScreen>(name, s =>
+        return Scene.Screen<SubscriptionFreeScreen>(name, s =>
         {
-            Shop.Add<Text>(s, "Main-Content/txt-subscription");
-            Shop.Add<StoreSKU>(s, "Main-Content/Center-Content/btn-buy").sku = Shop.Vip;
-            Shop.Add<Text>(s, "Main-Content/Center-Content/btn-buy/Text");
-        }).With(screen =>
+            Part<Text>(s, "Main-Content/txt-subscription");
+            Part<StoreSKU>(s, "Main-Content/Center-Content/btn-buy").sku = Shop.Vip;
+            Part<Text>(s, "Main-Content/Center-Content/btn-buy/Text");
+        }, screen =>
         {
-            Shop.Inspector(screen, "IsBlueScreen", true);
-            Shop.Inspector(screen, "subscriptiontxt", screen.transform.Find("Main-Content/txt-subscription").GetComponent<Text>());
+            Set(screen, "IsBlueScreen", true);
+            Set(screen, "subscriptiontxt", screen.transform.Find("Main-Content/txt-subscription").GetComponent<Text>());
         });
     }
 
@@ -469,18 +348,15 @@ public class ShopTests : GameTest, IDisposable
         offer.OnBuyButtonPressed(buy);
         EngineLoop.Run(3f);
         Assert.False(VipOn);
-        Assert.Equal("SubscriptionBlue1", Shop.Top);
+        Assert.Equal("SubscriptionBlue1", Top);
 
         StandInStore.Paid = true;
-        try
-        {
-            offer.OnBuyButtonPressed(buy);
-            EngineLoop.Run(3f);
-        }
-        finally { StandInStore.Paid = false; }
+        offer.OnBuyButtonPressed(buy);
+        EngineLoop.Run(3f);
+        StandInStore.Paid = false;
 
         Assert.True(VipOn);
-        Assert.Equal("SubscriptionSuccess1", Shop.Top);
+        Assert.Equal("SubscriptionSuccess1", Top);
         DateTime end = DateTime.Parse(PlayerPrefs.GetString("SubscriptionEndTime"));
         Assert.InRange((end - DateTime.UtcNow).TotalDays, 27, 32);
         Assert.Equal(11, Singleton<InAppDataManager>.Instance.GetSkuDataForKey("com.lannolin.bubble.pop.coins1").purchaserewardsdata[0].rewardvalue);
@@ -516,16 +392,16 @@ public class ShopTests : GameTest, IDisposable
     // The side panel of the episode map with its VIP button.
     static RightSide_Panel SidePanel()
     {
-        Transform panel = Shop.Inactive(Shop.Canvas, "RightSidePanel");
+        Transform panel = Inactive(Scene.Canvas, "RightSidePanel");
         panel.gameObject.AddComponent<DOTweenAnimation>();
         foreach (string button in new[] { "btn-vip", "btn-inbox", "btn-map-list", "btn-settings-main" })
         {
-            Shop.Add<Button>(panel, "right-side-panel/" + button);
-            Shop.Path(panel, "right-side-panel/" + button + "/img-arrow");
+            Part<Button>(panel, "right-side-panel/" + button);
+            Node(panel, "right-side-panel/" + button + "/img-arrow");
         }
-        Shop.Add<Image>(panel, "right-side-panel");
+        Part<Image>(panel, "right-side-panel");
         RightSide_Panel side = panel.gameObject.AddComponent<RightSide_Panel>();
-        side.go_Background = Shop.Path(panel, "Background").gameObject;
+        side.go_Background = Node(panel, "Background").gameObject;
         panel.gameObject.SetActive(true);
         return side;
     }
@@ -533,44 +409,44 @@ public class ShopTests : GameTest, IDisposable
     // The VIP gift pack that the side panel opens.
     static VIPGiftPack GiftPack()
     {
-        return Shop.Screen<VIPGiftPack>("VipGiftPack", s =>
+        return Scene.Screen<VIPGiftPack>("VipGiftPack", s =>
         {
             foreach (string part in new[] { "Giftpack_1/VipFeature", "Giftpack_1/VipFeature1", "Giftpack_2/VipFeature", "Giftpack_2/VipFeature1" })
-                Shop.Path(s, "Main-Content/" + part);
-            Shop.Add<Button>(s, "Main-Content/WeeklyRewards/btn-claim").gameObject.SetActive(false);
-            Shop.Add<Text>(s, "Main-Content/WeeklyRewards/Image-timer-bg/txt-timer");
-            Shop.Add<Text>(s, "Main-Content/Giftpack_1/RescueReward/txt-timer");
-            Shop.Add<Image>(s, "Main-Content/Giftpack_1/checkmark");
-            Shop.Add<Text>(s, "Main-Content/Giftpack_1/txt-coin");
-            Shop.Add<Text>(s, "Main-Content/Giftpack_1/txt-power");
-        }).With(pack =>
+                Node(s, "Main-Content/" + part);
+            Part<Button>(s, "Main-Content/WeeklyRewards/btn-claim").gameObject.SetActive(false);
+            Part<Text>(s, "Main-Content/WeeklyRewards/Image-timer-bg/txt-timer");
+            Part<Text>(s, "Main-Content/Giftpack_1/RescueReward/txt-timer");
+            Part<Image>(s, "Main-Content/Giftpack_1/checkmark");
+            Part<Text>(s, "Main-Content/Giftpack_1/txt-coin");
+            Part<Text>(s, "Main-Content/Giftpack_1/txt-power");
+        }, pack =>
         {
             Transform t = pack.transform.Find("Main-Content");
             pack.txtTimer = t.Find("WeeklyRewards/Image-timer-bg/txt-timer").GetComponent<Text>();
             pack.RescueRewardTimer = t.Find("Giftpack_1/RescueReward/txt-timer").GetComponent<Text>();
-            Shop.Inspector(pack, "img_checkMark", t.Find("Giftpack_1/checkmark").GetComponent<Image>());
-            Shop.Inspector(pack, "txtCoin", t.Find("Giftpack_1/txt-coin").GetComponent<Text>());
-            Shop.Inspector(pack, "TxtPower", t.Find("Giftpack_1/txt-power").GetComponent<Text>());
+            Set(pack, "img_checkMark", t.Find("Giftpack_1/checkmark").GetComponent<Image>());
+            Set(pack, "txtCoin", t.Find("Giftpack_1/txt-coin").GetComponent<Text>());
+            Set(pack, "TxtPower", t.Find("Giftpack_1/txt-power").GetComponent<Text>());
         });
     }
 
     // The weekly gift: three stacks of cards, one card turned in each.
     static SubscriptionRewardAnim GiftCards()
     {
-        return Shop.Screen<SubscriptionRewardAnim>("SubscriptionRewardAnim1", s =>
+        return Scene.Screen<SubscriptionRewardAnim>("SubscriptionRewardAnim1", s =>
         {
             for (int i = 1; i <= 3; i++)
             {
-                Transform stack = Shop.Add<Animator>(s, "Main-Content/CardStack" + i).transform;
+                Transform stack = Part<Animator>(s, "Main-Content/CardStack" + i).transform;
                 foreach (string part in new[] { "reward_img", "reward_img2/reward_1", "reward_img2/reward_2" })
                 {
-                    Shop.Add<Image>(stack, "Card2/Image-inner/" + part);
-                    Shop.Add<Text>(stack, "Card2/Image-inner/" + part + "/txt_header (1)");
+                    Part<Image>(stack, "Card2/Image-inner/" + part);
+                    Part<Text>(stack, "Card2/Image-inner/" + part + "/txt_header (1)");
                 }
             }
-            Shop.Path(s, "Main-Content/CardStack1/Image-2/handParent");
-            Shop.Inactive(Shop.Path(s, "Main-Content/SubscriptionRewardAnim"), "btn-great");
-        }).With(anim =>
+            Node(s, "Main-Content/CardStack1/Image-2/handParent");
+            Inactive(Node(s, "Main-Content/SubscriptionRewardAnim"), "btn-great");
+        }, anim =>
         {
             anim.cardStack1 = anim.transform.Find("Main-Content/CardStack1");
             anim.cardStack2 = anim.transform.Find("Main-Content/CardStack2");
@@ -594,7 +470,7 @@ public class ShopTests : GameTest, IDisposable
         VIPGiftPack pack = GiftPack();
         side.SetPanelActive(vipButton);
         EngineLoop.Step();
-        Assert.Equal("VipGiftPack", Shop.Top);
+        Assert.Equal("VipGiftPack", Top);
         Transform claim = pack.transform.Find("Main-Content/WeeklyRewards/btn-claim");
         Assert.False(claim.gameObject.activeSelf);
 
@@ -605,7 +481,7 @@ public class ShopTests : GameTest, IDisposable
         SubscriptionRewardAnim cards = GiftCards();
         pack.OnClaimButtonPressed(claim);
         EngineLoop.Run(2f);
-        Assert.Equal("SubscriptionRewardAnim1", Shop.Top);
+        Assert.Equal("SubscriptionRewardAnim1", Top);
         Assert.True(pack == null);
         int[] powers = new[] { 4, 6, 7 }.Select(UserProfile.instance.GetPowerCount).ToArray();
         foreach (Transform stack in new[] { cards.cardStack1, cards.cardStack2, cards.cardStack3 })
@@ -627,7 +503,7 @@ public class ShopTests : GameTest, IDisposable
         pack = GiftPack();
         side.SetPanelActive(vipButton);
         EngineLoop.Run(1f);
-        Assert.Equal("VipGiftPack", Shop.Top);
+        Assert.Equal("VipGiftPack", Top);
         Assert.False(pack.transform.Find("Main-Content/WeeklyRewards/btn-claim").gameObject.activeSelf);
     }
 }

@@ -3,89 +3,31 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Facebook.Unity;
-using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 // The Facebook manager started as the start starts it, and the social screens as their scripts find
 // them. The sign-in stand-ins answer as the services would with nobody signed in: the login is
 // cancelled, graph calls, app requests and shares end in an error, a Twitter login fails.
 public static class Social
 {
-    public static Transform Canvas { get { return GameController.instance.UICanvas.transform; } }
-
-    public static string Top { get { return GameController.instance.PeekScreen() == null ? null : GameController.instance.PeekScreen().name; } }
-
-    // The launch objects with a saved adult player (no cloud sync) who has no lives left, online,
-    // and FacebookManager.FB_Init as MainMenuDataLoadAsync calls it, its SDK init answered.
+    // The game started for a saved adult player who has no lives left; the start brings the Facebook SDK up.
     public static FacebookManager Launch()
     {
-        Constants.isAgeAbove13 = true;
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Profile.Launch();
-        GameController.instance.UICanvas = new GameObject("UICanvas", typeof(Canvas)).GetComponent<Canvas>();
-        Singleton<InputController>.Instance.EnableInput();
         PlayerPrefs.SetInt("StoredLivesCount", 0);
         PlayerPrefs.SetString("LastLifeRefillTime", DateTime.Now.ToBinary().ToString());
-        Singleton<LifeController>.Instance.Init();
+        Scene.Launch();
         FacebookManager fb = Singleton<FacebookManager>.Instance;
-        fb.FB_Init();
         Assert.True(EngineLoop.RunUntil(() => fb.isFBInitialized, 2f));
         return fb;
-    }
-
-    // The object at the path under root, made with its parents where missing.
-    public static Transform Node(Transform root, string path)
-    {
-        Transform at = root;
-        foreach (string part in path.Split('/'))
-        {
-            Transform next = at.Find(part);
-            if (next == null)
-            {
-                next = new GameObject(part).transform;
-                next.SetParent(at, false);
-            }
-            at = next;
-        }
-        return at;
-    }
-
-    public static T Part<T>(Transform root, string path) where T : Component
-    {
-        Transform at = Node(root, path);
-        return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
-    }
-
-    // A field the inspector fills in.
-    public static void Inspector(object script, string field, object value)
-    {
-        script.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(script, value);
-    }
-
-    public static Transform Inactive(Transform parent, string name)
-    {
-        Transform at = Node(parent, name);
-        at.gameObject.SetActive(false);
-        return at;
-    }
-
-    // A screen prefab as GameController finds it: an inactive child of the canvas, its objects
-    // built, with its script and the script's inspector fields.
-    public static T Screen<T>(string name, Action<Transform> build, Action<T> inspector = null) where T : Component
-    {
-        Transform screen = Inactive(Canvas, name);
-        build(screen);
-        T script = screen.gameObject.AddComponent<T>();
-        if (inspector != null) inspector(script);
-        return script;
     }
 
     // "FacebookConnection": the loading, success and failure panels and the OK and close buttons.
     public static LoginToFacebook LoginScreen()
     {
-        return Screen<LoginToFacebook>("FacebookConnection", s => { }, l =>
+        return Scene.Screen<LoginToFacebook>("FacebookConnection", null, l =>
         {
             l.ConnectionLoading = Node(l.transform, "Connecting").gameObject;
             l.ConnectionSuccess = Node(l.transform, "Connected").gameObject;
@@ -99,7 +41,7 @@ public static class Social
     // toggle, the message's picture and text, the sender's picture), ticked as the prefab has it.
     public static FacebookInbox InboxScreen()
     {
-        return Screen<FacebookInbox>("Facebook-Inbox", s =>
+        return Scene.Screen<FacebookInbox>("Facebook-Inbox", s =>
         {
             foreach (string part in new[] { "Text-playwithfrined", "free-coins" })
                 Node(s, "LoginDialog/MainContent/" + part);
@@ -133,7 +75,7 @@ public static class Social
     // the name field and the preview.
     public static SelectAvatar AvatarScreen(UserAvatar avatars)
     {
-        return Screen<SelectAvatar>("UserAvatarSelection", s =>
+        return Scene.Screen<SelectAvatar>("UserAvatarSelection", s =>
         {
             Transform frame = Inactive(s, "frame");
             frame.gameObject.AddComponent<Image>();
@@ -160,9 +102,8 @@ public class SocialTests : GameTest
     public void TheStartBringsFacebookUpLoggedOutAsAGuestAndLeavesGooglePlaySignedOut()
     {
         FB.LoggedEvents.Clear();
-        PlayerPrefs.SetInt("userage", 17);
-        LaunchScene.Build();
-        EngineLoop.Run(5f);
+        Scene.Launch();
+        EngineLoop.Run(3f);
 
         FacebookManager fb = Singleton<FacebookManager>.Instance;
         Assert.True(fb.isFBInitialized);
@@ -177,7 +118,7 @@ public class SocialTests : GameTest
         GameServices services = Singleton<GameServices>.Instance;
         Assert.False(services.IsuserSignedIn());
         Assert.NotEqual(1, PlayerPrefs.GetInt("isGPGSSucessfully", 0));
-        Assert.Equal("EpisodeScreen", GameController.instance.PeekScreen().name);
+        Assert.Equal("EpisodeScreen", Top);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -188,31 +129,27 @@ public class SocialTests : GameTest
     public void ACancelledFacebookLoginLeavesThePlayerLoggedOutAndTheConnectionScreenShowsTheFailure()
     {
         FacebookManager fb = Social.Launch();
-        GameObject connectButton = Social.Node(Social.Canvas, "EpisodeScreen/btn-fbconnect").gameObject;
+        GameObject connectButton = Node(Scene.Canvas, "EpisodeScreen/btn-fbconnect").gameObject;
         connectButton.AddComponent<UpdateFacebookButton>();
         bool? loginReported = null;
         Action<bool> listener = ok => loginReported = ok;
         FacebookManager.OnLoginCompleted += listener;
-        try
-        {
-            ConnectToFacebook offer = Social.Screen<ConnectToFacebook>("ConnectToFacebook", s => Social.Node(s, "btn-connect"));
-            LoginToFacebook login = Social.LoginScreen();
-            GameController.instance.SpawnUIScreen("ConnectToFacebook");
-            EngineLoop.Run(0.5f);
+        ConnectToFacebook offer = Scene.Screen<ConnectToFacebook>("ConnectToFacebook", s => Node(s, "btn-connect"));
+        LoginToFacebook login = Social.LoginScreen();
+        GameController.instance.SpawnUIScreen("ConnectToFacebook");
+        EngineLoop.Run(0.5f);
 
-            offer.OnConnectButtonPressed(Social.Node(offer.transform, "btn-connect"));
-            EngineLoop.Run(0.5f);
-            Assert.Equal("FacebookConnection", Social.Top);
-            Assert.True(login.ConnectionLoading.activeSelf);
+        offer.OnConnectButtonPressed(Node(offer.transform, "btn-connect"));
+        EngineLoop.Run(0.5f);
+        Assert.Equal("FacebookConnection", Top);
+        Assert.True(login.ConnectionLoading.activeSelf);
 
-            EngineLoop.Run(2f);
-            Assert.False(loginReported.Value);
-            Assert.True(login.ConnectionFail.activeSelf);
-            Assert.False(login.ConnectionSuccess.activeSelf);
-            Assert.False(login.ConnectionLoading.activeSelf);
-            Assert.True(login.btnOK.gameObject.activeSelf);
-        }
-        finally { FacebookManager.OnLoginCompleted -= listener; }
+        EngineLoop.Run(2f);
+        Assert.False(loginReported.Value);
+        Assert.True(login.ConnectionFail.activeSelf);
+        Assert.False(login.ConnectionSuccess.activeSelf);
+        Assert.False(login.ConnectionLoading.activeSelf);
+        Assert.True(login.btnOK.gameObject.activeSelf);
 
         Assert.False(fb.isUserLoggedIn());
         Assert.Equal(0, PlayerPrefs.GetInt("isFacebookLoginDone", 0));
@@ -284,34 +221,32 @@ public class SocialTests : GameTest
     public void TheFriendsProgressMapShowsThePlayerAloneAtTheirLevelWhenNotLoggedIn()
     {
         Social.Launch();
-        for (int level = 2; level <= 5; level++)
-            UserProfile.instance.CreatenodeWithDefaultValue(level);
-        UserProfile.SetLastUnlokedLevel(5);
+        Unlock(5);
         foreach (int level in new[] { 1, 2 })
         {
             LevelData data = UserProfile.instance.GetLevelData(level);
             data.LevelStar = 4 - level;
             UserProfile.instance.UpdateLevelData(data);
         }
-        FriendsProgress map = Social.Screen<FriendsProgress>("FriendsProgress", s =>
+        FriendsProgress map = Scene.Screen<FriendsProgress>("FriendsProgress", s =>
         {
             for (int i = 1; i <= 5; i++)
             {
-                Transform episode = Social.Node(s, "Episodes/Episode_" + i);
-                Social.Part<Text>(episode, "img-BGCake/img-Bottombanner/txt-No");
-                Social.Part<Text>(episode, "text-Level");
-                Social.Part<BezierCurve>(episode, "Path").points = new[] { new Vector3(0, 0, 0), new Vector3(0, 400, 0), new Vector3(0, 800, 0) };
-                Social.Part<Image>(episode, "Path/Image");
-                Social.Node(episode, "Line");
-                Social.Inactive(episode, "Line (1)");
+                Transform episode = Node(s, "Episodes/Episode_" + i);
+                Part<Text>(episode, "img-BGCake/img-Bottombanner/txt-No");
+                Part<Text>(episode, "text-Level");
+                Part<BezierCurve>(episode, "Path").points = new[] { new Vector3(0, 0, 0), new Vector3(0, 400, 0), new Vector3(0, 800, 0) };
+                Part<Image>(episode, "Path/Image");
+                Node(episode, "Line");
+                Inactive(episode, "Line (1)");
             }
-            Transform marker = Social.Inactive(s, "maplevel");
+            Transform marker = Inactive(s, "maplevel");
             foreach (string part in new[] { "fbFrame", "image", "frame", "Multi-frame/image" })
-                Social.Part<Image>(marker, part);
+                Part<Image>(marker, part);
         }, m =>
         {
-            Social.Inspector(m, "EpisodeContainer", m.transform.Find("Episodes"));
-            Social.Inspector(m, "maplevel", m.transform.Find("maplevel"));
+            Set(m, "EpisodeContainer", m.transform.Find("Episodes"));
+            Set(m, "maplevel", m.transform.Find("maplevel"));
         });
         GameController.instance.SpawnUIScreen("FriendsProgress");
         EngineLoop.Run(1.5f);
@@ -342,9 +277,9 @@ public class SocialTests : GameTest
             avatar.avatarImage = new Sprite { name = "avatar-" + avatar.avatarId };
         UserProfile.instance.AvatarDetails = avatars;
         UserProfile.avatarId = 3;
-        SetUserImage widget = Social.Node(Social.Canvas, "EpisodeScreen/btn-profile").gameObject.AddComponent<SetUserImage>();
-        widget.imgUser = Social.Part<Image>(widget.transform, "img-avatar");
-        widget.txtUserName = Social.Part<Text>(widget.transform, "txt-name");
+        SetUserImage widget = Node(Scene.Canvas, "EpisodeScreen/btn-profile").gameObject.AddComponent<SetUserImage>();
+        widget.imgUser = Part<Image>(widget.transform, "img-avatar");
+        widget.txtUserName = Part<Text>(widget.transform, "txt-name");
         widget.gameObject.SetActive(false);
         widget.gameObject.SetActive(true);
         Assert.Equal("avatar-3", widget.imgUser.sprite.name);
@@ -357,7 +292,7 @@ public class SocialTests : GameTest
 
         screen.ScrollContent.Find("avatar_7").GetComponent<Button>().onClick.Invoke();
         screen.nameField.text = "Al";
-        screen.OnSaveButtonPressed(Social.Part<Button>(screen.transform, "btn-save"));
+        screen.OnSaveButtonPressed(Part<Button>(screen.transform, "btn-save"));
         EngineLoop.Run(1f);
 
         Assert.True(screen.ScrollContent.Find("avatar_7/badge").gameObject.activeSelf);
@@ -381,10 +316,10 @@ public class SocialTests : GameTest
     public void ANameNeedsTwoCharactersToBeSent(string name, bool sendable)
     {
         Social.Launch();
-        TournamentSetName entry = Social.Screen<TournamentSetName>("TournamentSetName", s => Social.Part<Image>(s, "btn-send"), t =>
+        TournamentSetName entry = Scene.Screen<TournamentSetName>("TournamentSetName", s => Part<Image>(s, "btn-send"), t =>
         {
-            t.MessageText = Social.Part<InputField>(t.transform, "input");
-            t.SendButton = Social.Part<Button>(t.transform, "btn-send");
+            t.MessageText = Part<InputField>(t.transform, "input");
+            t.SendButton = Part<Button>(t.transform, "btn-send");
         });
         GameController.instance.SpawnUIScreen("TournamentSetName");
         EngineLoop.Run(0.2f);
@@ -407,7 +342,7 @@ public class SocialTests : GameTest
         Assert.Equal("Anna", screen.nameField.text);
 
         screen.nameField.text = "   ";
-        screen.OnSaveButtonPressed(Social.Part<Button>(screen.transform, "btn-save"));
+        screen.OnSaveButtonPressed(Part<Button>(screen.transform, "btn-save"));
         EngineLoop.Run(1f);
 
         Assert.Equal("Anna", PlayerPrefs.GetString("GameUserName"));
@@ -425,16 +360,8 @@ public class SocialTests : GameTest
         EngineLoop.Run(0.2f);
         Assert.False(shared.Value);
 
-        DailyRewards daily = Social.Screen<DailyRewards>("DailyRewards", s =>
-        {
-            Social.Node(s, "Main-Content/Top-Panel/btn-close");
-            Social.Node(s, "Main-Content/Bottom-Panel/btn-TW-share/container/img-coin");
-        }, d =>
-        {
-            d.handParent = Social.Part<Animator>(d.transform, "Main-Content/hand").gameObject;
-            d.ClickButton = Social.Part<Button>(d.transform, "Main-Content/btn-Click");
-        });
-        GameController.instance.SpawnUIScreen("DailyRewards");
+        ScreenTemplate("DailyRewards", Rewards.DailyRewardsPrefab);
+        DailyRewards daily = GameController.instance.SpawnUIScreen("DailyRewards").GetComponent<DailyRewards>();
         EngineLoop.Run(0.5f);
         int coins = UserProfile.CoinBalance;
         GameObject twitter = daily.transform.Find("Main-Content/Bottom-Panel/btn-TW-share").gameObject;

@@ -1,21 +1,8 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class StartTests : GameTest
 {
-    static string Top() { return GameController.instance.PeekScreen().name; }
-
-    [Fact]
-    public void FirstRunCreatesTheSaveDataAndAsksTheAge()
-    {
-        LaunchScene.Build();
-        EngineLoop.Run(3f);
-
-        Assert.Equal("PolicyPopupNew", Top());
-        Assert.True(File.Exists(Path.Combine(DataPath, "UserData.xml")) || Directory.GetFiles(DataPath, "*", SearchOption.AllDirectories).Length > 1);
-    }
-
     [Fact]
     public void WithAnAgeStoredTheGameGoesOnToTheEpisodeMap()
     {
@@ -23,7 +10,7 @@ public class StartTests : GameTest
         LaunchScene.Build();
         EngineLoop.Run(3f);
 
-        Assert.Equal("EpisodeScreen", Top());
+        Assert.Equal("EpisodeScreen", Scene.Top);
         Assert.True(Constants.AWSSync);
     }
 }

@@ -11,24 +11,8 @@ using Xunit;
 
 // The tournaments and events, each started by the cloud sync's tournament check from a row the test writes
 // into the cloud tables (or a tournament on the stand-in REST server), or resumed from PlayerPrefs at start-up.
-public class TournamentTests : GameTest, IDisposable
+public class TournamentTests : GameTest
 {
-    public TournamentTests()
-    {
-        InMemoryTables.Reset();
-        CrownTournamentManager.IsCrownTournamentRunning = false;
-    }
-
-    // The process-wide state these tests set goes back to the start's.
-    public new void Dispose()
-    {
-        base.Dispose();
-        Constants.AWSSync = false;
-        CrownTournamentManager.IsCrownTournamentRunning = false;
-        LeaderBoardManager_LC.LeaderBoardDetails.Clear();
-        InMemoryTables.Reset();
-    }
-
     [Theory]
     [InlineData(36, 1, true)]
     [InlineData(35, 1, false)]
@@ -56,26 +40,24 @@ public class TournamentTests : GameTest, IDisposable
     [InlineData(1, 2, 5, 3)]
     public void TheStarTournamentScoresAFinishedLevelAndRanksWithTies(int stars, int movesLeft, int score, int rank)
     {
-        using (StarServer server = new StarServer())
-        {
-            int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(5));
-            server.Player("p1", "Ann", id, 20);
-            server.Player("p2", "Bob", id, 18);
-            TournamentWorld.Build(40);
+        GameServer server = StartServer();
+        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(5));
+        Player(server, "p1", "Ann", id, 20);
+        Player(server, "p2", "Bob", id, 18);
+        TournamentWorld.Build(40);
 
-            DataBaseManager.Instance.CheckForTournaments();
-            Assert.True(EngineLoop.RunUntil(() => TournamentController.Instance.lstTournamentPlayersDetails.Count == 3, 5f));
-            Assert.True(TournamentController.Instance.isTournamentStarted);
-            Assert.InRange(TournamentTimerController.Instance.TournamentRemainingTime, 17900, 18000);
+        DataBaseManager.Instance.CheckForTournaments();
+        Assert.True(EngineLoop.RunUntil(() => TournamentController.Instance.lstTournamentPlayersDetails.Count == 3, 5f));
+        Assert.True(TournamentController.Instance.isTournamentStarted);
+        Assert.InRange(TournamentTimerController.Instance.TournamentRemainingTime, 17900, 18000);
 
-            GameController.instance.totalRemainingMovesLevelComplete = movesLeft;
-            TournamentController.Instance.IncreamentTournamentScore(stars);
-            Assert.True(EngineLoop.RunUntil(() => server.Tournaments.Find(TournamentWorld.Uid, id).Score == score, 5f));
-            EngineLoop.Run(0.5f);
+        GameController.instance.totalRemainingMovesLevelComplete = movesLeft;
+        TournamentController.Instance.IncreamentTournamentScore(stars);
+        Assert.True(EngineLoop.RunUntil(() => server.Tournaments.Find(TournamentWorld.Uid, id).Score == score, 5f));
+        EngineLoop.Run(0.5f);
 
-            Assert.Equal(score, TournamentController.Instance.TournamentTotalScore);
-            Assert.Equal(rank, TournamentController.Instance.UserRank);
-        }
+        Assert.Equal(score, TournamentController.Instance.TournamentTotalScore);
+        Assert.Equal(rank, TournamentController.Instance.UserRank);
     }
 
     // The tournament ends a few seconds after the player joined: the timer closes it, the final list is
@@ -85,29 +67,30 @@ public class TournamentTests : GameTest, IDisposable
     [InlineData(10, TournamentController.TournamentScreen.Close)]
     public void TheStarTournamentTimerClosesItAtItsEndAndShowsTheResult(int playersAhead, TournamentController.TournamentScreen screen)
     {
-        using (StarServer server = new StarServer())
-        {
-            int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddSeconds(4));
-            for (int i = 0; i < playersAhead; i++)
-                server.Player("p" + i, "P" + i, id, 50 + i);
-            TournamentWorld.Build(40);
-            List<TournamentController.TournamentScreen> shown = new List<TournamentController.TournamentScreen>();
-            Action<TournamentController.TournamentScreen> onScreen = s => shown.Add(s);
-            TournamentController.OnTournamentScreenStatus += onScreen;
-            try
-            {
-                DataBaseManager.Instance.CheckForTournaments();
-                Assert.True(EngineLoop.RunUntil(() => TournamentController.Instance.isTournamentStarted, 3f));
-                Assert.True(EngineLoop.RunUntil(() => shown.Count == 2, 8f));
-            }
-            finally { TournamentController.OnTournamentScreenStatus -= onScreen; }
+        GameServer server = StartServer();
+        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddSeconds(4));
+        for (int i = 0; i < playersAhead; i++)
+            Player(server, "p" + i, "P" + i, id, 50 + i);
+        TournamentWorld.Build(40);
+        List<TournamentController.TournamentScreen> shown = new List<TournamentController.TournamentScreen>();
+        Action<TournamentController.TournamentScreen> onScreen = s => shown.Add(s);
+        TournamentController.OnTournamentScreenStatus += onScreen;
+        DataBaseManager.Instance.CheckForTournaments();
+        Assert.True(EngineLoop.RunUntil(() => TournamentController.Instance.isTournamentStarted, 3f));
+        Assert.True(EngineLoop.RunUntil(() => shown.Count == 2, 8f));
 
-            Assert.Equal(new[] { TournamentController.TournamentScreen.Start, screen }, shown);
-            Assert.False(TournamentController.Instance.isTournamentStarted);
-            Assert.True(TournamentController.Instance.isTournamentCompleted);
-            Assert.Equal(screen == TournamentController.TournamentScreen.Win, TournamentController.Instance.doShowRewardScreen);
-            Assert.Equal(playersAhead + 1, TournamentController.Instance.UserRank);
-        }
+        Assert.Equal(new[] { TournamentController.TournamentScreen.Start, screen }, shown);
+        Assert.False(TournamentController.Instance.isTournamentStarted);
+        Assert.True(TournamentController.Instance.isTournamentCompleted);
+        Assert.Equal(screen == TournamentController.TournamentScreen.Win, TournamentController.Instance.doShowRewardScreen);
+        Assert.Equal(playersAhead + 1, TournamentController.Instance.UserRank);
+    }
+
+    // Another player of the star tournament on the stand-in REST server, with a score.
+    static void Player(GameServer server, string uid, string name, int tournamentId, int score)
+    {
+        StarTournaments.Entry entry = server.Tournaments.Join(uid, name);
+        server.Tournaments.SetScore(uid, tournamentId, entry.SlotNo, score, name);
     }
 
     static void SlotPlayer(string table, string tournamentId, string uid, int score, string startTime)
@@ -161,13 +144,9 @@ public class TournamentTests : GameTest, IDisposable
         List<OnfireTournamentController.OnFireTournamentScreen> shown = new List<OnfireTournamentController.OnFireTournamentScreen>();
         Action<OnfireTournamentController.OnFireTournamentScreen> onScreen = s => shown.Add(s);
         OnfireTournamentController.OnFireTournamentScreenStatus += onScreen;
-        try
-        {
-            DataBaseManager.Instance.CheckForTournaments();
-            Assert.True(EngineLoop.RunUntil(() => OnfireTournamentController.Instance.IsOnFireTournamentRunning, 2f));
-            Assert.True(EngineLoop.RunUntil(() => shown.Count == 1, 8f));
-        }
-        finally { OnfireTournamentController.OnFireTournamentScreenStatus -= onScreen; }
+        DataBaseManager.Instance.CheckForTournaments();
+        Assert.True(EngineLoop.RunUntil(() => OnfireTournamentController.Instance.IsOnFireTournamentRunning, 2f));
+        Assert.True(EngineLoop.RunUntil(() => shown.Count == 1, 8f));
 
         Assert.Equal(OnfireTournamentController.OnFireTournamentScreen.Win, shown[0]);
         Assert.False(OnfireTournamentController.Instance.IsOnFireTournamentRunning);
@@ -219,18 +198,15 @@ public class TournamentTests : GameTest, IDisposable
         foreach ((string uid, int level, int score) in new[] { ("u1", 41, 2500), ("u1", 42, 1800), ("u2", 41, 3100), ("u2", 40, 900), ("u3", 41, 4000) })
             TournamentWorld.Row("bubble_leveldata", "Unique_Id/LevelNo", ("Unique_Id", uid), ("LevelNo", level), ("LevelScore", score));
         Constants.isAgeAbove13 = true;
-        try
-        {
-            DataBaseManager.Instance.CheckForTournaments();
-            Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.GetInt("LeaderBoard_LastLevelFetched") == 42, 5f));
-        }
-        finally { Constants.isAgeAbove13 = false; }
+        DataBaseManager.Instance.CheckForTournaments();
+        Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.GetInt("LeaderBoard_LastLevelFetched") == 42, 5f));
+        Constants.isAgeAbove13 = false;
 
         List<LevelScoreDetails> board = LeaderBoardManager_LC.Instance.GetLevelDetailsOnLevelComplete(41, 2800);
         Assert.Equal(new[] { "u2", TournamentWorld.Uid, "u1" }, board.Select(b => b.uID));
         Assert.Equal(new[] { 3100, 2800, 2500 }, board.Select(b => b.score));
 
-        TournamentWorld.Quit();
+        EngineLoop.Quit();
         LeaderBoardManager_LC.LeaderBoardDetails.Clear();
         TournamentWorld.Build(40);
         LeaderBoardManager_LC.Instance.GetLevelDetailsOnlevelStart(42);
@@ -270,7 +246,7 @@ public class TournamentTests : GameTest, IDisposable
         List<int> order = Enumerable.Range(1, 5).Select(n => TournamentManager.Instance.RandomlevelDetails[n]).ToList();
         Assert.Equal(new[] { 1, 2, 3, 4, 5 }, order.OrderBy(n => n));
 
-        TournamentWorld.Quit();
+        EngineLoop.Quit();
         TournamentWorld.Build(40);
         Assert.True(LevelTournamentManager.Instance.IsTournamentActivated);
         Assert.Equal(order, Enumerable.Range(1, 5).Select(n => TournamentManager.Instance.RandomlevelDetails[n]));
@@ -292,15 +268,10 @@ public class TournamentTests : GameTest, IDisposable
         DataBaseManager.Instance.CheckForTournaments();
         EngineLoop.Run(1f);
         PlayerPrefs.SetInt("RepeatTournamentCount", repeatsPlayed);
-        int wait = Constants.RepeatTournamentStartTime;
         Constants.RepeatTournamentStartTime = 1;
-        try
-        {
-            LevelTournamentManager.Instance.CheckForRepeatTournament(); // the completion popup
-            Assert.False(LevelTournamentManager.Instance.IsTournamentActivated);
-            EngineLoop.Run(62f);
-        }
-        finally { Constants.RepeatTournamentStartTime = wait; }
+        LevelTournamentManager.Instance.CheckForRepeatTournament(); // the completion popup
+        Assert.False(LevelTournamentManager.Instance.IsTournamentActivated);
+        EngineLoop.Run(62f);
 
         Assert.Equal(repeats, LevelTournamentManager.Instance.IsTournamentActivated);
         if (repeats)
@@ -356,7 +327,7 @@ public class TournamentTests : GameTest, IDisposable
         UserProfile.SetCurrentLevel(40);
         Singleton<CrownTournamentManager>.Instance.SetLevelStatus(40); // the booster screen's play, then the app closes
 
-        TournamentWorld.Quit();
+        EngineLoop.Quit();
         CrownTournamentManager.IsCrownTournamentRunning = false;
         TournamentWorld.Build(40);
 
@@ -397,34 +368,8 @@ public class TournamentTests : GameTest, IDisposable
     }
 }
 
-// The stand-in REST server for the star tournament, reached through GAME_SERVER_BASE while it runs.
-sealed class StarServer : IDisposable
-{
-    readonly GameServer server = GameServer.Start(0);
-
-    public StarServer()
-    {
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
-    }
-
-    public StarTournaments Tournaments { get { return server.Tournaments; } }
-
-    public void Player(string uid, string name, int tournamentId, int score)
-    {
-        StarTournaments.Entry entry = server.Tournaments.Join(uid, name);
-        server.Tournaments.SetScore(uid, tournamentId, entry.SlotNo, score, name);
-    }
-
-    public void Dispose()
-    {
-        server.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
-    }
-}
-
-// The objects the tournaments reach from start-up: remote config, the UI controllers with their canvas, the
-// hard-level list and the player's profile, loaded from the test's data folder. The cloud tables start empty
-// and the sync is on. Build(level) leaves the player with that level unlocked.
+// The game started (Profile.Launch) with the sync on for a player known to the cloud, whose tables start empty.
+// Build(level) leaves the player with that level unlocked.
 static class TournamentWorld
 {
     public const string Uid = "us-east-1:0a1b2c3d-4e5f-6a7b-8c9d";
@@ -433,32 +378,9 @@ static class TournamentWorld
     {
         Constants.AWSSync = true;
         PlayerPrefs.SetString("UserUniqueId", Uid);
-        new GameObject("FirebaseController").AddComponent<FirebaseController>();
-        new GameObject("GameUIController").AddComponent<LannoLin.Controllers.GameUIController>();
-        GameObject canvas = new GameObject("UICanvas");
-        canvas.AddComponent<Canvas>();
-        foreach (string panel in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
-            new GameObject(panel).transform.SetParent(canvas.transform);
-        new GameObject("GameController").AddComponent<GameController>().UICanvas = canvas.GetComponent<Canvas>();
-        SetHardLevelData hard = Inactive<SetHardLevelData>("SetHardLevelData");
-        hard.HardThemeLevelList = new List<int>();
-        hard.episodehardlevelinfo = ScriptableObject.CreateInstance<EpidoseHardLevel>();
-        hard.episodehardlevelinfo.episodeHardLevelData = new List<EpidoseHardLevelData>();
-        hard.gameObject.SetActive(true);
-        UserProfile profile = Inactive<UserProfile>("UserProfile");
-        profile.AvatarDetails = ScriptableObject.CreateInstance<UserAvatar>();
-        profile.AvatarDetails.lst_avatarImages.Add(new AvatarImages { avatarId = 3 });
-        profile.gameObject.SetActive(true);
-        new GameObject("LeaderBoardManager_LC").AddComponent<LeaderBoardManager_LC>();
-        EngineLoop.Run(1f);
+        Profile.Launch();
         UserProfile.instance.CreatenodeWithDefaultValue(lastUnlockedLevel);
         UserProfile.SetLastUnlokedLevel(lastUnlockedLevel);
-    }
-
-    // An app close: the next Build starts the game again on the same data.
-    public static void Quit()
-    {
-        EngineLoop.Quit();
     }
 
     public static T Inactive<T>(string name) where T : Component

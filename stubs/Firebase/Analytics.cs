@@ -1,6 +1,6 @@
 // Stand-in for Firebase Analytics (Firebase.Analytics): nothing is sent; the events are kept in memory
 // in FirebaseAnalytics.LoggedEvents (name and parameters, in order) while collection is enabled, with
-// the user id, user properties and current screen, for tests to read.
+// the user properties and current screen, for tests to read.
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +10,6 @@ namespace Firebase.Analytics
     {
         public Parameter(string parameterName, string parameterValue) { Name = parameterName; Value = parameterValue; }
         public Parameter(string parameterName, long parameterValue) { Name = parameterName; Value = parameterValue; }
-        public Parameter(string parameterName, double parameterValue) { Name = parameterName; Value = parameterValue; }
 
         public string Name { get; private set; }
         public object Value { get; private set; }
@@ -47,11 +46,8 @@ namespace Firebase.Analytics
 
         public static readonly List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
         public static readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
-        public static string UserId { get; private set; }
         public static string CurrentScreen { get; private set; }
         public static bool CollectionEnabled { get; private set; } = true;
-        public static TimeSpan MinimumSessionDuration { get; private set; } = TimeSpan.FromSeconds(10);
-        public static TimeSpan SessionTimeoutDuration { get; private set; } = TimeSpan.FromMinutes(30);
 
         public static void LogEvent(string name)
         {
@@ -74,9 +70,9 @@ namespace Firebase.Analytics
         }
 
         public static void SetAnalyticsCollectionEnabled(bool enabled) { CollectionEnabled = enabled; }
-        public static void SetMinimumSessionDuration(TimeSpan timeSpan) { MinimumSessionDuration = timeSpan; }
-        public static void SetSessionTimeoutDuration(TimeSpan timeSpan) { SessionTimeoutDuration = timeSpan; }
-        public static void SetUserId(string userId) { UserId = userId; }
+        public static void SetMinimumSessionDuration(TimeSpan timeSpan) { }
+        public static void SetSessionTimeoutDuration(TimeSpan timeSpan) { }
+        public static void SetUserId(string userId) { }
 
         public static void SetUserProperty(string name, string property)
         {

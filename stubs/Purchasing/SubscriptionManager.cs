@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine.Purchasing
 {
-    public enum Result { True, False, Unsupported }
+    public enum Result { True, False }
 
     public class SubscriptionManager
     {

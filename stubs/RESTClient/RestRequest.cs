@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 
 namespace RESTClient
 {
-    public enum Method { GET, POST }
+    public enum Method { GET }
 
     public interface IRestResponse<T>
     {

@@ -18,29 +18,17 @@ namespace UnityEngine
             name = go.name;
             go.components.Add(this);
         }
-        internal virtual void OnCloned() { }
 
         public GameObject gameObject { get { return gameObjectRef; } }
         public Transform transform { get { return gameObjectRef.transform; } }
         public override string name { get { return gameObjectRef != null ? gameObjectRef.name : base.name; } set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; } }
-        public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
-        public bool CompareTag(string t) { return gameObjectRef.tag == t; }
 
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
         public Component GetComponent(string type) { return gameObjectRef.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return gameObjectRef.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObjectRef.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return gameObjectRef.GetComponentsInParent<T>(); }
-        public void SendMessage(string methodName) { gameObjectRef.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObjectRef.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectRef.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObjectRef.BroadcastMessage(methodName, value, options); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
     }
 
@@ -73,8 +61,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<EngineLoop.PendingInvoke> invokes = new List<EngineLoop.PendingInvoke>();
 
-        public bool useGUILayout { get; set; }
-
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -105,7 +91,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in coroutines.ToArray()) if (co.Runs(routine)) co.Stop();
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine co in coroutines.ToArray()) if (co.methodName == methodName) co.Stop();
@@ -117,9 +102,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return invokes.Count > 0; }
         public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-ins for the device side of the engine: SystemInfo, Screen, Input (no player input arrives unless a
-// test or host sets it), Handheld.
+// test or host sets it).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,9 +19,9 @@ namespace UnityEngine
         public static float dpi { get; set; } = 420f;
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum ScreenOrientation { }
+    public enum KeyCode { None = 0, Escape = 27 }
+    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
 
     public struct Touch
     {
@@ -43,14 +43,5 @@ namespace UnityEngine
         public static bool touchPressureSupported { get; set; }
         public static bool GetKeyDown(KeyCode key) { return KeysDown.Contains(key); }
         public static bool GetMouseButton(int button) { return MouseButtons.Contains(button); }
-        public static bool GetMouseButtonDown(int button) { return MouseButtons.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static Touch GetTouch(int index) { return touches[index]; }
-    }
-
-    public static class Handheld
-    {
-        public static int VibrateCount { get; private set; }
-        public static void Vibrate() { VibrateCount++; }
     }
 }

@@ -43,7 +43,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -54,8 +53,6 @@ namespace UnityEngine
             if (!wasActive && nowActive) AwakeTree();
             else if (wasActive && !nowActive) DisableTree(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         // Awake (once) and OnEnable for every component that is now active in the hierarchy.
         internal void AwakeTree()
@@ -137,7 +134,6 @@ namespace UnityEngine
                 if (IsAlive(c) && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -163,23 +159,7 @@ namespace UnityEngine
             foreach (Component c in go.components) if (c is T t && IsAlive(c)) list.Add(t);
             foreach (Transform child in go._transform.children) AddInChildren(child.gameObject, includeInactive, list);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t.parentInternal)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            for (Transform t = _transform; t != null; t = t.parentInternal) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -188,12 +168,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour && IsAlive(c) && EngineLoop.Call(c, methodName, value)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> all = new List<GameObject>();
-            CollectAll(this, all);
-            foreach (GameObject go in all) if (go.activeInHierarchy) go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -215,20 +189,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineLoop.SceneObjects())
                 if (go.name == name && go.activeInHierarchy) return go;
             return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in EngineLoop.SceneObjects())
-                if (go.tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.SceneObjects())
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 

@@ -16,7 +16,6 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
         public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public byte[] data { get { return Encoding.UTF8.GetBytes(Networking.WebRequests.Encode(fields)); } }
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
@@ -32,8 +31,6 @@ namespace UnityEngine
         }
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         public override bool keepWaiting { get { return false; } }
         public byte[] bytes { get { return body ?? new byte[0]; } }
         public string text { get { return body == null ? "" : Encoding.UTF8.GetString(body); } }

@@ -14,9 +14,7 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return _name; } set { _name = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return id; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && !IsAlive(this)); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -38,7 +36,6 @@ namespace UnityEngine
             if (!IsAlive(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -59,23 +56,9 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<T> found = new List<T>();
-            foreach (GameObject go in EngineLoop.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                    if (c is T t && IsAlive(c)) found.Add(t);
-            }
-            return found.ToArray();
-        }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
         public static Object Instantiate(Object original) { return Instantiate(original, null, true); }
         public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
@@ -92,14 +75,6 @@ namespace UnityEngine
             if (original is Component comp)
                 return clone.components[srcGo.components.IndexOf(comp)];
             return clone;
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            Object o = Instantiate(original, parent, true);
-            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-            if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
-            return o;
         }
 
         internal object CloneShallow() { return MemberwiseClone(); }
@@ -212,6 +187,4 @@ namespace UnityEngine
             if (from is Behaviour fb) ((Behaviour)to).enabledInternal = fb.enabled;
         }
     }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

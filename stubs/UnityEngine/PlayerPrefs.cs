@@ -47,7 +47,6 @@ namespace UnityEngine
         {
             return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;

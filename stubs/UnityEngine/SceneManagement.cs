@@ -6,24 +6,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return true; } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
     {
-        static Scene active = new Scene { name = "Main", buildIndex = 0 };
+        static Scene active = new Scene { name = "Main" };
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static readonly List<string> LoadedScenes = new List<string>();
 
         public static Scene GetActiveScene() { return active; }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex.ToString(), LoadSceneMode.Single); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -31,15 +27,8 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
                 foreach (GameObject go in EngineLoop.SceneObjects())
                     if (go.transform.parentInternal == null && !go.dontDestroy) Object.Destroy(go);
-            active = new Scene { name = sceneName, buildIndex = LoadedScenes.Count };
+            active = new Scene { name = sceneName };
             sceneLoaded?.Invoke(active, mode);
-        }
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

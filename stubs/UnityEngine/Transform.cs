@@ -27,7 +27,6 @@ namespace UnityEngine
             get { Transform t = this; while (t.parentInternal != null) t = t.parentInternal; return t; }
         }
         public int childCount { get { return children.Count; } }
-        public bool hasChanged { get; set; }
 
         public Transform GetChild(int index)
         {
@@ -72,7 +71,6 @@ namespace UnityEngine
         {
             foreach (Transform c in children.ToArray()) c.SetParent(null, true);
         }
-        public int GetSiblingIndex() { return parentInternal != null ? parentInternal.children.IndexOf(this) : 0; }
         public void SetSiblingIndex(int index)
         {
             if (parentInternal == null) return;
@@ -82,11 +80,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentInternal) if (t == p) return true;
-            return false;
-        }
 
         public Transform Find(string n)
         {
@@ -102,9 +95,8 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
 
-        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
         public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
@@ -112,7 +104,7 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return parentInternal == null ? _localPosition : parentInternal.TransformPoint(_localPosition); }
-            set { _localPosition = parentInternal == null ? value : parentInternal.InverseTransformPoint(value); hasChanged = true; }
+            set { _localPosition = parentInternal == null ? value : parentInternal.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
@@ -129,9 +121,6 @@ namespace UnityEngine
                 return s;
             }
         }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -140,11 +129,8 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
@@ -152,17 +138,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) _localRotation = _localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle) { _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-        public void LookAt(Transform target) { LookAt(target.position); }
     }
 
     public sealed class RectTransform : Transform
@@ -190,11 +165,6 @@ namespace UnityEngine
             get { return localPosition; }
             set { localPosition = value; }
         }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
         public Vector2 offsetMax
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
@@ -204,11 +174,6 @@ namespace UnityEngine
         {
             get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
-            else sizeDelta = new Vector2(sizeDelta.x, size);
-        }
         public void GetWorldCorners(Vector3[] corners)
         {
             Rect r = rect;
@@ -217,16 +182,12 @@ namespace UnityEngine
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-        public void ForceUpdateRectTransforms() { }
-
-        public enum Axis { Horizontal = 0, Vertical = 1 }
     }
 
     public enum Space { World = 0, Self = 1 }
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }
