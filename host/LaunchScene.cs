@@ -1,6 +1,5 @@
 // The launch scene's objects, as the engine would load them: each is built inactive, given its components and
 // their inspector references, then activated, which runs Awake and OnEnable; Start follows on the first frame.
-using System.Collections.Generic;
 using LannoLin.Controllers;
 using UnityEngine;
 
@@ -37,8 +36,9 @@ public static class LaunchScene
         camera.AddComponent<MainMenuDataLoadAsync>();
 
         GameObject profile = Inactive("UserProfile");
-        profile.AddComponent<UserProfile>().AvatarDetails = Resources.Load<UserAvatar>("UserAvatar");
-        profile.GetComponent<UserProfile>().levelSequenceScriptable = Resources.Load<LevelSequenceManager>("LevelSequenceManager");
+        UserProfile user = profile.AddComponent<UserProfile>();
+        user.AvatarDetails = Resources.Load<UserAvatar>("UserAvatar");
+        user.levelSequenceScriptable = Resources.Load<LevelSequenceManager>("LevelSequenceManager");
 
         GameObject firebase = Inactive("FirebaseController");
         firebase.AddComponent<RemoteConfig>();
@@ -52,7 +52,6 @@ public static class LaunchScene
         GameObject hardLevels = Inactive("SetHardLevelData");
         SetHardLevelData hard = hardLevels.AddComponent<SetHardLevelData>();
         hard.episodehardlevelinfo = Resources.Load<EpidoseHardLevel>("EpidoseHardLevel");
-        hard.HardThemeLevelList = new List<int>();
 
         GameObject leaderBoard = Inactive("LeaderBoardManager_LC");
         leaderBoard.AddComponent<LeaderBoardManager_LC>();
@@ -60,7 +59,10 @@ public static class LaunchScene
         GameObject inApp = Inactive("InAppDataManager");
         inApp.AddComponent<InAppDataManager>();
 
-        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard, inApp })
+        GameObject subscription = Inactive("SubscriptionController");
+        subscription.AddComponent<SubscriptionController>();
+
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard, inApp, subscription })
             root.SetActive(true);
     }
 

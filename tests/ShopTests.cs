@@ -17,7 +17,6 @@ public static class Shop
     public static void Launch(int lastUnlockedLevel = 1)
     {
         UnityPurchaseManager.m_StoreController = null; // a new app process: not yet connected to the store
-        Assert.NotNull(Singleton<SubscriptionController>.Instance); // up before the store answers
         Scene.Launch(before: profile => Unlock(lastUnlockedLevel));
         Assert.True(EngineLoop.RunUntil(() => Singleton<UnityPurchaseManager>.Instance.IsInitialized(), 5f));
     }

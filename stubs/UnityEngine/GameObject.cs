@@ -104,6 +104,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return _transform;
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(c, typeof(MonoBehaviour), 0);
             c.Attach(this);
             foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true))
             {

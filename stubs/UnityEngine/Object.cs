@@ -167,6 +167,27 @@ namespace UnityEngine
         // The fields the engine serializes in a script: public or [SerializeField], not readonly or [NonSerialized],
         // of a type it can keep; the others start from their initial values in the copy. The engine's own
         // components (this assembly) copy their whole state.
+        // As the engine's serializer leaves a script or asset: a serialized list, array or [Serializable] class
+        // that its code leaves null holds an empty one.
+        internal static void FillSerialized(object target, Type upTo, int depth)
+        {
+            for (Type t = target.GetType(); t != null && t != upTo && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (depth > 7 || !Serialized(f) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft))
+                    {
+                        object value = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(ft, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
+                        FillSerialized(value, typeof(object), depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+        }
+
         static bool Serialized(FieldInfo f)
         {
             if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) return false;
