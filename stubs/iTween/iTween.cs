@@ -62,12 +62,7 @@ public class iTween : MonoBehaviour
         Vector3 original = local ? target.transform.localPosition : target.transform.position;
         Vector3 from = original;
         if (args.Contains("position")) from = args["position"] is Transform tr ? tr.position : (Vector3)args["position"];
-        else
-        {
-            if (args.Contains("x")) from.x = (float)args["x"];
-            if (args.Contains("y")) from.y = (float)args["y"];
-            if (args.Contains("z")) from.z = (float)args["z"];
-        }
+        else ReadAxes(ref from, args);
         if (local) target.transform.localPosition = from; else target.transform.position = from;
         args["position"] = original;
         args["type"] = "move";
@@ -90,12 +85,7 @@ public class iTween : MonoBehaviour
         Vector3 original = target.transform.localScale;
         Vector3 from = original;
         if (args.Contains("scale")) from = args["scale"] is Transform tr ? tr.localScale : (Vector3)args["scale"];
-        else
-        {
-            if (args.Contains("x")) from.x = (float)args["x"];
-            if (args.Contains("y")) from.y = (float)args["y"];
-            if (args.Contains("z")) from.z = (float)args["z"];
-        }
+        else ReadAxes(ref from, args);
         target.transform.localScale = from;
         args["scale"] = original;
         args["type"] = "scale";
