@@ -53,6 +53,12 @@ public static class LaunchScene
         SetHardLevelData hard = hardLevels.AddComponent<SetHardLevelData>();
         hard.episodehardlevelinfo = Resources.Load<EpidoseHardLevel>("EpidoseHardLevel");
 
+        GameObject levelData = Inactive("LevelData");
+        LevelSymbolGetter symbols = levelData.AddComponent<LevelSymbolGetter>();
+        symbols.levelSymbolsInfo = Resources.Load<LevelSymbols>("LevelSymbols");
+        symbols.themelevelSymbolsInfo = Resources.Load<LevelSymbols>("ThemeLevelSymbols");
+        levelData.AddComponent<LevelDifficultiesGetter>().levelDifficultiesInfo = Resources.Load<LevelDifficulties>("LevelDifficulties");
+
         GameObject leaderBoard = Inactive("LeaderBoardManager_LC");
         leaderBoard.AddComponent<LeaderBoardManager_LC>();
 
@@ -62,7 +68,7 @@ public static class LaunchScene
         GameObject subscription = Inactive("SubscriptionController");
         subscription.AddComponent<SubscriptionController>();
 
-        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, leaderBoard, inApp, subscription })
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, levelData, leaderBoard, inApp, subscription })
             root.SetActive(true);
     }
 

@@ -26,7 +26,7 @@ public static class Scene
         LaunchScene.Build();
         EngineLoop.Step();
         if (before != null) before(UserProfile.instance);
-        WaitFor("EpisodeScreen", 10f, ready: false);
+        WaitFor("EpisodeScreen", 10f);
     }
 
     // The player has reached the level: the levels up to it are in the save data and it is the last unlocked one.
@@ -48,6 +48,22 @@ public static class Scene
     public static void Ready()
     {
         Assert.True(EngineLoop.RunUntil(() => InputController.canInput, 5f));
+    }
+
+    // The player taps the control at the path under the canvas, as the engine's event system delivers it.
+    public static void Tap(string path)
+    {
+        Transform control = Canvas.Find(path);
+        Assert.True(control != null && control.gameObject.activeInHierarchy, "no active " + path);
+        foreach (UnityEngine.EventSystems.IPointerClickHandler handler in control.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+            handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        EngineLoop.Step();
+    }
+
+    // The player types the text into the input field at the path under the canvas.
+    public static void TypeText(string path, string text)
+    {
+        Canvas.Find(path).GetComponent<UnityEngine.UI.InputField>().text = text;
     }
 
     // The object at the path under root, made with its parents where missing.

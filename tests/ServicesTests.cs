@@ -30,17 +30,10 @@ public class ServicesTests : GameTest
         return InMemoryTables.Table(live ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2, name);
     }
 
-    static void LaunchScreens()
-    {
-        ScreenTemplate("MainScreen", t => t.gameObject.AddComponent<MainScreen>());
-        ScreenTemplate("PolicyPopupNew", t => t.gameObject.AddComponent<PrivacyPop>());
-    }
-
     // A player who answered the age question on an earlier run starts the game and reaches the episode map.
     static void Launch(int age = 17)
     {
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        LaunchScreens();
         Scene.Launch(age);
         EngineLoop.Run(0.5f);
     }
@@ -64,12 +57,10 @@ public class ServicesTests : GameTest
     {
         StartServer();
         Constants.AWSSync = Constants.isAgeAbove13 = !on;
-        LaunchScreens();
         LaunchScene.Build();
-        Assert.True(EngineLoop.RunUntil(() => Top == "PolicyPopupNew", 5f));
-        PlayerPrefs.SetInt("userage", age);
-        GameObject popup = GameController.instance.PeekScreen();
-        popup.GetComponent<PrivacyPop>().OKPressed(popup.transform);
+        WaitFor("PolicyPopupNew");
+        TypeText("PolicyPopupNew/Main-Content/input-age", age.ToString());
+        Tap("PolicyPopupNew/Main-Content/btn-ok");
         Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 10f));
         Assert.Equal(on, Constants.AWSSync);
         Assert.Equal(on, Constants.isAgeAbove13);

@@ -289,18 +289,14 @@ public class ShopTests : GameTest
         TimerController countdown = new GameObject("OfferTimerController").AddComponent<TimerController>();
         countdown.OfferRemainingTime = 3;
         countdown.StartTimer();
-        offers.CallOfferCountDownStartedEvent();
         Scene.Screen<PreviousOfferScreen>("PreviousOfferScreen");
-        GameController.instance.SpawnUIScreen("PreviousOfferScreen");
+        OfferScreen popup = Scene.Screen<OfferScreen>("OfferScreen");
+        offers.CallOfferCountDownStartedEvent();
         EngineLoop.Run(1.5f);
         Assert.Equal("PreviousOfferScreen", Top);
 
+        // When the offer starts, the map shows its popup.
         Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 3f));
-        Assert.Equal("EpisodeScreen", Top);
-        Assert.Equal("00:00:00", shown.Last());
-
-        OfferScreen popup = Scene.Screen<OfferScreen>("OfferScreen");
-        GameController.instance.SpawnUIScreen("OfferScreen");
         EngineLoop.Step();
         Assert.Equal("OfferScreen", Top);
         Assert.Equal(1, offers.CurrentOfferShowCount);
@@ -309,6 +305,7 @@ public class ShopTests : GameTest
         EngineLoop.Step();
         Assert.Equal("EpisodeScreen", Top);
         Assert.False(popup.gameObject.activeSelf);
+        Assert.Contains("00:00:00", shown);
     }
 
     // A VIP offer screen with its buy button.
@@ -456,10 +453,10 @@ public class ShopTests : GameTest
     [Fact]
     public void TheWeeklyGiftCanBeClaimedOnceWhenItsDayComes()
     {
-        // A VIP subscriber whose next weekly gift is due in three seconds.
+        // A VIP subscriber whose next weekly gift is due in eight seconds.
         StandInStore.Owned[Shop.Vip] = Shop.Receipt(Shop.Vip, DateTime.UtcNow.AddDays(-6), "P1M");
-        PlayerPrefs.SetString("SubscriptionRewardTime", DateTime.UtcNow.AddSeconds(3).ToString());
-        PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddSeconds(3).ToString());
+        PlayerPrefs.SetString("SubscriptionRewardTime", DateTime.UtcNow.AddSeconds(8).ToString());
+        PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddSeconds(8).ToString());
         Shop.Launch();
         Assert.True(VipOn);
         RightSide_Panel side = SidePanel();

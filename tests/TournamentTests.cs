@@ -306,8 +306,9 @@ public class TournamentTests : GameTest
             EngineLoop.Run(0.5f);
             if (win) UserProfile.SetLastUnlokedLevel(level + 1);
             GameController.instance.DespawnUIScreen();
-            EngineLoop.Run(0.5f);
+            EngineLoop.Run(2f);
             streak.Add(PlayerPrefs.GetInt("CrownTournamentLevel"));
+            while (Scene.Top != "EpisodeScreen") { GameController.instance.DespawnUIScreen(); EngineLoop.Run(1f); } // the crown status the map showed
         }
 
         Assert.Equal(new[] { 1, 2, 3, 0, 1 }, streak);

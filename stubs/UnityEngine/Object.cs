@@ -133,12 +133,18 @@ namespace UnityEngine
             Type t = v.GetType();
             if (v is UnityEngine.Events.UnityEventBase)
             {
-                // Each copy has its own event, starting with the listeners the original held.
+                // Each copy has its own event, starting with the listeners the original held; its persistent calls
+                // go to the copies of their targets.
                 object copy = Activator.CreateInstance(t, true);
                 for (Type b = t; b != typeof(object); b = b.BaseType)
                     foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (f.GetValue(v) is System.Collections.IList listeners)
-                            foreach (object listener in listeners) ((System.Collections.IList)f.GetValue(copy)).Add(listener);
+                            foreach (object listener in listeners)
+                                ((System.Collections.IList)f.GetValue(copy)).Add(listener is UnityEngine.Events.PersistentCall call ? new UnityEngine.Events.PersistentCall
+                                {
+                                    target = (Object)CopyValue(call.target, map, depth + 1), method = call.method,
+                                    hasArgument = call.hasArgument, argument = CopyValue(call.argument, map, depth + 1)
+                                } : listener);
                 return copy;
             }
             if (v is Array arr)
