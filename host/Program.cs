@@ -1,7 +1,9 @@
 // The start: does what the engine does when the game launches, and no more. It builds the launch scene's
 // objects, points the persistent data path at the folder given, starts the stand-in server for the game's
-// REST servers (unless GAME_SERVER_BASE already names one), runs the frame loop for the seconds given and
-// prints the top screen (GameController.PeekScreen) each time it changes. Everything else is the game's own code.
+// REST servers (unless GAME_SERVER_BASE already names one), runs the frame loop and prints the top screen
+// (GameController.PeekScreen) each time it changes. It is the device too (Device.cs): the player's input lines
+// on standard input are handed to the game in order between the frames, and then the loop runs on until the
+// seconds given have passed. Everything else is the game's own code.
 //
 //   dotnet run --project host -- <data folder> <seconds> [age]
 //
@@ -36,8 +38,9 @@ static class Program
         }
 
         LaunchScene.Build();
+        Device device = new Device(Console.IsInputRedirected ? Console.In : null);
         string shown = null;
-        while (Time.unscaledTime < seconds)
+        while (device.Next(seconds))
         {
             EngineLoop.Step();
             GameObject top = GameController.instance != null ? GameController.instance.PeekScreen() : null;

@@ -1,5 +1,6 @@
 // Stand-ins for UnityEngine.UI's controls: a click, toggle, scroll or edit runs its listeners as the
-// engine's event system would; a test or the host calls Button.onClick.Invoke() or OnPointerClick.
+// engine's event system would; a test or the host calls Button.onClick.Invoke() or OnPointerClick, and ends
+// an edit with InputField.onEndEdit.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -66,8 +67,10 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
         string _text = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public int characterLimit { get; set; }
         public Text textComponent { get; set; }
         public string text
