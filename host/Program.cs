@@ -5,9 +5,7 @@
 // on standard input are handed to the game in order between the frames, and then the loop runs on until the
 // seconds given have passed. Everything else is the game's own code.
 //
-//   dotnet run --project host -- <data folder> <seconds> [age]
-//
-// With an age, the player answers the first run's age popup with it and presses OK.
+//   dotnet run --project host -- <data folder> <seconds>
 using System;
 using System.Globalization;
 using System.IO;
@@ -22,13 +20,12 @@ static class Program
     {
         if (args.Length < 2)
         {
-            Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds> [age]");
+            Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds>");
             return 2;
         }
         Directory.CreateDirectory(args[0]);
         Application.persistentDataPath = Path.GetFullPath(args[0]);
         float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
-        int age = args.Length > 2 ? int.Parse(args[2], CultureInfo.InvariantCulture) : -1;
 
         GameServer server = null;
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(WebRequests.BaseSetting)))
@@ -48,18 +45,9 @@ static class Program
             if (name == shown) continue;
             shown = name;
             Console.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + name);
-            if (name == "PolicyPopupNew" && age >= 0) AnswerAgePopup(top, age);
         }
         EngineLoop.Quit();
         if (server != null) server.Stop();
         return 0;
-    }
-
-    // The player's part on the first run: the popup's script, the age given, then OK.
-    static void AnswerAgePopup(GameObject popup, int age)
-    {
-        PrivacyPop pop = popup.GetComponent<PrivacyPop>() ?? popup.AddComponent<PrivacyPop>();
-        PlayerPrefs.SetInt("userage", age);
-        pop.OKPressed(popup.transform);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using LannoLin.Controllers;
 using UnityEngine;
@@ -50,20 +51,19 @@ public static class Scene
         Assert.True(EngineLoop.RunUntil(() => InputController.canInput, 5f));
     }
 
-    // The player taps the control at the path under the canvas, as the engine's event system delivers it.
+    // The player's input lines, handed to the game by the host's device (host/Device.cs), each over its frames.
+    public static void Play(params string[] lines)
+    {
+        Device device = new Device(new StringReader(string.Join("\n", lines)));
+        while (device.Next(0f)) EngineLoop.Step();
+    }
+
+    // The player taps the control at the path under the canvas.
     public static void Tap(string path)
     {
         Transform control = Canvas.Find(path);
         Assert.True(control != null && control.gameObject.activeInHierarchy, "no active " + path);
-        foreach (UnityEngine.EventSystems.IPointerClickHandler handler in control.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
-            handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        EngineLoop.Step();
-    }
-
-    // The player types the text into the input field at the path under the canvas.
-    public static void TypeText(string path, string text)
-    {
-        Canvas.Find(path).GetComponent<UnityEngine.UI.InputField>().text = text;
+        Play("tap " + path);
     }
 
     // The object at the path under root, made with its parents where missing.

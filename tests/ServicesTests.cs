@@ -59,8 +59,7 @@ public class ServicesTests : GameTest
         Constants.AWSSync = Constants.isAgeAbove13 = !on;
         LaunchScene.Build();
         WaitFor("PolicyPopupNew");
-        TypeText("PolicyPopupNew/Main-Content/input-age", age.ToString());
-        Tap("PolicyPopupNew/Main-Content/btn-ok");
+        Play("type PolicyPopupNew/Main-Content/input-age " + age, "tap PolicyPopupNew/Main-Content/btn-ok");
         Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 10f));
         Assert.Equal(on, Constants.AWSSync);
         Assert.Equal(on, Constants.isAgeAbove13);
