@@ -199,6 +199,8 @@ public partial class GamePlay : MonoBehaviour
         yield return null;
 
         objectivesCountList = new List<int>(objectivesCountListStatic);
+        // A level takes a life as it starts; the level complete screen gives it back.
+        Singleton<LifeController>.Instance.ReduceLife(1);
         if (boss2HealthList.Count > 0)
         {
             bossHealth = boss2HealthList[0];

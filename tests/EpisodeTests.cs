@@ -8,22 +8,17 @@ using UnityEngine.UI;
 using Xunit;
 using static Scene;
 
-// The episode map as the game reaches it from the launch: the launch scene's objects, then the map's prefabs,
-// which have no files here, registered as templates with the parts its scripts find: the "EpisodeScreen" screen
-// (EpisodeScreen and EpisodeScreenManager), the map content it loads ("Prefabs/Episode/EpisodeScreen-Content-1",
-// with EpisodeScrollManager and the first episode's level buttons), the "Boost" screen, and the gameplay screen
-// (LevelScene's). A scene object holds the level symbols and difficulties, and the episode's hard levels (the launch
-// scene's SetHardLevelData asset) name level 9.
+// The episode map as the game reaches it from the launch: the launch scene's objects, then the shipped prefabs of the
+// map ("EpisodeScreen" and its content "Prefabs/Episode/EpisodeScreen-Content-1" with the first episode's level buttons),
+// the booster screen ("Boost") and the level ("GamePlayParent" and "GamePlay"), and the shipped level data (level
+// difficulties, the episode's hard level 9, the A/B level sequences).
 public static class EpisodeMap
 {
     public const int Buttons = 12;
-    static readonly int[] BoostPowers = { 8, 6, 9, 10 };
 
     // Starts the game for a player who has reached level lastUnlocked and lets it come to the map.
-    public static void Launch(int lastUnlocked, LevelDifficultiesData[] difficulties = null)
+    public static void Launch(int lastUnlocked)
     {
-        Templates();
-        SceneData(difficulties ?? new LevelDifficultiesData[0]);
         Scene.Launch(before: profile =>
         {
             Unlock(lastUnlocked);
@@ -39,18 +34,18 @@ public static class EpisodeMap
         return EpisodeScrollManager.Instance.levelContainer.transform.Find("Level-" + level);
     }
 
-    // The player taps a level button on the map (the buttons call the level container's handler).
+    // The player taps a level button on the map.
     public static void Press(int level)
     {
         EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f);
-        LevelButton(level).parent.GetComponent<EpisodeStarAnim>().OnLevelButtonPressed(LevelButton(level));
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-" + level);
         EngineLoop.Run(1.5f);
     }
 
     public static void PlayOnBoost()
     {
         Ready();
-        Boost.OnLevelPlay(null);
+        Tap("Boost/Main-Content/btn-play");
         Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 5f));
         EngineLoop.Run(1f);
     }
@@ -62,84 +57,6 @@ public static class EpisodeMap
             "EpisodeFrameCurve", "FacebookEpisodeFriendsData", "Boost", "LevelInfo", "LevelRetryController", "LevelAverageRetryController",
             "LevelDifficultiesGetter", "LevelSymbolGetter", "SetHardLevelData" };
         Assert.DoesNotContain(EngineLoop.Exceptions, e => scripts.Contains(Regex.Match(e.StackTrace ?? "", @"at (\w+)[.+]").Groups[1].Value));
-    }
-
-    static void SceneData(LevelDifficultiesData[] difficulties)
-    {
-        GameObject scene = new GameObject("LevelData");
-        scene.SetActive(false);
-        LevelSymbolGetter symbols = scene.AddComponent<LevelSymbolGetter>();
-        symbols.levelSymbolsInfo = ScriptableObject.CreateInstance<LevelSymbols>();
-        symbols.levelSymbolsInfo.levelSymbolsData = new List<LevelSymbolData> { new LevelSymbolData("7,11", LevelSymbol.Mouse) };
-        symbols.themelevelSymbolsInfo = ScriptableObject.CreateInstance<LevelSymbols>();
-        symbols.themelevelSymbolsInfo.levelSymbolsData = new List<LevelSymbolData>();
-        LevelDifficultiesGetter getter = scene.AddComponent<LevelDifficultiesGetter>();
-        getter.levelDifficultiesInfo = ScriptableObject.CreateInstance<LevelDifficulties>();
-        getter.levelDifficultiesInfo.levelDifficultiesData = difficulties.ToList();
-        scene.SetActive(true);
-        EpidoseHardLevel hardLevels = ScriptableObject.CreateInstance<EpidoseHardLevel>();
-        hardLevels.episodeHardLevelData = new List<EpidoseHardLevelData> { new EpidoseHardLevelData("1", "9") };
-        Resources.Add("EpidoseHardLevel", hardLevels);
-    }
-
-    static void Templates()
-    {
-        ScreenTemplate("Boost", BoostPrefab);
-        LevelScene.Templates();
-    }
-
-    // The booster screen: the level title and stars, the level's goal board, and the four boosters (fire pumper 8,
-    // rainbow fusion 6, surprise blower 9, boss rolling pin 10) with their lock, count, add and check marks.
-    static void BoostPrefab(Transform root)
-    {
-        Boost boost = root.gameObject.AddComponent<Boost>();
-        Part<Image>(root, "Main-Content");
-        Part<Image>(root, "Main-Content/img-Header");
-        boost.levelTitle = Part<Text>(root, "Main-Content/img-Header/txt-Title");
-        Node(root, "Main-Content/img-Header/Hard-level");
-        Node(root, "Main-Content/txt-selectbooster").gameObject.SetActive(false);
-        for (int i = 1; i <= 3; i++)
-        {
-            Node(root, "Main-Content/Stars/Disable_" + i);
-            Part<DOTweenAnimation>(root, "Main-Content/Stars/Star_" + i).gameObject.SetActive(false);
-        }
-        for (int i = 1; i <= 11; i++)
-            Node(root, "Main-Content/TargetBord/Content_" + i).gameObject.SetActive(false);
-        Part<Text>(root, "Main-Content/TargetBord/txt");
-        Set(boost, "ListOfTargetText", Enumerable.Range(1, 11).Select(i => "txt_target_" + i).ToArray());
-        Part<DOTweenAnimation>(root, "TotalCoin");
-        Part<DOTweenAnimation>(root, "FaceBook-FriendList");
-
-        Transform powers = Node(root, "Main-Content/PowerContainer");
-        boost.powerContainer = powers;
-        boost.powerDetails = new List<PowerDetails>();
-        foreach (int id in BoostPowers)
-        {
-            Transform power = Node(powers, "power-" + id);
-            power.gameObject.AddComponent<Animator>();
-            power.gameObject.AddComponent<Button>();
-            Part<Image>(power, "img-locked");
-            Node(power, "img-locked/img-power");
-            Node(power, "img-locked/Img-LevelLock");
-            Node(power, "checkmark");
-            Node(power, "add-button");
-            Part<Text>(power, "count-button/txt-count");
-            Node(power, "img-power/boost_power_active");
-            Part<Image>(power, "CrownImage").gameObject.SetActive(false);
-            power.gameObject.SetActive(false);
-            boost.powerDetails.Add(new PowerDetails(id, 0, true, 0, false, 1));
-        }
-        Transform help = Node(powers, "blackbg");
-        Part<Animator>(help, "WatchVideoHelp").gameObject.SetActive(false);
-        Part<Animator>(help, "BoostHelpBox/Btn-Continue").gameObject.AddComponent<ButtonUIState>();
-        Part<Animator>(help, "BoostHelpBox/HandAnimObj/HandAnim");
-        help.gameObject.SetActive(false);
-
-        boost.btnVideo = Part<Canvas>(root, "Main-Content/btn-video").gameObject;
-        boost.btnWatchVideo = boost.btnVideo;
-        boost.btnVideo.AddComponent<Button>();
-        boost.btnVideo.AddComponent<Animator>();
-        boost.btnVideo.AddComponent<ButtonUIState>();
     }
 }
 
@@ -186,7 +103,7 @@ public class EpisodeTests : GameTest
         EpisodeMap.Launch(5);
         EpisodeMap.Press(3);
 
-        EpisodeMap.Boost.OnPowerClick(6);
+        Tap("Boost/Main-Content/PowerContainer/power-6");
         EpisodeMap.PlayOnBoost();
 
         Assert.Equal(new[] { 0, 1, 0, 0 }, GameController.instance.boost_seq_list.Select(b => b.Count));
@@ -206,7 +123,7 @@ public class EpisodeTests : GameTest
         EpisodeMap.Press(3);
         Assert.True(EpisodeMap.Boost.btnVideo.activeSelf);
 
-        EpisodeMap.Boost.OnWatchAddButton(EpisodeMap.Boost.btnVideo.GetComponent<Button>());
+        Tap("Boost/Main-Content/btn-video");
         Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 10f));
 
         Assert.Equal("GamePlayParent", Top);
@@ -227,7 +144,7 @@ public class EpisodeTests : GameTest
         UserProfile.AddCoins(coins, false, "free");
         EpisodeMap.Press(3);
 
-        EpisodeMap.Boost.OnPowerClick(6);
+        Tap("Boost/Main-Content/PowerContainer/power-6");
         EngineLoop.Run(1f);
 
         Assert.Equal(top, Top);
@@ -301,16 +218,15 @@ public class EpisodeTests : GameTest
     }
 
     // LevelAverageRetryController: past the level it last checked, a player who needed few powers and rescues in the
-    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard, and
-    // the next check waits 4 levels.
+    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard (level
+    // 3 is of medium difficulty), and the next check waits 4 levels.
     [Theory]
-    [InlineData(20, LevelDifficulty.Medium, "Xmls/Levels/Level-2_H", 6)]
-    [InlineData(10, LevelDifficulty.Medium, "Level-2", 1)]
-    [InlineData(20, LevelDifficulty.Hard, "Level-2", 1)]
-    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel(int coins, LevelDifficulty nextLevel, string expected, int nextCheck)
+    [InlineData(20, "Xmls/Levels/Level-2_H", 6)]
+    [InlineData(10, "Level-2", 1)]
+    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel(int coins, string expected, int nextCheck)
     {
         PlayerPrefs.SetInt("LastCheckedLevelForDifficulty", 1);
-        EpisodeMap.Launch(2, new[] { new LevelDifficultiesData("3", nextLevel) });
+        EpisodeMap.Launch(2);
         UserProfile.AddCoins(coins, false, "free");
 
         EpisodeMap.Press(2);
@@ -321,15 +237,11 @@ public class EpisodeTests : GameTest
     }
 
     // A/B level sequences: on a first start the server's counter (its first answer is 1) picks the sequence, 1 modulo
-    // the two the profile holds, which is kept as "LevelSequence"; its levels (3 and 4) come from its own folder, on
+    // the two the profile holds, which is kept as "LevelSequence"; its level 3 comes from its own folder, on
     // the booster screen and on the board.
     [Fact]
     public void WithLevelSequencesOnTheServersCounterPicksTheSequenceWhoseLevelsArePlayed()
     {
-        LevelSequenceManager sequences = ScriptableObject.CreateInstance<LevelSequenceManager>();
-        sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 1, startLevel = 2, endLevel = 3 });
-        sequences.lst_LevelSequenceDetails.Add(new LevelSequenceDetails { sequenceId = 2, startLevel = 3, endLevel = 4 });
-        Resources.Add("LevelSequenceManager", sequences);
         StartServer();
         Constants.isLevelSequenceEnable = true;
         EpisodeMap.Launch(5);
@@ -374,8 +286,7 @@ public class EpisodeTests : GameTest
         GamePlay.instance.StartCoroutine("LevelComplete");
         Assert.True(EngineLoop.RunUntil(() => Top == "LevelCompleteFinish", 10f));
         EngineLoop.Run(2f);
-        LevelCompleteFinish screen = TopScreen<LevelCompleteFinish>();
-        if (next) screen.OnNextButtonPressed(null); else screen.OnCloseButtonPressed(null);
+        Tap(next ? "LevelCompleteFinish/Main-Content/btn-next" : "LevelCompleteFinish/Main-Content/btn-close");
         Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 5f));
         EngineLoop.Run(8f);
 
