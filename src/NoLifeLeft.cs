@@ -111,10 +111,10 @@ public class NoLifeLeft : MonoBehaviour
         {
             InputController.Instance.DisableInputForDelay(0.5f);
             GameUIController.instance.OnButtonTap(button, GameUIController.ButtonType.Green_Circle);
-            GameController.instance.SpawnUIScreen("Shop_2", false, 1.75f);
-            GameController.instance.DespawnUIScreen(true);
-            transform.Find("TotalCoin").GetComponent<DOTweenAnimation>().DORestartById("1");
             ShopOpen = true;
+            GameController.instance.DespawnUIScreen(true);
+            GameController.instance.SpawnUIScreen("Shop_2", false, 1.75f);
+            transform.Find("TotalCoin").GetComponent<DOTweenAnimation>().DORestartById("1");
         }
     }
 

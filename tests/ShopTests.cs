@@ -2,16 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
-using DG.Tweening;
+using Firebase.RemoteConfig;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using static Scene;
 
-// The game started for the shop and the store, and the screens as their scripts find them.
+// The game started for the shop and the store, and the player's taps on the shipped screens.
 public static class Shop
 {
+    public const string Rows = "SilverCoinShop_2/Main-Content/Purchasecontent/Bg-Contain/";
+
     // The game started for a saved player (an adult: cloud sync on, as the age gate sets it) at a level. The store
     // is connected once InAppDataManager asks for it, 1.5 s after it starts.
     public static void Launch(int lastUnlockedLevel = 1)
@@ -21,61 +23,18 @@ public static class Shop
         Assert.True(EngineLoop.RunUntil(() => Singleton<UnityPurchaseManager>.Instance.IsInitialized(), 5f));
     }
 
-    // The coin shop "SilverCoinShop_2": six coin rows (StoreSKU on the row, the buy button inside),
-    // the remove-ads row and the VIP panel.
-    public static SilverCoinShopScreen2 CoinShop()
+    // The player taps the coin button on the map.
+    public static void OpenCoinShop()
     {
-        return Scene.Screen<SilverCoinShopScreen2>("SilverCoinShop_2", s =>
-        {
-            Transform rows = Node(s, "Main-Content/Purchasecontent/Bg-Contain");
-            BuyRow(rows, "RemoveAds").GetComponent<StoreSKU>().sku = RemoveAds;
-            for (int i = 1; i <= 6; i++)
-            {
-                Transform row = BuyRow(rows, "Coin-" + i);
-                row.GetComponent<StoreSKU>().sku = "com.lannolin.bubble.pop.coins" + i;
-                Part<Text>(row, "txt-NoOfCoins");
-                Part<Text>(row, "vip/txt-NoOfCoins (1)");
-            }
-            BuyRow(Node(s, "Main-Content"), "RemoveAds").GetComponent<StoreSKU>().sku = RemoveAds;
-            Part<DOTweenAnimation>(s, "Coins");
-            Part<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward1/Text");
-            Part<Text>(s, "SubscriptionShop/Main-Content/Center-Content/Bundle-Content1/reward2/Text");
-            Part<Text>(s, "txt-subscription");
-        }, shop =>
-        {
-            Transform s = shop.transform;
-            shop.lstShopTransforms.AddRange(Enumerable.Range(1, 6).Select(i => s.Find("Main-Content/Purchasecontent/Bg-Contain/Coin-" + i)));
-            Set(shop, "SubscriptionShop", s.Find("SubscriptionShop"));
-            Set(shop, "subscriptiontxt", s.Find("txt-subscription").GetComponent<Text>());
-        });
+        Tap("EpisodeScreen/Top-Panel/Panel/coin-button-panel/btn-coin");
+        WaitFor("SilverCoinShop_2");
     }
 
-    static Transform BuyRow(Transform parent, string name)
+    // A tap on a buy button; then the game runs until the purchase is over.
+    public static void Buy(string button, bool paid)
     {
-        Transform row = Node(parent, name);
-        row.gameObject.AddComponent<StoreSKU>();
-        Part<Animator>(row, "btn-BuyCoin");
-        Part<ButtonUIState>(row, "btn-BuyCoin");
-        Part<Button>(row, "btn-BuyCoin");
-        Part<Text>(row, "btn-BuyCoin/txt-price");
-        return row;
-    }
-
-    public static SilverCoinShopScreen2 OpenCoinShop()
-    {
-        SilverCoinShopScreen2 shop = CoinShop();
-        GameController.instance.OpenShopScreen();
-        EngineLoop.Run(1f);
-        Assert.Equal("SilverCoinShop_2", Top);
-        return shop;
-    }
-
-    // A tap on a row's buy button; then the game runs until the purchase is over.
-    public static void Buy(SilverCoinShopScreen2 shop, string row, bool paid)
-    {
-        Button button = shop.transform.Find(row + "/btn-BuyCoin").GetComponent<Button>();
         StandInStore.Paid = paid;
-        shop.OnPurchaseButtonPressed(button);
+        Tap(button);
         EngineLoop.Run(3f);
         StandInStore.Paid = false;
     }
@@ -111,13 +70,13 @@ public class ShopTests : GameTest
     public void ACoinPackBoughtInTheShopAddsItsCoinsOnlyWhenPaid(bool paid, int coins, bool failed)
     {
         Shop.Launch();
-        SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
-        Transform row = shop.lstShopTransforms[2];
+        Shop.OpenCoinShop();
+        Transform row = Scene.Canvas.Find(Shop.Rows + "Coin-3");
         Assert.Equal(Shop.Coins3, row.GetComponent<StoreSKU>().sku);
         Assert.Equal("110", row.Find("txt-NoOfCoins").GetComponent<Text>().text);
         Assert.Equal("$9.99", row.Find("btn-BuyCoin/txt-price").GetComponent<Text>().text);
 
-        Shop.Buy(shop, "Main-Content/Purchasecontent/Bg-Contain/Coin-3", paid);
+        Shop.Buy(Shop.Rows + "Coin-3/btn-BuyCoin", paid);
 
         Assert.Equal(coins, UserProfile.CoinBalance);
         Assert.Equal(paid ? 1 : 0, UserProfile.GetTotalInAppCount());
@@ -134,9 +93,9 @@ public class ShopTests : GameTest
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         Shop.Launch();
         Assert.Equal(IpAddressManager.GameUser.Live, Singleton<IpAddressManager>.Instance.gameUserType);
-        SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
+        Shop.OpenCoinShop();
 
-        Shop.Buy(shop, "Main-Content/Purchasecontent/Bg-Contain/Coin-3", true);
+        Shop.Buy(Shop.Rows + "Coin-3/btn-BuyCoin", true);
 
         Assert.False(Singleton<InAppDataManager>.Instance.isVerifiedInApp);
         Assert.Equal(0, UserProfile.CoinBalance);
@@ -145,24 +104,56 @@ public class ShopTests : GameTest
         Assert.True(UserProfile.instance.purchaseFailed);
     }
 
+    // Out of lives, the shop button opens the gold shop, whose packs cost coins: once the cloud has the player's
+    // balance, a player short of them is sent on to the coin shop.
     [Fact]
-    public void RemoveAdsBoughtInTheShopTurnsTheAdsOff()
+    public void TheShopFromTheOutOfLivesScreenSendsAPlayerShortOfCoinsToTheCoinShop()
+    {
+        StartServer();
+        PlayerPrefs.SetInt("GetIpAddress", 1);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        NoLifeLeft screen = Rewards.OutOfLives(5);
+        Ready();
+        screen.OnShopButtonPressed(null);
+        WaitFor("Shop_2");
+        Transform pack = Scene.Canvas.Find("Shop_2/Main-Content/Bg-Contain/Gold-2");
+        Assert.Equal("50", pack.Find("txt-NoOfCoins").GetComponent<Text>().text);
+        Assert.Equal("50", pack.Find("btn-BuyCoin/txt-price").GetComponent<Text>().text);
+
+        Tap("Shop_2/Main-Content/Bg-Contain/Gold-2/btn-BuyCoin");
+        WaitFor("SilverCoinShop_2");
+        Shop.Buy(Shop.Rows + "Coin-1/btn-BuyCoin", false);
+
+        Assert.Equal("CommonMessage", Top);
+        Assert.Equal(0, UserProfile.CoinBalance);
+    }
+
+    // Remove ads from the shop's row or the map's button; its message closes the shop too.
+    [Theory]
+    [InlineData("SilverCoinShop_2/Main-Content/RemoveAds/btn-BuyCoin")]
+    [InlineData("EpisodeScreen/left-side-panel/btn-removeads")]
+    public void RemoveAdsBoughtTurnsTheAdsOff(string button)
     {
         Shop.Launch();
-        SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
-        Transform row = shop.transform.Find("Main-Content/RemoveAds");
-        Assert.True(row.gameObject.activeSelf);
-        Assert.Equal(Shop.RemoveAds, row.GetComponent<StoreSKU>().sku);
+        if (button.StartsWith("SilverCoinShop_2"))
+        {
+            Shop.OpenCoinShop();
+            Assert.Equal(Shop.RemoveAds, Scene.Canvas.Find("SilverCoinShop_2/Main-Content/RemoveAds").GetComponent<StoreSKU>().sku);
+        }
         bool removed = false;
         Action<bool> onRemoved = ok => removed = ok;
         UserProfile.RemoveAdsSuccess += onRemoved;
-        Shop.Buy(shop, "Main-Content/RemoveAds", true);
+        Shop.Buy(button, true);
 
         Assert.True(removed);
         Assert.Equal(1, PlayerPrefs.GetInt("RemoveAdsPref"));
         Assert.Equal("RemoveAdsSuccess", Top);
         Assert.Equal(0, UserProfile.CoinBalance);
         Assert.Contains(Shop.RemoveAds, StandInStore.Owned.Keys);
+        Tap("RemoveAdsSuccess/Main-Content/btn-Ok");
+        EngineLoop.Run(2f);
+        Assert.Equal("EpisodeScreen", Top);
+        Assert.False(Scene.Canvas.Find("EpisodeScreen/left-side-panel/btn-removeads").gameObject.activeSelf);
     }
 
     [Theory]
@@ -172,25 +163,21 @@ public class ShopTests : GameTest
     {
         if (ownsRemoveAds) StandInStore.Owned[Shop.RemoveAds] = Shop.Receipt(Shop.RemoveAds, DateTime.UtcNow.AddDays(-3));
         Shop.Launch();
-        Text title = null, message = null;
-        Scene.Screen<CommonMessage1>("CommonMessage1", s =>
-        {
-            title = Part<Text>(s, "Main-Content/img-Header/txt-Title");
-            message = Part<Text>(s, "Main-Content/txt-Bottom");
-        });
 
         Singleton<UnityPurchaseManager>.Instance.RestorePurchases(true);
         EngineLoop.Run(3f);
 
         Assert.Equal("CommonMessage1", Top);
-        Assert.Equal(ownsRemoveAds, title.text == "Congratulations!");
-        Assert.Equal(LocaleManager.Instance.GetTextFromID(ownsRemoveAds ? "txt_restoreSucess" : "txt_noInappToRestore"), message.text);
+        Transform message = Scene.Canvas.Find("CommonMessage1/Main-Content");
+        Assert.Equal(ownsRemoveAds, message.Find("img-Header/txt-Title").GetComponent<Text>().text == "Congratulations!");
+        Assert.Equal(LocaleManager.Instance.GetTextFromID(ownsRemoveAds ? "txt_restoreSucess" : "txt_noInappToRestore"), message.Find("txt-Bottom").GetComponent<Text>().text);
         Assert.False(GameController.instance.IsRestoreInApp);
         Assert.Equal(ownsRemoveAds ? 1 : 0, PlayerPrefs.GetInt("RemoveAdsPref"));
         Assert.False(Singleton<SubscriptionController>.Instance.isSubscriptionAvailable);
         Assert.Equal(0, UserProfile.CoinBalance);
         Assert.False(Singleton<InAppDataManager>.Instance.IsFromRestore);
-        TopScreen<CommonMessage1>().OnOkButtonPressed(null);
+        Ready();
+        Tap("CommonMessage1/Main-Content/btn-Ok");
         EngineLoop.Run(1.5f);
         Assert.Equal("EpisodeScreen", Top);
     }
@@ -218,56 +205,29 @@ public class ShopTests : GameTest
         Assert.Equal(offered, startup.doShowOnShopScreen);
     }
 
-    // The startup offer as the starter pack screen shows it: the coins pack (every third showing
-    // from the first) or the bundle.
-    static StartupScreen StarterPackScreen()
-    {
-        return Scene.Screen<StartupScreen>("StartupScreen", s =>
-        {
-            foreach (string pack in new[] { "Coins", "Bundle" })
-            {
-                Transform content = Node(s, pack + "/Content");
-                content.gameObject.SetActive(false);
-                Part<Text>(content, "Text");
-                Part<StoreSKU>(content.parent, "btn-buy").sku = "com.lannolin.bubble.pop.startoffer" + (pack == "Coins" ? "coins1" : "bundle1");
-                Part<Text>(content.parent, "btn-buy/Text");
-                Inactive(content.parent.Find("btn-buy"), "previous-discount");
-                Part<Text>(content.parent, "Sale-Container/Image-sale-tag/Text-offer");
-            }
-        }, screen =>
-        {
-            screen.CoinsContent = screen.transform.Find("Coins/Content");
-            screen.BundleContent = screen.transform.Find("Bundle/Content");
-        });
-    }
-
+    // The starter pack screen shows the coins pack every third showing from the first, else the bundle.
     [Fact]
     public void ClosingTheShopShowsTheStartupOfferAndBuyingItEndsTheOffer()
     {
         Shop.Launch(30);
         StartupOfferController startup = Singleton<StartupOfferController>.Instance;
         EngineLoop.Run(1f);
-        StartupScreen starter = StarterPackScreen();
-        SilverCoinShopScreen2 shop = Shop.OpenCoinShop();
+        Shop.OpenCoinShop();
 
-        shop.OnCloseButtonPressed(Part<Button>(shop.transform, "btn-close"));
-        EngineLoop.Run(2f);
+        Tap("SilverCoinShop_2/Main-Content/btn-close");
+        WaitFor("StartupScreen");
 
-        Assert.Equal("StartupScreen", Top);
         Assert.Equal(1, startup.GetOfferShowCount());
         Assert.False(startup.doShowOnShopScreen);
-        Transform buy = starter.transform.Find("Coins/btn-buy");
-        Assert.Equal("40 Coins", starter.CoinsContent.Find("Text").GetComponent<Text>().text);
-        Assert.Equal("$1.99", buy.Find("Text").GetComponent<Text>().text);
-        Assert.Equal("50%", starter.transform.Find("Coins/Sale-Container/Image-sale-tag/Text-offer").GetComponent<Text>().text);
+        Transform coins = Scene.Canvas.Find("StartupScreen/Coins");
+        Assert.Equal("40 Coins", coins.Find("Content/Text").GetComponent<Text>().text);
+        Assert.Equal("$1.99", coins.Find("btn-buy/Text").GetComponent<Text>().text);
+        Assert.Equal("50%", coins.Find("Sale-Container/Image-sale-tag/Text-offer").GetComponent<Text>().text);
 
-        StandInStore.Paid = true;
-        starter.OnBuyButtonPressed(buy);
-        EngineLoop.Run(3f);
-        StandInStore.Paid = false;
+        Shop.Buy("StartupScreen/Coins/btn-buy", true);
 
         Assert.Equal(40, UserProfile.CoinBalance);
-        Assert.False(starter.gameObject.activeSelf);
+        Assert.False(coins.parent.gameObject.activeSelf);
         Assert.Equal("CommonMessage", Top);
         Assert.False(startup.isStartupOfferAvailable);
         startup.CheckforStartupOffer();
@@ -289,8 +249,6 @@ public class ShopTests : GameTest
         TimerController countdown = new GameObject("OfferTimerController").AddComponent<TimerController>();
         countdown.OfferRemainingTime = 3;
         countdown.StartTimer();
-        Scene.Screen<PreviousOfferScreen>("PreviousOfferScreen");
-        OfferScreen popup = Scene.Screen<OfferScreen>("OfferScreen");
         offers.CallOfferCountDownStartedEvent();
         EngineLoop.Run(1.5f);
         Assert.Equal("PreviousOfferScreen", Top);
@@ -304,24 +262,11 @@ public class ShopTests : GameTest
         Assert.True(EngineLoop.RunUntil(() => !offers.isOfferAvailable, 4f));
         EngineLoop.Step();
         Assert.Equal("EpisodeScreen", Top);
-        Assert.False(popup.gameObject.activeSelf);
+        Assert.False(Scene.Canvas.Find("OfferScreen").gameObject.activeSelf);
         Assert.Contains("00:00:00", shown);
     }
 
-    // A VIP offer screen with its buy button.
-    static SubscriptionFreeScreen VipOffer(string name)
-    {
-        return Scene.Screen<SubscriptionFreeScreen>(name, s =>
-        {
-            Part<Text>(s, "Main-Content/txt-subscription");
-            Part<StoreSKU>(s, "Main-Content/Center-Content/btn-buy").sku = Shop.Vip;
-            Part<Text>(s, "Main-Content/Center-Content/btn-buy/Text");
-        }, screen =>
-        {
-            Set(screen, "IsBlueScreen", true);
-            Set(screen, "subscriptiontxt", screen.transform.Find("Main-Content/txt-subscription").GetComponent<Text>());
-        });
-    }
+    const string Vip = Shop.Vip;
 
     static bool VipOn
     {
@@ -332,30 +277,94 @@ public class ShopTests : GameTest
         }
     }
 
+    // A live player (the IP lookup finds an address outside the office's, so Firebase starts) whose remote config
+    // turns the VIP offers on.
+    void LiveWithVipOffers()
+    {
+        StartServer();
+        PlayerPrefs.SetInt("GetIpAddress", 1);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        FirebaseRemoteConfig.ServerValues["sub_enable"] = "true";
+        Shop.Launch();
+        Assert.True(EngineLoop.RunUntil(() => Singleton<SubscriptionController>.Instance.doShowBlueSubscription, 10f));
+    }
+
+    // The shop shows its VIP panel with the policy note, and closing the shop offers VIP, whose close asks first.
+    [Fact]
+    public void TheRemoteConfigTurnsTheVipOffersOnInTheShopAndAfterIt()
+    {
+        LiveWithVipOffers();
+        Shop.OpenCoinShop();
+        Transform vip = Scene.Canvas.Find("SilverCoinShop_2/SubscriptionShop/Main-Content");
+        Assert.True(vip.gameObject.activeInHierarchy);
+        Assert.Equal("Get Free Coins", vip.Find("txt-title").GetComponent<Text>().text);
+        Tap("SilverCoinShop_2/SubscriptionShop/Main-Content/btn-policy");
+        WaitFor("SubscriptionPolicyNote");
+        Tap("SubscriptionPolicyNote/Main-Content/btn-close");
+        WaitFor("SilverCoinShop_2");
+
+        Tap("SilverCoinShop_2/Main-Content/btn-close");
+        WaitFor("SubscriptionBlue1");
+        Assert.Equal("50 Coins", Scene.Canvas.Find("SubscriptionBlue1/Main-Content/Center-Content/Bundle-Content1/reward1/Text").GetComponent<Text>().text);
+        Tap("SubscriptionBlue1/Main-Content/Top-Panel/btn-close");
+        WaitFor("SubscriptionQuit");
+        Tap("SubscriptionQuit/Main-Content/btn-sure");
+        EngineLoop.Run(1f);
+
+        Assert.Equal("EpisodeScreen", Top);
+        Assert.False(Scene.Canvas.Find("SubscriptionBlue1").gameObject.activeSelf);
+        Assert.False(VipOn);
+    }
+
+    // The offer after the shop follows the player's history: every other time the white one, and once the free
+    // trial is taken, the win-back offers of a cheaper subscription in turn.
+    [Theory]
+    [InlineData("SubscriptionBlue4", Vip, "SubscriptionBlueSpawnCount")]
+    [InlineData("SubscriptionRedWinback", "com.lannolin.bubble.pop.subscription3", "isMonthlyOfferFreeTaken")]
+    [InlineData("SubscriptionRedWinback1", "com.lannolin.bubble.pop.subscription3", "isMonthlyOfferFreeTaken", "SubscriptionRedWinBackSpawnCount")]
+    public void TheVipOfferAfterTheShopFollowsThePlayersHistory(string offer, string sku, params string[] history)
+    {
+        foreach (string key in history) PlayerPrefs.SetInt(key, 1);
+        LiveWithVipOffers();
+        Shop.OpenCoinShop();
+
+        Tap("SilverCoinShop_2/Main-Content/btn-close");
+        WaitFor(offer);
+
+        Assert.Equal(sku, Scene.Canvas.Find(offer + "/Main-Content/Center-Content/btn-buy").GetComponent<StoreSKU>().sku);
+        EngineLoop.Run(3f); // the white offer shows its close a few seconds on
+        Tap(offer + "/Main-Content/Top-Panel/btn-close");
+        WaitFor("SubscriptionQuit");
+    }
+
     [Fact]
     public void APaidSubscriptionTurnsTheVipPerksOnAndTheStoreKeepsThemOnAfterARestart()
     {
         Shop.Launch();
-        SubscriptionFreeScreen offer = VipOffer("SubscriptionBlue1");
         GameController.instance.SpawnUIScreen("SubscriptionBlue1");
-        EngineLoop.Run(1f);
-        Transform buy = offer.transform.Find("Main-Content/Center-Content/btn-buy");
+        WaitFor("SubscriptionBlue1");
+        const string buy = "SubscriptionBlue1/Main-Content/Center-Content/btn-buy";
 
-        offer.OnBuyButtonPressed(buy);
-        EngineLoop.Run(3f);
+        Shop.Buy(buy, false);
         Assert.False(VipOn);
         Assert.Equal("SubscriptionBlue1", Top);
 
-        StandInStore.Paid = true;
-        offer.OnBuyButtonPressed(buy);
-        EngineLoop.Run(3f);
-        StandInStore.Paid = false;
+        Ready();
+        Shop.Buy(buy, true);
 
         Assert.True(VipOn);
         Assert.Equal("SubscriptionSuccess1", Top);
         DateTime end = DateTime.Parse(PlayerPrefs.GetString("SubscriptionEndTime"));
         Assert.InRange((end - DateTime.UtcNow).TotalDays, 27, 32);
         Assert.Equal(11, Singleton<InAppDataManager>.Instance.GetSkuDataForKey("com.lannolin.bubble.pop.coins1").purchaserewardsdata[0].rewardvalue);
+        // The welcome gift: the screen's coins and an hour of unlimited lives.
+        EngineLoop.Run(5f);
+        Ready();
+        Assert.Equal(50, UserProfile.CoinBalance);
+        Assert.True(LifeController.Instance.isInfiniteTimer);
+        Tap("SubscriptionSuccess1/Main-Content/btn-great");
+        EngineLoop.Run(1f);
+        Assert.Equal("EpisodeScreen", Top);
 
         EngineLoop.Quit();
         Shop.Launch();
@@ -366,8 +375,10 @@ public class ShopTests : GameTest
     [Fact]
     public void TheVipPerksEndWhenTheSubscriptionRunsOut()
     {
-        // A subscription whose day ends in 30 seconds.
+        // A subscription whose day ends in 30 seconds; this week's gift is taken.
         StandInStore.Owned[Shop.Vip] = Shop.Receipt(Shop.Vip, DateTime.UtcNow.AddDays(-1).AddSeconds(30), "P1D");
+        PlayerPrefs.SetString("SubscriptionRewardTime", DateTime.UtcNow.AddDays(3).ToString());
+        PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddDays(3).ToString());
         Shop.Launch();
         Assert.True(VipOn);
         SkuData coins1 = Singleton<InAppDataManager>.Instance.GetSkuDataForKey("com.lannolin.bubble.pop.coins1");
@@ -385,71 +396,7 @@ public class ShopTests : GameTest
         Assert.True(Singleton<SubscriptionController>.Instance.isNeedToRestore);
     }
 
-    // The side panel of the episode map with its VIP button.
-    static RightSide_Panel SidePanel()
-    {
-        Transform panel = Inactive(Scene.Canvas, "RightSidePanel");
-        panel.gameObject.AddComponent<DOTweenAnimation>();
-        foreach (string button in new[] { "btn-vip", "btn-inbox", "btn-map-list", "btn-settings-main" })
-        {
-            Part<Button>(panel, "right-side-panel/" + button);
-            Node(panel, "right-side-panel/" + button + "/img-arrow");
-        }
-        Part<Image>(panel, "right-side-panel");
-        RightSide_Panel side = panel.gameObject.AddComponent<RightSide_Panel>();
-        side.go_Background = Node(panel, "Background").gameObject;
-        panel.gameObject.SetActive(true);
-        return side;
-    }
-
-    // The VIP gift pack that the side panel opens.
-    static VIPGiftPack GiftPack()
-    {
-        return Scene.Screen<VIPGiftPack>("VipGiftPack", s =>
-        {
-            foreach (string part in new[] { "Giftpack_1/VipFeature", "Giftpack_1/VipFeature1", "Giftpack_2/VipFeature", "Giftpack_2/VipFeature1" })
-                Node(s, "Main-Content/" + part);
-            Part<Button>(s, "Main-Content/WeeklyRewards/btn-claim").gameObject.SetActive(false);
-            Part<Text>(s, "Main-Content/WeeklyRewards/Image-timer-bg/txt-timer");
-            Part<Text>(s, "Main-Content/Giftpack_1/RescueReward/txt-timer");
-            Part<Image>(s, "Main-Content/Giftpack_1/checkmark");
-            Part<Text>(s, "Main-Content/Giftpack_1/txt-coin");
-            Part<Text>(s, "Main-Content/Giftpack_1/txt-power");
-        }, pack =>
-        {
-            Transform t = pack.transform.Find("Main-Content");
-            pack.txtTimer = t.Find("WeeklyRewards/Image-timer-bg/txt-timer").GetComponent<Text>();
-            pack.RescueRewardTimer = t.Find("Giftpack_1/RescueReward/txt-timer").GetComponent<Text>();
-            Set(pack, "img_checkMark", t.Find("Giftpack_1/checkmark").GetComponent<Image>());
-            Set(pack, "txtCoin", t.Find("Giftpack_1/txt-coin").GetComponent<Text>());
-            Set(pack, "TxtPower", t.Find("Giftpack_1/txt-power").GetComponent<Text>());
-        });
-    }
-
-    // The weekly gift: three stacks of cards, one card turned in each.
-    static SubscriptionRewardAnim GiftCards()
-    {
-        return Scene.Screen<SubscriptionRewardAnim>("SubscriptionRewardAnim1", s =>
-        {
-            for (int i = 1; i <= 3; i++)
-            {
-                Transform stack = Part<Animator>(s, "Main-Content/CardStack" + i).transform;
-                foreach (string part in new[] { "reward_img", "reward_img2/reward_1", "reward_img2/reward_2" })
-                {
-                    Part<Image>(stack, "Card2/Image-inner/" + part);
-                    Part<Text>(stack, "Card2/Image-inner/" + part + "/txt_header (1)");
-                }
-            }
-            Node(s, "Main-Content/CardStack1/Image-2/handParent");
-            Inactive(Node(s, "Main-Content/SubscriptionRewardAnim"), "btn-great");
-        }, anim =>
-        {
-            anim.cardStack1 = anim.transform.Find("Main-Content/CardStack1");
-            anim.cardStack2 = anim.transform.Find("Main-Content/CardStack2");
-            anim.cardStack3 = anim.transform.Find("Main-Content/CardStack3");
-        });
-    }
-
+    // The map's VIP button opens the gift pack; the weekly gift is three stacks of cards, one card turned in each.
     [Fact]
     public void TheWeeklyGiftCanBeClaimedOnceWhenItsDayComes()
     {
@@ -459,47 +406,42 @@ public class ShopTests : GameTest
         PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddSeconds(8).ToString());
         Shop.Launch();
         Assert.True(VipOn);
-        RightSide_Panel side = SidePanel();
-        Button vipButton = side.transform.Find("right-side-panel/btn-vip").GetComponent<Button>();
-        Assert.True(vipButton.gameObject.activeSelf);
+        const string vipButton = "EpisodeScreen/right-side-panel-main/right-side-panel/btn-vip";
+        const string claim = "EpisodeScreen/right-side-panel-main/VipGiftPack/Main-Content/WeeklyRewards/btn-claim";
 
-        VIPGiftPack pack = GiftPack();
-        side.SetPanelActive(vipButton);
-        EngineLoop.Step();
+        Tap(vipButton);
         Assert.Equal("VipGiftPack", Top);
-        Transform claim = pack.transform.Find("Main-Content/WeeklyRewards/btn-claim");
-        Assert.False(claim.gameObject.activeSelf);
-
+        Assert.False(Scene.Canvas.Find(claim).gameObject.activeSelf);
         EngineLoop.Run(4f);
-        Assert.True(claim.gameObject.activeSelf);
-        Assert.Equal("00:00:00", pack.txtTimer.text);
+        Assert.True(Scene.Canvas.Find(claim).gameObject.activeSelf);
+        Assert.Equal("00:00:00", Scene.Canvas.Find("EpisodeScreen/right-side-panel-main/VipGiftPack/Main-Content/WeeklyRewards/Image-timer-bg/txt-timer").GetComponent<Text>().text);
 
-        SubscriptionRewardAnim cards = GiftCards();
-        pack.OnClaimButtonPressed(claim);
+        Tap(claim);
         EngineLoop.Run(2f);
         Assert.Equal("SubscriptionRewardAnim1", Top);
-        Assert.True(pack == null);
+        Assert.Null(Scene.Canvas.Find("EpisodeScreen/right-side-panel-main/VipGiftPack"));
         int[] powers = new[] { 4, 6, 7 }.Select(UserProfile.instance.GetPowerCount).ToArray();
-        foreach (Transform stack in new[] { cards.cardStack1, cards.cardStack2, cards.cardStack3 })
+        for (int i = 1; i <= 3; i++)
         {
-            cards.onCardClick(stack.Find("Card2"));
+            Tap("SubscriptionRewardAnim1/Main-Content/CardStack" + i + "/Card2");
             EngineLoop.Run(3f);
         }
-        Transform great = cards.transform.Find("Main-Content/SubscriptionRewardAnim/btn-great");
-        Assert.True(great.gameObject.activeSelf);
-        cards.OnGreatButtonPressed(great);
+        Tap("SubscriptionRewardAnim1/Main-Content/SubscriptionRewardAnim/btn-great");
         EngineLoop.Run(1.5f);
 
-        Assert.False(cards.gameObject.activeSelf);
+        Assert.False(Scene.Canvas.Find("SubscriptionRewardAnim1").gameObject.activeSelf);
         Assert.Equal(5, UserProfile.CoinBalance);
         Assert.Equal(new[] { powers[0] + 2, powers[1] + 1, powers[2] + 2 }, new[] { 4, 6, 7 }.Select(UserProfile.instance.GetPowerCount));
         Assert.False(Singleton<SubscriptionController>.Instance.isRewardAvailable);
         Assert.InRange(Singleton<SubscriptionRewardTimer>.Instance.RemainingTime, 7 * 86400 - 60, 7 * 86400);
 
-        pack = GiftPack();
-        side.SetPanelActive(vipButton);
+        Ready();
+        Tap(vipButton);
         EngineLoop.Run(1f);
         Assert.Equal("VipGiftPack", Top);
-        Assert.False(pack.transform.Find("Main-Content/WeeklyRewards/btn-claim").gameObject.activeSelf);
+        Assert.False(Scene.Canvas.Find(claim).gameObject.activeSelf);
+        Tap("EpisodeScreen/right-side-panel-main/VipGiftPack/Main-Content/btn-close");
+        EngineLoop.Run(1f);
+        Assert.Equal("EpisodeScreen", Top);
     }
 }
