@@ -1,7 +1,8 @@
 // The start: does what the engine does when the game launches, and no more. It builds the launch scene's
 // objects, points the persistent data path at the folder given, starts the stand-in server for the game's
 // REST servers (unless GAME_SERVER_BASE already names one), runs the frame loop for the seconds given and
-// prints the top screen (GameController.PeekScreen) each time it changes. Everything else is the game's own code.
+// prints the top screen (GameController.PeekScreen) each time it changes. The stand-in servers keep their data in
+// the data folder (unless GAME_SERVER_FOLDER names one). Everything else is the game's own code.
 //
 //   dotnet run --project host -- <data folder> <seconds> [age]
 //
@@ -28,6 +29,7 @@ static class Program
         float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
         int age = args.Length > 2 ? int.Parse(args[2], CultureInfo.InvariantCulture) : -1;
 
+        GameServer.KeepDataIn(Application.persistentDataPath);
         GameServer server = null;
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(WebRequests.BaseSetting)))
         {

@@ -172,6 +172,31 @@ public class CloudTests : GameTest
         Assert.NotNull(CloudWorld.Row("bubble_session_data", uid, "SessionId", 1));
     }
 
+    // The server's data kept in a folder (GAME_SERVER_FOLDER): once the first device's run is over and nothing
+    // is left in memory, the player's second device finds there the progress the first one wrote, and takes it.
+    [Fact]
+    public void AnotherRunFindsInTheServerFolderWhatThePlayerWrote()
+    {
+        Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, Path.Combine(DataPath, "Server"));
+        try
+        {
+            CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 12, 4000));
+            CloudWorld.Synced();
+            string uid = UserProfile.uniqueId;
+            EngineLoop.Quit();
+            InMemoryTables.Reset();
+            PlayerPrefs.DeleteAll();
+            Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(DataPath, "device2")).FullName;
+            PlayerPrefs.SetString("UserUniqueId", uid);
+
+            CloudWorld.Launch();
+            CloudWorld.Synced();
+            Assert.Equal(12, UserProfile.LastUnlokedLevel);
+            Assert.Equal(4000, UserProfile.instance.GetLevelData(11).LevelScore);
+        }
+        finally { Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, null); }
+    }
+
     // A test player (office address) who has passed the game's own episodes comes back after a while: the
     // session update asks the episode table of this version, and the new episode's files are downloaded from
     // the test bucket and added to the map.

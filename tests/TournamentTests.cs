@@ -86,6 +86,28 @@ public class TournamentTests : GameTest
         Assert.Equal(playersAhead + 1, TournamentController.Instance.UserRank);
     }
 
+    // The host's start on the shipped sample of the server's data: a player past the events' minimum levels
+    // finds the star, on-fire, season, crown, level and gift events running, with the sample's other players.
+    [Fact]
+    public void AStartOnTheServerSampleFindsItsRunningEventsAndTheirPlayers()
+    {
+        GameServer.KeepDataIn(DataPath);
+        try
+        {
+            StartServer();
+            CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 40, 3000));
+            CloudWorld.Synced();
+
+            Assert.Equal(new[] { "Ann", "Bob" }, TournamentController.Instance.lstTournamentPlayersDetails.Take(2).Select(p => p.Name));
+            Assert.Equal(new[] { 4, 2, 0 }, OnfireTournamentController.Instance.TournamentPlayersDetails.Select(p => p.Score));
+            Assert.Equal(3, ValentineTournamentController.Instance.ValentineTournamentPlayersDetails.Count);
+            Assert.True(CrownTournamentManager.IsCrownTournamentRunning);
+            Assert.Equal("Level_5", TournamentManager.Instance.RunningTournamentName);
+            Assert.True(LevelGiftEventController.Instance.doShowStartScreen);
+        }
+        finally { Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, null); }
+    }
+
     // Another player of the star tournament on the stand-in REST server, with a score.
     static void Player(GameServer server, string uid, string name, int tournamentId, int score)
     {

@@ -2,10 +2,15 @@
 // What is written is kept; reads, queries and scans answer from it. Every table exists (an unknown one is
 // empty). A table's key is the one its [DynamoDBTable] model class declares, or the one a test defines, or else
 // the attributes of the first key a request names. Tests seed and inspect rows here and Reset it.
+// When the setting GAME_SERVER_FOLDER (an environment variable) names a folder, a table is read at its first use
+// from "<folder>/<region>/<table>.json", a JSON array of rows (strings as S, numbers as N), and written back
+// there after each request that changes it. Unset, the tables live in memory only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Amazon.DynamoDBv2.DataModel;
 using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
@@ -14,9 +19,11 @@ namespace Amazon.DynamoDBv2
 {
     public static class InMemoryTables
     {
+        public const string FolderSetting = "GAME_SERVER_FOLDER";
+
         static readonly Dictionary<string, Dictionary<string, InMemoryTable>> regions = new Dictionary<string, Dictionary<string, InMemoryTable>>();
 
-        // The table of that name in that region, made empty on first use.
+        // The table of that name in that region, made on first use: empty, or read from the folder's data file.
         public static InMemoryTable Table(RegionEndpoint region, string tableName)
         {
             Dictionary<string, InMemoryTable> tables;
@@ -29,6 +36,8 @@ namespace Amazon.DynamoDBv2
             if (!tables.TryGetValue(tableName, out table))
             {
                 table = new InMemoryTable(tableName);
+                string folder = Environment.GetEnvironmentVariable(FolderSetting);
+                if (!string.IsNullOrEmpty(folder)) table.Load(Path.Combine(folder, region.SystemName, tableName + ".json"));
                 tables[tableName] = table;
             }
             return table;
@@ -92,6 +101,43 @@ namespace Amazon.DynamoDBv2
         // The rows, in the order they were first written.
         public readonly List<Dictionary<string, AttributeValue>> Items = new List<Dictionary<string, AttributeValue>>();
 
+        // The data file the table is kept in, or null (in memory only).
+        string file;
+
+        internal void Load(string path)
+        {
+            file = path;
+            if (!File.Exists(path)) return;
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+                foreach (JsonElement row in doc.RootElement.EnumerateArray())
+                    Items.Add(row.EnumerateObject().ToDictionary(a => a.Name, a => a.Value.ValueKind == JsonValueKind.String ? new AttributeValue { S = a.Value.GetString() }
+                        : new AttributeValue { N = a.Value.ValueKind == JsonValueKind.Null ? null : a.Value.GetRawText() }));
+        }
+
+        void Store()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (FileStream stream = File.Create(file))
+            using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
+            {
+                writer.WriteStartArray();
+                foreach (Dictionary<string, AttributeValue> row in Items)
+                {
+                    writer.WriteStartObject();
+                    foreach (KeyValuePair<string, AttributeValue> a in row)
+                    {
+                        writer.WritePropertyName(a.Key);
+                        if (a.Value.S != null) writer.WriteStringValue(a.Value.S);
+                        else if (a.Value.N != null) writer.WriteRawValue(a.Value.N);
+                        else writer.WriteNullValue();
+                    }
+                    writer.WriteEndObject();
+                }
+                writer.WriteEndArray();
+            }
+        }
+
         public void DefineKeys(string hashKey, string rangeKey = null)
         {
             this.hashKey = hashKey;
@@ -109,6 +155,7 @@ namespace Amazon.DynamoDBv2
             Dictionary<string, AttributeValue> copy = Copy(item);
             int index = HashKey == null ? -1 : Items.FindIndex(i => SameKey(i, copy));
             if (index > -1) Items[index] = copy; else Items.Add(copy);
+            Store();
         }
 
         // A copy of the row with that key, or null.
@@ -152,6 +199,7 @@ namespace Amazon.DynamoDBv2
             Dictionary<string, AttributeValue> old = index > -1 ? Items[index] : Copy(request.Key);
             Dictionary<string, AttributeValue> updated = Expression.Update(request.UpdateExpression, request.ExpressionAttributeNames, request.ExpressionAttributeValues, old);
             if (index > -1) Items[index] = updated; else Items.Add(updated);
+            Store();
             return new UpdateItemResponse();
         }
 

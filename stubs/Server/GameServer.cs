@@ -3,7 +3,8 @@
 // sign-in service's picture address): one plain HTTP server on 127.0.0.1 (System.Net.HttpListener).
 // The engine stand-in's WWW/UnityWebRequest send every request here when GAME_SERVER_BASE is this server's
 // BaseUrl; only the request's path and query reach it, so the endpoints are told apart by path. State is kept in
-// memory for the server's life. Started by a test or the host:
+// memory for the server's life (the star tournaments also in GAME_SERVER_FOLDER, see StarTournaments). Started by
+// a test or the host:
 //   var server = GameServer.Start(port);   // 0 or none: a free port
 //   Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
 //   ... server.Stop();
@@ -42,6 +43,24 @@ namespace StandInServer
             listener.Start();
             thread = new Thread(Serve) { IsBackground = true, Name = "StandInServer" };
             thread.Start();
+        }
+
+        // Unless the setting GAME_SERVER_FOLDER names a folder already, points it at the data folder's "Server",
+        // filled on first use from the shipped sample (Server/Sample in the build output), whose S3 files go to the
+        // data folder's "S3".
+        public static void KeepDataIn(string dataFolder)
+        {
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting))) return;
+            string folder = Path.Combine(dataFolder, "Server");
+            string sample = Path.Combine(AppContext.BaseDirectory, "Server", "Sample");
+            if (!Directory.Exists(folder))
+                foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(dataFolder, Path.GetRelativePath(sample, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy, true);
+                }
+            Environment.SetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting, folder);
         }
 
         // Listens on 127.0.0.1 at the port given, or at a free one when it is 0.

@@ -10,11 +10,15 @@
 //   tournament_scorelist.php (tournamentid, slotno): the slot's players with their scores, highest first, as
 //     {"data":[{"Unique_Id":{"S":..},"Tournament_Id":{"N":..},"SlotNo":{"N":..},"Score":{"N":..},"UserName":{"S":..}}]}.
 //   userclaim.php (uid, tournamentid): marks the player's reward claimed, once.
-// The live and the test address of the API share this one store. Tournaments are added by the test or the host.
+// The live and the test address of the API share this one store. Tournaments are added by a test, or read from
+// "<folder>/StarTournaments.json" when the setting GAME_SERVER_FOLDER names a folder (a JSON array of the
+// tournaments with their entries); the store is then written back there after each change.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace StandInServer
 {
@@ -26,7 +30,7 @@ namespace StandInServer
         {
             public int Id;
             public DateTime Start, End;
-            public readonly List<Entry> Entries = new List<Entry>();
+            public List<Entry> Entries = new List<Entry>();
         }
 
         public class Entry
@@ -41,6 +45,23 @@ namespace StandInServer
 
         readonly object gate = new object();
         readonly List<Tournament> tournaments = new List<Tournament>();
+        readonly string file;
+        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+
+        public StarTournaments()
+        {
+            string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
+            if (string.IsNullOrEmpty(folder)) return;
+            file = Path.Combine(folder, "StarTournaments.json");
+            if (File.Exists(file)) tournaments = JsonSerializer.Deserialize<List<Tournament>>(File.ReadAllText(file), json);
+        }
+
+        void Store()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonSerializer.Serialize(tournaments, json));
+        }
 
         // Times are UTC (a time of kind Local is converted); returns the new tournament's id.
         public int AddTournament(DateTime start, DateTime end)
@@ -49,6 +70,7 @@ namespace StandInServer
             {
                 Tournament t = new Tournament { Id = tournaments.Count + 1, Start = Utc(start), End = Utc(end) };
                 tournaments.Add(t);
+                Store();
                 return t.Id;
             }
         }
@@ -67,6 +89,7 @@ namespace StandInServer
                 if (t.Entries.Count(e => e.SlotNo == slot) >= SlotSize) slot++;
                 entry = new Entry { Uid = uid, UserName = userName, TournamentId = t.Id, SlotNo = slot };
                 t.Entries.Add(entry);
+                Store();
                 return entry;
             }
         }
@@ -91,6 +114,7 @@ namespace StandInServer
                 if (entry == null) return false;
                 entry.Score = score;
                 if (!string.IsNullOrEmpty(userName)) entry.UserName = userName;
+                Store();
                 return true;
             }
         }
@@ -113,6 +137,7 @@ namespace StandInServer
                 Entry entry = Find(uid, tournamentId);
                 if (entry == null || entry.Claimed) return false;
                 entry.Claimed = true;
+                Store();
                 return true;
             }
         }
