@@ -1,9 +1,10 @@
 // The start: does what the engine does when the game launches, and no more. It builds the launch scene's
 // objects, points the persistent data path at the folder given, starts the stand-in server for the game's
 // REST servers (unless GAME_SERVER_BASE already names one), runs the frame loop and prints the top screen
-// (GameController.PeekScreen) each time it changes. It is the device too (Device.cs): the player's input lines
-// on standard input are handed to the game in order between the frames, and then the loop runs on until the
-// seconds given have passed. Everything else is the game's own code.
+// (GameController.PeekScreen) each time it changes. The stand-in servers keep their data in the data folder
+// (unless GAME_SERVER_FOLDER names one). It is the device too (Device.cs): the player's input lines on standard
+// input are handed to the game in order between the frames, and then the loop runs on until the seconds given
+// have passed. Everything else is the game's own code.
 //
 //   dotnet run --project host -- <data folder> <seconds>
 using System;
@@ -27,6 +28,7 @@ static class Program
         Application.persistentDataPath = Path.GetFullPath(args[0]);
         float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
 
+        GameServer.KeepDataIn(Application.persistentDataPath);
         GameServer server = null;
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(WebRequests.BaseSetting)))
         {
