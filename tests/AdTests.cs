@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Rewarded video ads and the interstitial, on the map the game comes to (Rewards.Launch in RewardTests.cs).
+// Rewarded video ads and the interstitial, on the map the game comes to (EpisodeMap.Launch in EpisodeTests.cs).
 public class AdTests : GameTest
 {
     // The remote-config default video_ads_cap_level is 12 (a fetch brings no values): videos are served
@@ -12,7 +12,7 @@ public class AdTests : GameTest
     [InlineData(13, true)]
     public void RewardedVideosStayOffUpToTheRemoteConfigLevelCap(int level, bool offered)
     {
-        Rewards.Launch(12);
+        EpisodeMap.Launch(12);
         Scene.Unlock(level);
         Rewards.WaitForVideo();
         Assert.Equal(12, FirebaseController.remoteConfig.video_ads_cap_level);
@@ -24,7 +24,7 @@ public class AdTests : GameTest
     [Fact]
     public void TheLifeVideoIsOfferedAsOftenAsTheSessionAllows()
     {
-        Rewards.Launch(12);
+        EpisodeMap.Launch(12);
         Scene.Unlock(13);
         Rewards.WaitForVideo();
         AdMobController ads = AdMobController.Instance;
@@ -46,7 +46,7 @@ public class AdTests : GameTest
     [Fact]
     public void AnInterstitialComesEveryThirdCountedLevelStartAndTheCountStartsAgainWhenItShows()
     {
-        Rewards.Launch(5);
+        EpisodeMap.Launch(5);
         AdMobController_Interstitial interstitial = Singleton<AdMobController_Interstitial>.Instance;
         Assert.Equal(new[] { false, false, true, true }, Enumerable.Range(0, 4).Select(i => interstitial.isShowInterstitialInLevel()));
 

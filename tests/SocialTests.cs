@@ -360,7 +360,6 @@ public class SocialTests : GameTest
         EngineLoop.Run(0.2f);
         Assert.False(shared.Value);
 
-        ScreenTemplate("DailyRewards", Rewards.DailyRewardsPrefab);
         DailyRewards daily = GameController.instance.SpawnUIScreen("DailyRewards").GetComponent<DailyRewards>();
         EngineLoop.Run(0.5f);
         int coins = UserProfile.CoinBalance;
