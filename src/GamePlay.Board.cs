@@ -371,6 +371,7 @@ public partial class GamePlay : MonoBehaviour
         b._BubbleType2 = 0;
         CountObjective(type);
         go.transform.SetParent(transform, true);
+        go.layer = LayerMask.NameToLayer("FallingBall");
         Rigidbody2D body = go.GetComponent<Rigidbody2D>();
         if (body == null)
         {
