@@ -21,7 +21,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation { }
     public enum KeyCode { None = 0, Escape = 27 }
-    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
 
     public struct Touch
     {

@@ -1,6 +1,7 @@
 // The engine stand-in's frame loop, which the host and the tests drive. Each frame advances a simulated
 // clock by FrameTime (no wall-clock sleeping) and runs, as Unity does: posted callbacks, Start, FixedUpdate,
-// Update, pending Invokes, coroutines, LateUpdate, end-of-frame coroutines, then the pending Destroys.
+// the 2D physics step (Physics2D.Simulate), Update, pending Invokes, coroutines, LateUpdate, end-of-frame
+// coroutines, then the pending Destroys.
 // Exceptions thrown by scripts are logged and the frame goes on.
 using System;
 using System.Collections;
@@ -85,6 +86,7 @@ namespace UnityEngine
                 if (!mb.started && mb.isActiveAndEnabled && Object.IsAlive(mb)) { mb.started = true; Call(mb, "Start"); }
             foreach (MonoBehaviour mb in behaviours)
                 if (mb.started && mb.isActiveAndEnabled && Object.IsAlive(mb)) Call(mb, "FixedUpdate");
+            Physics2D.Simulate(Time.deltaTime);
             foreach (MonoBehaviour mb in behaviours)
                 if (mb.started && mb.isActiveAndEnabled && Object.IsAlive(mb)) Call(mb, "Update");
 

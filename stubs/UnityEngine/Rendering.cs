@@ -150,17 +150,15 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 
+    // The project's layers (its tag manager did not come with the scripts): the engine's own, Ball at 9 as Ball.cs
+    // sets it, Leaf at 24 (the one layer DrawLine3's leaf ray sees and its aiming ray skips), and for the rest
+    // numbers that the aiming ray hits (walls, the top border) or skips (the cannon's and the falling bubbles).
     public struct LayerMask
     {
-        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+            "Wall", "Ball", "TopBorder", null, null, null, null, null, "NewBall", "FallingBall", null, null, null, null, null, null, "Leaf" };
         public int value;
-        public static int NameToLayer(string layerName)
-        {
-            int i = names.IndexOf(layerName);
-            if (i >= 0) return i;
-            names.Add(layerName);
-            return names.Count - 1;
-        }
+        public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
         public static implicit operator int(LayerMask m) { return m.value; }
         public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
