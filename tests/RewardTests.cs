@@ -303,7 +303,7 @@ public class OutOfLivesTests : GameTest
         EngineLoop.Run(1f);
 
         Assert.Equal("FacebookConnection", Top);
-        Assert.Equal(connectionError, PlayerPrefs.GetInt("FBConnectionError", 0) == 1);
+        Assert.Equal(connectionError, TopScreen<LoginToFacebook>().ConnectionFail.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

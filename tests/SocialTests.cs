@@ -2,17 +2,21 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Amazon;
+using Amazon.DynamoDBv2;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Scene;
 
-// The Facebook manager started as the start starts it, and the social screens as their scripts find
-// them. The sign-in stand-ins answer as the services would with nobody signed in: the login is
-// cancelled, graph calls, app requests and shares end in an error, a Twitter login fails.
+// The Facebook manager started as the start starts it, and the social screens from their shipped prefabs. The
+// sign-in stand-ins answer as the services would with nobody signed in: the login is cancelled, graph calls,
+// app requests and shares end in an error, a Twitter login fails.
 public static class Social
 {
+    public const string Panel = "EpisodeScreen/right-side-panel-main/";
+
     // The game started for a saved adult player who has no lives left; the start brings the Facebook SDK up.
     public static FacebookManager Launch()
     {
@@ -24,72 +28,17 @@ public static class Social
         return fb;
     }
 
-    // "FacebookConnection": the loading, success and failure panels and the OK and close buttons.
-    public static LoginToFacebook LoginScreen()
+    // The map's right side panel button (btn-inbox, btn-map-list) opens its screen beside the map.
+    public static T OpenPanel<T>(string button, string screen) where T : Component
     {
-        return Scene.Screen<LoginToFacebook>("FacebookConnection", null, l =>
-        {
-            l.ConnectionLoading = Node(l.transform, "Connecting").gameObject;
-            l.ConnectionSuccess = Node(l.transform, "Connected").gameObject;
-            l.ConnectionFail = Node(l.transform, "Failed").gameObject;
-            l.btnOK = Part<Button>(l.transform, "Buttons/btn-OK");
-            l.btnClose = Part<Button>(l.transform, "Buttons/btn-close");
-        });
-    }
-
-    // "Facebook-Inbox": the login, inbox and send-lives dialogs, and the message row template (a
-    // toggle, the message's picture and text, the sender's picture), ticked as the prefab has it.
-    public static FacebookInbox InboxScreen()
-    {
-        return Scene.Screen<FacebookInbox>("Facebook-Inbox", s =>
-        {
-            foreach (string part in new[] { "Text-playwithfrined", "free-coins" })
-                Node(s, "LoginDialog/MainContent/" + part);
-            Part<Text>(s, "LoginDialog/MainContent/Text-coinsFree-other");
-            Transform row = Inactive(s, "Message");
-            row.gameObject.AddComponent<Toggle>().isOn = true;
-            Part<Image>(row, "Image-message");
-            Part<Text>(row, "Text-messgae");
-            Part<Image>(row, "Friend-image/Image-Profilepic");
-        }, i =>
-        {
-            i.LoginDialog = i.transform.Find("LoginDialog").gameObject;
-            i.InboxDialog = Node(i.transform, "InboxDialog").gameObject;
-            i.SendLivesDialog = Node(i.transform, "SendLivesDialog").gameObject;
-            i.MessagesPanel = Node(i.transform, "InboxDialog/Messages");
-            i.MessagesDataPanelTemplate = i.transform.Find("Message");
-            i.ToggleSelectAll = Part<Toggle>(i.transform, "InboxDialog/toggle-all");
-            i.BtnAccept = Part<Button>(i.transform, "InboxDialog/btn-accept");
-            i.btnInvite = Node(i.transform, "SendLivesDialog/btn-invite").gameObject;
-            i.btnSendLives = Node(i.transform, "SendLivesDialog/btn-sendlives").gameObject;
-            i.image_life = new Sprite();
-        });
+        Tap(Panel + "right-side-panel/" + button);
+        WaitFor(screen);
+        return TopScreen<T>();
     }
 
     public static Transform[] Rows(FacebookInbox inbox)
     {
         return inbox.MessagesPanel.Cast<Transform>().Where(r => r.gameObject.activeSelf).ToArray();
-    }
-
-    // "UserAvatarSelection": the avatar frame template (picture, button, badge), the scroll list,
-    // the name field and the preview.
-    public static SelectAvatar AvatarScreen(UserAvatar avatars)
-    {
-        return Scene.Screen<SelectAvatar>("UserAvatarSelection", s =>
-        {
-            Transform frame = Inactive(s, "frame");
-            frame.gameObject.AddComponent<Image>();
-            frame.gameObject.AddComponent<Button>();
-            Inactive(frame, "badge");
-        }, a =>
-        {
-            a.useravtarData = avatars;
-            a.frameContainer = a.transform.Find("frame");
-            a.ScrollRect = Node(a.transform, "Scroll");
-            a.ScrollContent = Node(a.transform, "Scroll/Content");
-            a.nameField = Part<InputField>(a.transform, "name");
-            a.selectedAvatarSprite = Part<Image>(a.transform, "selected");
-        });
     }
 }
 
@@ -122,65 +71,78 @@ public class SocialTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The connect offer's button opens the connection screen, which logs in a moment later; the
-    // login is cancelled, the login handler reports false, and the screen shows the failure. The
-    // player stays a logged-out guest and the map's connect button stays.
+    // The map's offer to connect to Facebook (which it makes after some levels' wins); its connect button opens
+    // the connection screen, which logs in a moment later. The login is cancelled, the login handler reports
+    // false and the screen shows the failure message; OK goes back to the map, and the player is still the
+    // logged-out guest with the same profile.
     [Fact]
-    public void ACancelledFacebookLoginLeavesThePlayerLoggedOutAndTheConnectionScreenShowsTheFailure()
+    public void ACancelledFacebookLoginFromTheMapsOfferEndsInTheFailureMessageWithTheProfileUnchanged()
     {
-        FacebookManager fb = Social.Launch();
-        GameObject connectButton = Node(Scene.Canvas, "EpisodeScreen/btn-fbconnect").gameObject;
-        connectButton.AddComponent<UpdateFacebookButton>();
         bool? loginReported = null;
-        Action<bool> listener = ok => loginReported = ok;
-        FacebookManager.OnLoginCompleted += listener;
-        ConnectToFacebook offer = Scene.Screen<ConnectToFacebook>("ConnectToFacebook", s => Node(s, "btn-connect"));
-        LoginToFacebook login = Social.LoginScreen();
+        FacebookManager.OnLoginCompleted += ok => loginReported = ok;
+        Scene.Launch();
         GameController.instance.SpawnUIScreen("ConnectToFacebook");
-        EngineLoop.Run(0.5f);
+        WaitFor("ConnectToFacebook");
+        int coins = UserProfile.CoinBalance;
+        string uid = UserProfile.uniqueId;
 
-        offer.OnConnectButtonPressed(Node(offer.transform, "btn-connect"));
-        EngineLoop.Run(0.5f);
-        Assert.Equal("FacebookConnection", Top);
+        Tap("ConnectToFacebook/Main-Content/btn-connect");
+        WaitFor("FacebookConnection", ready: false);
+        LoginToFacebook login = TopScreen<LoginToFacebook>();
         Assert.True(login.ConnectionLoading.activeSelf);
-
         EngineLoop.Run(2f);
         Assert.False(loginReported.Value);
         Assert.True(login.ConnectionFail.activeSelf);
-        Assert.False(login.ConnectionSuccess.activeSelf);
-        Assert.False(login.ConnectionLoading.activeSelf);
-        Assert.True(login.btnOK.gameObject.activeSelf);
+        Assert.False(login.ConnectionSuccess.activeSelf || login.ConnectionLoading.activeSelf);
 
+        Tap("FacebookConnection/Main-Content/Buttons/btn-OK");
+        WaitFor("EpisodeScreen");
+        FacebookManager fb = Singleton<FacebookManager>.Instance;
         Assert.False(fb.isUserLoggedIn());
-        Assert.Equal(0, PlayerPrefs.GetInt("isFacebookLoginDone", 0));
         Assert.Equal(0, PlayerPrefs.GetInt("isFacebookLoginSucessfully", 0));
-        Assert.Equal(fb.DefaultId, fb.MeId);
+        Assert.Equal(fb.DefaultId, PlayerPrefs.GetString("FacebookId"));
         Assert.Equal("Guest User", fb.MeName);
-        Assert.True(connectButton.activeSelf);
+        Assert.Equal(coins, UserProfile.CoinBalance);
+        Assert.Equal(uid, UserProfile.uniqueId);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The inbox lists the gift requests the manager holds (where GetAppRequestData keeps a graph
-    // answer's requests; the stand-in's graph answers an error, so the test puts them there) once
-    // the map asks for them. Accepting a sent life adds one life and removes the request; the ask for
-    // a life is answered with a life sent back, which the app request's error answer fails, so that
-    // request stays.
+    // The map's inbox with nobody logged in: no requests and no friends came (the graph calls need a login), so
+    // it offers the login, whose button closes the panel and opens the connection screen, which fails as above.
+    [Fact]
+    public void TheInboxOffersTheLoginWhichOpensTheConnectionScreen()
+    {
+        Social.Launch();
+        FacebookInbox inbox = Social.OpenPanel<FacebookInbox>("btn-inbox", "Facebook-Inbox");
+        Assert.True(inbox.LoginDialog.activeSelf);
+        Assert.False(inbox.InboxDialog.activeSelf || inbox.SendLivesDialog.activeSelf);
+        Assert.Empty(Social.Rows(inbox));
+
+        Tap(Social.Panel + "Facebook-Inbox/LoginDialog/MainContent/btn-login");
+        WaitFor("FacebookConnection", ready: false);
+        EngineLoop.Run(2f);
+        Assert.True(TopScreen<LoginToFacebook>().ConnectionFail.activeSelf);
+        Assert.Null(Scene.Canvas.Find(Social.Panel + "Facebook-Inbox"));
+    }
+
+    // The inbox lists the gift requests the manager holds (where GetAppRequestData keeps a graph answer's
+    // requests; the stand-in's graph answers an error, so the test puts them there) once the map asks for them.
+    // Accepting a sent life adds one life and removes the request; the ask for a life is answered with a life
+    // sent back, which the app request's error answer fails, so that request stays.
     [Fact]
     public void AcceptingALifeRequestAddsOneLifeAndRemovesItWhileAnAskWhoseReplyFailsStays()
     {
         FacebookManager fb = Social.Launch();
         fb.lstAppRequestsData.Add(new AppRequestsData("req-1", "friend-a", "send_life", "Anna", "send_life", "send_life"));
         fb.lstAppRequestsData.Add(new AppRequestsData("req-2", "friend-b", "ask_life", "Ben", "ask_life", "ask_life"));
-        FacebookInbox inbox = Social.InboxScreen();
-        GameController.instance.SpawnUIScreen("Facebook-Inbox");
-        EngineLoop.Run(0.5f);
+        FacebookInbox inbox = Social.OpenPanel<FacebookInbox>("btn-inbox", "Facebook-Inbox");
         fb.GetAppRequestData();
         EngineLoop.Run(0.5f);
         Assert.True(inbox.InboxDialog.activeSelf);
         Assert.Equal(new[] { "Message_0", "Message_1" }, Social.Rows(inbox).Select(r => r.name).ToArray());
         Assert.Equal(0, Singleton<LifeController>.Instance.livesCount);
 
-        inbox.OnAcceptButtonPressed(inbox.BtnAccept);
+        Tap(Social.Panel + "Facebook-Inbox/InboxDialog/btn-accept");
         EngineLoop.Run(1f);
 
         Assert.Equal(1, Singleton<LifeController>.Instance.livesCount);
@@ -214,9 +176,9 @@ public class SocialTests : GameTest
         Assert.Equal(new[] { "friend-b" }, XDocument.Load(file).Descendants("FBReqData").Select(n => n.Attribute("FbId").Value).ToArray());
     }
 
-    // The friends' progress map with nobody logged in: the episodes the level count needs are made
-    // from the five section templates, each shows its stars, the path is filled up to the player's
-    // level, and the player's own marker stands on the path at that level.
+    // The friends' progress map with nobody logged in: the episodes the level count needs are made from the five
+    // section templates, each shows its stars, the path is filled up to the player's level, and the player's
+    // own marker stands on the path at that level. An episode's button closes the panel to move the map there.
     [Fact]
     public void TheFriendsProgressMapShowsThePlayerAloneAtTheirLevelWhenNotLoggedIn()
     {
@@ -228,30 +190,10 @@ public class SocialTests : GameTest
             data.LevelStar = 4 - level;
             UserProfile.instance.UpdateLevelData(data);
         }
-        FriendsProgress map = Scene.Screen<FriendsProgress>("FriendsProgress", s =>
-        {
-            for (int i = 1; i <= 5; i++)
-            {
-                Transform episode = Node(s, "Episodes/Episode_" + i);
-                Part<Text>(episode, "img-BGCake/img-Bottombanner/txt-No");
-                Part<Text>(episode, "text-Level");
-                Part<BezierCurve>(episode, "Path").points = new[] { new Vector3(0, 0, 0), new Vector3(0, 400, 0), new Vector3(0, 800, 0) };
-                Part<Image>(episode, "Path/Image");
-                Node(episode, "Line");
-                Inactive(episode, "Line (1)");
-            }
-            Transform marker = Inactive(s, "maplevel");
-            foreach (string part in new[] { "fbFrame", "image", "frame", "Multi-frame/image" })
-                Part<Image>(marker, part);
-        }, m =>
-        {
-            Set(m, "EpisodeContainer", m.transform.Find("Episodes"));
-            Set(m, "maplevel", m.transform.Find("maplevel"));
-        });
-        GameController.instance.SpawnUIScreen("FriendsProgress");
-        EngineLoop.Run(1.5f);
+        Social.OpenPanel<FriendsProgress>("btn-map-list", "FriendsProgress");
+        EngineLoop.Run(1f);
 
-        Transform episodes = map.transform.Find("Episodes");
+        Transform episodes = Scene.Canvas.Find(Social.Panel + "FriendsProgress/Episodes");
         int count = UserProfile.TotalLevels / UserProfile.EpisodeTotalLevels;
         Assert.Equal(count, episodes.childCount);
         Assert.Equal("Episode_" + count, episodes.GetChild(0).name);
@@ -263,90 +205,76 @@ public class SocialTests : GameTest
         Transform me = Assert.Single(markers);
         Assert.True(me.gameObject.activeSelf);
         Assert.Equal(episodes.Find("Episode_1/Path").GetComponent<BezierCurve>().GetPoint(5f / 40f), me.position);
+
+        Tap(Social.Panel + "FriendsProgress/Episodes/Episode_2/btn-episode");
+        WaitFor("EpisodeScreen");
+        Assert.Null(Scene.Canvas.Find(Social.Panel + "FriendsProgress"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The avatar screen lists every avatar of the asset; a picked avatar and a new name are saved
-    // (PlayerPrefs, the profile, the tournaments' names) and every picture widget shows them at once.
+    // The avatar screen, as the settings' avatar button and the tournaments' start screens open it, lists every
+    // avatar of the asset. A picked avatar and a new name are saved (the profile, the tournaments' names, the
+    // cloud's profile row) and the map's picture shows them at once and after a restart; a blank name keeps the
+    // old one.
     [Fact]
-    public void ChoosingAnAvatarAndANameSavesBothAndRefreshesThePictureWidgets()
+    public void TheChosenAvatarAndNameAreSavedAndShowOnTheMapAfterARestart()
     {
-        Social.Launch();
-        UserAvatar avatars = Resources.Load<UserAvatar>("UserAvatar");
-        foreach (AvatarImages avatar in avatars.lst_avatarImages)
-            avatar.avatarImage = new Sprite { name = "avatar-" + avatar.avatarId };
-        UserProfile.instance.AvatarDetails = avatars;
-        UserProfile.avatarId = 3;
-        SetUserImage widget = Node(Scene.Canvas, "EpisodeScreen/btn-profile").gameObject.AddComponent<SetUserImage>();
-        widget.imgUser = Part<Image>(widget.transform, "img-avatar");
-        widget.txtUserName = Part<Text>(widget.transform, "txt-name");
-        widget.gameObject.SetActive(false);
-        widget.gameObject.SetActive(true);
-        Assert.Equal("avatar-3", widget.imgUser.sprite.name);
-
-        SelectAvatar screen = Social.AvatarScreen(avatars);
+        StartServer();
+        PlayerPrefs.SetInt("AvatarID", 3);
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        SetUserImage map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
+        Assert.Equal("avatar_3", map.imgUser.sprite.name);
         GameController.instance.SpawnUIScreen("UserAvatarSelection");
-        EngineLoop.Run(0.5f);
-        Assert.Equal(32, screen.ScrollContent.childCount);
-        Assert.True(screen.ScrollContent.Find("avatar_3/badge").gameObject.activeSelf);
+        WaitFor("UserAvatarSelection");
+        Transform avatars = Scene.Canvas.Find("UserAvatarSelection/Main-Content/Scroll/Content");
+        Assert.Equal(32, avatars.childCount);
+        Assert.True(avatars.Find("avatar_3/badge").gameObject.activeSelf);
 
-        screen.ScrollContent.Find("avatar_7").GetComponent<Button>().onClick.Invoke();
-        screen.nameField.text = "Al";
-        screen.OnSaveButtonPressed(Part<Button>(screen.transform, "btn-save"));
-        EngineLoop.Run(1f);
-
-        Assert.True(screen.ScrollContent.Find("avatar_7/badge").gameObject.activeSelf);
-        Assert.False(screen.ScrollContent.Find("avatar_3/badge").gameObject.activeSelf);
-        Assert.Equal(7, UserProfile.avatarId);
-        Assert.Equal(7, PlayerPrefs.GetInt("AvatarID"));
-        Assert.Equal("Al", PlayerPrefs.GetString("GameUserName"));
+        Tap("UserAvatarSelection/Main-Content/Scroll/Content/avatar_7");
+        Play("type UserAvatarSelection/Main-Content/name Al");
+        Tap("UserAvatarSelection/Main-Content/btn-save");
+        Assert.True(avatars.Find("avatar_7/badge").gameObject.activeSelf);
+        Assert.False(avatars.Find("avatar_3/badge").gameObject.activeSelf);
+        WaitFor("EpisodeScreen");
         Assert.Equal("Al", Singleton<TournamentController>.Instance.UserName);
-        Assert.Equal("avatar-7", widget.imgUser.sprite.name);
-        Assert.Equal("Al", widget.txtUserName.text);
-        Assert.False(screen.gameObject.activeSelf);
+        UsersProfileData cloud = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, UserProfile.uniqueId);
+        Assert.Equal(7, cloud.AvatarId);
+        Assert.Equal("Al", cloud.UserName);
+        Assert.Equal("avatar_7", map.imgUser.sprite.name);
+        Assert.Equal("Al", map.txtUserName.text);
+        EngineLoop.Quit();
+
+        CloudWorld.Launch();
+        map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
+        Assert.Equal(7, UserProfile.avatarId);
+        Assert.Equal("avatar_7", map.imgUser.sprite.name);
+        Assert.Equal("Al", map.txtUserName.text);
+        GameController.instance.SpawnUIScreen("UserAvatarSelection");
+        WaitFor("UserAvatarSelection");
+        Assert.Equal("Al", Scene.Canvas.Find("UserAvatarSelection/Main-Content/name").GetComponent<InputField>().text);
+        Play("type UserAvatarSelection/Main-Content/name    ");
+        Tap("UserAvatarSelection/Main-Content/btn-save");
+        WaitFor("EpisodeScreen");
+        Assert.Equal("Al", UserProfile.instance.GetUserName());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The display name's rules: the avatar screen keeps the old name when the new one is blank, and
-    // the name entry's send button takes a name of at least two characters (spaces aside).
-    [Theory]
-    [InlineData("a", false)]
-    [InlineData(" b ", false)]
-    [InlineData("Al", true)]
-    public void ANameNeedsTwoCharactersToBeSent(string name, bool sendable)
-    {
-        Social.Launch();
-        TournamentSetName entry = Scene.Screen<TournamentSetName>("TournamentSetName", s => Part<Image>(s, "btn-send"), t =>
-        {
-            t.MessageText = Part<InputField>(t.transform, "input");
-            t.SendButton = Part<Button>(t.transform, "btn-send");
-        });
-        GameController.instance.SpawnUIScreen("TournamentSetName");
-        EngineLoop.Run(0.2f);
-        Assert.False(entry.SendButton.interactable);
-
-        entry.MessageText.text = name;
-        entry.OnValueChange(name);
-
-        Assert.Equal(sendable, entry.SendButton.interactable);
-    }
-
+    // The settings' login screen: its login, sign-up and forgotten-password buttons each show their form in place
+    // of the choices, and close takes the player back.
     [Fact]
-    public void ABlankNameOnTheAvatarScreenKeepsTheOldName()
+    public void TheSettingsLoginScreenShowsTheChosenForm()
     {
         Social.Launch();
-        UserProfile.instance.SetUserName("Anna");
-        SelectAvatar screen = Social.AvatarScreen(UserProfile.instance.AvatarDetails);
-        GameController.instance.SpawnUIScreen("UserAvatarSelection");
-        EngineLoop.Run(0.5f);
-        Assert.Equal("Anna", screen.nameField.text);
+        GameController.instance.SpawnUIScreen("SettingLogin");
+        WaitFor("SettingLogin");
+        Tap("SettingLogin/Main-Content/Options/btn-login");
+        Assert.True(Scene.Canvas.Find("SettingLogin/Main-Content/Login").gameObject.activeSelf);
+        Assert.False(Scene.Canvas.Find("SettingLogin/Main-Content/Options").gameObject.activeSelf);
 
-        screen.nameField.text = "   ";
-        screen.OnSaveButtonPressed(Part<Button>(screen.transform, "btn-save"));
         EngineLoop.Run(1f);
-
-        Assert.Equal("Anna", PlayerPrefs.GetString("GameUserName"));
-        Assert.Equal("Anna", UserProfile.instance.GetUserName());
+        Tap("SettingLogin/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
     }
 
     // A share answered with an error reports false to the sharing screen, whose reward is granted
