@@ -277,28 +277,32 @@ public class SocialTests : GameTest
         WaitFor("EpisodeScreen");
     }
 
-    // A share answered with an error reports false to the sharing screen, whose reward is granted
-    // only on true; the daily reward's Twitter share (five coins) stops at the failed Twitter login.
+    // A share answered with an error reports false to its screen, whose reward is granted only on true. The daily
+    // reward offers its shares once a box is opened: the Twitter share (five coins) stops at the failed Twitter
+    // login, and the Facebook share of a logged-out player opens the connection screen, whose login is cancelled.
     [Fact]
-    public void AShareAnsweredWithAnErrorGrantsNoShareReward()
+    public void TheDailyRewardsSharesEndAtTheFailedSignInsAndGrantNoReward()
     {
-        FacebookManager fb = Social.Launch();
+        EpisodeMap.Launch(6);
+        FacebookManager fb = Singleton<FacebookManager>.Instance;
         bool? shared = null;
         fb.ShareMessage("title", "message", fb.FBStoreLink, fb.FBBanner_Path + "banner_1.jpg", ok => shared = ok);
         EngineLoop.Run(0.2f);
         Assert.False(shared.Value);
 
-        ScreenTemplate("DailyRewards", Rewards.DailyRewardsPrefab);
-        DailyRewards daily = GameController.instance.SpawnUIScreen("DailyRewards").GetComponent<DailyRewards>();
-        EngineLoop.Run(0.5f);
+        Tap("DailyRewards/Main-Content/Boxes/Box-3/Box-3");
+        EngineLoop.Run(5f);
         int coins = UserProfile.CoinBalance;
-        GameObject twitter = daily.transform.Find("Main-Content/Bottom-Panel/btn-TW-share").gameObject;
-        daily.OnTwShareClick(twitter);
+        Tap("DailyRewards/Main-Content/Bottom-Panel/btn-TW-share");
         EngineLoop.Run(1f);
-
-        Assert.Equal(coins, UserProfile.CoinBalance);
         Assert.Equal(0, PlayerPrefs.GetInt("isDailyRewardTwitterShare", 0));
-        Assert.True(twitter.activeSelf);
+        Assert.True(Scene.Canvas.Find("DailyRewards/Main-Content/Bottom-Panel/btn-TW-share").gameObject.activeSelf);
+
+        Tap("DailyRewards/Main-Content/Bottom-Panel/btn-FB-share");
+        WaitFor("FacebookConnection", ready: false);
+        EngineLoop.Run(2f);
+        Assert.True(TopScreen<LoginToFacebook>().ConnectionFail.activeSelf);
+        Assert.Equal(coins, UserProfile.CoinBalance);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
