@@ -50,6 +50,8 @@ static class Program
             Console.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + name);
             if (name == "PolicyPopupNew" && age >= 0) AnswerAgePopup(top, age);
         }
+        // The player leaves: the app goes to the background, then ends, as on the device.
+        EngineLoop.Pause(true);
         EngineLoop.Quit();
         if (server != null) server.Stop();
         return 0;

@@ -3,78 +3,47 @@ using UnityEngine.UI;
 using Xunit;
 using static Scene;
 
-// Changing the language from the language screen, and the labels that follow it.
+// Changing the language from the language screen the settings open, and the labels that follow it.
 public class LocaleTests : GameTest
 {
-    // The game started, and the language screen as its script finds it: the panel inside a scroll view, and the
-    // button template with its name label and toggle. Start builds one button per language.
-    static Languages OpenLanguageScreen()
+    // The player on the map opens the settings, then the language screen, taps a language and closes it.
+    static void ChooseLanguage(string language)
     {
-        Profile.Launch();
-        Transform screen = new GameObject("LanguageScreen").transform;
-        Part<ScrollRect>(screen, "Scroll View");
-        Transform template = Part<Button>(screen, "btn-Language").transform;
-        Part<Text>(template, "Text-LangName");
-        Part<Toggle>(template, "Toggle");
-        template.gameObject.SetActive(false);
-
-        Languages languages = screen.gameObject.AddComponent<Languages>();
-        languages.languagePanel = Node(screen, "Scroll View/Content");
-        languages.langaugeButtonTemplate = template;
-        EngineLoop.Step();
-        return languages;
+        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        WaitFor("Setting");
+        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/btn-Language");
+        WaitFor("Languages");
+        Transform list = Scene.Canvas.Find("Languages/Main-Content/Scroll View/Content");
+        Assert.Equal("English", list.GetChild(0).name);
+        Tap("Languages/Main-Content/Scroll View/Content/" + language);
+        Assert.True(list.Find(language + "/Toggle").GetComponent<Toggle>().isOn);
+        Tap("Languages/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
     }
 
-    // A label carrying LocaleText_uGUI, with an identifier set in the inspector or none.
-    static Text Label(string shown, string txtID = "")
+    // The map's label that the heart shows when the lives are full.
+    static Text LivesFull()
     {
-        GameObject go = new GameObject("txt-Label");
-        go.SetActive(false);
-        Text text = go.AddComponent<Text>();
-        text.text = shown;
-        go.AddComponent<LocaleText_uGUI>().txtID = txtID;
-        go.SetActive(true);
-        return text;
-    }
-
-    static void Press(Languages languages, string languageName)
-    {
-        languages.OnLanguagesButtonPress(languages.languagePanel.Find(languageName).GetComponent<Button>());
+        Tap("EpisodeScreen/Top-Panel/Panel/life-button-panel/btn-life");
+        EngineLoop.Run(0.5f);
+        return Scene.Canvas.Find("EpisodeScreen/Top-Panel/LivesFull").GetComponent<Text>();
     }
 
     [Fact]
-    public void PressingALanguageRewritesTheLabelsInIt()
+    public void ALanguageChosenRewritesTheLabelsShownAndIsBackAfterARestart()
     {
-        Languages languages = OpenLanguageScreen();
-        Text play = Label("Play Now");
+        Launch();
+        Text full = LivesFull();
+        Assert.Equal("Full", full.text);
 
-        Press(languages, "French");
-        Assert.Equal("Jouer maintenant", play.text);
-
-        Press(languages, "Russia");
-        Assert.Equal("Играть сейчас", play.text);
-        Assert.Equal("Russia", PlayerPrefs.GetString("CurrentLanguage"));
-    }
-
-    [Fact]
-    public void AnIdTheTextsLackLeavesTheLabelAsItWas()
-    {
-        Languages languages = OpenLanguageScreen();
-        Text known = Label("Continue");
-        Text unknown = Label("Bonus", "txtNotInTheTexts");
-
-        Press(languages, "Russia");
-
-        Assert.Equal("Продолжить", known.text);
-        Assert.Equal("Bonus", unknown.text);
-    }
-
-    [Fact]
-    public void TheChosenLanguageIsBackAfterARestart()
-    {
-        Press(OpenLanguageScreen(), "French");
+        ChooseLanguage("Russia");
+        Assert.Equal("Полно", full.text);
+        ChooseLanguage("French");
+        Assert.Equal("Plein", full.text);
+        Assert.Equal("French", PlayerPrefs.GetString("CurrentLanguage"));
         EngineLoop.Quit();
 
-        Assert.Equal("Continuer", Label("Continue").text);
+        Launch();
+        Assert.Equal("Plein", LivesFull().text);
     }
 }

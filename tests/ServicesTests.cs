@@ -7,7 +7,6 @@ using Amazon;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using Assets.SimpleAndroidNotifications;
-using DG.Tweening;
 using Firebase.Analytics;
 using Firebase.Messaging;
 using Firebase.RemoteConfig;
@@ -17,10 +16,9 @@ using Xunit;
 using static Scene;
 
 // The services around the game: the age gate, remote config and keys, analytics, notifications, rate us,
-// feedback, the update prompt, the messages and cross-promotion. The game starts from the launch scene's
-// objects (host/LaunchScene); the screens of this area have no prefabs here and are registered as templates
-// with the parts their scripts use. The stand-in server, where a test starts it, answers the IP lookup with an
-// address that is not an office one: the player is Live.
+// feedback and support, the update prompt, the messages and cross-promotion. The game starts from the launch
+// scene's objects (host/LaunchScene) and the screens load from their shipped prefabs. The stand-in server,
+// where a test starts it, answers the IP lookup with an address that is not an office one: the player is Live.
 public class ServicesTests : GameTest
 {
     // The cloud tables of the player's type: Live players' in us-west-2, the others' in ap-northeast-2.
@@ -38,11 +36,11 @@ public class ServicesTests : GameTest
         EngineLoop.Run(0.5f);
     }
 
-    // The player presses a button of the top screen once input is open, and the frames run on.
-    static void Press(Action press, float seconds = 1.5f)
+    // The player taps a control once input is open, and the frames run on.
+    static void Press(string control, float seconds = 1.5f)
     {
         Ready();
-        press();
+        Tap(control);
         EngineLoop.Run(seconds);
     }
 
@@ -186,19 +184,12 @@ public class ServicesTests : GameTest
 
     // ---- Rate us ----
 
-    static void RateUsScreen()
-    {
-        ScreenTemplate("RateUs", t => t.gameObject.AddComponent<RateUs>());
-        ScreenTemplate("Feedback", FeedbackScreen);
-    }
-
     [Fact]
     public void GreatOnRateUsOpensTheStorePageAndNeverAsksAgain()
     {
-        RateUsScreen();
         Launch();
         GameController.instance.SpawnUIScreen("RateUs");
-        Press(() => TopScreen<RateUs>().OnGreatGameButtonPressed(null));
+        Press("RateUs/Main-Content/btn-GreatGame");
 
         Assert.Equal("EpisodeScreen", Top);
         Assert.Equal(1, PlayerPrefs.GetInt("RateUsDone", 0)); // the mark every "rate us" prompt checks first
@@ -211,57 +202,41 @@ public class ServicesTests : GameTest
     [InlineData(12, "EpisodeScreen")]
     public void NotFunOnRateUsOpensTheFeedbackForm(int age, string next)
     {
-        RateUsScreen();
         Launch(age);
         GameController.instance.SpawnUIScreen("RateUs");
-        Press(() => TopScreen<RateUs>().OnNotFunButtonPressed(null));
+        Press("RateUs/Main-Content/btn-NotFun");
 
         Assert.Equal(next, Top);
         Assert.Equal(0, PlayerPrefs.GetInt("RateUsDone", 0));
         Assert.Empty(Application.OpenedUrls);
     }
 
-    // ---- Feedback, no internet ----
+    // ---- Feedback and support, no internet ----
 
-    static void FeedbackScreen(Transform root)
-    {
-        FeedBack feedback = root.gameObject.AddComponent<FeedBack>();
-        feedback.SubmissionText = Part<InputField>(root, "Main-Content/InputField");
-        feedback.OkButton = Part<Button>(root, "Main-Content/btn-GiveFeedBack");
-        feedback.OkButton.gameObject.AddComponent<Image>();
-        Part<Outline>(feedback.OkButton.transform, "txt-GiveFeedBack");
-    }
+    const string Feedback = "Feedback/Main-Content/";
 
-    static FeedBack OpenFeedback()
+    static void OpenFeedback()
     {
-        ScreenTemplate("Feedback", FeedbackScreen);
-        ScreenTemplate("NoInternetAvailable", t => t.gameObject.AddComponent<NoInternetAvailable>());
         Launch();
         GameController.instance.SpawnUIScreen("Feedback");
-        return TopScreen<FeedBack>();
-    }
-
-    static void Type(FeedBack feedback, string text)
-    {
-        feedback.SubmissionText.text = text;
-        feedback.OnValueChange(text);
     }
 
     [Fact]
     public void FeedbackWithAnEmptyTextIsRefusedAndWithTextIsStoredInItsTable()
     {
-        FeedBack feedback = OpenFeedback();
+        OpenFeedback();
         InMemoryTable table = Table("bubble_feedbackdata");
+        Button ok = Scene.Canvas.Find(Feedback + "btn-GiveFeedBack").GetComponent<Button>();
 
-        Type(feedback, "   ");
-        Assert.False(feedback.OkButton.interactable);
-        Press(() => feedback.OnGiveFeedBackPressed(feedback.OkButton), 3f);
+        TypeText(Feedback + "InputField", "   ");
+        Assert.False(ok.interactable);
+        Press(Feedback + "btn-GiveFeedBack", 3f);
         Assert.Equal("Feedback", Top);
         Assert.Empty(table.Items);
 
-        Type(feedback, "The boss levels are too hard");
-        Assert.True(feedback.OkButton.interactable);
-        Press(() => feedback.OnGiveFeedBackPressed(feedback.OkButton), 3f);
+        TypeText(Feedback + "InputField", "The boss levels are too hard");
+        Assert.True(ok.interactable);
+        Press(Feedback + "btn-GiveFeedBack", 3f);
         Assert.Equal("EpisodeScreen", Top);
         Dictionary<string, AttributeValue> row = Assert.Single(table.Items);
         Assert.Equal("The boss levels are too hard", row["Comment"].S);
@@ -272,29 +247,41 @@ public class ServicesTests : GameTest
     [Fact]
     public void FeedbackWithoutInternetShowsTheNoInternetMessageWhichClosesBackToTheForm()
     {
-        FeedBack feedback = OpenFeedback();
-        Type(feedback, "Please add more levels");
+        OpenFeedback();
+        TypeText(Feedback + "InputField", "Please add more levels");
         Application.internetReachability = NetworkReachability.NotReachable;
-        Press(() => feedback.OnGiveFeedBackPressed(feedback.OkButton));
+        Press(Feedback + "btn-GiveFeedBack");
         Assert.Equal("NoInternetAvailable", Top);
 
-        Press(() => TopScreen<NoInternetAvailable>().OnCloseButtonPressed(null));
+        Press("NoInternetAvailable/Main-Content/btn-close");
         Assert.Equal("Feedback", Top);
         Assert.Empty(Table("bubble_feedbackdata").Items);
     }
 
-    // ---- Update prompt ----
-
-    static void UpdateScreen(Transform root)
+    // The support form the settings open: the message goes to the support table with the e-mail and the kind of query.
+    [Fact]
+    public void SupportFromTheSettingsStoresTheMessageWithTheEmailAndTheKindOfQuery()
     {
-        UpdateAvailableScreen screen = root.gameObject.AddComponent<UpdateAvailableScreen>();
-        Transform button = Node(root, "Main-Content/btn-Update");
-        Node(button, "Img_Coin");
-        Part<Text>(button, "txt-Update");
-        Set(screen, "BtnUpdate", button);
-        Set(screen, "TxtReward", Part<Text>(button, "txt-Reward"));
-        Set(screen, "DescText", Part<Text>(root, "Main-Content/txt-Desc"));
+        const string form = "Support/Main-Content/";
+        Launch();
+        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        WaitFor("Setting");
+        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/btn-Support");
+        WaitFor("Support");
+        Assert.False(Scene.Canvas.Find(form + "btn-Send").GetComponent<Button>().interactable);
+
+        TypeText(form + "input-Email", "player@example.com");
+        Scene.Canvas.Find(form + "dropdown-QueryType").GetComponent<Dropdown>().value = 2;
+        TypeText(form + "input-Message", "My coins are gone");
+        Press(form + "btn-Send", 3f);
+        Assert.Equal("EpisodeScreen", Top);
+        Dictionary<string, AttributeValue> row = Assert.Single(Table("bubble_supportdata").Items);
+        Assert.Equal("My coins are gone", row["Comment"].S);
+        Assert.Equal("player@example.com", row["Email"].S);
+        Assert.Equal("Other", row["QueryType"].S);
     }
+
+    // ---- Update prompt ----
 
     // The constants table names the version on the store; a newer one than the game's asks for the update.
     [Theory]
@@ -303,7 +290,6 @@ public class ServicesTests : GameTest
     [InlineData("1.0.9", false)]
     public void TheUpdatePromptShowsWhenTheAvailableVersionIsNewer(string available, bool asked)
     {
-        ScreenTemplate("UpdateAvailable", UpdateScreen);
         Launch();
         InMemoryTable constants = Table("bubble_constants");
         constants.DefineKeys("ConstantName");
@@ -322,7 +308,7 @@ public class ServicesTests : GameTest
 
         GameController.instance.SpawnUIScreen("UpdateAvailable");
         Assert.False(UserProfile.instance.doShowUpdateScreen);
-        Press(() => TopScreen<UpdateAvailableScreen>().OnUpdatePressed(null));
+        Press("UpdateAvailable/Main-Content/btn-Update");
         Assert.Equal("EpisodeScreen", Top);
         Assert.Equal(UserProfile.instance.RateUsURL, Assert.Single(Application.OpenedUrls));
         Assert.Equal("1.1.3", PlayerPrefs.GetString("Game_Version_Name"));
@@ -330,28 +316,12 @@ public class ServicesTests : GameTest
 
     // ---- Common messages ----
 
-    static void PurchaseMessageScreen(Transform root)
-    {
-        CommonMessage message = root.gameObject.AddComponent<CommonMessage>();
-        message.msg = Part<Text>(root, "Main-Content/txt-Message");
-        message.msgTitle = Part<Text>(root, "Main-Content/img-Header/txt-Title");
-        foreach (Text text in new[] { message.msg, message.msgTitle, Part<Text>(root, "Main-Content/btn-Ok/txt-Ok") })
-            text.gameObject.AddComponent<LocaleText_uGUI>();
-        Node(root, "Main-Content/Img-Error").gameObject.SetActive(false);
-        Part<DOTweenAnimation>(root, "Coins");
-        GameObject reward = Node(root, "RewardAnimation").gameObject;
-        reward.AddComponent<Animator>();
-        reward.SetActive(false);
-        Set(message, "Rewardanimation", reward);
-    }
-
     // The message after a purchase in the shop: a success closes the shop under it too, a failure goes back to it.
     [Theory]
     [InlineData(false, "txt_inapp_success", "EpisodeScreen")]
     [InlineData(true, "txtPurchaseFailed", "SilverCoinShop_2")]
     public void ThePurchaseMessageClosesTheShopOnlyAfterASuccess(bool failed, string text, string back)
     {
-        ScreenTemplate("CommonMessage", PurchaseMessageScreen);
         Launch();
         GameController.instance.OpenShopScreen();
         Assert.True(EngineLoop.RunUntil(() => Top == "SilverCoinShop_2", 3f));
@@ -360,7 +330,7 @@ public class ServicesTests : GameTest
         Assert.Equal(text, message.GetComponent<CommonMessage>().msg.GetComponent<LocaleText_uGUI>().txtID);
         Assert.Equal(failed, message.transform.Find("Main-Content/Img-Error").gameObject.activeSelf);
 
-        Press(() => message.GetComponent<CommonMessage>().OnCloseButtonPressed(null), 2f);
+        Press("CommonMessage/Main-Content/btn-Ok", 2f);
         Assert.Equal(back, Top);
         Assert.False(UserProfile.instance.purchaseFailed);
     }
@@ -407,15 +377,16 @@ public class ServicesTests : GameTest
         }
     }
 
-    static SpotAdButton SpotAdButton()
+    const string SpotAd = "EpisodeScreen/SpotAdContainer/spot ad animation/tear_bg/Ad_sprite";
+
+    // A player past level 3, to whom the map shows the spot ad once the pictures have come.
+    static Transform LaunchWithSpotAd()
     {
-        GameObject go = new GameObject("btn-spotad");
-        go.SetActive(false);
-        go.AddComponent<Image>();
-        go.AddComponent<Animator>();
-        SpotAdButton button = go.AddComponent<SpotAdButton>();
-        Set(button, "GameName", Node(go.transform, "GameName"));
-        Set(button, "ButtonShine", Node(go.transform, "Shine").gameObject);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        Scene.Launch(17, profile => Unlock(4));
+        Assert.True(EngineLoop.RunUntil(() => SpotAdsManager.Instance.IsBannerDownloaded, 10f), "the pictures did not come");
+        Transform button = Scene.Canvas.Find(SpotAd);
+        Assert.True(EngineLoop.RunUntil(() => button.gameObject.activeInHierarchy, 5f), "no spot ad on the map");
         return button;
     }
 
@@ -424,20 +395,20 @@ public class ServicesTests : GameTest
     {
         StartServer();
         OtherGames("Jewels,Cakes,Farm", "Cakes", "Farm", "Jewels");
-        Launch();
-        Assert.True(EngineLoop.RunUntil(() => SpotAdsManager.Instance.IsBannerDownloaded, 10f), "the pictures did not come");
+        Transform button = LaunchWithSpotAd();
         string[] order = { "Jewels", "Cakes", "Farm" };
         Assert.Equal(order, SpotAdsManager.Instance.lstSpotAdsDisplay.Select(g => g.ApplicationName));
 
-        // Each time the map shows the spot-ad button, it shows the next game.
-        SpotAdButton button = SpotAdButton();
+        // Each time the map shows the spot ad again, it shows the next game.
+        GameObject container = Scene.Canvas.Find("EpisodeScreen/SpotAdContainer").gameObject;
         List<string> shown = new List<string>();
         for (int i = 0; i < 4; i++)
         {
-            button.gameObject.SetActive(true);
             EngineLoop.Run(1.5f);
             shown.Add(button.GetComponent<Image>().sprite.name);
-            button.gameObject.SetActive(false);
+            container.SetActive(false);
+            UserProfile.instance.InitiateSpotAd();
+            Assert.True(EngineLoop.RunUntil(() => container.activeSelf, 3f));
         }
         int[] at = shown.Select(name => Array.FindIndex(order, game => name == "Icon_" + game + "_Enabled.png")).ToArray();
         Assert.DoesNotContain(-1, at);
@@ -450,42 +421,40 @@ public class ServicesTests : GameTest
     {
         StartServer();
         OtherGames("Farm,Cakes", "Cakes", "Farm");
-        GameObject banner = null;
-        Template("Prefabs/TryOtherGame/GameBanner", b =>
-        {
-            banner = b.gameObject;
-            banner.AddComponent<Image>();
-            banner.AddComponent<Button>();
-            Part<Image>(b, "Image");
-            Part<Button>(b, "btn-download");
-            Part<Text>(b, "btn-download/Text");
-        });
-        ScreenTemplate("TryOtherGameScreen", root =>
-        {
-            TryOtherGameScreen screen = root.gameObject.AddComponent<TryOtherGameScreen>();
-            Part<Image>(root, "Main-Content");
-            screen.gamePanel = Part<GridLayoutGroup>(root, "Main-Content/Scroll/GamePanel").gameObject;
-            screen.scrollRect = Part<ScrollRect>(root, "Main-Content/Scroll");
-            screen.circlePanel = Node(root, "Main-Content/Circles").gameObject;
-            screen.GameBanner = banner;
-        });
-        Launch();
-        Assert.True(EngineLoop.RunUntil(() => SpotAdsManager.Instance.IsBannerDownloaded, 10f), "the pictures did not come");
+        LaunchWithSpotAd();
 
         // The player has seen the popup before: the row of counts exists.
         InMemoryTables.Save(RegionEndpoint.USWest2, new SpotAdIndividualData { UniqueId = UserProfile.uniqueId });
-        GameObject popup = GameController.instance.SpawnUIScreen("TryOtherGameScreen");
-        Transform panel = popup.GetComponent<TryOtherGameScreen>().gamePanel.transform;
+        Press(SpotAd);
+        Assert.Equal("TryOtherGameScreen", Top);
+        Transform panel = Scene.Canvas.Find("TryOtherGameScreen/Main-Content/Scroll/GamePanel");
         Assert.Equal(new[] { "Farm", "Cakes" }, Enumerable.Range(0, panel.childCount).Select(i => panel.GetChild(i).name));
         Assert.Equal("Banner_Cakes_1.png", panel.Find("Cakes/Image").GetComponent<Image>().sprite.name);
 
-        Press(() => panel.Find("Cakes/btn-download").GetComponent<Button>().onClick.Invoke(), 2f);
+        Press("TryOtherGameScreen/Main-Content/Scroll/GamePanel/Cakes/btn-download", 2f);
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.cakes", Assert.Single(Application.OpenedUrls));
-        Assert.Equal("EpisodeScreen", Top);
+        Assert.False(Scene.Canvas.Find("TryOtherGameScreen").gameObject.activeSelf);
         EngineLoop.Run(1f);
         Dictionary<string, AttributeValue> counts = Table("bubble_spot_ad_individual_data").Items
             .Single(r => r["UniqueId"].S == UserProfile.uniqueId);
         Assert.Equal("1", counts["PopupViewedFromEpisode"].N);
         Assert.Equal("1", counts["Banner_Cakes_1.png"].N);
+    }
+
+    // After the last level the map offers the other games one at a time: every five seconds the next one slides in,
+    // and the download button opens the one shown.
+    [Fact]
+    public void AfterTheLastLevelTheOtherGamesTakeTurnsAndDownloadOpensTheOneShown()
+    {
+        StartServer();
+        OtherGames("Farm,Cakes", "Cakes", "Farm");
+        LaunchWithSpotAd();
+        GameController.instance.SpawnUIScreen("TryOtherGameScreenLC");
+        Assert.Equal(2, Scene.Canvas.Find("TryOtherGameScreenLC/Main-Content/Circles").childCount);
+
+        EngineLoop.Run(6f);
+        Press("TryOtherGameScreenLC/Main-Content/btn-download", 2f);
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.cakes", Assert.Single(Application.OpenedUrls));
+        Assert.False(Scene.Canvas.Find("TryOtherGameScreenLC").gameObject.activeSelf);
     }
 }

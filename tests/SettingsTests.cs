@@ -5,133 +5,80 @@ using UnityEngine.UI;
 using Xunit;
 using static Scene;
 
-// The settings screen's toggles: each flips its PlayerPrefs flag, and the game follows the flag.
+// The settings screen the map's right side panel opens: each toggle flips its PlayerPrefs flag, and the game
+// follows the flag, after a restart too.
 public class SettingsTests : GameTest
 {
-    static GameUIController Launch()
+    const string Panel = "EpisodeScreen/right-side-panel-main/";
+    const string Settings = Panel + "Setting/Main-Content/";
+
+    // The player on the map opens the settings.
+    static void OpenSettings()
     {
-        GameUIController ui = new GameObject("GameUIController").AddComponent<GameUIController>();
-        ui.Button = new AudioClip();
-        Singleton<InputController>.Instance.EnableInput();
-        AudioManager.initAudioStatus();
-        return ui;
+        Tap(Panel + "right-side-panel/btn-settings-main");
+        WaitFor("Setting");
     }
 
-    static void Press(Button button)
+    static void Press(string control)
     {
-        button.onClick.Invoke();
+        Tap(Settings + control);
         EngineLoop.Run(0.6f);
     }
 
-    [Fact]
-    public void TheSoundButtonTurnsTheSoundOffAndOnAndTheGameFollows()
+    static string Icon(string button)
     {
-        GameUIController ui = Launch();
-        Sprite on = new Sprite(), off = new Sprite();
-        GameObject go = new GameObject("btn-Sound", typeof(Button));
-        go.SetActive(false);
-        SoundButton sound = go.AddComponent<SoundButton>();
-        sound.img_Icon = Part<Image>(go.transform, "Image-icon");
-        Set(sound, "btn_Sound", go.GetComponent<Button>());
-        Set(sound, "OnSound", on);
-        Set(sound, "OffSound", off);
-        go.SetActive(true);
-        go.GetComponent<Button>().onClick.AddListener(sound.OnSoundbuttonPress);
-
-        Press(go.GetComponent<Button>());
-        AudioSource uiAudio = ui.GetComponent<AudioSource>();
-        Assert.True(uiAudio.isPlaying); // the tap sounded while the sound was still on
-        Assert.False(AudioManager.isSoundEnabled);
-        Assert.Equal(1, PlayerPrefs.GetInt("isSoundEnabled"));
-        Assert.Same(off, sound.img_Icon.sprite);
-        ui.PlayPopupSound();
-        Assert.Empty(uiAudio.PlayedOneShots);
-
-        Press(go.GetComponent<Button>());
-        Assert.True(AudioManager.isSoundEnabled);
-        Assert.Equal(0, PlayerPrefs.GetInt("isSoundEnabled"));
-        Assert.Same(on, sound.img_Icon.sprite);
-        ui.PlayPopupSound();
-        Assert.Single(uiAudio.PlayedOneShots);
+        return Scene.Canvas.Find(Settings + button + "/Image-icon").GetComponent<Image>().sprite.name;
     }
 
     [Fact]
-    public void VibrateAnd3DTouchFlipTheirFlagsWhichAreReadBackAfterARestart()
+    public void SoundVibrateAnd3DTouchFlipTheirFlagsWhichTheGameFollowsAfterARestart()
     {
         Launch();
-        Sprite on = new Sprite(), off = new Sprite();
-        GameObject go = new GameObject("Setting");
-        go.SetActive(false);
-        VibrateButton vibrate = Part<Button>(go.transform, "btn-Vibrate").gameObject.AddComponent<VibrateButton>();
-        vibrate.btnVibrate = vibrate.GetComponent<Button>();
-        vibrate.btnVibrateImage = Part<Image>(vibrate.transform, "Image-icon");
-        vibrate.vibrateOnSprite = on;
-        vibrate.vibrateOffSprite = off;
-        Touch3DButton touch = Part<Button>(go.transform, "btn-3DTouch").gameObject.AddComponent<Touch3DButton>();
-        touch.btn3dTouch = touch.GetComponent<Button>();
-        touch.btnTouchImage = Part<Image>(touch.transform, "Image-icon");
-        touch.touch3dOnSprite = on;
-        touch.touch3dOffSprite = off;
-        go.SetActive(true);
-        Assert.Same(off, vibrate.btnVibrateImage.sprite);
-        Assert.Same(off, touch.btnTouchImage.sprite);
-
-        Press(vibrate.btnVibrate);
-        Press(touch.btn3dTouch);
+        OpenSettings();
+        Assert.Equal("setting_sound_on", Icon("btn-Sound"));
+        Assert.Equal("setting_vibrate_off", Icon("btn-Vibrate"));
+        Assert.Equal("setting_3dtouch_off", Icon("btn-3DTouch"));
+        Press("btn-Sound");
+        Press("btn-Vibrate");
+        Press("btn-3DTouch");
+        Assert.Equal(1, PlayerPrefs.GetInt("isSoundEnabled"));
         Assert.Equal(0, PlayerPrefs.GetInt("isVibrateEnabled"));
         Assert.Equal(0, PlayerPrefs.GetInt("is3DTouchEnabled"));
-        Assert.Same(on, vibrate.btnVibrateImage.sprite);
-        Assert.Same(on, touch.btnTouchImage.sprite);
-
+        Assert.Equal("setting_sound_off", Icon("btn-Sound"));
+        Assert.Equal("setting_vibrate_on", Icon("btn-Vibrate"));
+        Assert.Equal("setting_3dtouch_on", Icon("btn-3DTouch"));
         EngineLoop.Quit();
-        Assert.Equal(0, PlayerPrefs.GetInt("isVibrateEnabled"));
-        Assert.Equal(0, PlayerPrefs.GetInt("is3DTouchEnabled"));
-        AudioManager.initAudioStatus();
+
+        Launch();
+        Assert.False(AudioManager.isSoundEnabled);
         Assert.True(AudioManager.isVibrateEnabled);
         Assert.True(AudioManager.is3DTouchEnabled);
-    }
+        AudioSource uiAudio = GameUIController.instance.GetComponent<AudioSource>();
+        int played = uiAudio.PlayedOneShots.Count;
+        GameUIController.instance.PlayPopupSound();
+        Assert.Equal(played, uiAudio.PlayedOneShots.Count);
+        OpenSettings();
+        Assert.Equal("setting_sound_off", Icon("btn-Sound"));
+        Assert.Equal("setting_vibrate_on", Icon("btn-Vibrate"));
 
-    // The settings screen as its script finds it, on top of the game started with the save data loaded.
-    static Settings_Screen OpenSettings()
-    {
-        Profile.Launch();
-        Singleton<InputController>.Instance.EnableInput();
-        Constants.isAgeAbove13 = true;
-        GameObject screen = new GameObject("Setting");
-        screen.SetActive(false);
-        Settings_Screen settings = screen.AddComponent<Settings_Screen>();
-        settings.version = Part<Text>(screen.transform, "txt-Version");
-        settings.UserId = Part<Text>(Part<RectTransform>(screen.transform, "UserId"), "txt-UserId");
-        settings.AvatarPanel = Part<RectTransform>(screen.transform, "Avatar");
-        Part<Image>(settings.AvatarPanel, "Image-icon");
-        Part<Text>(settings.AvatarPanel, "txt-userName");
-        Set(settings, "BtnSupport", Part<Button>(screen.transform, "btn-Support").gameObject);
-        Transform facebook = Part<Button>(screen.transform, "btn-Facebook").transform;
-        Part<Text>(facebook, "txt-ConnectTofb");
-        Set(settings, "BtnFacebookConnect", facebook);
-        settings.btnNotification = Part<Button>(screen.transform, "btn-Notification");
-        settings.btnShapeOfBubble = Part<Button>(screen.transform, "btn-ShapeOfBubble");
-        foreach (Button toggle in new[] { settings.btnNotification, settings.btnShapeOfBubble })
-        {
-            Part<RectTransform>(Part<RectTransform>(toggle.transform, "Image-icon-1"), "img-checkmark");
-            toggle.onClick.AddListener(toggle == settings.btnNotification
-                ? (UnityEngine.Events.UnityAction)(() => settings.OnNotificationButtonPressed(toggle))
-                : () => settings.OnShapeOfBubbleButtonPressed(toggle));
-        }
-        screen.SetActive(true);
-        EngineLoop.Run(0.5f);
-        return settings;
+        Press("btn-Sound");
+        Assert.True(AudioManager.isSoundEnabled);
+        Assert.Equal(0, PlayerPrefs.GetInt("isSoundEnabled"));
+        played = uiAudio.PlayedOneShots.Count;
+        GameUIController.instance.PlayPopupSound();
+        Assert.Equal(played + 1, uiAudio.PlayedOneShots.Count);
     }
 
     [Fact]
     public void NotificationsTurnedOffInTheSettingsAreNotScheduledWhenTheGameGoesToTheBackground()
     {
-        Settings_Screen settings = OpenSettings();
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        GameObject checkmark = settings.btnNotification.transform.Find("Image-icon-1/img-checkmark").gameObject;
+        Launch();
+        OpenSettings();
+        GameObject checkmark = Scene.Canvas.Find(Settings + "btn-Notification/Image-icon-1/img-checkmark").gameObject;
         Assert.True(checkmark.activeSelf);
 
-        Press(settings.btnNotification);
+        Press("btn-Notification");
         Assert.False(checkmark.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("notificationsEnabled"));
         EngineLoop.Run(10f);
@@ -140,7 +87,7 @@ public class SettingsTests : GameTest
         Assert.Empty(NotificationManager.Scheduled);
         EngineLoop.Pause(false);
 
-        Press(settings.btnNotification);
+        Press("btn-Notification");
         Assert.True(checkmark.activeSelf);
         EngineLoop.Pause(true);
         Assert.NotEmpty(NotificationManager.Scheduled);
@@ -152,14 +99,18 @@ public class SettingsTests : GameTest
     [Fact]
     public void TheBubbleShapeToggleGivesTheNextLevelsBubblesTheOtherShine()
     {
-        Settings_Screen settings = OpenSettings();
-        GameObject checkmark = settings.btnShapeOfBubble.transform.Find("Image-icon-1/img-checkmark").gameObject;
+        Launch();
+        OpenSettings();
+        GameObject checkmark = Scene.Canvas.Find(Settings + "btn-ShapeOfBubble/Image-icon-1/img-checkmark").gameObject;
         Assert.False(checkmark.activeSelf);
 
-        Press(settings.btnShapeOfBubble);
+        Press("btn-ShapeOfBubble");
         Assert.True(checkmark.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("ShapeOfBubbleEnabled"));
         EngineLoop.Quit();
+
+        // The level starts straight from the launch: without the age answer the start waits and leaves it be.
+        PlayerPrefs.DeleteKey("userage");
 
         Sprite round = new Sprite();
         LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4, gamePlay: prefab => prefab.GetComponent<GamePlay>().bubble_red_shine1 = round);
