@@ -57,8 +57,7 @@ public class ServicesTests : GameTest
         Constants.AWSSync = Constants.isAgeAbove13 = !on;
         LaunchScene.Build();
         WaitFor("PolicyPopupNew");
-        TypeText("PolicyPopupNew/Main-Content/input-age", age.ToString());
-        Tap("PolicyPopupNew/Main-Content/btn-ok");
+        Play("type PolicyPopupNew/Main-Content/input-age " + age, "tap PolicyPopupNew/Main-Content/btn-ok");
         Assert.True(EngineLoop.RunUntil(() => Top == "EpisodeScreen", 10f));
         Assert.Equal(on, Constants.AWSSync);
         Assert.Equal(on, Constants.isAgeAbove13);
@@ -228,13 +227,14 @@ public class ServicesTests : GameTest
         InMemoryTable table = Table("bubble_feedbackdata");
         Button ok = Scene.Canvas.Find(Feedback + "btn-GiveFeedBack").GetComponent<Button>();
 
-        TypeText(Feedback + "InputField", "   ");
+        // Typed, then wiped out: the form is empty again.
+        Play("type " + Feedback + "InputField The boss levels are too hard", "type " + Feedback + "InputField");
         Assert.False(ok.interactable);
         Press(Feedback + "btn-GiveFeedBack", 3f);
         Assert.Equal("Feedback", Top);
         Assert.Empty(table.Items);
 
-        TypeText(Feedback + "InputField", "The boss levels are too hard");
+        Play("type " + Feedback + "InputField The boss levels are too hard");
         Assert.True(ok.interactable);
         Press(Feedback + "btn-GiveFeedBack", 3f);
         Assert.Equal("EpisodeScreen", Top);
@@ -248,7 +248,7 @@ public class ServicesTests : GameTest
     public void FeedbackWithoutInternetShowsTheNoInternetMessageWhichClosesBackToTheForm()
     {
         OpenFeedback();
-        TypeText(Feedback + "InputField", "Please add more levels");
+        Play("type " + Feedback + "InputField Please add more levels");
         Application.internetReachability = NetworkReachability.NotReachable;
         Press(Feedback + "btn-GiveFeedBack");
         Assert.Equal("NoInternetAvailable", Top);
@@ -270,9 +270,8 @@ public class ServicesTests : GameTest
         WaitFor("Support");
         Assert.False(Scene.Canvas.Find(form + "btn-Send").GetComponent<Button>().interactable);
 
-        TypeText(form + "input-Email", "player@example.com");
-        Scene.Canvas.Find(form + "dropdown-QueryType").GetComponent<Dropdown>().value = 2;
-        TypeText(form + "input-Message", "My coins are gone");
+        Play("type " + form + "input-Email player@example.com", "pick " + form + "dropdown-QueryType 2",
+            "type " + form + "input-Message My coins are gone");
         Press(form + "btn-Send", 3f);
         Assert.Equal("EpisodeScreen", Top);
         Dictionary<string, AttributeValue> row = Assert.Single(Table("bubble_supportdata").Items);
