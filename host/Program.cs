@@ -48,6 +48,8 @@ static class Program
             shown = name;
             Console.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + name);
         }
+        // The player leaves: the app goes to the background, then ends, as on the device.
+        EngineLoop.Pause(true);
         EngineLoop.Quit();
         if (server != null) server.Stop();
         return 0;
