@@ -23,7 +23,8 @@ namespace UnityEngine
         public RigidbodyType2D bodyType { get; set; }
         public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
         public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
-        public void AddForce(Vector2 force, ForceMode2D mode) { velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass; }
+        // As in the engine, forces move dynamic bodies only.
+        public void AddForce(Vector2 force, ForceMode2D mode) { if (!isKinematic) velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass; }
     }
 
     public class Collider2D : Behaviour
