@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
