@@ -195,8 +195,8 @@ public class InGamePowerPurchase : MonoBehaviour
 		}
 		else
 		{
-			OnClose();
 			ShopOpen = true;
+			OnClose();
 		}
 	}
 
