@@ -164,7 +164,9 @@ public class ShopTests : GameTest
         if (ownsRemoveAds) StandInStore.Owned[Shop.RemoveAds] = Shop.Receipt(Shop.RemoveAds, DateTime.UtcNow.AddDays(-3));
         Shop.Launch();
 
-        Singleton<UnityPurchaseManager>.Instance.RestorePurchases(true);
+        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        WaitFor("Setting");
+        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/btn-Restore");
         EngineLoop.Run(3f);
 
         Assert.Equal("CommonMessage1", Top);

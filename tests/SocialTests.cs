@@ -225,7 +225,9 @@ public class SocialTests : GameTest
         CloudWorld.Synced();
         SetUserImage map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
         Assert.Equal("avatar_3", map.imgUser.sprite.name);
-        GameController.instance.SpawnUIScreen("UserAvatarSelection");
+        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        WaitFor("Setting");
+        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/Avatar");
         WaitFor("UserAvatarSelection");
         Transform avatars = Scene.Canvas.Find("UserAvatarSelection/Main-Content/Scroll/Content");
         Assert.Equal(32, avatars.childCount);
@@ -261,12 +263,14 @@ public class SocialTests : GameTest
     }
 
     // The settings' login screen: its login, sign-up and forgotten-password buttons each show their form in place
-    // of the choices, and close takes the player back.
+    // of the choices, and close takes the player back to the settings.
     [Fact]
     public void TheSettingsLoginScreenShowsTheChosenForm()
     {
         Social.Launch();
-        GameController.instance.SpawnUIScreen("SettingLogin");
+        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        WaitFor("Setting");
+        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/btn-Login");
         WaitFor("SettingLogin");
         Tap("SettingLogin/Main-Content/Options/btn-login");
         Assert.True(Scene.Canvas.Find("SettingLogin/Main-Content/Login").gameObject.activeSelf);
@@ -274,7 +278,7 @@ public class SocialTests : GameTest
 
         EngineLoop.Run(1f);
         Tap("SettingLogin/Main-Content/btn-close");
-        WaitFor("EpisodeScreen");
+        WaitFor("Setting");
     }
 
     // A share answered with an error reports false to its screen, whose reward is granted only on true. The daily

@@ -196,11 +196,15 @@ namespace UnityEngine.Purchasing
                 return this is T extension ? extension : default(T);
             }
 
-            // Hands every owned non-consumable and subscription to ProcessPurchase, then reports success.
+            // Hands every owned non-consumable and subscription to ProcessPurchase, then reports success, after the
+            // store's round trip (a second on the engine clock).
             public void RestoreTransactions(Action<bool> callback)
             {
-                EngineLoop.Post(() =>
+                float due = Time.unscaledTime + 1f;
+                Action answer = null;
+                answer = () =>
                 {
+                    if (Time.unscaledTime < due) { EngineLoop.Post(answer); return; }
                     foreach (Product product in products.all)
                     {
                         string receipt;
@@ -209,7 +213,8 @@ namespace UnityEngine.Purchasing
                         listener.ProcessPurchase(new PurchaseEventArgs(product));
                     }
                     if (callback != null) callback(true);
-                });
+                };
+                EngineLoop.Post(answer);
             }
         }
     }
