@@ -166,6 +166,12 @@ public partial class LevelInfo : MonoBehaviour
 		{
 			return UserProfile.instance.CheckIfLevelExists("Level-" + levelNo, XMLParser.PersistantDirectory.Episodelevels.ToString());
 		}
+		// A level file updated on the server is downloaded into the CommonLevels folder and played instead.
+		XDocument updated = UserProfile.instance.CheckIfLevelExists("Level-" + levelNo, XMLParser.PersistantDirectory.CommonLevels.ToString());
+		if (updated != null)
+		{
+			return updated;
+		}
 		if (!Constants.LOADRESOURCELEVEL)
 		{
 			return XDocument.Load(Application.persistentDataPath + "/Level-" + levelNo + Constants.level_adder + ".xml");
