@@ -9,7 +9,7 @@
 //   drag <x> <y>            the finger moved to the point
 //   release                 the finger lifted
 //   back                    the device's back key
-//   show                    the texts the top screen shows, by their path in it
+//   show [path]             the texts the top screen (or the object at the path) shows, by their path in it
 //
 // tap, type, pick, touch, drag, release and back each take one frame; a path with no active object there
 // prints one line and the run goes on.
@@ -59,7 +59,7 @@ public class Device
                 waitUntil = Time.unscaledTime + seconds;
                 return seconds >= EngineLoop.FrameTime * 0.5f;
             case "show":
-                Show();
+                Show(rest, line);
                 return false;
             case "tap":
                 GameObject target = At(rest, line);
@@ -160,11 +160,11 @@ public class Device
         return !(handler is Behaviour b) || b.isActiveAndEnabled;
     }
 
-    // The active Texts (and text meshes) under the top screen, each by its path from the screen.
-    static void Show()
+    // The active Texts (and text meshes) under the top screen or the object at the path, each by its path from it.
+    static void Show(string path, string line)
     {
-        GameObject top = GameController.instance != null ? GameController.instance.PeekScreen() : null;
-        if (top == null) { Say("show: no screen"); return; }
+        GameObject top = path.Length > 0 ? At(path, line) : GameController.instance != null ? GameController.instance.PeekScreen() : null;
+        if (top == null) { if (path.Length == 0) Say("show: no screen"); return; }
         Say("show: " + top.name);
         foreach (Component c in top.GetComponentsInChildren<Component>())
         {

@@ -1,12 +1,15 @@
 // The launch scene's objects, as the engine would load them: each is built inactive, given its components and
 // their inspector references, then activated, which runs Awake and OnEnable; Start follows on the first frame.
+// The creator panel is on the canvas in the build made with the level designer, whose scene is built when loaded.
 using LannoLin.Controllers;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class LaunchScene
 {
     public static void Build()
     {
+        SceneManager.Builders["LevelCreator"] = LevelCreatorScene.Build;
         GameObject canvas = Inactive("UICanvas");
         Canvas uiCanvas = canvas.AddComponent<Canvas>();
         GameObject uiCameraObject = Child(canvas, "UICamera");
@@ -18,6 +21,9 @@ public static class LaunchScene
         loading.SetActive(false);
         foreach (string name in new[] { "CommonSync", "Facebook-Sync", "Facebook-Sync-Successful", "Facebook-Sync-Unsuccessful" })
             Child(canvas, name).SetActive(false);
+        GameObject creatorPanel = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Creator/CreatorUI"), canvas.transform);
+        creatorPanel.name = "CreatorUI";
+        creatorPanel.SetActive(Constants.withCreator);
 
         GameObject controller = Inactive("GameController");
         GameController game = controller.AddComponent<GameController>();

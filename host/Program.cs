@@ -5,9 +5,10 @@
 // on standard input are handed to the game in order between the frames, and then the loop runs on until the
 // seconds given have passed. Everything else is the game's own code.
 //
-//   dotnet run --project host -- <data folder> <seconds> [age]
+//   dotnet run --project host -- <data folder> <seconds> [age] [--creator]
 //
-// With an age, the player answers the first run's age popup with it and presses OK.
+// With an age, the player answers the first run's age popup with it and presses OK. With --creator, it is the
+// build made with the level designer (Constants.withCreator).
 using System;
 using System.Globalization;
 using System.IO;
@@ -20,6 +21,8 @@ static class Program
 {
     static int Main(string[] args)
     {
+        Constants.withCreator = Array.IndexOf(args, "--creator") >= 0;
+        args = Array.FindAll(args, a => a != "--creator");
         if (args.Length < 2)
         {
             Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds> [age]");

@@ -6,7 +6,8 @@
  * SeedExplorer paint a block id with getBlockSpriteFromID. The ids and their sprites are those of
  * the palette pieces (the "Obj-" objects under ObjectsContent, each an Image with a Block typeID).
  * CurrentActiveContent is the editor panel in view (as the scene sets it); BlockPlacer drags a seed
- * preview only while that is the seed explorer panel.
+ * preview only while that is the seed explorer panel. The seed explorer's show button lists the seed
+ * library anew, filtered by the explorer's count box and seed type list.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,13 @@ public class LevelCreator : MonoBehaviour
     public Sprite emptyBlockSprite;
 
     public GameObject CurrentActiveContent;
+
+    /// <summary>
+    /// The seed explorer's filter: a count that a seed's rows, columns or ID must match (blank lists
+    /// every seed), and the seed type (0 lists every type).
+    /// </summary>
+    public InputField txtSeedFilter;
+    public Dropdown ddSeedFilterType;
 
     void Awake()
     {
@@ -58,5 +66,16 @@ public class LevelCreator : MonoBehaviour
             }
         }
         return emptyBlockSprite;
+    }
+
+    public void OnShowSeedsButtonPressed()
+    {
+        foreach (Transform seed in SeedExplorer.instance.BlockRoot.transform)
+        {
+            Destroy(seed.gameObject);
+        }
+        int count;
+        bool isFilter = int.TryParse(txtSeedFilter.text, out count);
+        SeedExplorer.instance.DisplaySeedLibrary(isFilter, count, ddSeedFilterType.value);
     }
 }

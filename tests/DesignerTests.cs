@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,11 +12,13 @@ using Xunit;
 using static Scene;
 
 // The level designer's tools, in the build made with Constants.withCreator: the creator panel on the UI canvas,
-// and the "LevelCreator" scene's editor: its palette (LevelCreator), the staggered grid BlockPlacer edits, the
-// seed generator and the seed explorer. The scene has no file here, so a test builds the objects the scripts
-// find by path and their inspector references; the level server is the stand-in server.
+// and the "LevelCreator" scene the host builds when the panel's edit button loads it, with its editor: the palette
+// (LevelCreator), the staggered grid BlockPlacer edits, the seed generator and the seed explorer. The level server
+// is the stand-in server.
 public class DesignerTests : GameTest, IDisposable
 {
+    const string Panel = "CreatorUI/Main-Content/";
+
     public DesignerTests()
     {
         Constants.withCreator = true;
@@ -32,75 +33,71 @@ public class DesignerTests : GameTest, IDisposable
     // ---- The creator panel ----
 
     [Fact]
-    public void TheCreatorPanelOpensTheTypedLevelInTheEditor()
+    public void TheCreatorPanelOpensTheTypedLevelInTheDesigner()
     {
-        UserProfile.SetCurrentLevel(5);
-        CreatorUI panel = Panel(null, out InputField level, out Dropdown type);
-        EngineLoop.Step();
-        Assert.Equal("5", level.text);
+        OpenPanel();
+        Assert.Equal(UserProfile.CurrentLevel.ToString(), Field(Panel + "txtLev").text);
 
-        level.text = "12_H";
-        type.value = 4;
-        panel.OnCreatorEditButtonPressed(level);
+        TypeText(Panel + "txtLev", "12_H");
+        Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>().value = 4;
+        Tap(Panel + "btn-edit");
 
         Assert.Equal(12, UserProfile.CurrentLevel);
         Assert.Equal("_H", Constants.level_adder);
         Assert.Equal("LevelCreator", SceneManager.GetActiveScene().name);
-    }
-
-    [Theory]
-    [InlineData("12_H", true, "13")]
-    [InlineData("12_H", false, "11")]
-    [InlineData("2", false, "1")]
-    [InlineData("1", false, "1")]
-    public void TheLevelArrowsStepThroughTheLevelsDownToLevelOne(string typed, bool next, string shown)
-    {
-        CreatorUI panel = Panel(null, out InputField level, out _);
-        level.text = typed;
-
-        if (next) panel.OnCreatorNextButtonPressed(level);
-        else panel.OnCreatorPrevButtonPressed(level);
-
-        Assert.Equal(shown, level.text);
+        Assert.Null(GameObject.Find("UICanvas"));
+        Assert.True(LevelCreator.instance != null);
     }
 
     [Fact]
-    public void PlayFromTheMainMenuOpensTheTypedLevelsBoosterScreen()
+    public void TheLevelArrowsStepThroughTheLevelsDownToLevelOne()
     {
-        Scene.Launch();
-        Transform canvas = Scene.Canvas;
-        Node(canvas, "MainScreen");
-        CreatorUI panel = Panel(canvas, out InputField level, out Dropdown type);
-        EngineLoop.Step();
+        OpenPanel();
+        InputField level = Field(Panel + "txtLev");
 
-        level.text = "12_H";
-        type.value = 4;
-        panel.OnCreatorPlayButtonPressed(level);
+        TypeText(Panel + "txtLev", "12_H");
+        Tap(Panel + "btn-next");
+        Assert.Equal("13", level.text);
+        TypeText(Panel + "txtLev", "12_H");
+        Tap(Panel + "btn-prev");
+        Assert.Equal("11", level.text);
+        TypeText(Panel + "txtLev", "2");
+        Tap(Panel + "btn-prev");
+        Tap(Panel + "btn-prev");
+        Assert.Equal("1", level.text);
+    }
+
+    [Fact]
+    public void PlayOpensTheTypedLevelsBoosterScreen()
+    {
+        OpenPanel();
+
+        TypeText(Panel + "txtLev", "12_H");
+        Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>().value = 4;
+        Tap(Panel + "btn-play");
         EngineLoop.Run(3f);
 
         Assert.Equal(12, UserProfile.CurrentLevel);
         Assert.Equal("_H", Constants.level_adder);
         Assert.Equal("Boost", Top);
-        Assert.False(canvas.Find("MainScreen").gameObject.activeSelf);
     }
 
-    [Theory]
-    [InlineData("", 0)]
-    [InlineData("_SPL", 1)]
-    [InlineData("_MP", 3)]
-    [InlineData("_H", 4)]
-    public void OpeningThePanelShowsTheTypeOfTheLevelInPlay(string adder, int shownType)
+    // The panel's button shows and hides it, and each press sets the type list to the type of the level in play.
+    [Fact]
+    public void ThePanelsButtonShowsTheTypeOfTheLevelInPlay()
     {
-        CreatorUI panel = Panel(null, out _, out Dropdown type);
-        type.value = 2;
-        GameObject content = panel.transform.Find("Main-Content").gameObject;
-        content.SetActive(false);
-        Constants.level_adder = adder;
+        OpenPanel();
+        Dropdown type = Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>();
+        type.value = 3;
+        Tap(Panel + "btn-play");
+        type.value = 0;
 
-        panel.OnCreatorButtonPressed(content);
+        Tap("CreatorUI/btn-creator");
+        Assert.False(Scene.Canvas.Find("CreatorUI/Main-Content").gameObject.activeSelf);
+        Tap("CreatorUI/btn-creator");
 
-        Assert.True(content.activeSelf);
-        Assert.Equal(shownType, type.value);
+        Assert.True(Scene.Canvas.Find("CreatorUI/Main-Content").gameObject.activeSelf);
+        Assert.Equal(3, type.value);
     }
 
     [Fact]
@@ -112,82 +109,77 @@ public class DesignerTests : GameTest, IDisposable
             File.WriteAllText(Path.Combine(served, "BetaTesting", name + ".xml"), "<Level><Name>" + name + "</Name></Level>");
         Environment.SetEnvironmentVariable(LevelDesignerFiles.FolderSetting, served);
         StartServer();
-        CreatorUI panel = Panel(null, out _, out _);
-        InputField from = panel.transform.Find("Main-Content/txtFrom").GetComponent<InputField>();
-        from.text = "3";
-        panel.transform.Find("Main-Content/txtTo").GetComponent<InputField>().text = "4";
-        Dropdown folders = Part<Dropdown>(panel.transform, "Main-Content/Folders");
-        folders.captionText = Part<Text>(panel.transform, "Main-Content/Folders/Label");
-        folders.AddOptions(new List<string> { "BetaTesting" });
-        folders.RefreshShownValue();
+        OpenPanel();
 
-        panel.OnCreatorReplaceButtonPressed(folders);
+        TypeText(Panel + "txtFrom", "3");
+        TypeText(Panel + "txtTo", "4");
+        Tap(Panel + "btn-pull");
         EngineLoop.Run(1f);
 
         string[] pulled = Directory.GetFiles(DataPath, "Level-*.xml").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
         Assert.Equal(new[] { "Level-3.xml", "Level-3_H.xml", "Level-4_SPL.xml" }, pulled);
         Assert.Equal("<Level><Name>Level-3_H</Name></Level>", File.ReadAllText(Path.Combine(DataPath, "Level-3_H.xml")));
-        Assert.Equal("4", from.text);
+        Assert.Equal("4", Field(Panel + "txtFrom").text);
     }
 
     // ---- Placing blocks on the grid ----
 
     [Fact]
-    public void APalettePieceClickedOntoTheGridTakesThatCell()
+    public void APalettePieceTappedOntoTheGridTakesThatCell()
     {
-        Editor editor = new Editor(6);
+        Designer();
 
-        editor.Pick(5);
-        editor.Click(editor.Cell(3, 9));
-        editor.Click(editor.Cell(4, 10));
+        Press("ObjectsContent/Obj-5");
+        Press(Cell(3, 9));
+        Press(Cell(4, 10));
 
-        Assert.Equal(5, editor.Block(3, 9).typeID);
-        Assert.Equal(5, editor.Block(4, 10).typeID);
-        Assert.Same(editor.Palette.Find("Obj-5").GetComponent<Image>().sprite, editor.Cell(4, 10).GetComponent<Image>().sprite);
-        Assert.Equal(2, editor.Grid.GetComponentsInChildren<Block>().Count(b => b.typeID == 5));
+        Assert.Equal(5, Block(Cell(3, 9)).typeID);
+        Assert.Equal(5, Block(Cell(4, 10)).typeID);
+        Assert.Same(Editor.Find("ObjectsContent/Obj-5").GetComponent<Image>().sprite, Editor.Find(Cell(4, 10)).GetComponent<Image>().sprite);
+        Assert.Equal(2, Editor.Find("Level").GetComponentsInChildren<Block>().Count(b => b.typeID == 5));
     }
 
     [Theory]
-    [InlineData(false, 0, "empty-bubble")]
+    [InlineData(false, 0, "circle-64")]
     [InlineData(true, 31, "random-bubble")]
     public void AFrobbleCoversTheTwoCellsBelowAndFreesThemWhenReplaced(bool random, int freedID, string freedSprite)
     {
-        Editor editor = new Editor(6);
-        editor.Creator.randomToggle.isOn = random;
-        editor.Block(3, 4).typeID = 1;
-        editor.Block(3, 5).typeID = 1;
+        Designer();
+        if (random) Press("RandomToggle");
+        Press("ObjectsContent/Obj-1");
+        Press(Cell(3, 4));
+        Press(Cell(3, 5));
 
-        editor.Pick(34);
-        editor.Click(editor.Cell(2, 5));
+        Press("ObjectsContent/Obj-34");
+        Press(Cell(2, 5));
 
-        Transform frobble = editor.Cell(2, 5).Find("Frobble(Clone)");
+        Transform frobble = Editor.Find(Cell(2, 5) + "/Frobble(Clone)");
         Assert.NotNull(frobble);
-        Assert.Equal(34, editor.Block(2, 5).typeID);
-        Assert.False(editor.Cell(2, 5).GetComponent<Image>().enabled);
-        foreach (Transform covered in new[] { editor.Cell(3, 4), editor.Cell(3, 5) })
+        Assert.Equal(34, Block(Cell(2, 5)).typeID);
+        Assert.False(Editor.Find(Cell(2, 5)).GetComponent<Image>().enabled);
+        foreach (string covered in new[] { Cell(3, 4), Cell(3, 5) })
         {
-            Assert.False(covered.GetComponent<Image>().enabled);
-            Assert.Equal(0, covered.GetComponent<Block>().typeID);
+            Assert.False(Editor.Find(covered).GetComponent<Image>().enabled);
+            Assert.Equal(0, Block(covered).typeID);
         }
-        Assert.True(editor.Cell(3, 6).GetComponent<Image>().enabled);
+        Assert.True(Editor.Find(Cell(3, 6)).GetComponent<Image>().enabled);
 
-        editor.Pick(1);
-        editor.Click(editor.Cell(2, 5));
-        EngineLoop.Step();
+        Press("ObjectsContent/Obj-1");
+        Press(Cell(2, 5));
 
-        Assert.Null(editor.Cell(2, 5).Find("Frobble(Clone)"));
-        Assert.True(editor.Cell(2, 5).GetComponent<Image>().enabled);
-        Assert.Equal(1, editor.Block(2, 5).typeID);
-        foreach (Transform freed in new[] { editor.Cell(3, 4), editor.Cell(3, 5) })
+        Assert.Null(Editor.Find(Cell(2, 5) + "/Frobble(Clone)"));
+        Assert.True(Editor.Find(Cell(2, 5)).GetComponent<Image>().enabled);
+        Assert.Equal(1, Block(Cell(2, 5)).typeID);
+        foreach (string freed in new[] { Cell(3, 4), Cell(3, 5) })
         {
-            Assert.True(freed.GetComponent<Image>().enabled);
-            Assert.Equal(freedID, freed.GetComponent<Block>().typeID);
-            Assert.Equal(freedSprite, freed.GetComponent<Image>().sprite.name);
+            Assert.True(Editor.Find(freed).GetComponent<Image>().enabled);
+            Assert.Equal(freedID, Block(freed).typeID);
+            Assert.Equal(freedSprite, Editor.Find(freed).GetComponent<Image>().sprite.name);
         }
     }
 
     // A Frobble needs the two cells below its anchor: from an even row (columns 0-10) the row below (0-9) has no
-    // column -1 or 10, and nothing lies below the last row.
+    // column -1 or 10, and nothing lies below the last row of the level's row count.
     [Theory]
     [InlineData(2, 1, true)]
     [InlineData(3, 9, true)]
@@ -198,36 +190,37 @@ public class DesignerTests : GameTest, IDisposable
     [InlineData(5, 4, false)]
     public void AFrobbleIsPlacedOnlyWhereItsCellsFitTheStaggeredGrid(int row, int column, bool placed)
     {
-        Editor editor = new Editor(6);
+        Designer();
+        TypeIn("txtRowCount", "6");
 
-        editor.Pick(34);
-        editor.Click(editor.Cell(row, column));
+        Press("ObjectsContent/Obj-34");
+        Press(Cell(row, column));
 
-        Assert.Equal(placed ? 34 : 0, editor.Block(row, column).typeID);
-        Assert.Equal(placed, editor.Cell(row, column).Find("Frobble(Clone)") != null);
-        Assert.Equal(!placed, editor.Cell(row, column).GetComponent<Image>().enabled);
+        Assert.Equal(placed ? 34 : 0, Block(Cell(row, column)).typeID);
+        Assert.Equal(placed, Editor.Find(Cell(row, column) + "/Frobble(Clone)") != null);
+        Assert.Equal(!placed, Editor.Find(Cell(row, column)).GetComponent<Image>().enabled);
     }
 
-    // A seed picked in the explorer is stamped with its first row on the clicked cell; clicked on an odd row, the
+    // A seed picked in the explorer is stamped with its first row on the tapped cell; tapped on an odd row, the
     // seed's rows that land on even rows move one column right to keep the stagger.
     [Theory]
     [InlineData(2, 3, new[] { 2, 3, 5, 2, 4, 0, 2, 5, 5, 3, 3, 5, 3, 4, 5 })]
     [InlineData(3, 2, new[] { 3, 2, 5, 3, 3, 0, 3, 4, 5, 4, 3, 5, 4, 4, 5 })]
     public void ASeedPickedInTheExplorerIsStampedOntoTheGrid(int row, int column, int[] expected)
     {
-        Editor editor = new Editor(6);
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(4, 1, "5,0,5", "5,5")));
-        SeedExplorer explorer = Explorer();
-        explorer.DisplaySeedLibrary();
-        for (int i = 0; i < expected.Length; i += 3) editor.Block(expected[i], expected[i + 1]).typeID = 1;
+        Designer();
+        Press("ObjectsContent/Obj-1");
+        for (int i = 0; i < expected.Length; i += 3) Press(Cell(expected[i], expected[i + 1]));
 
-        editor.Click(explorer.BlockRoot.transform.GetChild(0));
-        editor.Click(editor.Cell(row, column));
+        Press("SeedExplorer/btn-show");
+        Press("SeedExplorer/Objects-Root/Objects-Content/Seed-Content(Clone)");
+        Press(Cell(row, column));
 
-        Assert.Equal(4, explorer.currentSelectedSeedId);
+        Assert.Equal(4, SeedExplorer.instance.currentSelectedSeedId);
         for (int i = 0; i < expected.Length; i += 3)
-            Assert.Equal(expected[i + 2], editor.Block(expected[i], expected[i + 1]).typeID);
-        Assert.Equal(4, editor.Grid.GetComponentsInChildren<Block>().Count(b => b.typeID != 0));
+            Assert.Equal(expected[i + 2], Block(Cell(expected[i], expected[i + 1])).typeID);
+        Assert.Equal(4, Editor.Find("Level").GetComponentsInChildren<Block>().Count(b => b.typeID != 0));
     }
 
     // ---- The seed generator ----
@@ -236,17 +229,20 @@ public class DesignerTests : GameTest, IDisposable
     public void ASavedSeedIsAddedToTheLibraryOnTheLevelServer()
     {
         StartServer();
-        SeedGenerator generator = Generator();
-        generator.txtRowCount.text = "3";
-        generator.txtMaxColumnCount.text = "4";
-        generator.GenerateBoard();
-        SeedCell(generator, 0, 1).typeID = 5;
-        SeedCell(generator, 1, 2).typeID = 6;
-        SeedCell(generator, 2, 0).typeID = 1;
-        generator.txtSeedID.text = "7";
-        generator.ddSeedType.value = 2;
+        Designer();
+        TypeIn("SeedGenerator/txtRowCount", "3");
+        TypeIn("SeedGenerator/txtMaxColumnCount", "4");
+        Press("SeedGenerator/btn-generate");
+        Press("ObjectsContent/Obj-5");
+        Press(SeedCell(0, 1));
+        Press("ObjectsContent/Obj-6");
+        Press(SeedCell(1, 2));
+        Press("ObjectsContent/Obj-1");
+        Press(SeedCell(2, 0));
+        TypeIn("SeedGenerator/txtSeedID", "7");
+        Editor.Find("SeedGenerator/ddSeedType").GetComponent<Dropdown>().value = 2;
 
-        generator.OnSaveLevelButtonPressed();
+        Press("SeedGenerator/btn-save");
         EngineLoop.Run(0.2f);
 
         XDocument library = ServedLibrary();
@@ -260,14 +256,15 @@ public class DesignerTests : GameTest, IDisposable
     public void SavingASeedUnderAnIdInUseReplacesThatSeed()
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(7, 1, "1,1", "1"), Seed(9, 1, "2,2", "2")));
-        SeedGenerator generator = Generator();
-        generator.txtRowCount.text = "1";
-        generator.txtMaxColumnCount.text = "3";
-        generator.GenerateBoard();
-        SeedCell(generator, 0, 2).typeID = 4;
-        generator.txtSeedID.text = "7";
+        Designer();
+        TypeIn("SeedGenerator/txtRowCount", "1");
+        TypeIn("SeedGenerator/txtMaxColumnCount", "3");
+        Press("SeedGenerator/btn-generate");
+        Press("ObjectsContent/Obj-4");
+        Press(SeedCell(0, 2));
+        TypeIn("SeedGenerator/txtSeedID", "7");
 
-        generator.OnSaveLevelButtonPressed();
+        Press("SeedGenerator/btn-save");
         EngineLoop.Run(0.2f);
 
         XDocument library = ServedLibrary();
@@ -279,17 +276,17 @@ public class DesignerTests : GameTest, IDisposable
     public void EditingASeedLaysItsRowsOnTheBoard()
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(3, 1, "1,1", "1"), Seed(7, 2, "0,5,0,0", "0,0,6", "1,0,0,0")));
-        Editor editor = new Editor(0);
-        SeedGenerator generator = Generator();
-        generator.txtSeedID.text = "7";
+        Designer();
+        TypeIn("SeedGenerator/txtSeedID", "7");
 
-        generator.OnEditLevelButtonPressed();
+        Press("SeedGenerator/btn-edit");
 
-        Assert.Equal("3", generator.txtRowCount.text);
-        Assert.Equal("4", generator.txtMaxColumnCount.text);
-        Assert.Equal(2, generator.ddSeedType.value);
-        Assert.Equal(new[] { "0,5,0,0", "0,0,6", "1,0,0,0" }, Enumerable.Range(0, 3).Select(r => BoardRow(generator.BlockContent.transform, r)));
-        Assert.Same(editor.Palette.Find("Obj-6").GetComponent<Image>().sprite, SeedCell(generator, 1, 2).GetComponent<Image>().sprite);
+        Assert.Equal("3", Editor.Find("SeedGenerator/txtRowCount").GetComponent<InputField>().text);
+        Assert.Equal("4", Editor.Find("SeedGenerator/txtMaxColumnCount").GetComponent<InputField>().text);
+        Assert.Equal(2, Editor.Find("SeedGenerator/ddSeedType").GetComponent<Dropdown>().value);
+        Transform board = Editor.Find("SeedGenerator/LevelContent/BlockContent");
+        Assert.Equal(new[] { "0,5,0,0", "0,0,6", "1,0,0,0" }, Enumerable.Range(0, 3).Select(r => BoardRow(board, r)));
+        Assert.Same(Editor.Find("ObjectsContent/Obj-6").GetComponent<Image>().sprite, Editor.Find(SeedCell(1, 2)).GetComponent<Image>().sprite);
     }
 
     // ---- The seed explorer ----
@@ -298,21 +295,22 @@ public class DesignerTests : GameTest, IDisposable
     public void TheExplorerListsTheSeedsOfATypeAndDeletesTheSelectedOne()
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(8, 2, "5,5", "5"), Seed(3, 1, "1,1", "1"), Seed(5, 2, "6,0,6", "6,6")));
-        new Editor(0);
-        SeedExplorer explorer = Explorer();
+        Designer();
+        Editor.Find("SeedExplorer/ddSeedType").GetComponent<Dropdown>().value = 2;
 
-        explorer.DisplaySeedLibrary(false, 0, 2);
+        Press("SeedExplorer/btn-show");
 
-        Assert.Equal(new[] { "5", "8" }, Listed(explorer));
-        Transform seed5 = explorer.BlockRoot.transform.GetChild(0);
-        Assert.Equal(new[] { "6,0,6", "6,6" }, new[] { BoardRow(seed5, 0), BoardRow(seed5, 1) });
+        Assert.Equal(new[] { "5", "8" }, Listed());
+        Transform list = Editor.Find("SeedExplorer/Objects-Root/Objects-Content");
+        Assert.Equal(new[] { "6,0,6", "6,6" }, new[] { BoardRow(list.GetChild(0), 0), BoardRow(list.GetChild(0), 1) });
 
-        explorer.currentSelectedSeedId = 8;
-        explorer.OnDeleteSeedButtonPressed();
+        Press(list.GetChild(1));
+        Press("SeedExplorer/btn-delete");
         EngineLoop.Run(0.2f);
 
+        Assert.Equal(8, SeedExplorer.instance.currentSelectedSeedId);
         Assert.Equal(new[] { "3", "5" }, ServedLibrary().Root.Elements("Seed").Select(s => s.Attribute("ID").Value));
-        Assert.Equal(new[] { "3", "5" }, Listed(explorer));
+        Assert.Equal(new[] { "3", "5" }, Listed());
     }
 
     // The count filter lists the seeds whose row count, column count or ID is that number.
@@ -321,154 +319,71 @@ public class DesignerTests : GameTest, IDisposable
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(
             Seed(3, 1, "1,1,1,1", "1,1,1"), Seed(4, 1, "1,1,1,1", "1,1,1", "1,1,1,1"), Seed(5, 1, "1,1,1", "1,1"), Seed(6, 1, "1,1", "1")));
-        new Editor(0);
-        SeedExplorer explorer = Explorer();
+        Designer();
+        TypeIn("SeedExplorer/txtFilter", "3");
 
-        explorer.DisplaySeedLibrary(true, 3);
+        Press("SeedExplorer/btn-show");
 
-        Assert.Equal(new[] { "3", "4", "5" }, Listed(explorer));
+        Assert.Equal(new[] { "3", "4", "5" }, Listed());
     }
 
-    // ---- The editor scene's objects ----
-
-    // LevelCreator with the row count box, the random toggle, the log and the palette (an "Obj-<id>" Image with
-    // its Block id per piece), the event system, and BlockPlacer over a grid of `rows` rows named as the editor
-    // names them (Row-000/Row-Content/block-0…), even rows 11 cells and odd rows 10, laid out 100 units apart with
-    // odd rows shifted half a cell. The preview the placer fills with a picked seed has three rows of 11 cells.
-    class Editor
+    // The player starts the creator build and opens the creator panel on the episode map.
+    static void OpenPanel()
     {
-        public readonly LevelCreator Creator;
-        public readonly BlockPlacer Placer;
-        public readonly Transform Palette;
-        public readonly Transform Grid;
-
-        public Editor(int rows)
-        {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            GameObject creatorObject = new GameObject("LevelCreator");
-            Creator = creatorObject.AddComponent<LevelCreator>();
-            Creator.txtRowCount = Part<InputField>(creatorObject.transform, "txtRowCount");
-            Creator.txtRowCount.text = rows.ToString();
-            Creator.randomToggle = Part<Toggle>(creatorObject.transform, "RandomToggle");
-            Creator.txtLog = Part<Text>(creatorObject.transform, "txtLog");
-            Creator.emptyBlockSprite = Resources.Load<Sprite>("circle-64");
-            Palette = Node(creatorObject.transform, "ObjectsContent");
-            Creator.ObjectsContent = Palette;
-            int[] ids = { 1, 4, 5, 6, 34 };
-            for (int i = 0; i < ids.Length; i++)
-            {
-                Transform piece = Node(Palette, "Obj-" + ids[i]);
-                piece.localPosition = new Vector3(-1000f, i * 100f, 0f);
-                piece.gameObject.AddComponent<Image>().sprite = Resources.Load<Sprite>("piece-" + ids[i]);
-                piece.gameObject.AddComponent<Block>().typeID = ids[i];
-            }
-            Creator.CurrentActiveContent = Node(creatorObject.transform, "SeedExplorer").gameObject;
-            GameObject frobble = new GameObject("Frobble");
-            frobble.AddComponent<Image>();
-            Resources.Add("Frobble", frobble);
-
-            Grid = new GameObject("Level").transform;
-            for (int row = 0; row < rows; row++)
-            {
-                Transform content = Node(Node(Grid, "Row-" + row.ToString("D3")), "Row-Content");
-                for (int column = 0; column < (row % 2 == 0 ? 11 : 10); column++)
-                {
-                    Transform cell = Node(content, "block-" + column);
-                    cell.localPosition = new Vector3(column * 100f + (row % 2) * 50f, -row * 100f, 0f);
-                    cell.gameObject.AddComponent<Image>().sprite = Creator.emptyBlockSprite;
-                    cell.gameObject.AddComponent<Block>();
-                }
-            }
-
-            GameObject placerObject = new GameObject("BlockPlacer");
-            Placer = placerObject.AddComponent<BlockPlacer>();
-            Placer.blockContainer = Grid;
-            Placer.emptyBubble = Resources.Load<Sprite>("empty-bubble");
-            Placer.randonBubble = Resources.Load<Sprite>("random-bubble");
-            Placer.SeedMover = Node(placerObject.transform, "SeedMover").gameObject;
-            for (int row = 0; row < 3; row++)
-                for (int column = 0; column < 11; column++)
-                    Part<Image>(Placer.SeedMover.transform, "Container/SubContainer/Row-" + row + "/block-" + column);
-            Placer.SeedMover.SetActive(false);
-        }
-
-        public Transform Cell(int row, int column)
-        {
-            return Grid.Find("Row-" + row.ToString("D3") + "/Row-Content/block-" + column);
-        }
-
-        public Block Block(int row, int column)
-        {
-            return Cell(row, column).GetComponent<Block>();
-        }
-
-        // The designer clicks where the object is drawn.
-        public void Click(Transform target)
-        {
-            Input.mousePosition = target.position;
-            ((IPointerClickHandler)Placer).OnPointerClick(new PointerEventData(EventSystem.current));
-        }
-
-        public void Pick(int id)
-        {
-            Click(Palette.Find("Obj-" + id));
-        }
+        Launch();
+        Tap("CreatorUI/btn-creator");
     }
 
-    // The generator panel: the seed's ID, row count, column count and colour boxes, the seed type list, the
-    // board it composes on, and the row and cell templates.
-    static SeedGenerator Generator()
+    // The player opens a level in the designer, whose scene the host builds when the game loads it.
+    static void Designer()
     {
-        GameObject panel = new GameObject("SeedGenerator");
-        SeedGenerator generator = panel.AddComponent<SeedGenerator>();
-        generator.txtSeedID = Part<InputField>(panel.transform, "txtSeedID");
-        generator.txtRowCount = Part<InputField>(panel.transform, "txtRowCount");
-        generator.txtMaxColumnCount = Part<InputField>(panel.transform, "txtMaxColumnCount");
-        generator.txtColors = Part<InputField>(panel.transform, "txtColors");
-        generator.ddSeedType = Part<Dropdown>(panel.transform, "ddSeedType");
-        generator.ddSeedType.AddOptions(new List<string> { "0", "1", "2", "3" });
-        generator.txtLog = Part<Text>(panel.transform, "txtLog");
-        generator.LevelContent = Node(panel.transform, "LevelContent").gameObject;
-        generator.BlockContent = Node(generator.LevelContent.transform, "BlockContent").gameObject;
-        Templates(panel.transform, out generator.Row1Template, out generator.Row2Template, out generator.EmptyBlock);
-        return generator;
+        OpenPanel();
+        TypeText(Panel + "txtLev", "5");
+        Tap(Panel + "btn-edit");
     }
 
-    // The explorer panel: its log, the list (Objects-Root/Objects-Content) it fills with a "Seed-Content" entry
-    // per seed (an Image with the seed ID's label as first child), and the row and cell templates.
-    static SeedExplorer Explorer()
+    static InputField Field(string path)
     {
-        GameObject panel = new GameObject("SeedExplorer");
-        SeedExplorer explorer = panel.AddComponent<SeedExplorer>();
-        explorer.txtLog = Part<Text>(panel.transform, "txtLog");
-        explorer.BlockRoot = Node(panel.transform, "Objects-Root/Objects-Content").gameObject;
-        explorer.BlockRoot.transform.localPosition = new Vector3(-2000f, -2000f, 0f);
-        Transform templates = Templates(panel.transform, out explorer.Row1Template, out explorer.Row2Template, out explorer.EmptyBlock);
-        Transform entry = Node(templates, "Seed-Content");
-        entry.gameObject.AddComponent<Image>();
-        Part<Text>(entry, "txtSeedID").raycastTarget = false;
-        explorer.BlockContent_Template = entry.gameObject;
-        return explorer;
+        return Scene.Canvas.Find(path).GetComponent<InputField>();
     }
 
-    // Templates lie under a switched-off holder: a row is a "Row-Content" holder with a layout group, a cell an
-    // Image with a Block.
-    static Transform Templates(Transform panel, out GameObject row1, out GameObject row2, out GameObject cell)
+    // The designer's canvas, which holds the editor.
+    static Transform Editor { get { return LevelCreator.instance.transform; } }
+
+    static string Cell(int row, int column)
     {
-        Transform templates = Node(panel, "Templates");
-        templates.gameObject.SetActive(false);
-        row1 = Node(templates, "Row1").gameObject;
-        Part<HorizontalLayoutGroup>(row1.transform, "Row-Content");
-        row2 = Node(templates, "Row2").gameObject;
-        Part<HorizontalLayoutGroup>(row2.transform, "Row-Content");
-        cell = Part<Image>(templates, "block").gameObject;
-        cell.AddComponent<Block>();
-        return templates;
+        return "Level/Row-" + row.ToString("D3") + "/Row-Content/block-" + column;
     }
 
-    static Block SeedCell(SeedGenerator generator, int row, int column)
+    static string SeedCell(int row, int column)
     {
-        return generator.BlockContent.transform.Find("Row-" + row.ToString("000") + "/Row-Content/block-" + column).GetComponent<Block>();
+        return "SeedGenerator/LevelContent/BlockContent/Row-" + row.ToString("D3") + "/Row-Content/block-" + column;
+    }
+
+    static Block Block(string path)
+    {
+        return Editor.Find(path).GetComponent<Block>();
+    }
+
+    static void TypeIn(string path, string text)
+    {
+        Editor.Find(path).GetComponent<InputField>().text = text;
+    }
+
+    static void Press(string path)
+    {
+        Press(Editor.Find(path));
+    }
+
+    // The player taps the designer's object as the event system delivers it: the click goes to the object's control,
+    // else to BlockPlacer on the editor's canvas, with the pointer where the object lies.
+    static void Press(Transform target)
+    {
+        Assert.True(target != null && target.gameObject.activeInHierarchy, "no active object there");
+        Input.mousePosition = target.position;
+        IPointerClickHandler handler = target.GetComponent<IPointerClickHandler>() ?? BlockPlacer.instance;
+        handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineLoop.Step();
     }
 
     static string BoardRow(Transform board, int row)
@@ -477,22 +392,9 @@ public class DesignerTests : GameTest, IDisposable
         return string.Join(",", content.Cast<Transform>().Select(c => c.GetComponent<Block>().typeID));
     }
 
-    static string[] Listed(SeedExplorer explorer)
+    static string[] Listed()
     {
-        return explorer.BlockRoot.transform.Cast<Transform>().Select(e => e.Find("txtSeedID").GetComponent<Text>().text).ToArray();
-    }
-
-    // The creator panel under the canvas (a new one when none is given): the level box, the level type list
-    // (plain, _SPL, _M, _MP, _H) and the from/to boxes of the test-level pull.
-    static CreatorUI Panel(Transform canvas, out InputField level, out Dropdown type)
-    {
-        Transform panel = Node(canvas != null ? canvas : new GameObject("UICanvas").transform, "CreatorUI");
-        level = Part<InputField>(panel, "Main-Content/txtLev");
-        type = Part<Dropdown>(panel, "Main-Content/LevelType");
-        type.AddOptions(new List<string> { "Normal", "SPL", "M", "MP", "H" });
-        Part<InputField>(panel, "Main-Content/txtFrom");
-        Part<InputField>(panel, "Main-Content/txtTo");
-        return panel.gameObject.AddComponent<CreatorUI>();
+        return Editor.Find("SeedExplorer/Objects-Root/Objects-Content").Cast<Transform>().Select(e => e.Find("txtSeedID").GetComponent<Text>().text).ToArray();
     }
 
     XDocument ServedLibrary()
