@@ -6,7 +6,9 @@
 // input are handed to the game in order between the frames, and then the loop runs on until the seconds given
 // have passed. Everything else is the game's own code.
 //
-//   dotnet run --project host -- <data folder> <seconds>
+//   dotnet run --project host -- <data folder> <seconds> [--creator]
+//
+// With --creator, it is the build made with the level designer (Constants.withCreator).
 using System;
 using System.Globalization;
 using System.IO;
@@ -19,9 +21,11 @@ static class Program
 {
     static int Main(string[] args)
     {
+        Constants.withCreator = Array.IndexOf(args, "--creator") >= 0;
+        args = Array.FindAll(args, a => a != "--creator");
         if (args.Length < 2)
         {
-            Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds>");
+            Console.Error.WriteLine("usage: dotnet run --project host -- <data folder> <seconds> [--creator]");
             return 2;
         }
         Directory.CreateDirectory(args[0]);
