@@ -157,6 +157,23 @@ public class CloudTests : GameTest
         Assert.Equal(5, PlayerPrefs.GetInt("LastXmlVersion"));
     }
 
+    // A level file updated on the server is downloaded at the start and is the one the player then plays.
+    [Fact]
+    public void ALevelUpdatedOnTheServerIsTheOnePlayed()
+    {
+        string bucket = Path.Combine(DataPath, "S3", "bubble-shooter", "common-levels", "Version-1");
+        Directory.CreateDirectory(bucket);
+        System.Xml.Linq.XDocument level = System.Xml.Linq.XDocument.Parse(Resources.Load("Level-3").ToString());
+        level.Root.Element("Level-Main").Element("MovesCount").Value = "7";
+        File.WriteAllText(Path.Combine(bucket, "Level-3.xml"), level.ToString());
+        CloudWorld.Launch(before: profile => { Scene.Unlock(3); UserProfile.SetCurrentLevel(3); });
+        CloudWorld.Synced();
+
+        EpisodeMap.Press(3);
+        EpisodeMap.PlayOnBoost();
+        Assert.Equal(7, LevelInfo.instance.MovesCount);
+    }
+
     [Fact]
     public void ASessionMissingOnTheServerIsUploaded()
     {
