@@ -447,8 +447,9 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                         {
                             // Example with levelSlot 3, starting at level 17. The counter is 1
                             // after level 17, 2 after 18 and 3 after 19, so exactly three levels
-                            // are read before finishing.
-                            if (methodCallCountForLastUnlockedLevel == levelSlot)
+                            // are read before finishing; with no slot (0, when the constants were
+                            // not read) the first level ends it.
+                            if (methodCallCountForLastUnlockedLevel >= levelSlot)
                             {
                                 // Other-region players are shuffled so the top-up takes a random
                                 // subset. The whole list is then shuffled so that region does not
@@ -596,8 +597,13 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 tempData.userName = Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].userName;
                 tempData.avatarId = Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].avatarId;
                 tempData.levelDetails = levelScoreDict;
-                // Entries are appended to LeaderBoardDetails, which is not cleared here.
-                LeaderBoardManager_LC.LeaderBoardDetails.Add(tempData);
+                // Entries are appended to LeaderBoardDetails, which is not cleared here; a player already
+                // there from an earlier fetch takes the new scores instead, so each player is listed once.
+                LeaderBoard known = LeaderBoardManager_LC.LeaderBoardDetails.Find(o => o.uId == tempData.uId);
+                if (known == null)
+                    LeaderBoardManager_LC.LeaderBoardDetails.Add(tempData);
+                else
+                    foreach (KeyValuePair<int, int> level in levelScoreDict) known.levelDetails[level.Key] = level.Value;
                 // Stops early if the run was cancelled.
                 if (!isFetchingDataOnLaunch && !isFetchingDataOnLevelComplete)
                 {

@@ -23,7 +23,7 @@ public class TournamentClosedScreen : MonoBehaviour {
 	#region Private Functions
 	void OnClose ()
 	{
-		GameController.instance.SpawnUIScreen ("TournamentCLosedScreen");
+		GameController.instance.DespawnUIScreen ();
 	}
 	#endregion
 

@@ -7,7 +7,9 @@ using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 // The tournaments and events, each started by the cloud sync's tournament check from a row the test writes
 // into the cloud tables (or a tournament on the stand-in REST server), or resumed from PlayerPrefs at start-up.
@@ -60,30 +62,65 @@ public class TournamentTests : GameTest
         Assert.Equal(rank, TournamentController.Instance.UserRank);
     }
 
-    // The tournament ends a few seconds after the player joined: the timer closes it, the final list is
-    // fetched and the player's place decides the screen, the winner's for the first ten, the closed one after.
-    [Theory]
-    [InlineData(0, TournamentController.TournamentScreen.Win)]
-    [InlineData(10, TournamentController.TournamentScreen.Close)]
-    public void TheStarTournamentTimerClosesItAtItsEndAndShowsTheResult(int playersAhead, TournamentController.TournamentScreen screen)
+    // The check enters the player, the map shows the start screen, and the map's button opens the board, which
+    // lists the slot's players by score.
+    [Fact]
+    public void TheStarTournamentStartsOnTheMapAndItsBoardListsThePlayersByScore()
     {
         GameServer server = StartServer();
-        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddSeconds(4));
+        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(5));
+        Player(server, "p1", "Ann", id, 20);
+        Player(server, "p2", "Bob", id, 18);
+        TournamentWorld.Live();
+        TournamentWorld.Map(40);
+        WaitFor("TournamentStartScreen");
+        Tap("TournamentStartScreen/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+
+        Tap("EpisodeScreen/left-side-panel/btn-tournament");
+        WaitFor("Tournament");
+
+        Assert.Equal(new[] { "Ann", "Bob", "Dana" }, TournamentWorld.Column("Tournament/Main-Content/Scroll/List", "txt-name"));
+        Assert.Equal(new[] { "20", "18", "0" }, TournamentWorld.Column("Tournament/Main-Content/Scroll/List", "reward-panel/txt-reward"));
+    }
+
+    // The tournament ends while the player is on the map: the final board says so and, closed, gives way to the
+    // winner's screen, which claims the rank's reward into the profile (first place: an hour of unlimited
+    // lives and two of each booster); below the first ten, the closed screen comes instead and closes.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(10)]
+    public void AtTheStarTournamentsEndTheWinnerClaimsTheRanksRewardAndTheOthersSeeItClosed(int playersAhead)
+    {
+        GameServer server = StartServer();
+        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddSeconds(15));
         for (int i = 0; i < playersAhead; i++)
             Player(server, "p" + i, "P" + i, id, 50 + i);
-        TournamentWorld.Build(40);
-        List<TournamentController.TournamentScreen> shown = new List<TournamentController.TournamentScreen>();
-        Action<TournamentController.TournamentScreen> onScreen = s => shown.Add(s);
-        TournamentController.OnTournamentScreenStatus += onScreen;
-        DataBaseManager.Instance.CheckForTournaments();
-        Assert.True(EngineLoop.RunUntil(() => TournamentController.Instance.isTournamentStarted, 3f));
-        Assert.True(EngineLoop.RunUntil(() => shown.Count == 2, 8f));
+        TournamentWorld.Live();
+        TournamentWorld.Map(40);
+        WaitFor("TournamentStartScreen");
+        Tap("TournamentStartScreen/Main-Content/btn-close");
+        int[] powers = new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount).ToArray();
 
-        Assert.Equal(new[] { TournamentController.TournamentScreen.Start, screen }, shown);
-        Assert.False(TournamentController.Instance.isTournamentStarted);
-        Assert.True(TournamentController.Instance.isTournamentCompleted);
-        Assert.Equal(screen == TournamentController.TournamentScreen.Win, TournamentController.Instance.doShowRewardScreen);
-        Assert.Equal(playersAhead + 1, TournamentController.Instance.UserRank);
+        if (playersAhead == 0)
+        {
+            WaitFor("Tournament", 20f);
+            Assert.True(Scene.Canvas.Find("Tournament/Main-Content/txt-over").gameObject.activeSelf);
+            Tap("Tournament/Main-Content/btn-close");
+            WaitFor("Tournament_Winner");
+            Assert.Equal("1", Scene.Canvas.Find("Tournament_Winner/Main-Content/img-banner/badge/Text").GetComponent<Text>().text);
+            Assert.Equal(powers.Select(n => n + 2), new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount));
+            Assert.True(LifeController.Instance.isInfiniteTimer);
+            Assert.True(server.Tournaments.Find(TournamentWorld.Uid, id).Claimed);
+        }
+        else
+        {
+            WaitFor("TournamentClosedScreen", 20f);
+            Tap("TournamentClosedScreen/Main-Content/btn-close");
+            WaitFor("EpisodeScreen");
+            Assert.Equal(powers, new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount));
+        }
+        Assert.Equal(0, PlayerPrefs.GetInt("TournamentId"));
     }
 
     // The host's start on the shipped sample of the server's data: a player past the events' minimum levels
@@ -152,28 +189,71 @@ public class TournamentTests : GameTest
         Assert.Equal(rank, OnfireTournamentController.Instance.UserRank);
     }
 
-    // The player joined an on-fire tournament whose slot ends seconds from now: the check finds the slot, the
-    // timer closes the tournament at its end and the final list shows the winner's leaderboard.
+    // The check puts the player in the running tournament's slot, the map shows the start screen, and the map's
+    // button opens the board: the slot's players by score with their ranks.
     [Fact]
-    public void TheOnFireTournamentTimerClosesItAtItsEndAndShowsTheWinner()
+    public void TheOnFireTournamentStartsOnTheMapAndItsBoardListsTheSlotByScore()
     {
-        TournamentWorld.Build(40);
+        StartServer();
+        TournamentWorld.Live();
+        string start = TournamentWorld.Time(-1);
+        TournamentWorld.Row("bubble_onfire_tournament", "Tournament_Id", ("Tournament_Id", "3"), ("StartDate", start), ("EndDate", TournamentWorld.Time(5)),
+            ("UserCount", 2), ("UserLimit", 100), ("SlotLimit", 50));
+        SlotPlayer("bubble_onfire_slot", "3", "p1", 4, start);
+        SlotPlayer("bubble_onfire_slot", "3", "p2", 2, start);
+        TournamentWorld.Map(40);
+        WaitFor("OnFireTournamentStartScreen");
+        Tap("OnFireTournamentStartScreen/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+
+        Tap("EpisodeScreen/left-side-panel/btn-onfire-tournament");
+        WaitFor("OnFireTournamentLeaderBoard");
+
+        Assert.Equal(new[] { "p1", "p2", "Dana" }, TournamentWorld.Column("OnFireTournamentLeaderBoard/Main-Content/List", "txt-name"));
+        Assert.Equal(new[] { "1", "2", "3" }, TournamentWorld.Column("OnFireTournamentLeaderBoard/Main-Content/List", "txt-rank"));
+    }
+
+    // The player's on-fire slot ends seconds after the start: the timer closes the tournament on the map. In the
+    // first ten, the final board (over) gives way to the winner's screen, which marks the slot claimed and puts
+    // the rank's reward into the profile (first place: two of each booster); below them the closed screen lists
+    // the slot and, closed, clears the tournament as claimed.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(10)]
+    public void AtTheOnFireTournamentsEndTheWinnerClaimsTheRanksRewardAndTheOthersSeeItClosed(int playersAhead)
+    {
+        StartServer();
+        TournamentWorld.Live();
         string start = TournamentWorld.Time(-1);
         TournamentWorld.Row("bubble_onfire_slot", "Unique_Id/Tournament_Id", ("Unique_Id", TournamentWorld.Uid), ("Tournament_Id", "3"), ("SlotNo", 1), ("StartTime", start),
-            ("EndTime", DateTime.UtcNow.AddSeconds(4).ToString("yyyy-MM-dd HH':'mm':'ss", CultureInfo.InvariantCulture)), ("Score", 6), ("UserName", "Me"), ("isClaim", 0));
-        SlotPlayer("bubble_onfire_slot", "3", "p1", 4, start);
+            ("EndTime", TournamentWorld.Time(15.0 / 3600)), ("Score", 6), ("UserName", "Dana"), ("isClaim", 0));
+        for (int i = 0; i < playersAhead; i++)
+            SlotPlayer("bubble_onfire_slot", "3", "p" + i, 50 + i, start);
         PlayerPrefs.SetString("OnFireTournamentId", "3");
-        List<OnfireTournamentController.OnFireTournamentScreen> shown = new List<OnfireTournamentController.OnFireTournamentScreen>();
-        Action<OnfireTournamentController.OnFireTournamentScreen> onScreen = s => shown.Add(s);
-        OnfireTournamentController.OnFireTournamentScreenStatus += onScreen;
-        DataBaseManager.Instance.CheckForTournaments();
-        Assert.True(EngineLoop.RunUntil(() => OnfireTournamentController.Instance.IsOnFireTournamentRunning, 2f));
-        Assert.True(EngineLoop.RunUntil(() => shown.Count == 1, 8f));
+        TournamentWorld.Map(40);
+        int[] powers = new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount).ToArray();
+        Dictionary<string, AttributeValue> key = new Dictionary<string, AttributeValue> { { "Unique_Id", new AttributeValue { S = TournamentWorld.Uid } }, { "Tournament_Id", new AttributeValue { S = "3" } } };
 
-        Assert.Equal(OnfireTournamentController.OnFireTournamentScreen.Win, shown[0]);
-        Assert.False(OnfireTournamentController.Instance.IsOnFireTournamentRunning);
-        Assert.True(OnfireTournamentController.Instance.doShowRewardScreen);
-        Assert.Equal(1, OnfireTournamentController.Instance.UserRank);
+        if (playersAhead == 0)
+        {
+            WaitFor("OnFireTournamentLeaderBoard", 20f);
+            Assert.True(Scene.Canvas.Find("OnFireTournamentLeaderBoard/Main-Content/txt-over").gameObject.activeSelf);
+            Tap("OnFireTournamentLeaderBoard/Main-Content/btn-close");
+            WaitFor("OnFireTournament_Winner");
+            Assert.Equal("1", Scene.Canvas.Find("OnFireTournament_Winner/Main-Content/txt-rank").GetComponent<Text>().text);
+            Assert.Equal(powers.Select(n => n + 2), new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount));
+            Tap("OnFireTournament_Winner/Main-Content/btn-close");
+        }
+        else
+        {
+            WaitFor("OnFireTournamentCloseScreen", 20f);
+            Assert.Equal("Dana", TournamentWorld.Column("OnFireTournamentCloseScreen/Main-Content/List", "txt-name")[10]);
+            Tap("OnFireTournamentCloseScreen/Main-Content/btn-close");
+            Assert.Equal(powers, new[] { 6, 8, 9 }.Select(UserProfile.instance.GetPowerCount));
+        }
+        WaitFor("EpisodeScreen");
+        Assert.Equal("1", TournamentWorld.Table("bubble_onfire_slot").Get(key)["isClaim"].N);
+        Assert.False(PlayerPrefs.HasKey("OnFireTournamentId"));
     }
 
     // The season tournament: the check puts the player in a slot; a finished level adds the season goal's
@@ -205,9 +285,81 @@ public class TournamentTests : GameTest
         Assert.Equal(2, ValentineTournamentController.Instance.UserRank);
     }
 
+    static void Season(string end)
+    {
+        TournamentWorld.Row("bubble_seasontournaments", "Tournament_Id", ("Tournament_Id", "9"), ("StartDate", TournamentWorld.Time(-1)), ("EndDate", end),
+            ("UserCount", 2), ("UserLimit", 100), ("SlotLimit", 50), ("Reward1", "Coin_100"), ("Reward2", "Coin_50"), ("Reward3", "Coin_20"), ("Reward4", "Coin_10"), ("Reward5", "Coin_5"));
+    }
+
+    // As the on-fire one: the start screen (shown once), then the map's button opens the slot's board.
+    [Fact]
+    public void TheValentineTournamentStartsOnTheMapAndItsBoardListsTheSlotByScore()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        string start = TournamentWorld.Time(-1);
+        Season(TournamentWorld.Time(5));
+        SlotPlayer("bubble_seasontournament_slots", "9", "p1", 9, start);
+        SlotPlayer("bubble_seasontournament_slots", "9", "p2", 7, start);
+        TournamentWorld.Map(40);
+        WaitFor("ValentineTournamentStartScreen");
+        Tap("ValentineTournamentStartScreen/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+        Assert.False(ValentineTournamentController.Instance.DoShowStartScreen);
+
+        Tap("EpisodeScreen/left-side-panel/btn-valentine-tournament");
+        WaitFor("ValentineTournamentLeaderBoard");
+
+        Assert.Equal(new[] { "p1", "p2", "Dana" }, TournamentWorld.Column("ValentineTournamentLeaderBoard/Main-Content/Scroll/List", "txt-name"));
+    }
+
+    // The player's season slot ends seconds after the start: in the first ten the final board gives way to the
+    // winner's screen, which claims the rank's reward (first place: 100 coins) and marks the slot claimed; below
+    // them the closed screen lists the slot.
+    [Theory]
+    [InlineData(0)]
+    [InlineData(10)]
+    public void AtTheValentineTournamentsEndTheWinnerClaimsTheRanksRewardAndTheOthersSeeItClosed(int playersAhead)
+    {
+        StartServer();
+        TournamentWorld.Live();
+        string start = TournamentWorld.Time(-1);
+        Season(TournamentWorld.Time(5));
+        TournamentWorld.Row("bubble_seasontournament_slots", "Unique_Id/Tournament_Id", ("Unique_Id", TournamentWorld.Uid), ("Tournament_Id", "9"), ("SlotNo", 1),
+            ("StartTime", start), ("EndTime", TournamentWorld.Time(15.0 / 3600)), ("Score", 6), ("UserName", "Dana"), ("isClaim", 0));
+        for (int i = 0; i < playersAhead; i++)
+            SlotPlayer("bubble_seasontournament_slots", "9", "p" + i, 50 + i, start);
+        PlayerPrefs.SetString("Valent_TournamentId", "9"); // the player joined it
+        PlayerPrefs.SetString("Valent_TournamentStartTime", start);
+        PlayerPrefs.SetString("Valent_TournamentReward1", "Coin_100");
+        TournamentWorld.Map(40);
+        int coins = UserProfile.CoinBalance;
+
+        if (playersAhead == 0)
+        {
+            WaitFor("ValentineTournamentLeaderBoard", 20f);
+            Tap("ValentineTournamentLeaderBoard/Main-Content/btn-close");
+            WaitFor("ValentineTournament_Winner");
+            Assert.Equal(coins + 100, UserProfile.CoinBalance);
+            Dictionary<string, AttributeValue> key = new Dictionary<string, AttributeValue> { { "Unique_Id", new AttributeValue { S = TournamentWorld.Uid } }, { "Tournament_Id", new AttributeValue { S = "9" } } };
+            Assert.Equal("1", TournamentWorld.Table("bubble_seasontournament_slots").Get(key)["isClaim"].N);
+            Tap("ValentineTournament_Winner/Main-Content/btn-close");
+        }
+        else
+        {
+            WaitFor("ValentineTournamentCloseScreen", 20f);
+            Assert.Equal("Dana", TournamentWorld.Column("ValentineTournamentCloseScreen/Main-Content/Scroll/List", "txt-name")[10]);
+            Tap("ValentineTournamentCloseScreen/Main-Content/btn-close");
+            Assert.Equal(coins, UserProfile.CoinBalance);
+        }
+        WaitFor("EpisodeScreen");
+        Assert.False(PlayerPrefs.HasKey("Valent_TournamentId"));
+    }
+
     // The sync's check fetches the players just ahead (unlocked up to the level slot beyond the player) with
-    // their scores on the player's next levels and keeps them per level; a finished level's board ranks the
-    // player among them, and the kept scores come back on the next start.
+    // their scores on the player's next levels and keeps them per level, each player once however many syncs
+    // fetch them; a finished level's board ranks the player among them, and the kept scores come back on the
+    // next start.
     [Fact]
     public void ThePerLevelLeaderboardKeepsTheScoresOfThePlayersAheadAndRanksAFinishedLevel()
     {
@@ -222,7 +374,11 @@ public class TournamentTests : GameTest
         Constants.isAgeAbove13 = true;
         DataBaseManager.Instance.CheckForTournaments();
         Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.GetInt("LeaderBoard_LastLevelFetched") == 42, 5f));
+        DataBaseManager.Instance.CheckForTournaments(); // the next sync's check fetches the players ahead again
+        EngineLoop.Run(3f);
         Constants.isAgeAbove13 = false;
+        List<string> kept = LeaderBoardManager_LC.LeaderBoardDetails.Select(d => d.uId).ToList();
+        Assert.Equal(kept.Distinct(), kept);
 
         List<LevelScoreDetails> board = LeaderBoardManager_LC.Instance.GetLevelDetailsOnLevelComplete(41, 2800);
         Assert.Equal(new[] { "u2", TournamentWorld.Uid, "u1" }, board.Select(b => b.uID));
@@ -233,6 +389,19 @@ public class TournamentTests : GameTest
         TournamentWorld.Build(40);
         LeaderBoardManager_LC.Instance.GetLevelDetailsOnlevelStart(42);
         Assert.Equal(new[] { ("U1", 1800) }, LeaderBoardManager_LC.Instance.CurrentLevelScoreDetails[42].Select(d => (d.userName, d.score)));
+    }
+
+    // Without the cloud constants (live players do not read them) the level slot is 0: the fetch of the players
+    // ahead reads the player's own level and ends, rather than querying level after level without end.
+    [Fact]
+    public void WithoutALevelSlotTheFetchOfThePlayersAheadEndsAtTheFirstLevel()
+    {
+        TournamentWorld.Build(40);
+        Constants.isAgeAbove13 = true;
+        DataBaseManager.Instance.CheckForTournaments();
+        EngineLoop.Run(3f);
+
+        Assert.False(DataBaseManager.Instance.isFetchingDataOnLaunch);
     }
 
     static void SeedLevelTournament(string type)
@@ -276,6 +445,103 @@ public class TournamentTests : GameTest
         TournamentWorld.GamePlay();
         for (int n = 1; n <= 5; n++)
             Assert.Equal(24 + order[n - 1], MovesOfTournamentLevel(n));
+    }
+
+    // The map shows the tournament's start screen; OK swaps the episode for the tournament's own levels, whose
+    // first opens the tournament's booster screen, and Play starts the level.
+    [Theory]
+    [InlineData(5)]
+    [InlineData(10)]
+    public void TheLevelTournamentStartsOnTheMapWithItsOwnLevelsAndTheirBoosterScreen(int levels)
+    {
+        StartServer();
+        TournamentWorld.Live();
+        TournamentWorld.Row("bubble_level_tournament", "Id", ("Id", 7), ("EventType", "Level_" + levels), ("StartDate", TournamentWorld.Time(-1)),
+            ("EndDate", TournamentWorld.Time(20)), ("Rewards", "Coin_50,InfiniteLife_1"));
+        TournamentWorld.Map(40);
+        string screen = "LevelTournament_" + levels;
+        WaitFor(screen + "_Start");
+        Assert.Equal("50", Scene.Canvas.Find(screen + "_Start/Main-Content/Rewards/Coin/Image/Text").GetComponent<Text>().text);
+        Tap(screen + "_Start/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Assert.NotNull(GameObject.Find("EpisodeScreen-Content-1-Level_" + levels));
+
+        Play("tap EpisodeScreen-Content-1-Level_" + levels + "/EpisodeContainer/LevelContainer/Level-1");
+        WaitFor(screen + "_Boost");
+        Tap(screen + "_Boost/Main-Content/btn-play");
+
+        Assert.True(EngineLoop.RunUntil(() => Top == "GamePlayParent", 3f));
+        Assert.Equal("Level_" + levels, UserProfile.instance.GetCurrentRunningSpecialTheme());
+        Assert.Equal(1, UserProfile.CurrentLevel);
+    }
+
+    // The five levels won (as each level's result records it), the map back pays the tournament's rewards on its
+    // complete screen; with time left the rematch comes after its wait, and the map's button shows its rewards
+    // meanwhile. The reward button of the tournament's map shows the same rewards before.
+    [Fact]
+    public void ACompletedLevelTournamentPaysItsRewardsAndOffersTheRematch()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        SeedLevelTournament("Level_5");
+        TournamentWorld.Map(40);
+        WaitFor("LevelTournament_5_Start");
+        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/RewardButton");
+        WaitFor("LevelTournament_5_Reward");
+        Tap("LevelTournament_5_Reward/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+        int coins = UserProfile.CoinBalance;
+
+        for (int level = 1; level <= 5; level++) // each level's result
+        {
+            UserProfile.instance.CreatenodeWithDefaultValue(level, "Level_5");
+            LevelData data = UserProfile.instance.GetLevelData(level, "Level_5");
+            data.status = 1;
+            data.LevelScore = 1000;
+            UserProfile.instance.UpdateLevelData(data, true, "Level_5");
+        }
+        UserProfile.SetThemeLastUnlokedLevel(5);
+        EpisodeScreenManager.instance.StartCoroutine("StateManager"); // the map back from the last level
+        WaitFor("LevelTournament_5_Complete", 10f);
+        EngineLoop.Run(5f);
+
+        Assert.Equal(coins + 50, UserProfile.CoinBalance);
+        Assert.True(LifeController.Instance.isInfiniteTimer);
+        Tap("LevelTournament_5_Complete/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen", 10f);
+        Assert.False(LevelTournamentManager.Instance.IsTournamentActivated);
+        Tap("EpisodeScreen/left-side-panel/btn-level5-tournament");
+        WaitFor("LevelTournament_5_Rematch");
+        Assert.Equal("50", Scene.Canvas.Find("LevelTournament_5_Rematch/Main-Content/Rewards/Coin/Image/Text").GetComponent<Text>().text);
+        Tap("LevelTournament_5_Rematch/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+    }
+
+    // A tournament joined before whose end comes while the player is on its map: the closed screen, and closed,
+    // the episode's map again.
+    [Fact]
+    public void TheLevelTournamentsEndClosesItsMapWithTheClosedScreen()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        string end = DateTime.UtcNow.AddSeconds(15).ToString(CultureInfo.InvariantCulture);
+        PlayerPrefs.SetString("LevelTournamentStatus", end); // the player joined it
+        PlayerPrefs.SetString("LevelTournamentDetails", "Level_5:5:1_1:start:end");
+        PlayerPrefs.SetString("LevelTournamentRewardsDetails", "Coin_50");
+        PlayerPrefs.SetString("LevelTournamentEndTime", end);
+        PlayerPrefs.SetString("LevelEventCompleteUnbiased", end);
+        PlayerPrefs.SetInt("LevelTournamentPopup", 1);
+        TournamentWorld.Map(40);
+        Tap("EpisodeScreen/left-side-panel/btn-level5-tournament");
+
+        WaitFor("LevelTournament_Closed", 20f);
+        Assert.True(Scene.Canvas.Find("LevelTournament_Closed/Main-Content/img-level5").gameObject.activeSelf);
+        Tap("LevelTournament_Closed/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+        Assert.Equal(string.Empty, UserProfile.instance.GetCurrentRunningSpecialTheme());
+        Assert.Null(GameObject.Find("EpisodeScreen-Content-1-Level_5"));
     }
 
     // A completed tournament with enough time left comes back after the repeat wait, with the harder
@@ -362,6 +628,88 @@ public class TournamentTests : GameTest
         Assert.Empty(CrownTournamentManager.Instance.RewardsList);
     }
 
+    static void GiftEvent()
+    {
+        TournamentWorld.Row("bubble_gift_tournament_details", "Id", ("Id", 5), ("StartDate", TournamentWorld.Time(-1)), ("EndDate", TournamentWorld.Time(30)),
+            ("TotalUsers", 0), ("Level_CapLimit_1", "2_4"), ("Level_CapLimit_2", "7_10"), ("Level_CapLimit_3", "15_18"), ("Rewards", "Coin_10;Coin_20;Coin_30"));
+    }
+
+    // The map shows the start screen with the gift levels, then a box on each; a box tapped shows what it holds.
+    // Started again past the first gift level (won meanwhile), the map's winner screen claims its box into the
+    // profile.
+    [Fact]
+    public void TheGiftEventStartsOnTheMapAndAWonGiftLevelsBoxIsClaimedIntoTheProfile()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        GiftEvent();
+        TournamentWorld.Map(30);
+        WaitFor("LevelGiftEventStart");
+        int gift = int.Parse(PlayerPrefs.GetString("GiftEventLevels").Split(',')[0]);
+        Assert.Equal("Level " + (gift + 1), Scene.Canvas.Find("LevelGiftEventStart/Main-Content/Gift-1/txt-level").GetComponent<Text>().text);
+        Tap("LevelGiftEventStart/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-" + (gift + 1) + "/LevelGiftBox_Wood-" + gift);
+        WaitFor("LevelGiftEventScreen");
+        Assert.Equal("10", Scene.Canvas.Find("LevelGiftEventScreen/Main-Content/Powers/Coin/Image/Text").GetComponent<Text>().text);
+        Tap("LevelGiftEventScreen/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        int coins = UserProfile.CoinBalance;
+
+        EngineLoop.Quit();
+        Scene.Launch(20, profile => Unlock(gift + 1));
+        WaitFor("LevelGiftEventWinner");
+
+        Assert.Equal(coins + 10, UserProfile.CoinBalance);
+        Assert.Equal(1, PlayerPrefs.GetInt("CompletedGifts"));
+        Tap("LevelGiftEventWinner/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+    }
+
+    // A gift event near its end at the next start closes on the map with the closed screen, its boxes unwon.
+    [Fact]
+    public void TheGiftEventsEndShowsItsClosedScreen()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        GiftEvent();
+        TournamentWorld.Map(30);
+        WaitFor("LevelGiftEventStart");
+        Tap("LevelGiftEventStart/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        PlayerPrefs.SetString("GiftEventCompleteUnbiased", DateTime.UtcNow.AddSeconds(10).ToString(CultureInfo.InvariantCulture));
+        string levels = PlayerPrefs.GetString("GiftEventLevels");
+
+        EngineLoop.Quit();
+        Scene.Launch();
+        WaitFor("LevelGiftEventClose", 15f);
+
+        Assert.Equal("Level " + (int.Parse(levels.Split(',')[2]) + 1), Scene.Canvas.Find("LevelGiftEventClose/Main-Content/Gift-3/Text-level").GetComponent<Text>().text);
+        Tap("LevelGiftEventClose/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Assert.Equal(string.Empty, PlayerPrefs.GetString("GiftEventLevels"));
+    }
+
+    // The crown run starts with its status on the map; the map's crown button shows it again, and OK goes on to
+    // the booster screen, where the level that a win adds a crown stage for starts.
+    [Fact]
+    public void TheCrownTournamentStartsOnTheMapWithItsStatus()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        TournamentWorld.Crown(1, "RainbowBubbleFusion_1;OnfirePowerPumper_1;SurpriseBubbleBlower_1");
+        TournamentWorld.Map(40);
+        WaitFor("CrownTournamentStatus");
+        Assert.True(Scene.Canvas.Find("CrownTournamentStatus/Main-Content/Parent-Object/PowerPanel/PowerPanel3/SurpriseBubbleBlower").gameObject.activeSelf);
+        Tap("CrownTournamentStatus/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+
+        Tap("EpisodeScreen/left-side-panel/btn-crown");
+        WaitFor("CrownTournamentStatus");
+        Tap("CrownTournamentStatus/Main-Content/btn-ok");
+        WaitFor("Boost");
+    }
+
     [Fact]
     public void TheGiftEventPlacesItsGiftLevelsAndGrantsTheRewardOfACompletedOne()
     {
@@ -392,7 +740,7 @@ public class TournamentTests : GameTest
 }
 
 // The game started (Profile.Launch) with the sync on for a player known to the cloud, whose tables start empty.
-// Build(level) leaves the player with that level unlocked.
+// Build(level) leaves the player with that level unlocked; Live and Map start a live player up to the map.
 static class TournamentWorld
 {
     public const string Uid = "us-east-1:0a1b2c3d-4e5f-6a7b-8c9d";
@@ -427,6 +775,33 @@ static class TournamentWorld
         play.gameObject.SetActive(false);
     }
 
+    // The player, named Dana, plays live (the region of the rows the test writes next; the stand-in server
+    // answers the address lookup) with the sync on and today's daily reward taken.
+    public static void Live()
+    {
+        Constants.AWSSync = true;
+        PlayerPrefs.SetString("UserUniqueId", Uid);
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        PlayerPrefs.SetString("GameUserName", "Dana");
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected();
+    }
+
+    // The game started up to the map for the live player at the level; the sync's check then starts the events
+    // whose rows the test wrote, and the map shows their screens.
+    public static void Map(int level)
+    {
+        Scene.Launch(20, profile => CloudWorld.Played(profile, level, 3000));
+    }
+
+    // The text of each shown row of a board, in the board's order.
+    public static string[] Column(string list, string text)
+    {
+        List<string> column = new List<string>();
+        foreach (Transform row in Scene.Canvas.Find(list))
+            if (row.gameObject.activeSelf) column.Add(row.Find(text).GetComponent<Text>().text);
+        return column.ToArray();
+    }
+
     public static string Time(double hoursFromNow)
     {
         return DateTime.UtcNow.AddHours(hoursFromNow).ToString("yyyy-MM-dd HH':'mm':'ss", CultureInfo.InvariantCulture);
@@ -434,7 +809,7 @@ static class TournamentWorld
 
     public static InMemoryTable Table(string name)
     {
-        return InMemoryTables.Table(RegionEndpoint.APNortheast2, name);
+        return InMemoryTables.Table(PlayerPrefs.HasKey("NonPersonalizedAds") ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2, name);
     }
 
     // A row of the non-live players' table keyed on "hash" or "hash/range", strings as S and numbers as N.

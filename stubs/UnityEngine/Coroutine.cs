@@ -61,6 +61,7 @@ namespace UnityEngine
                 if (!more) { stack.Pop(); continue; }
                 object y = top.Current;
                 resumeFrame = Time.frameCount + 1;
+                if (y is CustomYieldInstruction custom) { stack.Push(custom); return; } // first asked on the next frame, as the engine does
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds ws) { resumeTime = Time.time + ws.seconds; }
                 else if (y is WaitForEndOfFrame) { endOfFrame = true; resumeFrame = Time.frameCount; }
