@@ -253,6 +253,10 @@ public class LeaderBoardManager_LC : Singleton<LeaderBoardManager_LC>
     }
     public void AddDetailsInXMl()
     {
+        if (!XMLParser.DirectoryExists("LeaderboardXMLs"))
+        {
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/" + directoryName);
+        }
         Dictionary<string, int> minMaxRange = GetMinAndMaxRange(UserProfile.LastUnlokedLevel, XMLdataEntryLevelLimit);
         int lastLevel = 0;
         string fileName = minMaxRange["min"] + "_to_" + minMaxRange["max"] + ".xml";
