@@ -12,7 +12,8 @@ using Xunit;
 using static Scene;
 
 // The tournaments and events, each started by the cloud sync's tournament check from a row the test writes
-// into the cloud tables (or a tournament on the stand-in REST server), or resumed from PlayerPrefs at start-up.
+// into the cloud tables (or a tournament on the stand-in REST server), or resumed from PlayerPrefs at start-up;
+// on the map their screens come from the shipped prefabs and the player taps their controls.
 public class TournamentTests : GameTest
 {
     [Theory]
@@ -690,8 +691,8 @@ public class TournamentTests : GameTest
         Assert.Equal(string.Empty, PlayerPrefs.GetString("GiftEventLevels"));
     }
 
-    // The crown run starts with its status on the map; the map's crown button shows it again, and OK goes on to
-    // the booster screen, where the level that a win adds a crown stage for starts.
+    // The crown run starts with its status on the map; the map's crown button shows it again, and OK there opens
+    // the booster screen of the level whose win adds a crown stage.
     [Fact]
     public void TheCrownTournamentStartsOnTheMapWithItsStatus()
     {
