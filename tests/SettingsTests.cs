@@ -112,9 +112,8 @@ public class SettingsTests : GameTest
         // The level starts straight from the launch: without the age answer the start waits and leaves it be.
         PlayerPrefs.DeleteKey("userage");
 
-        Sprite round = new Sprite();
-        LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4, gamePlay: prefab => prefab.GetComponent<GamePlay>().bubble_red_shine1 = round);
-        Assert.Same(round, LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
-        Assert.Same(round, LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite);
+        LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4);
+        Assert.Equal("bubble_red_shine1", LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("bubble_red_shine1", LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite.name);
     }
 }
