@@ -1,17 +1,14 @@
 using System;
 using System.IO;
-using System.Reflection;
 using LannoLin.Controllers;
 using UnityEngine;
 using Xunit;
 
-// What the tests build as the engine would load it: the launch scene (host/LaunchScene, the program's own start),
-// the objects a script finds by path with their components and inspector fields, prefab templates registered at
-// their Resources paths, and the screen stack as the player sees it.
+// How the tests drive and read the game: the start through the launch scene (host/LaunchScene, the program's own
+// start) with the shipped prefabs, the player's input lines through the host's device, and the screen stack as the
+// player sees it.
 public static class Scene
 {
-    public const string Screens = "Prefabs/UIScreens 1/";
-
     public static Transform Canvas { get { return GameController.instance.UICanvas.transform; } }
 
     // The name of the screen on top; null when the stack is empty.
@@ -64,69 +61,5 @@ public static class Scene
         Transform control = Canvas.Find(path);
         Assert.True(control != null && control.gameObject.activeInHierarchy, "no active " + path);
         Play("tap " + path);
-    }
-
-    // The object at the path under root, made with its parents where missing.
-    public static Transform Node(Transform root, string path)
-    {
-        Transform node = root;
-        foreach (string name in path.Split('/'))
-        {
-            Transform child = node.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(node, false);
-            }
-            node = child;
-        }
-        return node;
-    }
-
-    public static T Part<T>(Transform root, string path) where T : Component
-    {
-        Transform node = Node(root, path);
-        return node.GetComponent<T>() ?? node.gameObject.AddComponent<T>();
-    }
-
-    public static Transform Inactive(Transform root, string path)
-    {
-        Transform node = Node(root, path);
-        node.gameObject.SetActive(false);
-        return node;
-    }
-
-    // A serialized field the inspector or the prefab sets (private ones too).
-    public static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    // A prefab template registered at its Resources path, built while inactive so that no script of it runs.
-    public static void Template(string path, Action<Transform> build, bool active = true)
-    {
-        GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-        root.SetActive(false);
-        build(root.transform);
-        Resources.Add(path, root);
-        root.SetActive(active);
-    }
-
-    // A screen's prefab, which GameController.SpawnUIScreen loads by the screen's name; saved inactive, as the
-    // screens are: GameController names the copy, then shows it.
-    public static void ScreenTemplate(string name, Action<Transform> build)
-    {
-        Template(Screens + name, build, false);
-    }
-
-    // A screen as GameController finds it on the canvas: an inactive child, its objects built, with its script and
-    // the script's inspector fields.
-    public static T Screen<T>(string name, Action<Transform> build = null, Action<T> inspector = null) where T : Component
-    {
-        Transform screen = Inactive(Canvas, name);
-        if (build != null) build(screen);
-        T script = screen.gameObject.AddComponent<T>();
-        if (inspector != null) inspector(script);
-        return script;
     }
 }
