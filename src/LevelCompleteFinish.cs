@@ -3,7 +3,8 @@
  * is saved. It shows the level, the score and stars the level earned and the best score kept for
  * it, and gives back the life the level took at its start (as the level tournament's complete
  * screen does). Next goes back to the episode map with pressedNext set, and the map then opens the
- * Boost screen of the next level. Close only goes back to the map. Finishing the last level sets
+ * Boost screen of the next level. Close only goes back to the map. Either way the map plays the level's
+ * unlock and its popups on return (rate us, connect to Facebook, daily reward). Finishing the last level sets
  * IsCalledCongartulations, and the map then shows its congratulations.
  */
 using System.Collections;
@@ -90,6 +91,10 @@ public class LevelCompleteFinish : MonoBehaviour
     /// <summary>This screen and the gameplay leave the stack, as the level designer does it, and the map comes back.</summary>
     void OnClose()
     {
+        if (EpisodeScreenManager.instance != null)
+        {
+            EpisodeScreenManager.instance.EpisodeData._unlockLevel = true;
+        }
         GameController.instance.OnUIScreenScreenDespawnDone(gameObject);
         GameController.instance.PopScreeen();
         GameController.instance.PeekScreen().SetActive(false);
