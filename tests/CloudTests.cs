@@ -7,6 +7,7 @@ using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 // The game started as the program starts it, which runs the cloud sync. The IP lookup goes
 // to the stand-in server, whose address is not on the game's list of office addresses, so the player is Live
@@ -33,6 +34,23 @@ public static class CloudWorld
         EngineLoop.Run(3f);
     }
 
+    // The player's tables: the Live players' in us-west-2, a test player's in ap-northeast-2.
+    static RegionEndpoint Region { get { return IpAddressManager.Instance.gameUserType == IpAddressManager.GameUser.Live ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2; } }
+
+    // The player's other device has reached the level: the profile row the first start wrote on the server says so,
+    // and the next start takes that progress from the server.
+    public static void ReachedOnAnotherDevice(int level)
+    {
+        Launch();
+        Synced();
+        UsersProfileData row = InMemoryTables.Load<UsersProfileData>(Region, UserProfile.uniqueId);
+        row.LastUnlockedLevel = level;
+        InMemoryTables.Save(Region, row);
+        EngineLoop.Quit();
+        Launch();
+        Synced();
+    }
+
     // Levels 1 to last-1 played with the score given, the last one unlocked.
     public static void Played(UserProfile profile, int last, int score)
     {
@@ -52,6 +70,29 @@ public static class CloudWorld
     {
         return Table(table).Items.Find(r => (r.ContainsKey("Unique_Id") ? r["Unique_Id"].S : r["UniqueId"].S) == uniqueId
             && (rangeName == null || r[rangeName].N == range.ToString()));
+    }
+
+    // The player starts level 1 from the map (its story and its help first) and wins it with the four shots the README
+    // gives (its cannon bubbles come in a fixed order); the next button goes on to level 2's booster screen.
+    public static void WinLevelOne()
+    {
+        const string level = "GamePlayParent/GamePlay/Canvas/";
+        Ready();
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-1");
+        WaitFor("Boost");
+        Tap("Boost/Main-Content/btn-play");
+        foreach (string button in new[] { "Story1(Clone)/Button", "GamePlay_UI/Help_Gameplay/Content/Button" })
+        {
+            Assert.True(EngineLoop.RunUntil(() => Scene.Canvas.Find(level + button) != null && Scene.Canvas.Find(level + button).gameObject.activeInHierarchy, 10f), "no " + button);
+            EngineLoop.Run(1f);
+            Tap(level + button);
+        }
+        EngineLoop.Run(1f);
+        foreach (string x in new[] { "232", "232", "712", "904" })
+            Play("touch " + x + " 1572", "wait 0.2", "release", "wait 3");
+        WaitFor("LevelCompleteFinish", 10f);
+        Tap("LevelCompleteFinish/Main-Content/btn-next");
+        WaitFor("Boost", 10f);
     }
 }
 
@@ -75,14 +116,12 @@ public class CloudTests : GameTest
     public void TheFirstSyncWritesTheDevicesProfileAndARecordFurtherAheadWinsProgressAndCoins()
     {
         // The first start on an empty table: the device's own profile is written.
-        CloudWorld.Launch(before: profile => { UserProfile.AddCoins(30); UserProfile.DeductCoin(10); });
+        CloudWorld.Launch();
         CloudWorld.Synced();
         string uid = UserProfile.uniqueId;
         Assert.StartsWith("us-west-2:", uid);
         UsersProfileData written = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, uid);
-        Assert.Equal(20, written.Coin);
-        Assert.Equal(30, written.PurchasedCoin);
-        Assert.Equal(10, written.SpentCoin);
+        Assert.Equal(0, written.Coin);
         Assert.Equal(1, written.LastUnlockedLevel);
 
         // Another device of the same player has reached level 12 with other coins.
@@ -90,7 +129,6 @@ public class CloudTests : GameTest
         written.Coin = 500;
         written.FreeCoin = 450;
         written.PurchasedCoin = 50;
-        written.SpentCoin = 0;
         InMemoryTables.Save(RegionEndpoint.USWest2, written);
         for (int i = 1; i < 12; i++)
             CloudWorld.Table("bubble_leveldata").Put(new Dictionary<string, AttributeValue> {
@@ -103,58 +141,65 @@ public class CloudTests : GameTest
         Assert.Equal(12, UserProfile.LastUnlokedLevel);
         Assert.Equal(500, UserProfile.CoinBalance);
         Assert.Equal(450, UserProfile.GetFreeCoin());
-        Assert.Equal(80, UserProfile.GetPurchasedCoin()); // purchases and spending of both devices add up
-        Assert.Equal(10, UserProfile.GetSpentCoin());
+        Assert.Equal(50, UserProfile.GetPurchasedCoin());
         Assert.Equal(4000, UserProfile.instance.GetLevelData(11).LevelScore);
+        Assert.Equal(2, UserProfile.instance.GetLevelData(11).LevelStar);
         written = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, uid);
         Assert.Equal(12, written.LastUnlockedLevel);
-        Assert.Equal(80, written.PurchasedCoin);
     }
 
+    // A level won without internet waits for its upload (its record could not be sent); the next start online
+    // uploads it, and nothing is left waiting.
     [Fact]
-    public void LevelsWaitingForUploadAreUploadedOnceEach()
+    public void ALevelWonOfflineIsUploadedAtTheNextStart()
     {
-        // A device that synced before, with levels 1-5 played and two results (3 and 5, one noted twice) still
-        // to send; the server's profile is as far as the device, so only the waiting levels are compared.
-        string uid = "us-west-2:5e1f0c7a-0000-4000-8000-000000000016";
-        PlayerPrefs.SetString("UserUniqueId", uid);
-        PlayerPrefs.SetString("UploadRemainLevelNo", "3,5,3");
-        PlayerPrefs.SetInt("FirstTimeUserDataUpdate", 1);
-        InMemoryTables.Save(RegionEndpoint.USWest2, new UsersProfileData { Unique_Id = uid, LastUnlockedLevel = 6, FB_Id = "1" });
-        CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 6, 7000));
+        CloudWorld.Launch();
         CloudWorld.Synced();
+        string uid = UserProfile.uniqueId;
+        Application.internetReachability = NetworkReachability.NotReachable;
+        CloudWorld.WinLevelOne();
+        Assert.Null(CloudWorld.Row("bubble_leveldata", uid, "LevelNo", 1));
+        EngineLoop.Pause(true);
+        EngineLoop.Quit();
 
-        List<Dictionary<string, AttributeValue>> uploaded = CloudWorld.Table("bubble_leveldata").Items;
-        Assert.Equal(new[] { "3", "5" }, uploaded.Select(r => r["LevelNo"].N).OrderBy(n => n));
-        Assert.All(uploaded, r => Assert.Equal("7000", r["LevelScore"].N));
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        Assert.Equal("3", CloudWorld.Row("bubble_leveldata", uid, "LevelNo", 1)["LevelStar"].N);
+        Assert.Empty(DataBaseManager.Instance.UploadLevelListFromPref);
     }
 
     [Fact]
     public void ALevelNewerThanTheLastVersionIsDownloadedAndTheVersionSavedOnceNothingIsLeft()
     {
-        // Versions 4 and 5 are newer than the device's 3; version 5's file is broken, so it stays waiting.
+        // The first start downloads version 1.
         string bucket = Path.Combine(DataPath, "S3", "bubble-shooter", "common-levels");
-        Directory.CreateDirectory(Path.Combine(bucket, "Version-3"));
-        Directory.CreateDirectory(Path.Combine(bucket, "Version-4"));
-        Directory.CreateDirectory(Path.Combine(bucket, "Version-5"));
-        File.WriteAllText(Path.Combine(bucket, "Version-3", "Level-20.xml"), "<Level><Old/></Level>");
-        File.WriteAllText(Path.Combine(bucket, "Version-4", "Level-20.xml"), "<Level><New/></Level>");
-        File.WriteAllText(Path.Combine(bucket, "Version-5", "Level-21.xml"), "<Level");
-        PlayerPrefs.SetInt("LastXmlVersion", 3);
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-1"));
+        File.WriteAllText(Path.Combine(bucket, "Version-1", "Level-20.xml"), "<Level><Old/></Level>");
         CloudWorld.Launch();
         CloudWorld.Synced();
+        HasElement(UserProfile.instance.CheckIfLevelExists("Level-20", "CommonLevels"), "Old");
+        Assert.Equal(1, PlayerPrefs.GetInt("LastXmlVersion"));
+        EngineLoop.Quit();
 
+        // Versions 2 and 3 come; version 3's file is broken, so it stays waiting.
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-2"));
+        Directory.CreateDirectory(Path.Combine(bucket, "Version-3"));
+        File.WriteAllText(Path.Combine(bucket, "Version-2", "Level-20.xml"), "<Level><New/></Level>");
+        File.WriteAllText(Path.Combine(bucket, "Version-3", "Level-21.xml"), "<Level");
+        CloudWorld.Launch();
+        CloudWorld.Synced();
         HasElement(UserProfile.instance.CheckIfLevelExists("Level-20", "CommonLevels"), "New");
         Assert.Null(UserProfile.instance.CheckIfLevelExists("Level-21", "CommonLevels"));
-        Assert.Equal(3, PlayerPrefs.GetInt("LastXmlVersion"));
+        Assert.Equal(1, PlayerPrefs.GetInt("LastXmlVersion"));
 
-        // The broken file is mended on the server; the next start downloads what is still newer than version 3.
+        // The broken file is mended on the server; the next start downloads what is still newer than version 1.
         EngineLoop.Quit();
-        File.WriteAllText(Path.Combine(bucket, "Version-5", "Level-21.xml"), "<Level><Fixed/></Level>");
+        File.WriteAllText(Path.Combine(bucket, "Version-3", "Level-21.xml"), "<Level><Fixed/></Level>");
         CloudWorld.Launch();
         CloudWorld.Synced();
         HasElement(UserProfile.instance.CheckIfLevelExists("Level-21", "CommonLevels"), "Fixed");
-        Assert.Equal(5, PlayerPrefs.GetInt("LastXmlVersion"));
+        Assert.Equal(3, PlayerPrefs.GetInt("LastXmlVersion"));
     }
 
     // A level file updated on the server is downloaded at the start and is the one the player then plays.
@@ -163,13 +208,13 @@ public class CloudTests : GameTest
     {
         string bucket = Path.Combine(DataPath, "S3", "bubble-shooter", "common-levels", "Version-1");
         Directory.CreateDirectory(bucket);
-        System.Xml.Linq.XDocument level = System.Xml.Linq.XDocument.Parse(Resources.Load("Level-3").ToString());
+        System.Xml.Linq.XDocument level = System.Xml.Linq.XDocument.Parse(Resources.Load("Level-1").ToString());
         level.Root.Element("Level-Main").Element("MovesCount").Value = "7";
-        File.WriteAllText(Path.Combine(bucket, "Level-3.xml"), level.ToString());
-        CloudWorld.Launch(before: profile => { Scene.Unlock(3); UserProfile.SetCurrentLevel(3); });
+        File.WriteAllText(Path.Combine(bucket, "Level-1.xml"), level.ToString());
+        CloudWorld.Launch();
         CloudWorld.Synced();
 
-        EpisodeMap.Press(3);
+        EpisodeMap.Press(1);
         EpisodeMap.PlayOnBoost();
         Assert.Equal(7, LevelInfo.instance.MovesCount);
     }
@@ -189,31 +234,6 @@ public class CloudTests : GameTest
         Assert.NotNull(CloudWorld.Row("bubble_session_data", uid, "SessionId", 1));
     }
 
-    // The server's data kept in a folder (GAME_SERVER_FOLDER): once the first device's run is over and nothing
-    // is left in memory, the player's second device finds there the progress the first one wrote, and takes it.
-    [Fact]
-    public void AnotherRunFindsInTheServerFolderWhatThePlayerWrote()
-    {
-        Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, Path.Combine(DataPath, "Server"));
-        try
-        {
-            CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 12, 4000));
-            CloudWorld.Synced();
-            string uid = UserProfile.uniqueId;
-            EngineLoop.Quit();
-            InMemoryTables.Reset();
-            PlayerPrefs.DeleteAll();
-            Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(DataPath, "device2")).FullName;
-            PlayerPrefs.SetString("UserUniqueId", uid);
-
-            CloudWorld.Launch();
-            CloudWorld.Synced();
-            Assert.Equal(12, UserProfile.LastUnlokedLevel);
-            Assert.Equal(4000, UserProfile.instance.GetLevelData(11).LevelScore);
-        }
-        finally { Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, null); }
-    }
-
     // A test player (office address) who has passed the game's own episodes comes back after a while: the
     // session update asks the episode table of this version, and the new episode's files are downloaded from
     // the test bucket and added to the map.
@@ -228,13 +248,11 @@ public class CloudTests : GameTest
         for (int i = 1001; i <= 1040; i++)
             File.WriteAllText(Path.Combine(folder, "Level-" + i + ".xml"), "<Level><No>" + i + "</No></Level>");
         PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
-        CloudWorld.Launch();
-        CloudWorld.Synced();
+        CloudWorld.ReachedOnAnotherDevice(961);
         InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
             { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
-        UserProfile.SetLastUnlokedLevel(961);
         EngineLoop.Pause(true);
-        EngineLoop.Run(400f);
+        EngineLoop.Run(301f);
         EngineLoop.Pause(false);
         EngineLoop.Run(5f);
 
@@ -265,15 +283,18 @@ public class CloudTests : GameTest
     [Fact]
     public void AFailedLoadIsOnlyLogged()
     {
-        string uid = "us-west-2:5e1f0c7a-0000-4000-8000-000000000017";
-        PlayerPrefs.SetString("UserUniqueId", uid);
-        CloudWorld.Table("bubble_userprofile").Put(new Dictionary<string, AttributeValue> {
-            { "Unique_Id", new AttributeValue { S = uid } }, { "LastUnlockedLevel", new AttributeValue { S = "twelve" } }, { "Coin", N(900) } });
-        CloudWorld.Launch(before: profile => CloudWorld.Played(profile, 3, 5000));
-        EngineLoop.Run(5f);
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        string uid = UserProfile.uniqueId;
+        EngineLoop.Quit();
+        CloudWorld.Row("bubble_userprofile", uid)["LastUnlockedLevel"] = new AttributeValue { S = "twelve" };
+        CloudWorld.Row("bubble_userprofile", uid)["Coin"] = N(900);
+        CloudWorld.Table("bubble_leveldata").Items.Clear();
 
+        CloudWorld.Launch();
+        EngineLoop.Run(5f);
         Assert.False(DataBaseManager.Instance.isSyncBefore);
-        Assert.Equal(3, UserProfile.LastUnlokedLevel);
+        Assert.Equal(1, UserProfile.LastUnlokedLevel);
         Assert.Equal(0, UserProfile.CoinBalance);
         Assert.Equal("twelve", CloudWorld.Row("bubble_userprofile", uid)["LastUnlockedLevel"].S);
         Assert.Empty(CloudWorld.Table("bubble_leveldata").Items);

@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml.Linq;
 using StandInServer;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -38,8 +37,7 @@ public class DesignerTests : GameTest, IDisposable
         OpenPanel();
         Assert.Equal(UserProfile.CurrentLevel.ToString(), Field(Panel + "txtLev").text);
 
-        Play("type " + Panel + "txtLev 12_H");
-        Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>().value = 4;
+        Play("type " + Panel + "txtLev 12_H", "pick " + Panel + "LevelType 4");
         Tap(Panel + "btn-edit");
 
         Assert.Equal(12, UserProfile.CurrentLevel);
@@ -72,8 +70,7 @@ public class DesignerTests : GameTest, IDisposable
     {
         OpenPanel();
 
-        Play("type " + Panel + "txtLev 12_H");
-        Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>().value = 4;
+        Play("type " + Panel + "txtLev 12_H", "pick " + Panel + "LevelType 4");
         Tap(Panel + "btn-play");
         EngineLoop.Run(3f);
 
@@ -88,9 +85,9 @@ public class DesignerTests : GameTest, IDisposable
     {
         OpenPanel();
         Dropdown type = Scene.Canvas.Find(Panel + "LevelType").GetComponent<Dropdown>();
-        type.value = 3;
+        Play("pick " + Panel + "LevelType 3");
         Tap(Panel + "btn-play");
-        type.value = 0;
+        Play("pick " + Panel + "LevelType 0");
 
         Tap("CreatorUI/btn-creator");
         Assert.False(Scene.Canvas.Find("CreatorUI/Main-Content").gameObject.activeSelf);
@@ -240,7 +237,7 @@ public class DesignerTests : GameTest, IDisposable
         Press("ObjectsContent/Obj-1");
         Press(SeedCell(2, 0));
         TypeIn("SeedGenerator/txtSeedID", "7");
-        Editor.Find("SeedGenerator/ddSeedType").GetComponent<Dropdown>().value = 2;
+        Play("pick LevelCreator/SeedGenerator/ddSeedType 2");
 
         Press("SeedGenerator/btn-save");
         EngineLoop.Run(0.2f);
@@ -296,7 +293,7 @@ public class DesignerTests : GameTest, IDisposable
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(8, 2, "5,5", "5"), Seed(3, 1, "1,1", "1"), Seed(5, 2, "6,0,6", "6,6")));
         Designer();
-        Editor.Find("SeedExplorer/ddSeedType").GetComponent<Dropdown>().value = 2;
+        Play("pick LevelCreator/SeedExplorer/ddSeedType 2");
 
         Press("SeedExplorer/btn-show");
 
@@ -304,13 +301,13 @@ public class DesignerTests : GameTest, IDisposable
         Transform list = Editor.Find("SeedExplorer/Objects-Root/Objects-Content");
         Assert.Equal(new[] { "6,0,6", "6,6" }, new[] { BoardRow(list.GetChild(0), 0), BoardRow(list.GetChild(0), 1) });
 
-        Press(list.GetChild(1));
+        Press("SeedExplorer/Objects-Root/Objects-Content/Seed-Content(Clone)");
         Press("SeedExplorer/btn-delete");
         EngineLoop.Run(0.2f);
 
-        Assert.Equal(8, SeedExplorer.instance.currentSelectedSeedId);
-        Assert.Equal(new[] { "3", "5" }, ServedLibrary().Root.Elements("Seed").Select(s => s.Attribute("ID").Value));
-        Assert.Equal(new[] { "3", "5" }, Listed());
+        Assert.Equal(5, SeedExplorer.instance.currentSelectedSeedId);
+        Assert.Equal(new[] { "8", "3" }, ServedLibrary().Root.Elements("Seed").Select(s => s.Attribute("ID").Value));
+        Assert.Equal(new[] { "3", "8" }, Listed());
     }
 
     // The count filter lists the seeds whose row count, column count or ID is that number.
@@ -365,25 +362,18 @@ public class DesignerTests : GameTest, IDisposable
         return Editor.Find(path).GetComponent<Block>();
     }
 
+    // The player types into a box of the designer's scene.
     static void TypeIn(string path, string text)
     {
-        Editor.Find(path).GetComponent<InputField>().text = text;
+        Play("type LevelCreator/" + path + " " + text);
     }
 
+    // The player taps the designer's object: the click goes to its control, else to BlockPlacer on the editor's
+    // canvas, with the pointer where the object lies.
     static void Press(string path)
     {
-        Press(Editor.Find(path));
-    }
-
-    // The player taps the designer's object as the event system delivers it: the click goes to the object's control,
-    // else to BlockPlacer on the editor's canvas, with the pointer where the object lies.
-    static void Press(Transform target)
-    {
-        Assert.True(target != null && target.gameObject.activeInHierarchy, "no active object there");
-        Input.mousePosition = target.position;
-        IPointerClickHandler handler = target.GetComponent<IPointerClickHandler>() ?? BlockPlacer.instance;
-        handler.OnPointerClick(new PointerEventData(EventSystem.current));
-        EngineLoop.Step();
+        Assert.True(Editor.Find(path) != null && Editor.Find(path).gameObject.activeInHierarchy, "no active " + path);
+        Play("tap LevelCreator/" + path);
     }
 
     static string BoardRow(Transform board, int row)

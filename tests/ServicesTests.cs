@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using Amazon;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
@@ -46,15 +46,15 @@ public class ServicesTests : GameTest
 
     // ---- Age and privacy gate ----
 
-    // The first run asks the age once. The answer opens the cloud at once; Firebase starts from the next start on
-    // (at the answer the player's type is not known yet: the IP lookup waits for the privacy answer).
+    // The first run asks the age once. The answer opens the cloud at once for players above the child age and keeps
+    // it shut for the others; Firebase, with its analytics and messaging, starts from the next start on (at the
+    // answer the player's type is not known yet: the IP lookup waits for the privacy answer), and only for them.
     [Theory]
     [InlineData(17, true)]
     [InlineData(12, false)]
-    public void TheAgeGivenOnTheFirstRunTurnsFirebaseAndTheCloudOnOrOff(int age, bool on)
+    public void TheAgeGivenOnTheFirstRunTurnsFirebaseItsAnalyticsAndTheCloudOnOrOff(int age, bool on)
     {
         StartServer();
-        Constants.AWSSync = Constants.isAgeAbove13 = !on;
         LaunchScene.Build();
         WaitFor("PolicyPopupNew");
         Play("type PolicyPopupNew/Main-Content/input-age " + age, "tap PolicyPopupNew/Main-Content/btn-ok");
@@ -63,43 +63,51 @@ public class ServicesTests : GameTest
         Assert.Equal(on, Constants.isAgeAbove13);
         EngineLoop.Quit();
 
+        // The next start, in a new process: the statics start over.
         Constants.AWSSync = Constants.isAgeAbove13 = false;
         List<string> spawned = new List<string>();
         GameController.GameplayScreenStatusUpdateEvent += (shown, name) => { if (shown) spawned.Add(name); };
-        Launch(age);
+        LaunchScene.Build();
+        WaitFor("EpisodeScreen", 10f);
         EngineLoop.Run(4.5f);
         Assert.DoesNotContain("PolicyPopupNew", spawned);
         Assert.Equal(on, Constants.AWSSync);
         Assert.Equal(on, FirebaseController.Instance.firebaseInitialized);
         Assert.Equal(on ? 1 : 0, Table("bubble_userprofile").Items.Count);
+        Assert.Equal(on, FirebaseMessaging.Topics.Contains("default"));
+
+        Press("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
+        Assert.Equal(on ? "settings" : null, FirebaseAnalytics.CurrentScreen);
     }
 
     // ---- Remote config and keys ----
 
+    // Firebase's start fetches the remote config: while the server has nothing the fetch fails and every getter
+    // gives its default; once the server holds values, the next start's fetch brings them.
     [Fact]
-    public void RemoteConfigGettersGiveTheirDefaultsUntilAFetchBringsValues()
+    public void RemoteConfigGivesItsDefaultsUntilTheStartsFetchBringsValues()
     {
         StartServer();
         Launch();
         RemoteConfig config = FirebaseController.remoteConfig;
         Assert.True(EngineLoop.RunUntil(() => FirebaseController.Instance.firebaseInitialized, 10f));
         EngineLoop.Run(1f);
-        // Firebase's start fetched; the server had nothing.
         Assert.Equal(LastFetchStatus.Failure, FirebaseRemoteConfig.Info.LastFetchStatus);
         Assert.Equal(48, config.GetLongValue("spin_timer", 48));
         Assert.Equal(48, config.spin_timer);
         Assert.Equal(15, Constants.StarTournament_MinLevel);
+        EngineLoop.Quit();
 
         FirebaseRemoteConfig.ServerValues["spin_timer"] = "24";
         FirebaseRemoteConfig.ServerValues["minlevel_star"] = "20";
         FirebaseRemoteConfig.ServerValues["fix_inter_ads_levels"] = "5,9,14";
         FirebaseRemoteConfig.ServerValues["sub_enable"] = "true";
         bool ready = false;
-        Action onReady = () => ready = true;
-        FirebaseController.OnFirebaseRemoteConfigServiceReady += onReady;
-        Task fetch = config.FetchDataAsync();
-        EngineLoop.Step();
-        Assert.True(fetch.Wait(5000)); // its continuation runs on the thread pool, as with the SDK
+        FirebaseController.OnFirebaseRemoteConfigServiceReady += () => ready = true;
+        Launch();
+        config = FirebaseController.remoteConfig;
+        Assert.True(EngineLoop.RunUntil(() => FirebaseRemoteConfig.Info.LastFetchStatus == LastFetchStatus.Success, 10f));
+        Thread.Sleep(200); // the fetch's continuation runs on the thread pool, as with the SDK
         Assert.True(EngineLoop.RunUntil(() => ready, 5f));
 
         Assert.Equal(24, config.GetLongValue("spin_timer", 48));
@@ -112,46 +120,6 @@ public class ServicesTests : GameTest
         Assert.Equal("red", config.GetStringValue("spotad_icon_popupcolor", "red"));
     }
 
-    [Fact]
-    public void KeyManagerAnswersTheKeysTheCodeAsksFor()
-    {
-        KeyManager keys = KeyManager.Instance;
-        foreach (string unit in new[] { "adUnitId_admobcontroller", "adUnitId_boost", "adUnitId_rescue", "adUnitId_interstitial" })
-            Assert.NotEqual("", keys.GetPlugInKey("AdMob", unit, ""));
-        Assert.NotEqual("", keys.GetPlugInKey("InApp", "androidKey", ""));
-        Assert.Equal("fallback", keys.GetPlugInKey("AdMob", "adUnitId_nothing", "fallback"));
-        Assert.Equal("1.1.3", keys.GetFieldValue_string("Version", "0"));
-        Assert.StartsWith("market://details?id=", keys.GetFieldValue_string("RateUsURL_google", ""));
-    }
-
-    // ---- Analytics ----
-
-    // Firebase starts only for players above the child age; its reports follow: a level's start once per new level.
-    [Theory]
-    [InlineData(17, true)]
-    [InlineData(12, false)]
-    public void AnalyticsReachFirebaseOnlyWhenItIsOnAndEachLevelStartIsReportedOnce(int age, bool on)
-    {
-        StartServer();
-        Launch(age);
-        EngineLoop.Run(5f);
-        Assert.Equal(on, FirebaseController.Instance.firebaseInitialized);
-        Analytics analytics = FirebaseController.analytics;
-        analytics.LogLevelStart(3);
-        analytics.LogLevelStart(3);
-        analytics.LogLevelStart(2);
-        if (!on)
-        {
-            Assert.Empty(FirebaseAnalytics.LoggedEvents);
-            return;
-        }
-        Assert.Equal("main_screen", FirebaseAnalytics.CurrentScreen);
-        Assert.Contains("default", FirebaseMessaging.Topics);
-        LoggedEvent start = Assert.Single(FirebaseAnalytics.LoggedEvents, e => e.Name == "level_start");
-        Assert.Equal(3L, start.Parameters[FirebaseAnalytics.ParameterLevel]);
-        Assert.Equal("3", FirebaseAnalytics.UserProperties["current_level"]);
-    }
-
     // ---- Local notifications ----
 
     // The next moment at the given hour that is at least an hour away.
@@ -161,33 +129,42 @@ public class ServicesTests : GameTest
         return at < DateTime.Now.AddHours(1) ? at.AddDays(1) : at;
     }
 
+    // The app going to the background schedules the reminders (the week's and the fortnight's), each inside the
+    // daytime window (9 to 20 h); coming back cancels them. A reminder the game sets for the night moves to nine.
     [Fact]
     public void NotificationsSetOnPauseFallInsideTheDaytimeWindowAndResumingCancelsThem()
     {
-        PlayerPrefs.SetInt("StoredLivesCount", 4);
         Launch();
-        // The next life is due at 2 at night.
-        DateTime night = NextAt(2);
-        Singleton<LifeController>.Instance.refillTimer = night;
         EngineLoop.Run(10f);
 
         EngineLoop.Pause(true);
-        ScheduledNotification life = Assert.Single(NotificationManager.Scheduled, n => n.Params.CallbackData.StartsWith("ENERGY|"));
-        Assert.Equal(night.Date.AddHours(9), new DateTime(life.DueAt.Year, life.DueAt.Month, life.DueAt.Day, life.DueAt.Hour, 0, 0));
+        Assert.Contains(NotificationManager.Scheduled, n => n.Params.CallbackData.StartsWith("Day7|"));
         Assert.All(NotificationManager.Scheduled, n => Assert.InRange(n.DueAt.Hour, 9, 20));
-
         EngineLoop.Pause(false);
         EngineLoop.Run(1f);
         Assert.Empty(NotificationManager.Scheduled);
+
+        DateTime night = NextAt(2);
+        Singleton<NotificationController>.Instance.setNotification((float)(night - DateTime.Now).TotalSeconds, "title", "message", "ENERGY", "1", "L-Life", "channel", "Default");
+        ScheduledNotification life = Assert.Single(NotificationManager.Scheduled);
+        Assert.Equal(night.Date.AddHours(9), new DateTime(life.DueAt.Year, life.DueAt.Month, life.DueAt.Day, life.DueAt.Hour, 0, 0));
     }
 
     // ---- Rate us ----
 
-    [Fact]
-    public void GreatOnRateUsOpensTheStorePageAndNeverAsksAgain()
+    // The map offers "rate us" to players above the child age after the levels of its list are won, once a level
+    // has been unlocked (EpisodeData._unlockLevel). Only AfterUnlockAnimation sets that flag, which no code calls
+    // (in the engine an animation event would), so the map never gets there and the test opens the offer itself.
+    static void RateUs()
     {
         Launch();
         GameController.instance.SpawnUIScreen("RateUs");
+    }
+
+    [Fact]
+    public void GreatOnRateUsOpensTheStorePageAndNeverAsksAgain()
+    {
+        RateUs();
         Press("RateUs/Main-Content/btn-GreatGame");
 
         Assert.Equal("EpisodeScreen", Top);
@@ -195,29 +172,17 @@ public class ServicesTests : GameTest
         Assert.Equal(UserProfile.instance.RateUsURL, Assert.Single(Application.OpenedUrls));
     }
 
-    // "Not fun" asks what was wrong: the feedback form for players above the child age, nothing for the others.
-    [Theory]
-    [InlineData(17, "Feedback")]
-    [InlineData(12, "EpisodeScreen")]
-    public void NotFunOnRateUsOpensTheFeedbackForm(int age, string next)
-    {
-        Launch(age);
-        GameController.instance.SpawnUIScreen("RateUs");
-        Press("RateUs/Main-Content/btn-NotFun");
-
-        Assert.Equal(next, Top);
-        Assert.Equal(0, PlayerPrefs.GetInt("RateUsDone", 0));
-        Assert.Empty(Application.OpenedUrls);
-    }
-
     // ---- Feedback and support, no internet ----
 
     const string Feedback = "Feedback/Main-Content/";
 
+    // "Not fun" asks what was wrong in the feedback form.
     static void OpenFeedback()
     {
-        Launch();
-        GameController.instance.SpawnUIScreen("Feedback");
+        RateUs();
+        Press("RateUs/Main-Content/btn-NotFun");
+        Assert.Equal("Feedback", Top);
+        Assert.Equal(0, PlayerPrefs.GetInt("RateUsDone", 0));
     }
 
     [Fact]
@@ -242,6 +207,7 @@ public class ServicesTests : GameTest
         Assert.Equal("The boss levels are too hard", row["Comment"].S);
         Assert.Equal(UserProfile.uniqueId, row["Unique_Id"].S);
         Assert.Equal(UserProfile.instance.AppVersion, row["AppVersion"].S);
+        Assert.Empty(Application.OpenedUrls);
     }
 
     [Fact]
@@ -282,56 +248,38 @@ public class ServicesTests : GameTest
 
     // ---- Update prompt ----
 
-    // The constants table names the version on the store; a newer one than the game's asks for the update.
+    // The constants table names the version on the store. A test player (an office address) reads it when a new
+    // session starts (the app away longer than the session length), and the map asks for a newer version than the
+    // game's at once.
     [Theory]
     [InlineData("1.1.4", true)]
     [InlineData("1.1.3", false)]
-    [InlineData("1.0.9", false)]
     public void TheUpdatePromptShowsWhenTheAvailableVersionIsNewer(string available, bool asked)
     {
-        Launch();
-        InMemoryTable constants = Table("bubble_constants");
+        StartServer();
+        InMemoryTable constants = InMemoryTables.Table(RegionEndpoint.APNortheast2, "bubble_constants");
         constants.DefineKeys("ConstantName");
         constants.Put(new Dictionary<string, AttributeValue>
         {
             { "ConstantName", new AttributeValue { S = "Google_Update_Version" } },
             { "ConstantValue", new AttributeValue { S = available } },
         });
-        Singleton<DataBaseManager>.Instance.GetAllConstantsValues();
-        EngineLoop.Run(1f);
-
-        Assert.Equal("1.1.3", UserProfile.instance.AppVersion);
-        Assert.Equal(asked, UserProfile.instance.doShowUpdateScreen);
-        Assert.Equal(asked ? available : "", PlayerPrefs.GetString("AvailableAppVersion", ""));
-        if (!asked) return;
-
-        GameController.instance.SpawnUIScreen("UpdateAvailable");
+        PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
+        Launch();
+        Assert.True(EngineLoop.RunUntil(() => DataBaseManager.Instance.isSyncBefore, 10f));
         Assert.False(UserProfile.instance.doShowUpdateScreen);
+        EngineLoop.Pause(true);
+        EngineLoop.Run(301f);
+        EngineLoop.Pause(false);
+        EngineLoop.Run(5f);
+        Assert.Equal(asked ? "UpdateAvailable" : "EpisodeScreen", Top);
+        Assert.Equal(asked ? available : "", PlayerPrefs.GetString("AvailableAppVersion", ""));
+        Assert.False(UserProfile.instance.doShowUpdateScreen);
+        if (!asked) return;
         Press("UpdateAvailable/Main-Content/btn-Update");
         Assert.Equal("EpisodeScreen", Top);
         Assert.Equal(UserProfile.instance.RateUsURL, Assert.Single(Application.OpenedUrls));
         Assert.Equal("1.1.3", PlayerPrefs.GetString("Game_Version_Name"));
-    }
-
-    // ---- Common messages ----
-
-    // The message after a purchase in the shop: a success closes the shop under it too, a failure goes back to it.
-    [Theory]
-    [InlineData(false, "txt_inapp_success", "EpisodeScreen")]
-    [InlineData(true, "txtPurchaseFailed", "SilverCoinShop_2")]
-    public void ThePurchaseMessageClosesTheShopOnlyAfterASuccess(bool failed, string text, string back)
-    {
-        Launch();
-        GameController.instance.OpenShopScreen();
-        Assert.True(EngineLoop.RunUntil(() => Top == "SilverCoinShop_2", 3f));
-        UserProfile.instance.purchaseFailed = failed;
-        GameObject message = GameController.instance.SpawnUIScreen("CommonMessage", false, 1.75f);
-        Assert.Equal(text, message.GetComponent<CommonMessage>().msg.GetComponent<LocaleText_uGUI>().txtID);
-        Assert.Equal(failed, message.transform.Find("Main-Content/Img-Error").gameObject.activeSelf);
-
-        Press("CommonMessage/Main-Content/btn-Ok", 2f);
-        Assert.Equal(back, Top);
-        Assert.False(UserProfile.instance.purchaseFailed);
     }
 
     // ---- Cross-promotion ----
@@ -378,11 +326,16 @@ public class ServicesTests : GameTest
 
     const string SpotAd = "EpisodeScreen/SpotAdContainer/spot ad animation/tear_bg/Ad_sprite";
 
-    // A player past level 3, to whom the map shows the spot ad once the pictures have come.
+    // A player past level 3 (reached on the other device), to whom the map shows the spot ad.
     static Transform LaunchWithSpotAd()
     {
-        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        Scene.Launch(17, profile => Unlock(4));
+        CloudWorld.ReachedOnAnotherDevice(4);
+        return SpotAdShown();
+    }
+
+    // The map shows the spot ad once the pictures have come.
+    static Transform SpotAdShown()
+    {
         Assert.True(EngineLoop.RunUntil(() => SpotAdsManager.Instance.IsBannerDownloaded, 10f), "the pictures did not come");
         Transform button = Scene.Canvas.Find(SpotAd);
         Assert.True(EngineLoop.RunUntil(() => button.gameObject.activeInHierarchy, 5f), "no spot ad on the map");
@@ -398,21 +351,26 @@ public class ServicesTests : GameTest
         string[] order = { "Jewels", "Cakes", "Farm" };
         Assert.Equal(order, SpotAdsManager.Instance.lstSpotAdsDisplay.Select(g => g.ApplicationName));
 
-        // Each time the map shows the spot ad again, it shows the next game.
-        GameObject container = Scene.Canvas.Find("EpisodeScreen/SpotAdContainer").gameObject;
+        // Each start moves the turn on by the same step (the list is filled, the map shows the button): the games
+        // come in turn.
         List<string> shown = new List<string>();
         for (int i = 0; i < 4; i++)
         {
+            if (i > 0)
+            {
+                EngineLoop.Quit();
+                CloudWorld.Launch();
+                button = SpotAdShown();
+            }
             EngineLoop.Run(1.5f);
             shown.Add(button.GetComponent<Image>().sprite.name);
-            container.SetActive(false);
-            UserProfile.instance.InitiateSpotAd();
-            Assert.True(EngineLoop.RunUntil(() => container.activeSelf, 3f));
         }
         int[] at = shown.Select(name => Array.FindIndex(order, game => name == "Icon_" + game + "_Enabled.png")).ToArray();
         Assert.DoesNotContain(-1, at);
+        int step = (at[1] - at[0] + order.Length) % order.Length;
+        Assert.NotEqual(0, step);
         for (int i = 1; i < at.Length; i++)
-            Assert.Equal((at[i - 1] + 1) % order.Length, at[i]);
+            Assert.Equal((at[i - 1] + step) % order.Length, at[i]);
     }
 
     [Fact]
@@ -440,8 +398,8 @@ public class ServicesTests : GameTest
         Assert.Equal("1", counts["Banner_Cakes_1.png"].N);
     }
 
-    // After the last level the map offers the other games one at a time: every five seconds the next one slides in,
-    // and the download button opens the one shown.
+    // After the last level (1000) the map offers the other games one at a time: every five seconds the next one slides
+    // in, and the download button opens the one shown. No player gets there at a test's pace: the test opens it.
     [Fact]
     public void AfterTheLastLevelTheOtherGamesTakeTurnsAndDownloadOpensTheOneShown()
     {

@@ -4,14 +4,13 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-// Sessions: the app away longer than SessionDuration (stored in minutes) starts a new one, and each
-// session is recorded in the SessionDetails save file.
+// Sessions: the app away longer than SessionDuration (five minutes) starts a new one, and each session is
+// recorded in the SessionDetails save file.
 public class SessionTests : GameTest
 {
     static SessionManager Start()
     {
-        PlayerPrefs.SetInt("SessionDuration", 1);
-        Profile.Launch();
+        Scene.Launch();
         SessionManager sessions = Singleton<SessionManager>.Instance;
         EngineLoop.Run(2f);
         return sessions;
@@ -43,7 +42,7 @@ public class SessionTests : GameTest
         AwayFor(30f);
         Assert.Equal(1, sessions.SessionCount);
 
-        AwayFor(61f);
+        AwayFor(301f);
         Assert.Equal(2, sessions.SessionCount);
         Assert.Equal(2, announced);
         XElement[] saved = SavedSessions();

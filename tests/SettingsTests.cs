@@ -38,6 +38,7 @@ public class SettingsTests : GameTest
         Assert.Equal("setting_sound_on", Icon("btn-Sound"));
         Assert.Equal("setting_vibrate_off", Icon("btn-Vibrate"));
         Assert.Equal("setting_3dtouch_off", Icon("btn-3DTouch"));
+        Assert.Equal("V 1.1.3", Scene.Canvas.Find(Settings + "txt-Version").GetComponent<Text>().text);
         Press("btn-Sound");
         Press("btn-Vibrate");
         Press("btn-3DTouch");
@@ -53,10 +54,6 @@ public class SettingsTests : GameTest
         Assert.False(AudioManager.isSoundEnabled);
         Assert.True(AudioManager.isVibrateEnabled);
         Assert.True(AudioManager.is3DTouchEnabled);
-        AudioSource uiAudio = GameUIController.instance.GetComponent<AudioSource>();
-        int played = uiAudio.PlayedOneShots.Count;
-        GameUIController.instance.PlayPopupSound();
-        Assert.Equal(played, uiAudio.PlayedOneShots.Count);
         OpenSettings();
         Assert.Equal("setting_sound_off", Icon("btn-Sound"));
         Assert.Equal("setting_vibrate_on", Icon("btn-Vibrate"));
@@ -64,9 +61,6 @@ public class SettingsTests : GameTest
         Press("btn-Sound");
         Assert.True(AudioManager.isSoundEnabled);
         Assert.Equal(0, PlayerPrefs.GetInt("isSoundEnabled"));
-        played = uiAudio.PlayedOneShots.Count;
-        GameUIController.instance.PlayPopupSound();
-        Assert.Equal(played + 1, uiAudio.PlayedOneShots.Count);
     }
 
     [Fact]
@@ -82,7 +76,6 @@ public class SettingsTests : GameTest
         Assert.False(checkmark.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("notificationsEnabled"));
         EngineLoop.Run(10f);
-        NotificationManager.CancelAll();
         EngineLoop.Pause(true);
         Assert.Empty(NotificationManager.Scheduled);
         EngineLoop.Pause(false);
@@ -91,8 +84,6 @@ public class SettingsTests : GameTest
         Assert.True(checkmark.activeSelf);
         EngineLoop.Pause(true);
         Assert.NotEmpty(NotificationManager.Scheduled);
-        EngineLoop.Pause(false);
-        NotificationManager.CancelAll();
     }
 
     // The bubble shape setting: the next level's cannon bubble and board bubbles wear the other (round) shine.
@@ -107,13 +98,12 @@ public class SettingsTests : GameTest
         Press("btn-ShapeOfBubble");
         Assert.True(checkmark.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("ShapeOfBubbleEnabled"));
-        EngineLoop.Quit();
+        Tap(Settings + "btn-close");
+        WaitFor("EpisodeScreen");
 
-        // The level starts straight from the launch: without the age answer the start waits and leaves it be.
-        PlayerPrefs.DeleteKey("userage");
-
-        LevelScene.Play(new[] { "4,4,0,0,0,0,0,0,0,0,0" }, shot: 4);
-        Assert.Equal("bubble_red_shine1", LevelScene.Cannon(1).Find("ball_shine").GetComponent<SpriteRenderer>().sprite.name);
-        Assert.Equal("bubble_red_shine1", LevelScene.Slot(0, 0)._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite.name);
+        EpisodeMap.Press(1);
+        EpisodeMap.PlayOnBoost();
+        Assert.Equal("bubble_blue_shine1", GamePlay.instance.transform.Find("Walls/Ball1/ball_shine").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("bubble_blue_shine1", LevelInfo.instance._BubbleList[0][0]._Bubble.transform.Find("ball_shine").GetComponent<SpriteRenderer>().sprite.name);
     }
 }

@@ -82,6 +82,12 @@ public class ShopTests : GameTest
         Assert.Equal(paid ? 1 : 0, UserProfile.GetTotalInAppCount());
         Assert.Equal("CommonMessage", Top);
         Assert.Equal(failed, UserProfile.instance.purchaseFailed);
+        // The message's OK closes the shop under it too after a success, and goes back to it after a failure.
+        Assert.Equal(failed, Scene.Canvas.Find("CommonMessage/Main-Content/Img-Error").gameObject.activeSelf);
+        Tap("CommonMessage/Main-Content/btn-Ok");
+        EngineLoop.Run(2f);
+        Assert.Equal(failed ? "SilverCoinShop_2" : "EpisodeScreen", Top);
+        Assert.False(UserProfile.instance.purchaseFailed);
     }
 
     [Fact]

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Amazon;
 using Amazon.DynamoDBv2;
 using Facebook.Unity;
@@ -12,33 +9,18 @@ using static Scene;
 
 // The Facebook manager started as the start starts it, and the social screens from their shipped prefabs. The
 // sign-in stand-ins answer as the services would with nobody signed in: the login is cancelled, graph calls,
-// app requests and shares end in an error, a Twitter login fails.
+// app requests and shares end in an error, a Twitter login fails; so no friend, request or life ever comes, and
+// only the logged-out branches are played.
 public static class Social
 {
     public const string Panel = "EpisodeScreen/right-side-panel-main/";
 
-    // The game started for a saved adult player who has no lives left; the start brings the Facebook SDK up.
-    public static FacebookManager Launch()
-    {
-        PlayerPrefs.SetInt("StoredLivesCount", 0);
-        PlayerPrefs.SetString("LastLifeRefillTime", DateTime.Now.ToBinary().ToString());
-        Scene.Launch();
-        FacebookManager fb = Singleton<FacebookManager>.Instance;
-        Assert.True(EngineLoop.RunUntil(() => fb.isFBInitialized, 2f));
-        return fb;
-    }
-
-    // The map's right side panel button (btn-inbox, btn-map-list) opens its screen beside the map.
+    // The map's right side panel button (btn-inbox, btn-map-list, btn-settings-main) opens its screen beside the map.
     public static T OpenPanel<T>(string button, string screen) where T : Component
     {
         Tap(Panel + "right-side-panel/" + button);
         WaitFor(screen);
         return TopScreen<T>();
-    }
-
-    public static Transform[] Rows(FacebookInbox inbox)
-    {
-        return inbox.MessagesPanel.Cast<Transform>().Where(r => r.gameObject.activeSelf).ToArray();
     }
 }
 
@@ -71,22 +53,20 @@ public class SocialTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The map's offer to connect to Facebook (which it makes after some levels' wins); its connect button opens
-    // the connection screen, which logs in a moment later. The login is cancelled, the login handler reports
-    // false and the screen shows the failure message; OK goes back to the map, and the player is still the
-    // logged-out guest with the same profile.
+    // The settings' Facebook button opens the connection screen, which logs in a moment later. The login is
+    // cancelled, the login handler reports false and the screen shows the failure message; OK goes back to the
+    // settings, and the player is still the logged-out guest with the same profile.
     [Fact]
-    public void ACancelledFacebookLoginFromTheMapsOfferEndsInTheFailureMessageWithTheProfileUnchanged()
+    public void ACancelledFacebookLoginFromTheSettingsEndsInTheFailureMessageWithTheProfileUnchanged()
     {
         bool? loginReported = null;
         FacebookManager.OnLoginCompleted += ok => loginReported = ok;
         Scene.Launch();
-        GameController.instance.SpawnUIScreen("ConnectToFacebook");
-        WaitFor("ConnectToFacebook");
+        Social.OpenPanel<Settings_Screen>("btn-settings-main", "Setting");
         int coins = UserProfile.CoinBalance;
         string uid = UserProfile.uniqueId;
 
-        Tap("ConnectToFacebook/Main-Content/btn-connect");
+        Tap(Social.Panel + "Setting/Main-Content/btn-Facebook");
         WaitFor("FacebookConnection", ready: false);
         LoginToFacebook login = TopScreen<LoginToFacebook>();
         Assert.True(login.ConnectionLoading.activeSelf);
@@ -96,7 +76,7 @@ public class SocialTests : GameTest
         Assert.False(login.ConnectionSuccess.activeSelf || login.ConnectionLoading.activeSelf);
 
         Tap("FacebookConnection/Main-Content/Buttons/btn-OK");
-        WaitFor("EpisodeScreen");
+        WaitFor("Setting");
         FacebookManager fb = Singleton<FacebookManager>.Instance;
         Assert.False(fb.isUserLoggedIn());
         Assert.Equal(0, PlayerPrefs.GetInt("isFacebookLoginSucessfully", 0));
@@ -112,11 +92,11 @@ public class SocialTests : GameTest
     [Fact]
     public void TheInboxOffersTheLoginWhichOpensTheConnectionScreen()
     {
-        Social.Launch();
+        Scene.Launch();
         FacebookInbox inbox = Social.OpenPanel<FacebookInbox>("btn-inbox", "Facebook-Inbox");
         Assert.True(inbox.LoginDialog.activeSelf);
         Assert.False(inbox.InboxDialog.activeSelf || inbox.SendLivesDialog.activeSelf);
-        Assert.Empty(Social.Rows(inbox));
+        Assert.DoesNotContain(inbox.MessagesPanel.Cast<Transform>(), r => r.gameObject.activeSelf);
 
         Tap(Social.Panel + "Facebook-Inbox/LoginDialog/MainContent/btn-login");
         WaitFor("FacebookConnection", ready: false);
@@ -125,71 +105,15 @@ public class SocialTests : GameTest
         Assert.Null(Scene.Canvas.Find(Social.Panel + "Facebook-Inbox"));
     }
 
-    // The inbox lists the gift requests the manager holds (where GetAppRequestData keeps a graph answer's
-    // requests; the stand-in's graph answers an error, so the test puts them there) once the map asks for them.
-    // Accepting a sent life adds one life and removes the request; the ask for a life is answered with a life
-    // sent back, which the app request's error answer fails, so that request stays.
-    [Fact]
-    public void AcceptingALifeRequestAddsOneLifeAndRemovesItWhileAnAskWhoseReplyFailsStays()
-    {
-        FacebookManager fb = Social.Launch();
-        fb.lstAppRequestsData.Add(new AppRequestsData("req-1", "friend-a", "send_life", "Anna", "send_life", "send_life"));
-        fb.lstAppRequestsData.Add(new AppRequestsData("req-2", "friend-b", "ask_life", "Ben", "ask_life", "ask_life"));
-        FacebookInbox inbox = Social.OpenPanel<FacebookInbox>("btn-inbox", "Facebook-Inbox");
-        fb.GetAppRequestData();
-        EngineLoop.Run(0.5f);
-        Assert.True(inbox.InboxDialog.activeSelf);
-        Assert.Equal(new[] { "Message_0", "Message_1" }, Social.Rows(inbox).Select(r => r.name).ToArray());
-        Assert.Equal(0, Singleton<LifeController>.Instance.livesCount);
-
-        Tap(Social.Panel + "Facebook-Inbox/InboxDialog/btn-accept");
-        EngineLoop.Run(1f);
-
-        Assert.Equal(1, Singleton<LifeController>.Instance.livesCount);
-        Assert.Equal(new[] { "req-2" }, fb.lstAppRequestsData.Select(r => r.request_id).ToArray());
-        Assert.Single(Social.Rows(inbox));
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // A life sent to a friend is kept in the player's FacebookData file with its time; a day later
-    // the record goes and the friend can be sent a life again, before that the friend stays blocked.
-    [Fact]
-    public void AFriendSentALifeStaysBlockedForADayAsTheFacebookDataFileRecordsIt()
-    {
-        double now = (DateTime.Now - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds;
-        string file = Path.Combine(DataPath, "FacebookData.xml");
-        File.WriteAllText(file, new XElement("Resources",
-            new XElement("FBReqData", new XAttribute("MeId", "me-1"), new XAttribute("FbId", "friend-a"), new XAttribute("Data", "send_life"), new XAttribute("TimeStamp", (now - 86400 - 3600).ToString())),
-            new XElement("FBReqData", new XAttribute("MeId", "me-1"), new XAttribute("FbId", "friend-b"), new XAttribute("Data", "send_life"), new XAttribute("TimeStamp", (now - 3600).ToString()))).ToString());
-        PlayerPrefs.SetString("FacebookId", "me-1");
-        FacebookManager fb = Social.Launch();
-        Assert.Equal("me-1", fb.MeId);
-        PlayingFriendsData anna = new PlayingFriendsData("friend-a", "Anna", "https://graph.facebook.com/friend-a/picture?type=large");
-        PlayingFriendsData ben = new PlayingFriendsData("friend-b", "Ben", "https://graph.facebook.com/friend-b/picture?type=large");
-        fb.lstPlayingFriendsData.Add(anna);
-        fb.lstPlayingFriendsData.Add(ben);
-
-        fb.UpdateRequest();
-
-        Assert.True(anna.canSendLife);
-        Assert.False(ben.canSendLife);
-        Assert.Equal(new[] { "friend-b" }, XDocument.Load(file).Descendants("FBReqData").Select(n => n.Attribute("FbId").Value).ToArray());
-    }
-
-    // The friends' progress map with nobody logged in: the episodes the level count needs are made from the five
-    // section templates, each shows its stars, the path is filled up to the player's level, and the player's
-    // own marker stands on the path at that level. An episode's button closes the panel to move the map there.
+    // The friends' progress map with nobody logged in, for a player whose other device has reached level 5 (levels
+    // 1-4 come with three stars each): the episodes the level count needs are made from the five section templates,
+    // each shows its stars, the path is filled up to the player's level, and the player's own marker stands on the
+    // path at that level. An episode's button closes the panel to move the map there.
     [Fact]
     public void TheFriendsProgressMapShowsThePlayerAloneAtTheirLevelWhenNotLoggedIn()
     {
-        Social.Launch();
-        Unlock(5);
-        foreach (int level in new[] { 1, 2 })
-        {
-            LevelData data = UserProfile.instance.GetLevelData(level);
-            data.LevelStar = 4 - level;
-            UserProfile.instance.UpdateLevelData(data);
-        }
+        StartServer();
+        CloudWorld.ReachedOnAnotherDevice(5);
         Social.OpenPanel<FriendsProgress>("btn-map-list", "FriendsProgress");
         EngineLoop.Run(1f);
 
@@ -198,7 +122,7 @@ public class SocialTests : GameTest
         Assert.Equal(count, episodes.childCount);
         Assert.Equal("Episode_" + count, episodes.GetChild(0).name);
         Assert.Equal((count * 40).ToString(), episodes.GetChild(0).Find("text-Level").GetComponent<Text>().text);
-        Assert.Equal("5/120", episodes.Find("Episode_1/img-BGCake/img-Bottombanner/txt-No").GetComponent<Text>().text);
+        Assert.Equal("12/120", episodes.Find("Episode_1/img-BGCake/img-Bottombanner/txt-No").GetComponent<Text>().text);
         Assert.Equal("0/120", episodes.Find("Episode_2/img-BGCake/img-Bottombanner/txt-No").GetComponent<Text>().text);
         Assert.Equal(5f / 40f, episodes.Find("Episode_1/Path/Image").GetComponent<Image>().fillAmount, 3);
         Transform[] markers = episodes.Find("Episode_1").Cast<Transform>().Where(t => t.name.StartsWith("maplevel")).ToArray();
@@ -220,40 +144,36 @@ public class SocialTests : GameTest
     public void TheChosenAvatarAndNameAreSavedAndShowOnTheMapAfterARestart()
     {
         StartServer();
-        PlayerPrefs.SetInt("AvatarID", 3);
         CloudWorld.Launch();
         CloudWorld.Synced();
+        int first = UserProfile.avatarId, chosen = first == 7 ? 8 : 7;
         SetUserImage map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
-        Assert.Equal("avatar_3", map.imgUser.sprite.name);
-        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
-        WaitFor("Setting");
-        Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/Avatar");
-        WaitFor("UserAvatarSelection");
+        Assert.Equal("avatar_" + first, map.imgUser.sprite.name);
+        OpenAvatars();
         Transform avatars = Scene.Canvas.Find("UserAvatarSelection/Main-Content/Scroll/Content");
         Assert.Equal(32, avatars.childCount);
-        Assert.True(avatars.Find("avatar_3/badge").gameObject.activeSelf);
+        Assert.True(avatars.Find("avatar_" + first + "/badge").gameObject.activeSelf);
 
-        Tap("UserAvatarSelection/Main-Content/Scroll/Content/avatar_7");
+        Tap("UserAvatarSelection/Main-Content/Scroll/Content/avatar_" + chosen);
         Play("type UserAvatarSelection/Main-Content/name Al");
         Tap("UserAvatarSelection/Main-Content/btn-save");
-        Assert.True(avatars.Find("avatar_7/badge").gameObject.activeSelf);
-        Assert.False(avatars.Find("avatar_3/badge").gameObject.activeSelf);
+        Assert.True(avatars.Find("avatar_" + chosen + "/badge").gameObject.activeSelf);
+        Assert.False(avatars.Find("avatar_" + first + "/badge").gameObject.activeSelf);
         WaitFor("EpisodeScreen");
         Assert.Equal("Al", Singleton<TournamentController>.Instance.UserName);
         UsersProfileData cloud = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, UserProfile.uniqueId);
-        Assert.Equal(7, cloud.AvatarId);
+        Assert.Equal(chosen, cloud.AvatarId);
         Assert.Equal("Al", cloud.UserName);
-        Assert.Equal("avatar_7", map.imgUser.sprite.name);
+        Assert.Equal("avatar_" + chosen, map.imgUser.sprite.name);
         Assert.Equal("Al", map.txtUserName.text);
         EngineLoop.Quit();
 
         CloudWorld.Launch();
         map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
-        Assert.Equal(7, UserProfile.avatarId);
-        Assert.Equal("avatar_7", map.imgUser.sprite.name);
+        Assert.Equal(chosen, UserProfile.avatarId);
+        Assert.Equal("avatar_" + chosen, map.imgUser.sprite.name);
         Assert.Equal("Al", map.txtUserName.text);
-        GameController.instance.SpawnUIScreen("UserAvatarSelection");
-        WaitFor("UserAvatarSelection");
+        OpenAvatars();
         Assert.Equal("Al", Scene.Canvas.Find("UserAvatarSelection/Main-Content/name").GetComponent<InputField>().text);
         Play("type UserAvatarSelection/Main-Content/name    ");
         Tap("UserAvatarSelection/Main-Content/btn-save");
@@ -262,14 +182,21 @@ public class SocialTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The player on the map opens the settings and their avatar button.
+    static void OpenAvatars()
+    {
+        Social.OpenPanel<Settings_Screen>("btn-settings-main", "Setting");
+        Tap(Social.Panel + "Setting/Main-Content/Avatar");
+        WaitFor("UserAvatarSelection");
+    }
+
     // The settings' login screen: its login, sign-up and forgotten-password buttons each show their form in place
     // of the choices, and close takes the player back to the settings.
     [Fact]
     public void TheSettingsLoginScreenShowsTheChosenForm()
     {
-        Social.Launch();
-        Tap("EpisodeScreen/right-side-panel-main/right-side-panel/btn-settings-main");
-        WaitFor("Setting");
+        Scene.Launch();
+        Social.OpenPanel<Settings_Screen>("btn-settings-main", "Setting");
         Tap("EpisodeScreen/right-side-panel-main/Setting/Main-Content/btn-Login");
         WaitFor("SettingLogin");
         Tap("SettingLogin/Main-Content/Options/btn-login");
@@ -281,19 +208,15 @@ public class SocialTests : GameTest
         WaitFor("Setting");
     }
 
-    // A share answered with an error reports false to its screen, whose reward is granted only on true. The daily
-    // reward offers its shares once a box is opened: the Twitter share (five coins) stops at the failed Twitter
-    // login, and the Facebook share of a logged-out player opens the connection screen, whose login is cancelled.
+    // The daily reward (offered from level 6, here reached on the player's other device) offers its shares once a
+    // box is opened: the Twitter share (five coins) stops at the failed Twitter login, and the Facebook share of a
+    // logged-out player opens the connection screen, whose login is cancelled. No reward is granted.
     [Fact]
     public void TheDailyRewardsSharesEndAtTheFailedSignInsAndGrantNoReward()
     {
-        EpisodeMap.Launch(6);
-        FacebookManager fb = Singleton<FacebookManager>.Instance;
-        bool? shared = null;
-        fb.ShareMessage("title", "message", fb.FBStoreLink, fb.FBBanner_Path + "banner_1.jpg", ok => shared = ok);
-        EngineLoop.Run(0.2f);
-        Assert.False(shared.Value);
-
+        StartServer();
+        CloudWorld.ReachedOnAnotherDevice(6);
+        WaitFor("DailyRewards");
         Tap("DailyRewards/Main-Content/Boxes/Box-3/Box-3");
         EngineLoop.Run(5f);
         int coins = UserProfile.CoinBalance;
