@@ -152,13 +152,19 @@ public class ServicesTests : GameTest
 
     // ---- Rate us ----
 
-    // The map offers "rate us" to players above the child age after the levels of its list are won, once a level
-    // has been unlocked (EpisodeData._unlockLevel). Only AfterUnlockAnimation sets that flag, which no code calls
-    // (in the engine an animation event would), so the map never gets there and the test opens the offer itself.
+    // The map offers "rate us" to players above the child age when they go on from a won level of its list (23),
+    // today's daily reward taken.
     static void RateUs()
     {
-        Launch();
-        GameController.instance.SpawnUIScreen("RateUs");
+        EpisodeMap.Launch(23);
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected();
+        LevelScene.Level(new[] { "1,1,1,1,1,1,1,1,1,1,1" }, level: 23);
+        EpisodeMap.Press(23);
+        EpisodeMap.PlayOnBoost();
+        GamePlay.instance.StartCoroutine("LevelComplete");
+        WaitFor("LevelCompleteFinish", 10f);
+        Tap("LevelCompleteFinish/Main-Content/btn-next");
+        WaitFor("RateUs", 10f);
     }
 
     [Fact]
@@ -202,7 +208,7 @@ public class ServicesTests : GameTest
         Play("type " + Feedback + "InputField The boss levels are too hard");
         Assert.True(ok.interactable);
         Press(Feedback + "btn-GiveFeedBack", 3f);
-        Assert.Equal("EpisodeScreen", Top);
+        Assert.Equal("Boost", Top); // the map goes on to the next level
         Dictionary<string, AttributeValue> row = Assert.Single(table.Items);
         Assert.Equal("The boss levels are too hard", row["Comment"].S);
         Assert.Equal(UserProfile.uniqueId, row["Unique_Id"].S);
