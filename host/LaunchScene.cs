@@ -34,7 +34,7 @@ public static class LaunchScene
         GameUIController gameUI = ui.AddComponent<GameUIController>();
         gameUI.loadingScreen = loading;
         gameUI.UIBGMusic = ui.AddComponent<AudioSource>();
-        gameUI.BGMusic = new AudioClip[3];
+        gameUI.BGMusic = new[] { new AudioClip(), new AudioClip(), new AudioClip() }; // its music (sounds are not shipped)
 
         GameObject camera = Inactive("Main Camera");
         camera.tag = "MainCamera";

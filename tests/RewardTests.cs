@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using static Scene;
@@ -74,8 +75,12 @@ public class RewardTests : GameTest
     [Fact]
     public void AVipPlayerGetsTheDailyRewardTwice()
     {
+        // A VIP subscriber who has taken this week's gift.
+        StandInStore.Owned[Shop.Vip] = Shop.Receipt(Shop.Vip, DateTime.UtcNow.AddDays(-3), "P1M");
+        PlayerPrefs.SetString("SubscriptionRewardTime", DateTime.UtcNow.AddDays(4).ToString());
+        PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddDays(4).ToString());
         EpisodeMap.Launch(6);
-        Singleton<SubscriptionController>.Instance.isSubscriptionAvailable = true; // as a subscription sets it
+        Assert.True(Singleton<SubscriptionController>.Instance.isSubscriptionAvailable);
         DailyRewards daily = TopScreen<DailyRewards>();
         int coins = UserProfile.CoinBalance;
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using Amazon;
+using Amazon.DynamoDBv2;
 using Firebase.RemoteConfig;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -236,27 +238,37 @@ public class ShopTests : GameTest
         Assert.False(startup.isStartupOfferAvailable);
     }
 
+    // A player whose one purchase was $0.99, made on another device, gets the cloud's dynamic offer 13 at the next
+    // start: its countdown (the preview on the map) and then the offer (its popup), each as long as its row says.
     [Fact]
     public void TheOfferPreviewClosesWhenTheCountdownEndsAndTheOfferPopupWhenTheOfferEnds()
     {
-        Shop.Launch();
-        OfferController offers = Singleton<OfferController>.Instance;
-        Assert.NotNull(Singleton<DataBaseManager>.Instance);
+        StartServer();
+        InMemoryTables.Save(RegionEndpoint.USWest2, new DynamicOfferDetails { OfferId = 13, Type = "Both", Sku = "com.lannolin.bubble.pop.spuseroffercoins1", Title = "Small Pack Sale", DynamoDBName = "SmallPackSale", Coins = 25, CoinDiscountValue = 50, Hours = 3f / 3600f, CountdownHours = 20f / 3600f });
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        UsersProfileData profile = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, UserProfile.uniqueId);
+        profile.LastUnlockedLevel = 2;
+        profile.TotalInAppCount = 1;
+        InMemoryTables.Save(RegionEndpoint.USWest2, profile);
+        InMemoryTables.Save(RegionEndpoint.USWest2, new UserPurchaseDetails { Order_Id = "GPA.1", Unique_Id = profile.Unique_Id, InAppType = "CoinsPack1", PurchaseDate = DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd HH':'mm':'ss") });
+        EngineLoop.Quit();
+
         List<string> shown = new List<string>();
         Action<string> onTimer = shown.Add;
         TimerController.OfferTimerUpdateEvent += onTimer;
-        // The countdown as DataBaseManager starts it: three seconds to an offer of two.
-        offers.OfferStartDate = DateTime.Now.ToString();
-        offers.OfferHours = 2f / 3600f;
-        TimerController countdown = new GameObject("OfferTimerController").AddComponent<TimerController>();
-        countdown.OfferRemainingTime = 3;
-        countdown.StartTimer();
-        offers.CallOfferCountDownStartedEvent();
-        EngineLoop.Run(1.5f);
-        Assert.Equal("PreviousOfferScreen", Top);
+        LaunchScene.Build();
+        WaitFor("EpisodeScreen", 10f, ready: false);
+        EngineLoop.Run(5f); // the map moves on to level 2
+        Ready();
+        OfferController offers = Singleton<OfferController>.Instance;
+        Assert.True(offers.isOfferCountDownStarted);
+        Tap("EpisodeScreen/left-side-panel/offer-container");
+        WaitFor("PreviousOfferScreen");
 
         // When the offer starts, the map shows its popup.
-        Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 3f));
+        Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 15f));
+        Assert.False(Scene.Canvas.Find("PreviousOfferScreen").gameObject.activeSelf);
         EngineLoop.Step();
         Assert.Equal("OfferScreen", Top);
         Assert.Equal(1, offers.CurrentOfferShowCount);
