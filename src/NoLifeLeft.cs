@@ -207,9 +207,9 @@ public class NoLifeLeft : MonoBehaviour
         }
         else
         {
-            OnClose();
             ShopOpen = true;
             GameController.instance.LastScreen_Object = "LifeScreen";
+            OnClose();
             GameController.instance.OpenShopScreen(1f, 0.2f, false);
         }
     }

@@ -166,7 +166,7 @@ public class OutOfLivesTests : GameTest
     [Theory]
     [InlineData(9, 5, 0, "EpisodeScreen")]
     [InlineData(8, 0, 8, "SilverCoinShop_2")]
-    public void RefillingLivesForCoinsFillsThemOrWithTooFewOpensTheShop(int coins, int lives, int coinsLeft, string shown)
+    public void RefillingLivesForCoinsFillsThemOrWithTooFewOpensTheShopWhichGoesBack(int coins, int lives, int coinsLeft, string shown)
     {
         NoLifeLeft screen = Rewards.OutOfLives(5);
         UserProfile.AddCoins(coins);
@@ -179,6 +179,10 @@ public class OutOfLivesTests : GameTest
         Assert.Equal(coinsLeft, UserProfile.CoinBalance);
         Assert.Equal(shown, Top);
         Assert.Empty(EngineLoop.Exceptions);
+        if (shown != "SilverCoinShop_2") return;
+        Ready();
+        Tap("SilverCoinShop_2/Main-Content/btn-close"); // the shop closed without a purchase goes back
+        WaitFor("NoLifeLeft");
     }
 
     [Fact]

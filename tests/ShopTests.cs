@@ -106,7 +106,7 @@ public class ShopTests : GameTest
         Assert.True(UserProfile.instance.purchaseFailed);
     }
 
-    // Out of lives, the shop button opens the gold shop, whose packs cost coins: once the cloud has the player's
+    // Out of lives, the coins shown open the gold shop, whose packs cost coins: once the cloud has the player's
     // balance, a player short of them is sent on to the coin shop.
     [Fact]
     public void TheShopFromTheOutOfLivesScreenSendsAPlayerShortOfCoinsToTheCoinShop()
@@ -114,9 +114,9 @@ public class ShopTests : GameTest
         StartServer();
         PlayerPrefs.SetInt("GetIpAddress", 1);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
-        NoLifeLeft screen = Rewards.OutOfLives(5);
+        Rewards.OutOfLives(5);
         Ready();
-        screen.OnShopButtonPressed(null);
+        Tap("NoLifeLeft/TotalCoin");
         WaitFor("Shop_2");
         Transform pack = Scene.Canvas.Find("Shop_2/Main-Content/Bg-Contain/Gold-2");
         Assert.Equal("50", pack.Find("txt-NoOfCoins").GetComponent<Text>().text);
@@ -346,7 +346,9 @@ public class ShopTests : GameTest
         WaitFor(offer);
 
         Assert.Equal(sku, Scene.Canvas.Find(offer + "/Main-Content/Center-Content/btn-buy").GetComponent<StoreSKU>().sku);
-        EngineLoop.Run(3f); // the white offer shows its close a few seconds on
+        Transform close = Scene.Canvas.Find(offer + "/Main-Content/Top-Panel/btn-close");
+        Assert.True(EngineLoop.RunUntil(() => close.gameObject.activeInHierarchy, 5f)); // the white offer shows its close a few seconds on
+        Ready();
         Tap(offer + "/Main-Content/Top-Panel/btn-close");
         WaitFor("SubscriptionQuit");
     }
