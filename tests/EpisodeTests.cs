@@ -111,13 +111,13 @@ public class EpisodeTests : GameTest
         EpisodeMap.AssertRanClean();
     }
 
-    // The booster screen's video (served past the level "AdLastUnlockedLevel" names): once it has played, the level
+    // The booster screen's video (served past the remote config's level cap, 12): once it has played, the level
     // starts under the loading cover with a free booster.
     [Fact]
     public void WatchingTheVideoOnTheBoosterScreenStartsTheLevelWithAFreeBooster()
     {
-        PlayerPrefs.SetInt("AdLastUnlockedLevel", 2);
-        EpisodeMap.Launch(5);
+        EpisodeMap.Launch(12);
+        Unlock(13);
         EngineLoop.Run(3f); // the booster video loads 5 s after the ads start
         EpisodeMap.Press(3);
         Assert.True(EpisodeMap.Boost.btnVideo.activeSelf);

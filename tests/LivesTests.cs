@@ -22,10 +22,8 @@ public class LivesOverTimeTests : GameTest
 
     static LifeController Start()
     {
-        LifeController life = Singleton<LifeController>.Instance;
-        life.Init();
-        EngineLoop.Run(2.5f);
-        return life;
+        Scene.Launch();
+        return Singleton<LifeController>.Instance;
     }
 
     [Fact]

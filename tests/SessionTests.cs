@@ -4,13 +4,12 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-// Sessions: the app away longer than SessionDuration (stored in minutes) starts a new one, and each
+// Sessions: the app away longer than SessionDuration (5 minutes) starts a new one, and each
 // session is recorded in the SessionDetails save file.
 public class SessionTests : GameTest
 {
     static SessionManager Start()
     {
-        PlayerPrefs.SetInt("SessionDuration", 1);
         Profile.Launch();
         SessionManager sessions = Singleton<SessionManager>.Instance;
         EngineLoop.Run(2f);
@@ -40,10 +39,10 @@ public class SessionTests : GameTest
         Assert.Equal(1, sessions.SessionCount);
         Assert.Single(SavedSessions());
 
-        AwayFor(30f);
+        AwayFor(290f);
         Assert.Equal(1, sessions.SessionCount);
 
-        AwayFor(61f);
+        AwayFor(310f);
         Assert.Equal(2, sessions.SessionCount);
         Assert.Equal(2, announced);
         XElement[] saved = SavedSessions();

@@ -91,7 +91,6 @@ public class ShopTests : GameTest
     {
         StartServer();
         // After the privacy answer the IP lookup runs and finds an address outside the office's.
-        PlayerPrefs.SetInt("GetIpAddress", 1);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         Shop.Launch();
         Assert.Equal(IpAddressManager.GameUser.Live, Singleton<IpAddressManager>.Instance.gameUserType);
@@ -112,7 +111,6 @@ public class ShopTests : GameTest
     public void TheShopFromTheOutOfLivesScreenSendsAPlayerShortOfCoinsToTheCoinShop()
     {
         StartServer();
-        PlayerPrefs.SetInt("GetIpAddress", 1);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         Rewards.OutOfLives(5);
         Ready();
@@ -296,7 +294,6 @@ public class ShopTests : GameTest
     void LiveWithVipOffers()
     {
         StartServer();
-        PlayerPrefs.SetInt("GetIpAddress", 1);
         PlayerPrefs.SetInt("NonPersonalizedAds", 1);
         FirebaseRemoteConfig.ServerValues["sub_enable"] = "true";
         Shop.Launch();
