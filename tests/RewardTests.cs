@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using static Scene;
@@ -74,8 +75,12 @@ public class RewardTests : GameTest
     [Fact]
     public void AVipPlayerGetsTheDailyRewardTwice()
     {
+        // A VIP subscriber who has taken this week's gift.
+        StandInStore.Owned[Shop.Vip] = Shop.Receipt(Shop.Vip, DateTime.UtcNow.AddDays(-3), "P1M");
+        PlayerPrefs.SetString("SubscriptionRewardTime", DateTime.UtcNow.AddDays(4).ToString());
+        PlayerPrefs.SetString("SubscriptionRewardUnbiasedTime", DateTime.UtcNow.AddDays(4).ToString());
         EpisodeMap.Launch(6);
-        Singleton<SubscriptionController>.Instance.isSubscriptionAvailable = true; // as a subscription sets it
+        Assert.True(Singleton<SubscriptionController>.Instance.isSubscriptionAvailable);
         DailyRewards daily = TopScreen<DailyRewards>();
         int coins = UserProfile.CoinBalance;
 
@@ -161,7 +166,7 @@ public class OutOfLivesTests : GameTest
     [Theory]
     [InlineData(9, 5, 0, "EpisodeScreen")]
     [InlineData(8, 0, 8, "SilverCoinShop_2")]
-    public void RefillingLivesForCoinsFillsThemOrWithTooFewOpensTheShop(int coins, int lives, int coinsLeft, string shown)
+    public void RefillingLivesForCoinsFillsThemOrWithTooFewOpensTheShopWhichGoesBack(int coins, int lives, int coinsLeft, string shown)
     {
         NoLifeLeft screen = Rewards.OutOfLives(5);
         UserProfile.AddCoins(coins);
@@ -174,6 +179,10 @@ public class OutOfLivesTests : GameTest
         Assert.Equal(coinsLeft, UserProfile.CoinBalance);
         Assert.Equal(shown, Top);
         Assert.Empty(EngineLoop.Exceptions);
+        if (shown != "SilverCoinShop_2") return;
+        Ready();
+        Tap("SilverCoinShop_2/Main-Content/btn-close"); // the shop closed without a purchase goes back
+        WaitFor("NoLifeLeft");
     }
 
     [Fact]

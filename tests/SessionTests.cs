@@ -39,7 +39,7 @@ public class SessionTests : GameTest
         Assert.Equal(1, sessions.SessionCount);
         Assert.Single(SavedSessions());
 
-        AwayFor(30f);
+        AwayFor(290f);
         Assert.Equal(1, sessions.SessionCount);
 
         AwayFor(301f);
