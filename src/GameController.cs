@@ -253,6 +253,7 @@ public class GameController : MonoBehaviour
             }
         }
 
+        bool levelLeft = GamePlay.IsLevelComplete && screen.name.StartsWith("LevelTournament_");
         PopScreeen();
         UIScreenTransition transition = screen.GetComponent<UIScreenTransition>();
         if (transition != null)
@@ -262,6 +263,11 @@ public class GameController : MonoBehaviour
         else
         {
             OnUIScreenScreenDespawnDone(screen);
+        }
+        // A level tournament's result screen closes on the tournament's map, as a level's result screens do.
+        if (levelLeft && PeekScreen() != null && PeekScreen().name == "GamePlayParent")
+        {
+            SpawnUIScreen("EpisodeScreen", true, 1f);
         }
     }
 

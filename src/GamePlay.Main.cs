@@ -805,6 +805,11 @@ public partial class GamePlay : MonoBehaviour
         AddLevelDataToAWS();
         if (theme != string.Empty)
         {
+            // The tournament's next level opens too, so the map's reload of its levels keeps it.
+            if (UserProfile.CurrentLevel == UserProfile.Theme_LastUnlokedLevel && UserProfile.CurrentLevel < LevelTournamentManager.Instance.CurrentTournamentDetails.totalLevels)
+            {
+                UserProfile.instance.CreatenodeWithDefaultValue(UserProfile.CurrentLevel + 1, theme);
+            }
             if (Singleton<TournamentManager>.Instance.CurrentActiveTournaments.Contains(TournamentTypes.Level_5))
             {
                 GamePlay_UI.instance.OnLevelComplete();

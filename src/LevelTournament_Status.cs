@@ -38,7 +38,6 @@ public class LevelTournament_Status : MonoBehaviour
 	private IEnumerator Start ()
 	{
 		if(!IsCompletePopup){
-			PlayerPrefs.SetInt ("LevelTournamentPopup", 1);
 			if(AudioManager.isSoundEnabled && !IsRewardsDisplayPopup)
 				GameUIController.instance.GetComponent<AudioSource> ().PlayOneShot (a_IntroSound);
 		}else{
@@ -358,6 +357,10 @@ public class LevelTournament_Status : MonoBehaviour
 		if (transform.name == "LevelTournament_5_Complete(Clone)" || transform.name == "LevelTournament_5_Complete"
 			|| transform.name == "LevelTournament_10_Complete" || transform.name == "LevelTournament_10_Complete(Clone)") {
 			IsCompletePopup = true;
+		}
+		else {
+			// Here rather than in Start, so the start screen shown again (a rematch in the same session) counts as shown.
+			PlayerPrefs.SetInt ("LevelTournamentPopup", 1);
 		}
 
 		// Showing Coin Balance On Tournament Toolbar

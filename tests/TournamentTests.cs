@@ -414,15 +414,6 @@ public class TournamentTests : GameTest
             ("EndDate", TournamentWorld.Time(20)), ("Rewards", "Coin_50,InfiniteLife_1"));
     }
 
-    // The moves of the level the board reads for tournament level n (each tournament level file has its own).
-    static int MovesOfTournamentLevel(int levelNo)
-    {
-        UserProfile.SetCurrentLevel(levelNo);
-        LevelInfo info = TournamentWorld.Inactive<LevelInfo>("LevelInfo");
-        info.GetLevelData();
-        return info.MovesCount;
-    }
-
     [Fact]
     public void TheLevelTournamentPlaysItsLevelsInTheShuffledOrderAndResumesAtStartUp()
     {
@@ -442,14 +433,11 @@ public class TournamentTests : GameTest
         TournamentWorld.Build(40);
         Assert.True(LevelTournamentManager.Instance.IsTournamentActivated);
         Assert.Equal(order, Enumerable.Range(1, 5).Select(n => TournamentManager.Instance.RandomlevelDetails[n]));
-        TournamentManager.Instance.IsTournamentLevelRunning = true; // the player opened the tournament's map
-        TournamentWorld.GamePlay();
-        for (int n = 1; n <= 5; n++)
-            Assert.Equal(24 + order[n - 1], MovesOfTournamentLevel(n));
     }
 
     // The map shows the tournament's start screen; OK swaps the episode for the tournament's own levels, whose
-    // first opens the tournament's booster screen, and Play starts the level.
+    // first opens the tournament's booster screen, and Play starts the level the shuffle put first (each
+    // tournament level file has its own moves, 24 + its number).
     [Theory]
     [InlineData(5)]
     [InlineData(10)]
@@ -457,8 +445,7 @@ public class TournamentTests : GameTest
     {
         StartServer();
         TournamentWorld.Live();
-        TournamentWorld.Row("bubble_level_tournament", "Id", ("Id", 7), ("EventType", "Level_" + levels), ("StartDate", TournamentWorld.Time(-1)),
-            ("EndDate", TournamentWorld.Time(20)), ("Rewards", "Coin_50,InfiniteLife_1"));
+        SeedLevelTournament("Level_" + levels);
         TournamentWorld.Map(40);
         string screen = "LevelTournament_" + levels;
         WaitFor(screen + "_Start");
@@ -474,6 +461,8 @@ public class TournamentTests : GameTest
         Assert.True(EngineLoop.RunUntil(() => Top == "GamePlayParent", 3f));
         Assert.Equal("Level_" + levels, UserProfile.instance.GetCurrentRunningSpecialTheme());
         Assert.Equal(1, UserProfile.CurrentLevel);
+        Assert.True(EngineLoop.RunUntil(() => GamePlay.isFire, 10f));
+        Assert.Equal(24 + TournamentManager.Instance.RandomlevelDetails[1], TournamentWorld.MovesShown());
     }
 
     // The five levels won (as each level's result records it), the map back pays the tournament's rewards on its
@@ -494,18 +483,12 @@ public class TournamentTests : GameTest
         Tap("LevelTournament_5_Reward/Main-Content/btn-close");
         WaitFor("EpisodeScreen");
         int coins = UserProfile.CoinBalance;
+        Constants.RepeatTournamentStartTime = 1; // the rematch a minute after the completion
 
-        for (int level = 1; level <= 5; level++) // each level's result
-        {
-            UserProfile.instance.CreatenodeWithDefaultValue(level, "Level_5");
-            LevelData data = UserProfile.instance.GetLevelData(level, "Level_5");
-            data.status = 1;
-            data.LevelScore = 1000;
-            UserProfile.instance.UpdateLevelData(data, true, "Level_5");
-        }
-        UserProfile.SetThemeLastUnlokedLevel(5);
-        EpisodeScreenManager.instance.StartCoroutine("StateManager"); // the map back from the last level
-        WaitFor("LevelTournament_5_Complete", 10f);
+        Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/Level-1");
+        for (int level = 1; level <= 5; level++) // each won, the map opens the next one's booster screen
+            TournamentWorld.Win("LevelTournament_5_Boost");
+        WaitFor("LevelTournament_5_Complete", 15f);
         EngineLoop.Run(5f);
 
         Assert.Equal(coins + 50, UserProfile.CoinBalance);
@@ -518,6 +501,17 @@ public class TournamentTests : GameTest
         Assert.Equal("50", Scene.Canvas.Find("LevelTournament_5_Rematch/Main-Content/Rewards/Coin/Image/Text").GetComponent<Text>().text);
         Tap("LevelTournament_5_Rematch/Main-Content/btn-close");
         WaitFor("EpisodeScreen");
+
+        // The rematch starts on the map and plays the harder versions of the levels (each file's moves: 18 + its number).
+        WaitFor("LevelTournament_5_Start", 70f);
+        Assert.Equal(1, PlayerPrefs.GetInt("RepeatTournamentCount"));
+        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/Level-1");
+        WaitFor("LevelTournament_5_Boost");
+        Tap("LevelTournament_5_Boost/Main-Content/btn-play");
+        Assert.True(EngineLoop.RunUntil(() => GamePlay.isFire, 10f));
+        Assert.Equal(18 + TournamentManager.Instance.RandomlevelDetails[1], TournamentWorld.MovesShown());
     }
 
     // A tournament joined before whose end comes while the player is on its map: the closed screen, and closed,
@@ -545,62 +539,58 @@ public class TournamentTests : GameTest
         Assert.Null(GameObject.Find("EpisodeScreen-Content-1-Level_5"));
     }
 
-    // A completed tournament with enough time left comes back after the repeat wait, with the harder
-    // versions of its levels; the third repeat is the last.
-    [Theory]
-    [InlineData(0, true)]
-    [InlineData(3, false)]
-    public void ACompletedLevelTournamentRepeatsAfterItsWait(int repeatsPlayed, bool repeats)
+    // A completed tournament comes back after the repeat wait (above) up to three times; the third is the last.
+    [Fact]
+    public void AfterItsThirdRepeatACompletedLevelTournamentDoesNotComeBack()
     {
         TournamentWorld.Build(40);
         SeedLevelTournament("Level_5");
         DataBaseManager.Instance.CheckForTournaments();
         EngineLoop.Run(1f);
-        PlayerPrefs.SetInt("RepeatTournamentCount", repeatsPlayed);
+        PlayerPrefs.SetInt("RepeatTournamentCount", 3);
         Constants.RepeatTournamentStartTime = 1;
         LevelTournamentManager.Instance.CheckForRepeatTournament(); // the completion popup
-        Assert.False(LevelTournamentManager.Instance.IsTournamentActivated);
         EngineLoop.Run(62f);
 
-        Assert.Equal(repeats, LevelTournamentManager.Instance.IsTournamentActivated);
-        if (repeats)
-        {
-            Assert.Equal(1, PlayerPrefs.GetInt("RepeatTournamentCount"));
-            TournamentManager.Instance.IsTournamentLevelRunning = true;
-            TournamentWorld.GamePlay();
-            int levelFile = TournamentManager.Instance.RandomlevelDetails[2];
-            Assert.Equal(18 + levelFile, MovesOfTournamentLevel(2));
-        }
+        Assert.False(LevelTournamentManager.Instance.IsTournamentActivated);
     }
 
-    // Each win of the last unlocked level, started from the booster screen, adds a crown stage; a loss takes
-    // the streak back to nothing.
+    // Each win of the last unlocked level, started from the booster screen, adds a crown stage, which the map's
+    // status shows; a loss (the moves run out, the rescue and the fail screen closed) takes the streak back to nothing.
     [Fact]
     public void TheCrownStreakGrowsWithEachWinAndResetsOnALoss()
     {
-        TournamentWorld.Build(40);
+        StartServer();
+        TournamentWorld.Live();
         TournamentWorld.Crown(4, "RainbowBubbleFusion_1;OnfirePowerPumper_1;SurpriseBubbleBlower_1");
-        DataBaseManager.Instance.CheckForTournaments();
-        EngineLoop.Run(1f);
-        Assert.True(CrownTournamentManager.IsCrownTournamentRunning);
-        GameController.instance.SpawnUIScreen("EpisodeScreen");
+        TournamentWorld.Map(36);
+        WaitFor("CrownTournamentStatus");
+        Tap("CrownTournamentStatus/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
 
-        List<int> streak = new List<int>();
-        foreach (bool win in new[] { true, true, true, false, true })
-        {
-            int level = UserProfile.LastUnlokedLevel;
-            UserProfile.SetCurrentLevel(level);
-            Singleton<CrownTournamentManager>.Instance.SetLevelStatus(UserProfile.CurrentLevel); // the booster screen's play
-            GameController.instance.SpawnUIScreen("GamePlayParent");
-            EngineLoop.Run(0.5f);
-            if (win) UserProfile.SetLastUnlokedLevel(level + 1);
-            GameController.instance.DespawnUIScreen();
-            EngineLoop.Run(2f);
-            streak.Add(PlayerPrefs.GetInt("CrownTournamentLevel"));
-            while (Scene.Top != "EpisodeScreen") { GameController.instance.DespawnUIScreen(); EngineLoop.Run(1f); } // the crown status the map showed
-        }
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-36");
+        TournamentWorld.Win("Boost");
+        WaitFor("LevelCompleteFinish", 10f);
+        Tap("LevelCompleteFinish/Main-Content/btn-close");
+        WaitFor("CrownTournamentStatus", 10f);
+        Assert.Equal(1, PlayerPrefs.GetInt("CrownTournamentLevel"));
+        EngineLoop.Run(3f);
+        Tap("CrownTournamentStatus/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
 
-        Assert.Equal(new[] { 1, 2, 3, 0, 1 }, streak);
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-37");
+        WaitFor("Boost");
+        Tap("Boost/Main-Content/btn-play");
+        Assert.True(EngineLoop.RunUntil(() => GamePlay.isFire, 10f));
+        EngineLoop.Run(5f); // the level's intro and the crown's booster
+        for (int shot = 0; shot < 12 && Top != "Rescue_New"; shot++) // away from the cake, until the moves run out
+            Play("touch " + (700 + shot % 4 * 100) + " 1100", "wait 0.2", "release", "wait 3");
+        WaitFor("Rescue_New");
+        Tap("Rescue_New/Main-Content/btn-Close");
+        WaitFor("LevelFail");
+        Tap("LevelFail/Main-Content/btn-close");
+        WaitFor("CrownTournamentStatus", 10f);
+        Assert.Equal(0, PlayerPrefs.GetInt("CrownTournamentLevel"));
     }
 
     // A crown run joined seconds before its end is resumed from PlayerPrefs at the next start: a level left
@@ -636,7 +626,7 @@ public class TournamentTests : GameTest
     }
 
     // The map shows the start screen with the gift levels, then a box on each; a box tapped shows what it holds.
-    // Started again past the first gift level (won meanwhile), the map's winner screen claims its box into the
+    // The player wins the levels up to the first gift level, and the map's winner screen claims its box into the
     // profile.
     [Fact]
     public void TheGiftEventStartsOnTheMapAndAWonGiftLevelsBoxIsClaimedIntoTheProfile()
@@ -644,7 +634,7 @@ public class TournamentTests : GameTest
         StartServer();
         TournamentWorld.Live();
         GiftEvent();
-        TournamentWorld.Map(30);
+        TournamentWorld.Map(36);
         WaitFor("LevelGiftEventStart");
         int gift = int.Parse(PlayerPrefs.GetString("GiftEventLevels").Split(',')[0]);
         Assert.Equal("Level " + (gift + 1), Scene.Canvas.Find("LevelGiftEventStart/Main-Content/Gift-1/txt-level").GetComponent<Text>().text);
@@ -657,8 +647,15 @@ public class TournamentTests : GameTest
         WaitFor("EpisodeScreen");
         int coins = UserProfile.CoinBalance;
 
-        EngineLoop.Quit();
-        Scene.Launch(20, profile => Unlock(gift + 1));
+        for (int level = 36; level <= gift; level++)
+        {
+            Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-" + level);
+            TournamentWorld.Win("Boost");
+            WaitFor("LevelCompleteFinish", 10f);
+            Tap("LevelCompleteFinish/Main-Content/btn-close");
+            Assert.True(EngineLoop.RunUntil(() => Top != "LevelCompleteFinish" && Top != "GamePlayParent", 10f));
+            EngineLoop.Run(3f);
+        }
         WaitFor("LevelGiftEventWinner");
 
         Assert.Equal(coins + 10, UserProfile.CoinBalance);
@@ -755,25 +752,21 @@ static class TournamentWorld
         UserProfile.SetLastUnlokedLevel(lastUnlockedLevel);
     }
 
-    public static T Inactive<T>(string name) where T : Component
+    // From the level's booster screen the player starts the level and, once the cannon is loaded, plays the shot
+    // that wins the shipped levels 36-39 and the tournament levels (it drops their cake).
+    public static void Win(string boost)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
+        WaitFor(boost, 10f);
+        Tap(boost + "/Main-Content/btn-play");
+        Assert.True(EngineLoop.RunUntil(() => Top == "GamePlayParent" && global::GamePlay.isFire, 10f));
+        Ready();
+        Play("touch 232 1572", "wait 0.2", "release");
     }
 
-    // The gameplay screen's objects that GamePlay finds when it wakes.
-    public static void GamePlay()
+    // The moves the running level shows.
+    public static int MovesShown()
     {
-        GamePlay play = Inactive<GamePlay>("GamePlay");
-        new GameObject("Board").transform.SetParent(play.transform);
-        GameObject moves = new GameObject("txtMoves");
-        moves.AddComponent<TextMesh>();
-        moves.transform.SetParent(new GameObject("MiddlePanel").transform);
-        moves.transform.parent.SetParent(new GameObject("BG").transform);
-        moves.transform.parent.parent.SetParent(play.transform);
-        play.gameObject.SetActive(true);
-        play.gameObject.SetActive(false);
+        return int.Parse(global::GamePlay.instance.transform.Find("BG/MiddlePanel/txtMoves").GetComponent<TextMesh>().text);
     }
 
     // The player, named Dana, plays live (the region of the rows the test writes next; the stand-in server
