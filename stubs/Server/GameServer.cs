@@ -3,8 +3,8 @@
 // sign-in service's picture address): one plain HTTP server on 127.0.0.1 (System.Net.HttpListener).
 // The engine stand-in's WWW/UnityWebRequest send every request here when GAME_SERVER_BASE is this server's
 // BaseUrl; only the request's path and query reach it, so the endpoints are told apart by path. State is kept in
-// memory for the server's life (the star tournaments also in GAME_SERVER_FOLDER, see StarTournaments). Started by
-// a test or the host:
+// memory for the server's life (the star tournaments and the seed library also in GAME_SERVER_FOLDER, see
+// StarTournaments and LevelDesignerFiles). Started by a test or the host:
 //   var server = GameServer.Start(port);   // 0 or none: a free port
 //   Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
 //   ... server.Stop();

@@ -3,8 +3,9 @@
 // Resources.Root (src/Resources copied to the build output). A file is looked up at its path under the folder;
 // failing that, the first file of the same name under it (nearest the top), so a test-level folder such as
 // "BetaTesting/Level-12_H.xml" serves the folder's Level-12_H.xml. The upload pages store the seed library
-// posted to them, and "Tester/SeedLibrary.xml" then serves that library. Uploads are kept in memory; the
-// folder is never written.
+// posted to them, and "Tester/SeedLibrary.xml" then serves that library. The levels folder is never written;
+// the uploaded library is kept in "<folder>/SeedLibrary.xml" when the setting GAME_SERVER_FOLDER names a folder
+// (read at the server's start, written after each upload), else in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,15 @@ namespace StandInServer
 
         readonly object gate = new object();
         readonly Dictionary<string, byte[]> uploaded = new Dictionary<string, byte[]>();
+        readonly string file;
+
+        public LevelDesignerFiles()
+        {
+            string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
+            if (string.IsNullOrEmpty(folder)) return;
+            file = Path.Combine(folder, "SeedLibrary.xml");
+            if (File.Exists(file)) uploaded[SeedLibraryPath] = File.ReadAllBytes(file);
+        }
 
         public string Folder
         {
@@ -32,7 +42,13 @@ namespace StandInServer
 
         public void StoreSeedLibrary(string libraryXml)
         {
-            lock (gate) uploaded[SeedLibraryPath] = Encoding.UTF8.GetBytes(libraryXml);
+            lock (gate)
+            {
+                uploaded[SeedLibraryPath] = Encoding.UTF8.GetBytes(libraryXml);
+                if (file == null) return;
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllBytes(file, uploaded[SeedLibraryPath]);
+            }
         }
 
         // The file at that path under the server's root, or null.
