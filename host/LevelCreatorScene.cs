@@ -15,8 +15,11 @@ public static class LevelCreatorScene
 {
     // One more row than the deepest shipped level.
     const int Rows = 14;
-    // The block ids of the shipped levels, and the Frobble (34), which covers the two cells below it.
-    static readonly int[] Pieces = { 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 34, 35, 204, 205, 231, 260 };
+    // The block ids of the shipped levels, and each piece BlockPlacer places by its own rule: the Frobbles (34,
+    // 37-39) and bosses (51, 52), which cover cells around theirs, the warpers and miliniars (94-99), kept to a band
+    // of the grid, and the boss pins (193-200).
+    static readonly int[] Pieces = { 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 34, 35, 204, 205, 231, 260,
+        37, 38, 39, 51, 52, 94, 95, 96, 97, 98, 99, 193, 194, 195, 196, 197, 198, 199, 200 };
 
     public static void Build()
     {
@@ -65,7 +68,8 @@ public static class LevelCreatorScene
         placer.randonBubble = Resources.Load<Sprite>("random-bubble");
         placer.SeedMover = Child(canvas, "SeedMover");
         GameObject preview = Child(Child(placer.SeedMover, "Container"), "SubContainer");
-        for (int row = 0; row < 3; row++)
+        // The rows of a seed that BlockPlacer previews: Row-0 to Row-8, as wide as the grid.
+        for (int row = 0; row < 9; row++)
         {
             GameObject previewRow = Child(preview, "Row-" + row);
             for (int column = 0; column < 11; column++)

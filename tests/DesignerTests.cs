@@ -26,6 +26,7 @@ public class DesignerTests : GameTest, IDisposable
     public new void Dispose()
     {
         Environment.SetEnvironmentVariable(LevelDesignerFiles.FolderSetting, null);
+        Environment.SetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting, null);
         base.Dispose();
     }
 
@@ -201,11 +202,11 @@ public class DesignerTests : GameTest, IDisposable
     // A seed picked in the explorer is stamped with its first row on the tapped cell; tapped on an odd row, the
     // seed's rows that land on even rows move one column right to keep the stagger.
     [Theory]
-    [InlineData(2, 3, new[] { 2, 3, 5, 2, 4, 0, 2, 5, 5, 3, 3, 5, 3, 4, 5 })]
-    [InlineData(3, 2, new[] { 3, 2, 5, 3, 3, 0, 3, 4, 5, 4, 3, 5, 4, 4, 5 })]
+    [InlineData(2, 3, new[] { 2, 3, 5, 2, 4, 0, 2, 5, 5, 3, 3, 5, 3, 4, 5, 4, 3, 6, 5, 3, 0, 5, 4, 6 })]
+    [InlineData(3, 2, new[] { 3, 2, 5, 3, 3, 0, 3, 4, 5, 4, 3, 5, 4, 4, 5, 5, 2, 6, 6, 3, 0, 6, 4, 6 })]
     public void ASeedPickedInTheExplorerIsStampedOntoTheGrid(int row, int column, int[] expected)
     {
-        StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(4, 1, "5,0,5", "5,5")));
+        StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(4, 1, "5,0,5", "5,5", "6", "0,6")));
         Designer();
         Press("ObjectsContent/Obj-1");
         for (int i = 0; i < expected.Length; i += 3) Press(Cell(expected[i], expected[i + 1]));
@@ -217,14 +218,45 @@ public class DesignerTests : GameTest, IDisposable
         Assert.Equal(4, SeedExplorer.instance.currentSelectedSeedId);
         for (int i = 0; i < expected.Length; i += 3)
             Assert.Equal(expected[i + 2], Block(Cell(expected[i], expected[i + 1])).typeID);
-        Assert.Equal(4, Editor.Find("Level").GetComponentsInChildren<Block>().Count(b => b.typeID != 0));
+        Assert.Equal(6, Editor.Find("Level").GetComponentsInChildren<Block>().Count(b => b.typeID != 0));
+    }
+
+    // A boss pin (Boss2Pin3) covers the cells either side of its own, so it does not go on an edge column; tapped
+    // with another piece selected, it gives its cell to that piece and frees the two.
+    [Fact]
+    public void ABossPinCoversItsRowNeighboursUntilReplaced()
+    {
+        Designer();
+        Press("ObjectsContent/Obj-1");
+        Press(Cell(2, 4));
+        Press(Cell(2, 6));
+        Press("ObjectsContent/Obj-198");
+        Press(Cell(2, 0));
+        Press(Cell(2, 5));
+
+        Assert.Equal(0, Block(Cell(2, 0)).typeID);
+        Assert.Equal(198, Block(Cell(2, 5)).typeID);
+        foreach (string covered in new[] { Cell(2, 4), Cell(2, 6) })
+        {
+            Assert.False(Editor.Find(covered).GetComponent<Image>().enabled);
+            Assert.Equal(0, Block(covered).typeID);
+        }
+
+        Press("ObjectsContent/Obj-2");
+        Press(Cell(2, 5) + "/Boss2Pin3(Clone)");
+
+        Assert.Null(Editor.Find(Cell(2, 5) + "/Boss2Pin3(Clone)"));
+        Assert.Equal(2, Block(Cell(2, 5)).typeID);
+        Assert.True(new[] { Cell(2, 4), Cell(2, 5), Cell(2, 6) }.All(c => Editor.Find(c).GetComponent<Image>().enabled));
     }
 
     // ---- The seed generator ----
 
+    // The library is kept in the server folder, so the next session's server lists the seed.
     [Fact]
-    public void ASavedSeedIsAddedToTheLibraryOnTheLevelServer()
+    public void ASavedSeedIsAddedToTheLibraryKeptOnTheLevelServer()
     {
+        Environment.SetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting, Path.Combine(DataPath, "Server"));
         StartServer();
         Designer();
         TypeIn("SeedGenerator/txtRowCount", "3");
@@ -241,7 +273,11 @@ public class DesignerTests : GameTest, IDisposable
 
         Press("SeedGenerator/btn-save");
         EngineLoop.Run(0.2f);
+        Server.Stop();
+        StartServer();
+        Press("SeedExplorer/btn-show");
 
+        Assert.Equal(new[] { "7" }, Listed());
         XDocument library = ServedLibrary();
         XElement seed = Assert.Single(library.Root.Elements("Seed"));
         Assert.Equal("7", seed.Attribute("ID").Value);
