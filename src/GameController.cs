@@ -160,6 +160,7 @@ public class GameController : MonoBehaviour
             transition.StartCoroutine("CompleteScreenSpawn");
         }
 
+        Singleton<SessionManager>.Instance.UpdateScreenFlow(screenName);
         if (EpisodeScreenStatusUpdateEvent != null)
         {
             EpisodeScreenStatusUpdateEvent(true, screen);

@@ -201,6 +201,7 @@ public partial class GamePlay : MonoBehaviour
         objectivesCountList = new List<int>(objectivesCountListStatic);
         // A level takes a life as it starts; the level complete screen gives it back.
         Singleton<LifeController>.Instance.ReduceLife(1);
+        Singleton<SessionManager>.Instance.UpdatePayedLevelsCount();
         if (boss2HealthList.Count > 0)
         {
             bossHealth = boss2HealthList[0];
@@ -279,6 +280,15 @@ public partial class GamePlay : MonoBehaviour
     {
         var boosts = GameController.instance.boost_seq_list;
         isBooster = true;
+        // A booster picked from the stock (or bought there) is taken from it; a video's or the crown's is not.
+        int[] powerIds = { 8, 6, 9, 10 };
+        for (int i = 0; i < boosts.Length; i++)
+        {
+            if (boosts[i] != null && boosts[i].Count > 0 && boosts[i].boostpowerfrom == BoostPowerFrom.IsFromDirectBoost)
+            {
+                UserProfile.instance.SetPowerCount(powerIds[i], UserProfile.instance.GetPowerCount(powerIds[i]) - 1, true);
+            }
+        }
         yield return new WaitForSeconds(0.5f);
         if (boosts[1] != null && boosts[1].Count > 0)
         {
@@ -803,6 +813,7 @@ public partial class GamePlay : MonoBehaviour
 
         string theme = UserProfile.instance.GetCurrentRunningSpecialTheme();
         AddLevelDataToAWS();
+        Singleton<SessionManager>.Instance.UpdateCompletedLevels();
         if (theme != string.Empty)
         {
             // The tournament's next level opens too, so the map's reload of its levels keeps it.
