@@ -220,18 +220,23 @@ public class CloudTests : GameTest
     }
 
     [Fact]
-    public void ASessionMissingOnTheServerIsUploaded()
+    public void ASessionMissingOnTheServerIsUploadedWithItsScreensAndLevels()
     {
-        // The first start records session 1 on the device; the server has lost it by the next start.
+        // The first start records session 1 on the device, with level 1 won and level 2 started; the server has lost
+        // it by the next start.
         CloudWorld.Launch();
         CloudWorld.Synced();
         string uid = UserProfile.uniqueId;
+        CloudWorld.WinLevelOne();
+        EpisodeMap.PlayOnBoost();
         EngineLoop.Quit();
         CloudWorld.Table("bubble_session_data").Items.Clear();
 
         CloudWorld.Launch();
         CloudWorld.Synced();
-        Assert.NotNull(CloudWorld.Row("bubble_session_data", uid, "SessionId", 1));
+        Dictionary<string, AttributeValue> row = CloudWorld.Row("bubble_session_data", uid, "SessionId", 1);
+        Assert.Equal("EpisodeScreen,Boost,GamePlayParent,LevelCompleteFinish,EpisodeScreen,Boost,GamePlayParent", row["ScreenFlow"].S);
+        Assert.Equal(new[] { "2", "1" }, new[] { row["PlayedTotalLevels"].N, row["CompletedLevels"].N });
     }
 
     // A test player (office address) who has passed the game's own episodes comes back after a while: the

@@ -96,18 +96,22 @@ public class EpisodeTests : GameTest
         Assert.Equal(2, UserProfile.CurrentLevel);
     }
 
+    // Boosters picked from the stock go into the level and are taken from the stock (two of each to start).
     [Fact]
-    public void ABoosterPickedOnTheBoosterScreenGoesIntoTheLevel()
+    public void BoostersPickedOnTheBoosterScreenGoIntoTheLevelAndAreTakenFromTheStock()
     {
         EpisodeMap.Launch(5);
         EpisodeMap.Press(3);
 
         Tap("Boost/Main-Content/PowerContainer/power-6");
+        Tap("Boost/Main-Content/PowerContainer/power-8");
         EpisodeMap.PlayOnBoost();
 
-        Assert.Equal(new[] { 0, 1, 0, 0 }, GameController.instance.boost_seq_list.Select(b => b.Count));
+        Assert.Equal(new[] { 1, 1, 0, 0 }, GameController.instance.boost_seq_list.Select(b => b.Count));
         Assert.Equal(BoostPowerFrom.IsFromDirectBoost, GameController.instance.boost_seq_list[1].boostpowerfrom);
         Assert.Equal(3, UserProfile.CurrentLevel);
+        XElement[] powers = Profile.SaveFile("UserData.xml").Root.Descendants("Power").ToArray();
+        Assert.Equal(new[] { "1", "1", "2" }, new[] { "6", "8", "9" }.Select(id => powers.Single(p => p.Attribute("id").Value == id).Attribute("value").Value));
         EpisodeMap.AssertRanClean();
     }
 

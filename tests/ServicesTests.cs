@@ -404,20 +404,25 @@ public class ServicesTests : GameTest
         Assert.Equal("1", counts["Banner_Cakes_1.png"].N);
     }
 
-    // After the last level (1000) the map offers the other games one at a time: every five seconds the next one slides
-    // in, and the download button opens the one shown. No player gets there at a test's pace: the test opens it.
+    // Once the spot ad's pictures are there, the map offers the other games once a start, one at a time: every five
+    // seconds the next one slides in, and the download button opens the one shown. Back on the map it comes no more.
     [Fact]
-    public void AfterTheLastLevelTheOtherGamesTakeTurnsAndDownloadOpensTheOneShown()
+    public void TheMapOffersTheOtherGamesOnceTheyTakeTurnsAndDownloadOpensTheOneShown()
     {
         StartServer();
         OtherGames("Farm,Cakes", "Cakes", "Farm");
         LaunchWithSpotAd();
-        GameController.instance.SpawnUIScreen("TryOtherGameScreenLC");
+        WaitFor("FreeGiftRewardPopup"); // level 4's gift comes first
+        Press("FreeGiftRewardPopup/btn-ok");
+        WaitFor("TryOtherGameScreenLC", ready: false);
         Assert.Equal(2, Scene.Canvas.Find("TryOtherGameScreenLC/Main-Content/Circles").childCount);
 
         EngineLoop.Run(6f);
         Press("TryOtherGameScreenLC/Main-Content/btn-download", 2f);
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.cakes", Assert.Single(Application.OpenedUrls));
         Assert.False(Scene.Canvas.Find("TryOtherGameScreenLC").gameObject.activeSelf);
+        EpisodeMap.Press(4);
+        Press("Boost/Main-Content/btn-close", 5f);
+        Assert.Equal("EpisodeScreen", Top);
     }
 }
