@@ -9,10 +9,14 @@
 //   drag <x> <y>            the finger moved to the point
 //   release                 the finger lifted
 //   back                    the device's back key
+//   offline, online         the device's network off or on (Application.internetReachability)
+//   background <seconds>    the app to the background (OnApplicationPause), the seconds run, then back
 //   show [path]             the texts the top screen (or the object at the path) shows, by their path in it
 //
-// tap, type, pick, touch, drag, release and back each take one frame; a path with no active object there
-// prints one line and the run goes on.
+// wait and background take their seconds, show none, the others one frame each; a path with no active object
+// there prints one line and the run goes on.
+// As the engine's event system does, a control's handler that throws is logged and the run goes on; each error
+// and exception the game logs is printed to standard error, a line each, as the player's log has it.
 using System;
 using System.Globalization;
 using System.IO;
@@ -24,6 +28,7 @@ public class Device
 {
     readonly TextReader input;
     float waitUntil;
+    bool inBackground;
 
     public Device(TextReader input)
     {
@@ -37,6 +42,7 @@ public class Device
         if (touches.Length > 0 && touches[0].phase == TouchPhase.Ended) Input.touches = new Touch[0];
         else if (touches.Length > 0) touches[0].phase = TouchPhase.Stationary;
         if (Time.unscaledTime < waitUntil - EngineLoop.FrameTime * 0.5f) return true;
+        if (inBackground) { inBackground = false; EngineLoop.Pause(false); }
         string line;
         while (input != null && (line = input.ReadLine()) != null)
         {
@@ -55,9 +61,16 @@ public class Device
         switch (words[0])
         {
             case "wait":
+            case "background":
                 if (words.Length != 2 || !Number(words[1], out float seconds)) break;
                 waitUntil = Time.unscaledTime + seconds;
+                if (words[0] == "background") { inBackground = true; EngineLoop.Pause(true); return true; }
                 return seconds >= EngineLoop.FrameTime * 0.5f;
+            case "offline":
+            case "online":
+                if (words.Length != 1) break;
+                Application.internetReachability = words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                return true;
             case "show":
                 Show(rest, line);
                 return false;
@@ -74,7 +87,7 @@ public class Device
                     InputField field = Control<InputField>(go, line);
                     if (field == null) return false;
                     field.text = string.Join(" ", words, n, words.Length - n);
-                    field.onEndEdit.Invoke(field.text);
+                    Send(() => field.onEndEdit.Invoke(field.text));
                     return true;
                 }
                 At(words.Length > 1 ? words[1] : "", line);
@@ -83,7 +96,7 @@ public class Device
                 if (words.Length < 3 || !int.TryParse(words[words.Length - 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int option)) break;
                 GameObject list = At(rest.Substring(0, rest.LastIndexOf(' ')), line);
                 Dropdown dropdown = list != null ? Control<Dropdown>(list, line) : null;
-                if (dropdown != null) dropdown.value = option;
+                if (dropdown != null) Send(() => dropdown.value = option);
                 return dropdown != null;
             case "touch":
                 if (!point) break;
@@ -104,7 +117,7 @@ public class Device
                 Input.KeysDown.Add(KeyCode.Escape);
                 return true;
         }
-        Say(line + ": not an input line (wait, tap, type, pick, touch, drag, release, back, show)");
+        Say(line + ": not an input line (wait, tap, type, pick, touch, drag, release, back, offline, online, background, show)");
         return false;
     }
 
@@ -139,12 +152,28 @@ public class Device
         GameObject press = Handler<IPointerDownHandler>(target) ?? click;
         if (press == null) { Say("tap " + path + ": nothing there takes a tap"); return; }
         foreach (IPointerDownHandler h in press.GetComponents<IPointerDownHandler>())
-            if (Enabled(h)) h.OnPointerDown(data);
+            if (Enabled(h)) Send(() => h.OnPointerDown(data));
         if (press != click) return;
         Selectable control = click.GetComponent<Selectable>();
         if (control != null && !control.IsInteractable()) Say("tap " + path + ": not interactable");
         foreach (IPointerClickHandler h in click.GetComponents<IPointerClickHandler>())
-            if (Enabled(h)) h.OnPointerClick(data);
+            if (Enabled(h)) Send(() => h.OnPointerClick(data));
+    }
+
+    // A handler the event system calls: what it throws is logged and the input goes on.
+    static void Send(Action handler)
+    {
+        try { handler(); }
+        catch (Exception e) { EngineLoop.Log(e); }
+    }
+
+    // The player's log: an error or exception the game logs, with its first stack line, on standard error.
+    public static void Print(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Log) return;
+        string at = Array.Find(stackTrace.Split('\n'), s => s.Trim().Length > 0);
+        Console.Error.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + type + ": "
+            + message.Replace("\n", "\\n") + (at != null ? " (" + at.Trim() + ")" : ""));
     }
 
     static GameObject Handler<T>(GameObject go)

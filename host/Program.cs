@@ -4,7 +4,8 @@
 // (GameController.PeekScreen) each time it changes. The stand-in servers keep their data in the data folder
 // (unless GAME_SERVER_FOLDER names one). It is the device too (Device.cs): the player's input lines on standard
 // input are handed to the game in order between the frames, and then the loop runs on until the seconds given
-// have passed. Everything else is the game's own code.
+// have passed. It prints the errors and exceptions the game logs to standard error, and when the player leaves,
+// the notifications the game has scheduled. Everything else is the game's own code.
 //
 //   dotnet run --project host -- <data folder> <seconds> [--creator]
 //
@@ -12,6 +13,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using Assets.SimpleAndroidNotifications;
 using LannoLin.Controllers;
 using StandInServer;
 using UnityEngine;
@@ -40,6 +42,7 @@ static class Program
             Environment.SetEnvironmentVariable(WebRequests.BaseSetting, server.BaseUrl);
         }
 
+        Application.logMessageReceived += Device.Print;
         LaunchScene.Build();
         Device device = new Device(Console.IsInputRedirected ? Console.In : null);
         string shown = null;
@@ -52,8 +55,11 @@ static class Program
             shown = name;
             Console.WriteLine(Time.unscaledTime.ToString("F2", CultureInfo.InvariantCulture).PadLeft(7) + " s  " + name);
         }
-        // The player leaves: the app goes to the background, then ends, as on the device.
+        // The player leaves: the app goes to the background, then ends, as on the device, whose list shows the
+        // notifications the game has scheduled.
         EngineLoop.Pause(true);
+        foreach (ScheduledNotification n in NotificationManager.Scheduled)
+            Console.WriteLine("           notification " + n.DueAt.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + "  " + n.Params.Title + ": " + n.Params.Message);
         EngineLoop.Quit();
         if (server != null) server.Stop();
         return 0;

@@ -4,7 +4,7 @@
 // The engine stand-in's WWW/UnityWebRequest send every request here when GAME_SERVER_BASE is this server's
 // BaseUrl; only the request's path and query reach it, so the endpoints are told apart by path. State is kept in
 // memory for the server's life (the star tournaments also in GAME_SERVER_FOLDER, see StarTournaments). Started by
-// a test or the host:
+// a test or the host (the setting GAME_PLAYER_IP, when set, is the address the IP lookup answers):
 //   var server = GameServer.Start(port);   // 0 or none: a free port
 //   Environment.SetEnvironmentVariable("GAME_SERVER_BASE", server.BaseUrl);
 //   ... server.Stop();
@@ -25,6 +25,8 @@ namespace StandInServer
     {
         readonly HttpListener listener = new HttpListener();
         readonly Thread thread;
+
+        public const string PlayerAddressSetting = "GAME_PLAYER_IP";
 
         public int Port { get; private set; }
         public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
@@ -122,8 +124,9 @@ namespace StandInServer
             }
             else if (path == "/myip/")
             {
-                // The IP lookup answers the caller's own address.
-                Reply(context, 200, "text/plain", context.Request.RemoteEndPoint.Address.ToString());
+                // The IP lookup answers the caller's own address, or the one the setting names.
+                string address = Environment.GetEnvironmentVariable(PlayerAddressSetting);
+                Reply(context, 200, "text/plain", string.IsNullOrEmpty(address) ? context.Request.RemoteEndPoint.Address.ToString() : address);
             }
             else if (path == "/api/insertfbcampaign.php")
             {

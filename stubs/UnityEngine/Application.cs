@@ -38,9 +38,9 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void RaiseLog(string message, LogType type)
+        internal static void RaiseLog(string message, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(message, "", type);
+            logMessageReceived?.Invoke(message, stackTrace, type);
         }
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Debug: messages go to Application.logMessageReceived (nothing is printed).
+// Stand-in for UnityEngine.Debug: messages go to Application.logMessageReceived (nothing is printed here), errors
+// with the stack they were logged from and exceptions as "Type: message" with the stack they were thrown from.
 // isDebugBuild is false: this is a release build, so the scripts' debug shortcuts stay shut.
 using System;
+using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -10,9 +12,9 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return false; } }
 
-        public static void Log(object message) { Application.RaiseLog(Convert.ToString(message), LogType.Log); }
-        public static void LogError(object message) { Application.RaiseLog(Convert.ToString(message), LogType.Error); }
-        public static void LogException(Exception exception) { Application.RaiseLog(exception.ToString(), LogType.Exception); }
+        public static void Log(object message) { Application.RaiseLog(Convert.ToString(message), "", LogType.Log); }
+        public static void LogError(object message) { Application.RaiseLog(Convert.ToString(message), new StackTrace(1, true).ToString(), LogType.Error); }
+        public static void LogException(Exception exception) { Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 }

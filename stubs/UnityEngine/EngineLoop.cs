@@ -247,7 +247,7 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void Log(Exception e)
+        public static void Log(Exception e)
         {
             Exceptions.Add(e);
             Debug.LogException(e);
