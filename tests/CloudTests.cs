@@ -247,14 +247,11 @@ public class CloudTests : GameTest
             + "</Frequencies><HardLevelDetails value=\"1005\"/><LevelSymbols><symbol LevelNos=\"1001\" id=\"1\" hardLevel=\"0\"/></LevelSymbols></Episode>");
         for (int i = 1001; i <= 1040; i++)
             File.WriteAllText(Path.Combine(folder, "Level-" + i + ".xml"), "<Level><No>" + i + "</No></Level>");
-        PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
+        AtTheOffice();
         CloudWorld.ReachedOnAnotherDevice(961);
         InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
             { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
-        EngineLoop.Pause(true);
-        EngineLoop.Run(301f);
-        EngineLoop.Pause(false);
-        EngineLoop.Run(5f);
+        Play("background 301", "wait 5");
 
         Assert.Equal(1040, UserProfile.TotalLevels);
         Assert.Equal("Isle", Assert.Single(UpdateManager.Instance.EpisodeDetails).EpisodeName);
@@ -263,13 +260,13 @@ public class CloudTests : GameTest
 
     // The IP lookup decides who plays Live: an address on the game's office list is a Local (test) player,
     // whose profile goes to the test tables (ap-northeast-2) under an identity of the test pool; anyone else
-    // (here the stand-in server answering the lookup) is Live, on the Live tables and pool.
+    // (here the stand-in server answering the caller's own address) is Live, on the Live tables and pool.
     [Theory]
-    [InlineData(null, "us-west-2", "us-west-2:")]
-    [InlineData("203.0.113.226", "ap-northeast-2", "us-east-1:")]
-    public void TheUserTypeFromTheIpLookupPicksTheRegion(string storedAddress, string region, string identityPool)
+    [InlineData(false, "us-west-2", "us-west-2:")]
+    [InlineData(true, "ap-northeast-2", "us-east-1:")]
+    public void TheUserTypeFromTheIpLookupPicksTheRegion(bool atTheOffice, string region, string identityPool)
     {
-        if (storedAddress != null) PlayerPrefs.SetString("InternetIPAddress", storedAddress);
+        if (atTheOffice) AtTheOffice();
         CloudWorld.Launch();
         CloudWorld.Synced();
 

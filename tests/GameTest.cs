@@ -34,6 +34,13 @@ public abstract class GameTest : IDisposable
         return Server;
     }
 
+    // The IP lookup of the stand-in server answers one of the game's office addresses (the setting GAME_PLAYER_IP):
+    // the player is a test (non-Live) player.
+    protected static void AtTheOffice()
+    {
+        Environment.SetEnvironmentVariable(GameServer.PlayerAddressSetting, "203.0.113.226");
+    }
+
     public void Dispose()
     {
         EngineLoop.Reset();
@@ -41,6 +48,7 @@ public abstract class GameTest : IDisposable
         {
             Server.Stop();
             Environment.SetEnvironmentVariable("GAME_SERVER_BASE", null);
+            Environment.SetEnvironmentVariable(GameServer.PlayerAddressSetting, null);
         }
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }

@@ -254,9 +254,9 @@ public class ServicesTests : GameTest
 
     // ---- Update prompt ----
 
-    // The constants table names the version on the store. A test player (an office address) reads it when a new
-    // session starts (the app away longer than the session length), and the map asks for a newer version than the
-    // game's at once.
+    // The constants table names the version on the store. A test player (the IP lookup answers an office address)
+    // reads it when a new session starts (the app away in the background longer than the session length), and the
+    // map asks for a newer version than the game's at once.
     [Theory]
     [InlineData("1.1.4", true)]
     [InlineData("1.1.3", false)]
@@ -270,14 +270,11 @@ public class ServicesTests : GameTest
             { "ConstantName", new AttributeValue { S = "Google_Update_Version" } },
             { "ConstantValue", new AttributeValue { S = available } },
         });
-        PlayerPrefs.SetString("InternetIPAddress", "203.0.113.226");
+        AtTheOffice();
         Launch();
         Assert.True(EngineLoop.RunUntil(() => DataBaseManager.Instance.isSyncBefore, 10f));
         Assert.False(UserProfile.instance.doShowUpdateScreen);
-        EngineLoop.Pause(true);
-        EngineLoop.Run(301f);
-        EngineLoop.Pause(false);
-        EngineLoop.Run(5f);
+        Play("background 400", "wait 5");
         Assert.Equal(asked ? "UpdateAvailable" : "EpisodeScreen", Top);
         Assert.Equal(asked ? available : "", PlayerPrefs.GetString("AvailableAppVersion", ""));
         Assert.False(UserProfile.instance.doShowUpdateScreen);

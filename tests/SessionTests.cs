@@ -16,12 +16,10 @@ public class SessionTests : GameTest
         return sessions;
     }
 
+    // The player sends the app to the background for the seconds (the host's input line), then it runs a second.
     static void AwayFor(float seconds)
     {
-        EngineLoop.Pause(true);
-        EngineLoop.Run(seconds);
-        EngineLoop.Pause(false);
-        EngineLoop.Run(1f);
+        Scene.Play("background " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 1");
     }
 
     static XElement[] SavedSessions()
