@@ -120,6 +120,26 @@ public class ServicesTests : GameTest
         Assert.Equal("red", config.GetStringValue("spotad_icon_popupcolor", "red"));
     }
 
+    // The host's remote config server keeps its values in the server folder, read at each fetch: the start on the
+    // shipped sample turns the VIP offers on, and a value changed in the file since reaches the game.
+    [Fact]
+    public void TheStartsFetchBringsTheRemoteConfigKeptInTheServerFolder()
+    {
+        StandInServer.GameServer.KeepDataIn(DataPath);
+        try
+        {
+            string file = Path.Combine(DataPath, "Server", "RemoteConfig.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"spin_purchase_coin\": \"10\"", "\"spin_purchase_coin\": \"15\""));
+            StartServer();
+            Launch();
+            Assert.True(EngineLoop.RunUntil(() => FirebaseRemoteConfig.Info.LastFetchStatus == LastFetchStatus.Success, 10f));
+            Thread.Sleep(200); // the fetch's continuation runs on the thread pool, as with the SDK
+            Assert.True(EngineLoop.RunUntil(() => Singleton<SubscriptionController>.Instance.doShowRedSubscription, 5f));
+            Assert.Equal(15, FirebaseController.remoteConfig.spin_purchase_coin);
+        }
+        finally { Environment.SetEnvironmentVariable(InMemoryTables.FolderSetting, null); }
+    }
+
     // ---- Local notifications ----
 
     // The next moment at the given hour that is at least an hour away.

@@ -1,6 +1,7 @@
-// Stand-in for Firebase Remote Config (Firebase.RemoteConfig). The Remote Config server here is
-// FirebaseRemoteConfig.ServerValues (key -> value as text), empty unless a test fills it. FetchAsync answers on
-// the next engine frame: with no server values the fetch fails (Info: LastFetchStatus.Failure /
+// Stand-in for Firebase Remote Config (Firebase.RemoteConfig). The Remote Config server's values (key -> value as
+// text) are kept in "<folder>/RemoteConfig.json" (a JSON object) when the setting GAME_SERVER_FOLDER names a
+// folder, read at each fetch; unset, they are FirebaseRemoteConfig.ServerValues, empty unless a test fills it.
+// FetchAsync answers on the next engine frame: with no server values the fetch fails (Info: LastFetchStatus.Failure /
 // FetchFailureReason.Error, the task faults) and the game keeps its defaults; with values it succeeds (Info:
 // Success) and keeps them as fetched, and ActivateFetched makes them the active values that Keys and GetValue
 // give. A key with no active value gives the static default: "", 0, false.
@@ -11,8 +12,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -63,8 +66,17 @@ namespace Firebase.RemoteConfig
 
     public static class FirebaseRemoteConfig
     {
-        // The values the Remote Config server holds (tests fill it).
+        // The values the Remote Config server holds when no folder keeps them (tests fill it).
         public static readonly Dictionary<string, string> ServerValues = new Dictionary<string, string>();
+
+        // The server's values now: the folder's file when the setting names a folder (none while it has no file).
+        static Dictionary<string, string> Server()
+        {
+            string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
+            if (string.IsNullOrEmpty(folder)) return ServerValues;
+            string file = Path.Combine(folder, "RemoteConfig.json");
+            return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+        }
 
         static Dictionary<string, string> fetched;
         static Dictionary<string, string> active = new Dictionary<string, string>();
@@ -79,13 +91,14 @@ namespace Firebase.RemoteConfig
             TaskCompletionSource<bool> fetch = new TaskCompletionSource<bool>();
             EngineLoop.Post(() =>
             {
-                if (ServerValues.Count == 0)
+                Dictionary<string, string> server = Server();
+                if (server.Count == 0)
                 {
                     Info = new ConfigInfo(LastFetchStatus.Failure, FetchFailureReason.Error);
                     fetch.SetException(new InvalidOperationException("Remote Config fetch failed: the server cannot be reached."));
                     return;
                 }
-                fetched = new Dictionary<string, string>(ServerValues);
+                fetched = new Dictionary<string, string>(server);
                 Info = new ConfigInfo(LastFetchStatus.Success, FetchFailureReason.Invalid);
                 fetch.SetResult(true);
             });
