@@ -1,6 +1,6 @@
 /*
  * The sale offer popup on the episode map. Each showing counts toward the offer's daily show
- * limit. OK opens the coin shop with the offer, telling it which screen the offer came from;
+ * limit. OK opens the offer's shop (NewShopScreen), telling it which screen the offer came from;
  * close, or the end of the offer (OnOfferCompleted, when its timer runs out), just closes it. On
  * the way out the view (and the countdown click, when the popup was opened from it) is reported to
  * the offer tables.
@@ -60,7 +60,7 @@ public class OfferScreen : MonoBehaviour
     {
         OnClose();
         SilverCoinShopScreen2.lastScreen = lastScreen;
-        GameController.instance.OpenShopScreen(1f, 0.2f, false);
+        GameController.instance.SpawnUIScreenWithDealy("SilverCoinShop_2_Offer", 1f, 0.2f, false);
     }
 
     void OnClose()

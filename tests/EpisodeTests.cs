@@ -81,6 +81,30 @@ public class EpisodeTests : GameTest
         EpisodeMap.AssertRanClean();
     }
 
+    // The map's top panel shows the coins and the lives; a level takes a life as it starts, and back on the map
+    // the heart shows one less with the next one's countdown.
+    [Fact]
+    public void TheMapShowsTheCoinsAndTheLivesWithTheCountdownOnceALevelTookOne()
+    {
+        const string panel = "EpisodeScreen/Top-Panel/Panel/";
+        EpisodeMap.Launch(5);
+        Assert.Equal("0", InLevel.Shown(panel + "coin-button-panel/btn-coin/Text-coins"));
+        Assert.Equal("5", InLevel.Shown(panel + "life-button-panel/btn-life/Image-heart/Text-LivesCount"));
+        Assert.Equal("FULL", InLevel.Shown(panel + "life-button-panel/btn-life/Text-LivesTimer"));
+
+        EpisodeMap.Press(3);
+        EpisodeMap.PlayOnBoost();
+        InLevel.QuitFromPause();
+        WaitFor("QuitLevel");
+        Tap("QuitLevel/Main-Content/btn-Quit");
+        WaitFor("LevelFail");
+        Tap("LevelFail/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+
+        Assert.Equal("4", InLevel.Shown(panel + "life-button-panel/btn-life/Image-heart/Text-LivesCount"));
+        Assert.Matches("^(29:[45][0-9]|30:00)$", InLevel.Shown(panel + "life-button-panel/btn-life/Text-LivesTimer"));
+    }
+
     // The map shows the levels the player has reached; a later one is locked and opens nothing.
     [Fact]
     public void ALevelPastTheLastOneReachedIsLockedOnTheMap()

@@ -128,6 +128,7 @@ public class RewardTests : GameTest
         FreeGiftRewardPopup popup = TopScreen<FreeGiftRewardPopup>();
         EngineLoop.Run(5f);
         Assert.Equal(20, UserProfile.CoinBalance);
+        Assert.Equal("20", InLevel.Shown("EpisodeScreen/Top-Panel/Panel/coin-button-panel/btn-coin/Text-coins"));
         Assert.True(popup.PowerPanel.transform.Find("Coin").gameObject.activeSelf);
 
         Tap("FreeGiftRewardPopup/btn-ok");
@@ -171,12 +172,16 @@ public class OutOfLivesTests : GameTest
         NoLifeLeft screen = Rewards.OutOfLives(5);
         UserProfile.AddCoins(coins);
         Assert.Equal("9", screen.transform.Find("Main-Content/Board/Button_Panel/btn-reload/CoinBG/txt").GetComponent<Text>().text);
+        EngineLoop.Run(0.5f); // a purchase's coins show once their animation has played
+        Assert.Equal(coins.ToString(), InLevel.Shown("NoLifeLeft/TotalCoin/Text"));
 
         Tap(Rewards.Buttons + "btn-reload");
         EngineLoop.Run(3f);
 
         Assert.Equal(lives, LifeController.Instance.livesCount);
         Assert.Equal(coinsLeft, UserProfile.CoinBalance);
+        Assert.Equal(coinsLeft.ToString(), InLevel.Shown("EpisodeScreen/Top-Panel/Panel/coin-button-panel/btn-coin/Text-coins"));
+        Assert.Equal(lives.ToString(), InLevel.Shown("EpisodeScreen/Top-Panel/Panel/life-button-panel/btn-life/Image-heart/Text-LivesCount"));
         Assert.Equal(shown, Top);
         Assert.Empty(EngineLoop.Exceptions);
         if (shown != "SilverCoinShop_2") return;

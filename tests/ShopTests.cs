@@ -228,11 +228,13 @@ public class ShopTests : GameTest
         Assert.Equal(1, startup.GetOfferShowCount());
         Assert.False(startup.doShowOnShopScreen);
         Transform coins = Scene.Canvas.Find("StartupScreen/Coins");
-        Assert.Equal("40 Coins", coins.Find("Content/Text").GetComponent<Text>().text);
-        Assert.Equal("$1.99", coins.Find("btn-buy/Text").GetComponent<Text>().text);
-        Assert.Equal("50%", coins.Find("Sale-Container/Image-sale-tag/Text-offer").GetComponent<Text>().text);
+        Assert.True(coins.gameObject.activeSelf);
+        Assert.False(coins.parent.Find("Bundle").gameObject.activeSelf);
+        Assert.Equal("40 Coins", coins.Find("Text").GetComponent<Text>().text);
+        Assert.Equal("$1.99", coins.parent.Find("btn-buy/Text").GetComponent<Text>().text);
+        Assert.Equal("50%", coins.parent.Find("Sale-Container/Image-sale-tag/Text-offer").GetComponent<Text>().text);
 
-        Shop.Buy("StartupScreen/Coins/btn-buy", true);
+        Shop.Buy("StartupScreen/btn-buy", true);
 
         Assert.Equal(40, UserProfile.CoinBalance);
         Assert.False(coins.parent.gameObject.activeSelf);
@@ -244,11 +246,10 @@ public class ShopTests : GameTest
 
     // A player whose one purchase was $0.99, made on another device, gets the cloud's dynamic offer 13 at the next
     // start: its countdown (the preview on the map) and then the offer (its popup), each as long as its row says.
-    [Fact]
-    public void TheOfferPreviewClosesWhenTheCountdownEndsAndTheOfferPopupWhenTheOfferEnds()
+    void OfferOnTheNextStart(float seconds, float countdownSeconds)
     {
         StartServer();
-        InMemoryTables.Save(RegionEndpoint.USWest2, new DynamicOfferDetails { OfferId = 13, Type = "Both", Sku = "com.lannolin.bubble.pop.spuseroffercoins1", Title = "Small Pack Sale", DynamoDBName = "SmallPackSale", Coins = 25, CoinDiscountValue = 50, Hours = 3f / 3600f, CountdownHours = 20f / 3600f });
+        InMemoryTables.Save(RegionEndpoint.USWest2, new DynamicOfferDetails { OfferId = 13, Type = "Both", Sku = "com.lannolin.bubble.pop.spuserofferbundle1,com.lannolin.bubble.pop.spuseroffercoins1", Title = "Small Pack Sale", DynamoDBName = "SmallPackSale", Coins = 25, CoinDiscountValue = 50, BundleCoins = 10, GamePlayRainbow = 1, GamePlaySwap = 1, GamePlayBigBomb = 1, DiscountValue = 50, Hours = seconds / 3600f, CountdownHours = countdownSeconds / 3600f });
         CloudWorld.Launch();
         CloudWorld.Synced();
         UsersProfileData profile = InMemoryTables.Load<UsersProfileData>(RegionEndpoint.USWest2, UserProfile.uniqueId);
@@ -257,14 +258,19 @@ public class ShopTests : GameTest
         InMemoryTables.Save(RegionEndpoint.USWest2, profile);
         InMemoryTables.Save(RegionEndpoint.USWest2, new UserPurchaseDetails { Order_Id = "GPA.1", Unique_Id = profile.Unique_Id, InAppType = "CoinsPack1", PurchaseDate = DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd HH':'mm':'ss") });
         EngineLoop.Quit();
-
-        List<string> shown = new List<string>();
-        Action<string> onTimer = shown.Add;
-        TimerController.OfferTimerUpdateEvent += onTimer;
         LaunchScene.Build();
         WaitFor("EpisodeScreen", 10f, ready: false);
         EngineLoop.Run(5f); // the map moves on to level 2
         Ready();
+    }
+
+    [Fact]
+    public void TheOfferPreviewClosesWhenTheCountdownEndsAndTheOfferPopupWhenTheOfferEnds()
+    {
+        List<string> shown = new List<string>();
+        Action<string> onTimer = shown.Add;
+        TimerController.OfferTimerUpdateEvent += onTimer;
+        OfferOnTheNextStart(3f, 20f);
         OfferController offers = Singleton<OfferController>.Instance;
         Assert.True(offers.isOfferCountDownStarted);
         Tap("EpisodeScreen/left-side-panel/offer-container");
@@ -282,6 +288,30 @@ public class ShopTests : GameTest
         Assert.Equal("EpisodeScreen", Top);
         Assert.False(Scene.Canvas.Find("OfferScreen").gameObject.activeSelf);
         Assert.Contains("00:00:00", shown);
+    }
+
+    // The offer popup's OK opens the offer's shop, whose cards sell the offer's discounted packs.
+    [Fact]
+    public void TheOffersOkOpensTheShopWithItsDiscountedPacks()
+    {
+        OfferOnTheNextStart(60f, 2f);
+        WaitFor("OfferScreen", 5f);
+        Tap("OfferScreen/Main-Content/btn-ok");
+        WaitFor("SilverCoinShop_2_Offer");
+
+        const string cards = "SilverCoinShop_2_Offer/Main-Content/ShopPanel/Panel/Shop-Content/";
+        Assert.Equal("Small Pack Sale", InLevel.Shown("SilverCoinShop_2_Offer/Main-Content/OfferTitle/Text"));
+        Assert.Equal("25 Coins", InLevel.Shown(cards + "Content-Coin/Left/Text"));
+        Assert.Equal("com.lannolin.bubble.pop.spuseroffercoins1", Scene.Canvas.Find(cards + "Content-Coin/Right/btn-buy").GetComponent<StoreSKU>().sku);
+        Assert.Equal("50%", InLevel.Shown(cards + "Content-Coin/Right/btn-buy/Image-offer/Text"));
+        Assert.Equal("10", InLevel.Shown(cards + "Content-Bundle/Left/Powers-Content/Layout-1/coins/Text"));
+        Assert.Equal("1", InLevel.Shown(cards + "Content-Bundle/Left/Powers-Content/Layout-2/power-7/Text"));
+        Assert.Equal("$1.99", InLevel.Shown(cards + "Content-Bundle/Right/btn-buy/Text"));
+
+        Shop.Buy(cards + "Content-Bundle/Right/btn-buy", false);
+        Assert.Equal("CommonMessage", Top);
+        Assert.True(UserProfile.instance.purchaseFailed);
+        Assert.Equal(0, UserProfile.CoinBalance);
     }
 
     const string Vip = Shop.Vip;
