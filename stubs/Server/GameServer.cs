@@ -154,8 +154,8 @@ namespace StandInServer
             }
             else if (graphPicture.IsMatch(path))
             {
-                // The sign-in service's pictures: nobody is signed in, so there are none.
-                Reply(context, 401, "application/json", "{\"error\":{\"message\":\"No signed-in user\",\"type\":\"OAuthException\"}}");
+                // The sign-in service's profile pictures: a blank one-pixel PNG for every account.
+                Reply(context, 200, "image/png", Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
             }
             else
             {

@@ -1,7 +1,13 @@
-// Stand-in for Twitter Kit for Unity (TwitterKit.Unity), a sign-in service, plain: no session is ever
-// held, a login ends in the failure callback (the login is cancelled), and a compose dialog ends in
-// the failure callback. Callbacks come on the engine loop.
+// Stand-in for Twitter Kit for Unity (TwitterKit.Unity), a sign-in service, plain: its records (the account the
+// device signs in as, whether the device holds its session, and the tweets sent) are read at first use from
+// "<folder>/Twitter.json" when the setting GAME_SERVER_FOLDER names a folder and written back after each change;
+// unset, they live in memory (no account, so a login fails). A login signs in as that account and the session
+// holds across starts until Twitter.LogOut; a compose with a session sends the tweet and answers its id.
+// Callbacks come on the engine loop.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 namespace TwitterKit.Unity
@@ -24,36 +30,99 @@ namespace TwitterKit.Unity
         public string message;
     }
 
+    public class TwitterData
+    {
+        public class Tweet
+        {
+            public string Id;
+            public long UserId;
+            public string Text;
+            public string Image;
+            public DateTime Created;
+        }
+
+        public TwitterSession Account;
+        public bool SignedIn;
+        public List<Tweet> Tweets = new List<Tweet>();
+        public long LastId = 900000;
+
+        static TwitterData current;
+        string file;
+        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+
+        public static TwitterData Current
+        {
+            get
+            {
+                if (current != null) return current;
+                string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
+                string path = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "Twitter.json");
+                current = path != null && File.Exists(path) ? JsonSerializer.Deserialize<TwitterData>(File.ReadAllText(path), json) : new TwitterData();
+                current.file = path;
+                return current;
+            }
+        }
+
+        public void Store()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonSerializer.Serialize(this, json));
+        }
+    }
+
     public static class Twitter
     {
         public static bool Initialized { get; private set; }
 
         public static TwitterSession Session { get; private set; }
 
+        // Takes back the session the device kept.
         public static void Init()
         {
             Initialized = true;
+            TwitterData data = TwitterData.Current;
+            Session = data.SignedIn ? data.Account : null;
         }
 
         public static void LogIn(Action<TwitterSession> successCallback, Action<ApiError> failureCallback)
         {
+            TwitterData data = TwitterData.Current;
+            if (data.Account != null)
+            {
+                data.SignedIn = true;
+                data.Store();
+                Session = data.Account;
+            }
             EngineLoop.Post(() =>
             {
-                if (failureCallback != null) failureCallback(new ApiError(1, "User cancelled the login."));
+                if (Session == null) { if (failureCallback != null) failureCallback(new ApiError(1, "No Twitter account on this device.")); }
+                else if (successCallback != null) successCallback(Session);
             });
         }
 
         public static void LogOut()
         {
             Session = null;
+            TwitterData.Current.SignedIn = false;
+            TwitterData.Current.Store();
         }
 
         public static void Compose(TwitterSession session, string imageUri, string text, string[] hashtags,
             Action<string> successCallback, Action<ApiError> failureCallback, Action cancelCallback)
         {
+            TwitterData data = TwitterData.Current;
+            TwitterData.Tweet tweet = null;
+            if (session != null && Session != null && session.id == Session.id)
+            {
+                tweet = new TwitterData.Tweet { Id = (++data.LastId).ToString(), UserId = session.id, Text = text, Image = imageUri, Created = DateTime.UtcNow };
+                data.Tweets.Add(tweet);
+                data.Store();
+            }
             EngineLoop.Post(() =>
             {
-                if (failureCallback != null) failureCallback(new ApiError(2, "The tweet could not be sent: there is no Twitter session."));
+                if (tweet != null) { if (successCallback != null) successCallback(tweet.Id); }
+                else if (failureCallback != null) failureCallback(new ApiError(2, "The tweet could not be sent: there is no Twitter session."));
             });
         }
     }
