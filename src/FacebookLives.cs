@@ -332,7 +332,7 @@ public class FacebookLives : MonoBehaviour
     {
         string title = "Ask Life!";
         string message = Singleton<FacebookManager>.Instance.MeName.Split(' ')[0] + " has asked you to send life. True friend always helps!";
-        Singleton<FacebookManager>.Instance.SendAppRequest(title, message, "send_life", string.Join(",", friendId.ToArray()), OnSuccessfulSent);
+        Singleton<FacebookManager>.Instance.SendAppRequest(title, message, "ask_life", string.Join(",", friendId.ToArray()), OnSuccessfulSent);
         title = null;
         message = null;
     }
