@@ -37,6 +37,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        Environment.SetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting, null);
         if (Server != null)
         {
             Server.Stop();
