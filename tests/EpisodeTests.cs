@@ -8,19 +8,20 @@ using Xunit;
 using static Scene;
 
 // The episode map as the game reaches it from the launch: the launch scene's objects, then the shipped prefabs of the
-// map ("EpisodeScreen" and its content "Prefabs/Episode/EpisodeScreen-Content-1" with the first episode's level buttons),
-// the booster screen ("Boost") and the level ("GamePlayParent" and "GamePlay"), and the shipped level data (level
-// difficulties, the episode's hard level 9, the A/B level sequences).
+// map ("EpisodeScreen" and its content "Prefabs/Episode/EpisodeScreen-Content-1" with the level buttons of the first two
+// episodes), the booster screen ("Boost") and the level ("GamePlayParent" and "GamePlay"), and the shipped level data
+// (level difficulties and their variants, the episodes' hard levels, the A/B level sequences).
 public static class EpisodeMap
 {
     public const int Buttons = 12;
 
-    // Starts the game for a player who has reached level lastUnlocked and lets it come to the map.
-    public static void Launch(int lastUnlocked)
+    // Starts the game for a player who has reached level lastUnlocked (won the levels before with three stars, when won)
+    // and lets it come to the map.
+    public static void Launch(int lastUnlocked, bool won = false)
     {
         Scene.Launch(before: profile =>
         {
-            Unlock(lastUnlocked);
+            if (won) CloudWorld.Played(profile, lastUnlocked, 3000); else Unlock(lastUnlocked);
             UserProfile.SetCurrentLevel(lastUnlocked);
         });
         EngineLoop.Run(2.5f);
@@ -39,6 +40,16 @@ public static class EpisodeMap
         EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f);
         Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-" + level);
         EngineLoop.Run(1.5f);
+    }
+
+    // Past level 12 the booster screen serves a video, which loads 5 s after the ads start; its help comes over the
+    // screen the first time, and the player taps it away.
+    public static void PressPastTheVideoHelp(int level)
+    {
+        EngineLoop.Run(3f);
+        Press(level);
+        Tap("Boost/Main-Content/PowerContainer/blackbg");
+        EngineLoop.Run(1f);
     }
 
     public static void PlayOnBoost()
@@ -96,11 +107,12 @@ public class EpisodeTests : GameTest
         Assert.Equal(2, UserProfile.CurrentLevel);
     }
 
+    // (The boosters open with the map's gifts: the rainbow fusion, power 6, at level 13.)
     [Fact]
     public void ABoosterPickedOnTheBoosterScreenGoesIntoTheLevel()
     {
-        EpisodeMap.Launch(5);
-        EpisodeMap.Press(3);
+        EpisodeMap.Launch(14);
+        EpisodeMap.PressPastTheVideoHelp(3);
 
         Tap("Boost/Main-Content/PowerContainer/power-6");
         EpisodeMap.PlayOnBoost();
@@ -138,10 +150,10 @@ public class EpisodeTests : GameTest
     [InlineData(0, 0, "SilverCoinShop_2")]
     public void ABoosterOutOfStockIsBoughtWithCoinsOrOpensTheShop(int coins, int coinsLeft, string top)
     {
-        EpisodeMap.Launch(5);
+        EpisodeMap.Launch(14);
         UserProfile.instance.SetPowerCount(6, 0);
         UserProfile.AddCoins(coins, false, "free");
-        EpisodeMap.Press(3);
+        EpisodeMap.PressPastTheVideoHelp(3);
 
         Tap("Boost/Main-Content/PowerContainer/power-6");
         EngineLoop.Run(1f);
@@ -216,23 +228,117 @@ public class EpisodeTests : GameTest
         EpisodeMap.AssertRanClean();
     }
 
-    // LevelAverageRetryController: past the level it last checked, a player who needed few powers and rescues in the
-    // levels before and holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard (level
-    // 3 is of medium difficulty), and the next check waits 4 levels.
+    // LevelAverageRetryController: past level 44, a player who needed few powers and rescues in the 4 levels before and
+    // holds more than 15 coins gets the hard version (_H) of a level whose next one is not hard or medium-plus (47 is
+    // medium), or its medium-plus one (_MP) when the level before took 5 retries; the next check waits 4 levels. With
+    // too few coins, or after a power and a rescue in each of the 4 levels, the level comes as it is.
     [Theory]
-    [InlineData(20, "Xmls/Levels/Level-2_H", 6)]
-    [InlineData(10, "Level-2", 1)]
-    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel(int coins, string expected, int nextCheck)
+    [InlineData(20, 0, 0, "Xmls/Levels/Level-46_H", 50)]
+    [InlineData(20, 5, 0, "Xmls/Levels/Level-46_MP", 50)]
+    [InlineData(10, 0, 0, "Level-46", 44)]
+    [InlineData(20, 0, 1, "Level-46", 44)]
+    public void APlayerWhoNeedsFewPowersGetsTheHardVersionOfTheLevel(int coins, int retriesBefore, int usedEachLevel, string expected, int nextCheck)
     {
-        PlayerPrefs.SetInt("LastCheckedLevelForDifficulty", 1);
-        EpisodeMap.Launch(2);
+        EpisodeMap.Launch(46);
         UserProfile.AddCoins(coins, false, "free");
+        for (int level = 42; level <= 45; level++)
+        {
+            LevelData data = UserProfile.instance.GetLevelData(level);
+            data.TotalLevelRetry = level == 45 ? retriesBefore : 0;
+            data.RainbowPower = "0_" + usedEachLevel;
+            data.TotalRescueCount = usedEachLevel;
+            UserProfile.instance.UpdateLevelData(data);
+        }
 
-        EpisodeMap.Press(2);
+        EpisodeMap.Press(46);
         EpisodeMap.PlayOnBoost();
 
         Assert.Equal(int.Parse(LevelFile(expected).Element("MovesCount").Value), LevelInfo.instance.MovesCount);
-        Assert.Equal(nextCheck, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty"));
+        Assert.Equal(nextCheck, PlayerPrefs.GetInt("LastCheckedLevelForDifficulty", 44));
+    }
+
+    // The rule, once it has found such a player, waits for the next level whose variant ships: level 45 has none and
+    // comes as it is, its win's Next brings level 46 in its hard version.
+    [Fact]
+    public void TheHardVersionComesWithTheNextLevelWhoseVariantShips()
+    {
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected(); // today's, which the map would offer on return
+        EpisodeMap.Launch(45);
+        UserProfile.AddCoins(20, false, "free");
+
+        EpisodeMap.Press(45);
+        EpisodeMap.PlayOnBoost();
+        Assert.Equal(int.Parse(LevelFile("Level-45").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        Play("touch 232 1572", "wait 0.2", "release");
+        WaitFor("LevelCompleteFinish", 10f);
+        Tap("LevelCompleteFinish/Main-Content/btn-next");
+        WaitFor("Boost", 15f);
+        EpisodeMap.PlayOnBoost();
+
+        Assert.Equal(46, UserProfile.CurrentLevel);
+        Assert.Equal(int.Parse(LevelFile("Xmls/Levels/Level-46_H").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // Past level 40 the map goes on with the second episode's buttons: a player who has reached level 41 finds it open
+    // (40 won, 42 locked) and plays it from its booster screen.
+    [Fact]
+    public void ThePlayerPastLevelFortyPlaysLevelFortyOneOnTheSecondEpisodesButtons()
+    {
+        EpisodeMap.Launch(41, won: true);
+
+        Assert.Equal("41", EpisodeMap.LevelButton(41).Find("Level-Content/txt-level").GetComponent<Text>().text);
+        Assert.True(EpisodeMap.LevelButton(41).Find("Level-Content/enable").gameObject.activeInHierarchy);
+        Assert.True(EpisodeMap.LevelButton(40).Find("Level-Content/enable/star/star-3").gameObject.activeSelf);
+        Assert.False(EpisodeMap.LevelButton(42).Find("Level-Content/enable").gameObject.activeSelf);
+        EpisodeMap.Press(41);
+        Assert.Equal("Level 41", EpisodeMap.Boost.levelTitle.text);
+        EpisodeMap.PlayOnBoost();
+
+        Assert.Equal(int.Parse(LevelFile("Level-41").Element("MovesCount").Value), LevelInfo.instance.MovesCount);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // The levels past 12 ship: a player who has reached level 15 wins it with one shot, and the Next of its result
+    // brings level 16, won the same way.
+    [Fact]
+    public void APlayerAtLevelFifteenWinsItAndTheNextLevel()
+    {
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected(); // today's, which the map would offer on return
+        EpisodeMap.Launch(15);
+        EpisodeMap.Press(15);
+
+        TournamentWorld.Win("Boost");
+        WaitFor("LevelCompleteFinish", 10f);
+        Tap("LevelCompleteFinish/Main-Content/btn-next");
+        TournamentWorld.Win("Boost");
+        WaitFor("LevelCompleteFinish", 10f);
+
+        Assert.Equal(16, UserProfile.CurrentLevel);
+        Assert.Equal(17, UserProfile.LastUnlokedLevel);
+        EpisodeMap.AssertRanClean();
+    }
+
+    // A gift level's booster screen (13 gives the rainbow fusion, power 6) points its help at the gifted booster: the
+    // other boosters and Continue take no input until the player picks it, then Continue starts the level with it.
+    [Fact]
+    public void AGiftLevelsBoosterHelpStartsTheLevelWithTheGiftedBooster()
+    {
+        EpisodeMap.Launch(13);
+        WaitFor("FreeGiftRewardPopup");
+        Tap("FreeGiftRewardPopup/btn-ok");
+        EpisodeMap.Press(13);
+        EngineLoop.Run(1f);
+        Assert.True(Scene.Canvas.Find("Boost/Main-Content/PowerContainer/blackbg/BoostHelpBox/HandAnimObj/HandAnim").gameObject.activeInHierarchy);
+
+        Play("tap Boost/Main-Content/PowerContainer/power-8", "tap Boost/Main-Content/PowerContainer/blackbg/BoostHelpBox/Btn-Continue", "wait 1");
+        Assert.Equal("Boost", Top);
+        Play("tap Boost/Main-Content/PowerContainer/power-6", "wait 0.5", "tap Boost/Main-Content/PowerContainer/blackbg/BoostHelpBox/Btn-Continue");
+        Assert.True(EngineLoop.RunUntil(() => LevelInfo.instance != null && LevelInfo.instance.BlockData.Count > 0, 5f));
+
+        Assert.Equal("GamePlayParent", Top);
+        Assert.Equal(new[] { 0, 1, 0, 0 }, GameController.instance.boost_seq_list.Select(b => b.Count));
+        EpisodeMap.AssertRanClean();
     }
 
     // A/B level sequences: on a first start the server's counter (its first answer is 1) picks the sequence, 1 modulo
