@@ -194,6 +194,11 @@ public partial class GamePlay : MonoBehaviour
 
     IEnumerator StartLevel()
     {
+        // The per-level board's scores of the players ahead on this level, for the level complete screen.
+        if (Singleton<LeaderBoardManager_LC>.Instance.isLeaderboardEneabled && UserProfile.instance.GetCurrentRunningSpecialTheme() == string.Empty)
+        {
+            Singleton<LeaderBoardManager_LC>.Instance.GetLevelDetailsOnlevelStart(UserProfile.CurrentLevel);
+        }
         // LevelInfo reads the level half a second after it starts and builds the board in the same call.
         yield return new WaitUntil(() => objectivesCountListStatic.Count > 0);
         yield return null;

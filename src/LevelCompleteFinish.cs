@@ -5,9 +5,11 @@
  * screen does). Next goes back to the episode map with pressedNext set, and the map then opens the
  * Boost screen of the next level. Close only goes back to the map. Either way the map plays the level's
  * unlock and its popups on return (rate us, connect to Facebook, daily reward). Finishing the last level sets
- * IsCalledCongartulations, and the map then shows its congratulations.
+ * IsCalledCongartulations, and the map then shows its congratulations. Its board (LeaderBoardRow's copies) lists
+ * the level's scores of the players ahead that LeaderBoardManager_LC fetched, ranked with the player's own.
  */
 using System.Collections;
+using System.Collections.Generic;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +20,7 @@ public class LevelCompleteFinish : MonoBehaviour
     public static bool IsCalledCongartulations = false;
 
     public Text LevelText, ScoreText, BestScoreText;
+    public LeaderBoardContainer LeaderBoardRow;
 
     [SerializeField]
     private AudioClip Star_1, Star_2, Star_3;
@@ -41,6 +44,18 @@ public class LevelCompleteFinish : MonoBehaviour
         LevelText.text = "" + completedLevel;
         ScoreText.text = "" + GamePlay_UI.instance.levelScore;
         BestScoreText.text = "" + (data != null ? data.LevelScore : GamePlay_UI.instance.levelScore);
+        if (LeaderBoardManager_LC.Instance.isLeaderboardEneabled)
+        {
+            List<LevelScoreDetails> board = LeaderBoardManager_LC.Instance.GetLevelDetailsOnLevelComplete(completedLevel, GamePlay_UI.instance.levelScore);
+            for (int i = 0; i < board.Count; i++)
+            {
+                LeaderBoardContainer row = Instantiate(LeaderBoardRow, LeaderBoardRow.transform.parent);
+                row.gameObject.SetActive(true);
+                board[i].rank = i + 1;
+                row.currentUserDetails = board[i];
+                row.UpdateUserDetailsWithRank();
+            }
+        }
         StartCoroutine("StarAnimation");
         GameUIController.instance.StopGameMusic(GameUIController.ScreenType.GamePlay);
     }
