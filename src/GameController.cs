@@ -1,6 +1,7 @@
 /*
- * Runs the UI screen flow. Screens are prefabs under "Prefabs/UIScreens 1", loaded once, kept as
- * children of UICanvas under their plain name and shown again on the next spawn. The shown ones
+ * Runs the UI screen flow. Screens are prefabs under "Prefabs/UIScreens 1", kept as children of
+ * UICanvas under their plain name: a full screen is shown again on its next spawn, a popup comes as a
+ * new copy once it has been switched off. The shown ones
  * sit on StackManager's popup stack: a spawn pushes, a despawn pops the top and lets its
  * UIScreenTransition play out before the screen is switched off. A full screen (the episode map,
  * gameplay) clears the stack under a loading cover. Every spawn and finished despawn is announced
@@ -143,6 +144,14 @@ public class GameController : MonoBehaviour
         }
 
         Transform loaded = UICanvas.transform.Find(screenName);
+        // A popup no longer shown comes again as a new copy of its prefab: the popups do their work as they
+        // are made (a board fills once, the crown status plays its progress in Start). The full screens (the
+        // map, the gameplay) keep theirs, with what other screens handed them while they were hidden.
+        if (loaded != null && !isFullScreen && !loaded.gameObject.activeSelf)
+        {
+            DestroyImmediate(loaded.gameObject);
+            loaded = null;
+        }
         GameObject screen = loaded != null ? loaded.gameObject : LoadUIScreen(screenName);
         screen.transform.SetParent(UICanvas.transform, false);
         screen.transform.SetAsLastSibling();
@@ -253,7 +262,8 @@ public class GameController : MonoBehaviour
             }
         }
 
-        bool levelLeft = GamePlay.IsLevelComplete && screen.name.StartsWith("LevelTournament_");
+        // (The quit warning leads to the failed screen, which closes on the map in its turn.)
+        bool levelLeft = GamePlay.IsLevelComplete && screen.name.StartsWith("LevelTournament_") && !screen.name.EndsWith("_QuitConfirm");
         PopScreeen();
         UIScreenTransition transition = screen.GetComponent<UIScreenTransition>();
         if (transition != null)

@@ -36,6 +36,10 @@ namespace UnityEngine
             if (!IsAlive(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsAlive(obj)) EngineLoop.DestroyNow(obj);
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
