@@ -4,7 +4,8 @@
 // the attributes of the first key a request names. Tests seed and inspect rows here and Reset it.
 // When the setting GAME_SERVER_FOLDER (an environment variable) names a folder, a table is read at its first use
 // from "<folder>/<region>/<table>.json", a JSON array of rows (strings as S, numbers as N), and written back
-// there after each request that changes it. Unset, the tables live in memory only.
+// there (whole, through a file beside it) after each request that changes it. Unset, the tables live in memory only.
+// As DynamoDB does, a write whose number attribute (N) is not a number is refused and changes nothing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -118,7 +119,8 @@ namespace Amazon.DynamoDBv2
         {
             if (file == null) return;
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            using (FileStream stream = File.Create(file))
+            // Written whole beside the data file, then put in its place: the file is never left half written.
+            MemoryStream stream = new MemoryStream();
             using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
             {
                 writer.WriteStartArray();
@@ -136,6 +138,16 @@ namespace Amazon.DynamoDBv2
                 }
                 writer.WriteEndArray();
             }
+            File.WriteAllBytes(file + ".tmp", stream.ToArray());
+            File.Move(file + ".tmp", file, true);
+        }
+
+        // DynamoDB refuses a number attribute whose text is not a number, and writes nothing.
+        static void CheckNumbers(Dictionary<string, AttributeValue> item)
+        {
+            foreach (KeyValuePair<string, AttributeValue> a in item)
+                if (a.Value.N != null && !decimal.TryParse(a.Value.N, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal _))
+                    throw Invalid("The parameter cannot be converted to a numeric value: " + a.Value.N);
         }
 
         public void DefineKeys(string hashKey, string rangeKey = null)
@@ -153,6 +165,7 @@ namespace Amazon.DynamoDBv2
                 if (RangeKey != null) CheckKeyValue(item, RangeKey, "Missing the key " + RangeKey + " in the item");
             }
             Dictionary<string, AttributeValue> copy = Copy(item);
+            CheckNumbers(copy);
             int index = HashKey == null ? -1 : Items.FindIndex(i => SameKey(i, copy));
             if (index > -1) Items[index] = copy; else Items.Add(copy);
             Store();
@@ -198,6 +211,7 @@ namespace Amazon.DynamoDBv2
             int index = IndexOfKey(request.Key);
             Dictionary<string, AttributeValue> old = index > -1 ? Items[index] : Copy(request.Key);
             Dictionary<string, AttributeValue> updated = Expression.Update(request.UpdateExpression, request.ExpressionAttributeNames, request.ExpressionAttributeValues, old);
+            CheckNumbers(updated);
             if (index > -1) Items[index] = updated; else Items.Add(updated);
             Store();
             return new UpdateItemResponse();
