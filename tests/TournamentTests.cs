@@ -405,6 +405,31 @@ public class TournamentTests : GameTest
         Assert.False(DataBaseManager.Instance.isFetchingDataOnLaunch);
     }
 
+    // A won level's complete screen lists the level's board: the players ahead that the start's sync fetched (up
+    // to the level slot of the cloud constants beyond the player) with their scores on the level, and the player's
+    // own row with the score just made (level 36's one shot: 800), all ranked by score.
+    [Fact]
+    public void TheLevelCompleteScreenRanksThePlayerAmongThePlayersAheadOnTheLevel()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        PlayerPrefs.SetInt("LeaderBoard_LevelSlot", 3); // the cloud constants
+        foreach ((string uid, int level, int score) in new[] { ("u1", 39, 2500), ("u2", 40, 3100), ("u3", 41, 400) })
+        {
+            TournamentWorld.Row("bubble_userprofile", "Unique_Id", ("Unique_Id", uid), ("UserName", uid.ToUpperInvariant()), ("LastUnlockedLevel", level), ("AvatarId", 3));
+            TournamentWorld.Row("bubble_leveldata", "Unique_Id/LevelNo", ("Unique_Id", uid), ("LevelNo", 36), ("LevelScore", score));
+        }
+        TournamentWorld.Map(36);
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-36");
+        TournamentWorld.Win("Boost");
+        WaitFor("LevelCompleteFinish", 10f);
+
+        const string board = "LevelCompleteFinish/Main-Content/LeaderBoard/List";
+        Assert.Equal(new[] { "U2", "U1", "Dana", "U3" }, TournamentWorld.Column(board, "txt-name"));
+        Assert.Equal(new[] { "3100", "2500", "800", "400" }, TournamentWorld.Column(board, "txt-score"));
+        Assert.Equal(new[] { "1", "2", "3", "4" }, TournamentWorld.Column(board, "txt-rank"));
+    }
+
     static void SeedLevelTournament(string type)
     {
         // The player finished a level tournament of this kind before, so the next one shuffles its levels.
@@ -514,6 +539,48 @@ public class TournamentTests : GameTest
         Assert.Equal(18 + TournamentManager.Instance.RandomlevelDetails[1], TournamentWorld.MovesShown());
     }
 
+    // A level quit in its pause (home, then the quit warning) ends on the failed screen, and closed, the map takes
+    // the tournament back to its first level and opens that level's booster screen: from there each win counts
+    // once, the next level's booster screen coming with one level less left. The map's previous button goes back
+    // to the episode's map.
+    [Fact]
+    public void AfterALevelTournamentLevelIsQuitTheTournamentStartsAgainAndEachWinCountsOnce()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        SeedLevelTournament("Level_5");
+        TournamentWorld.Map(40);
+        WaitFor("LevelTournament_5_Start");
+        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+        Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/Level-1");
+        TournamentWorld.Win("LevelTournament_5_Boost");
+        WaitFor("LevelTournament_5_Boost", 15f);
+        Tap("LevelTournament_5_Boost/Main-Content/btn-play");
+        Assert.True(EngineLoop.RunUntil(() => Top == "GamePlayParent" && GamePlay.isFire, 10f));
+        EngineLoop.Run(3f);
+        Ready();
+        InLevel.QuitFromPause();
+        WaitFor("LevelTournament_5_QuitConfirm");
+        Tap("LevelTournament_5_QuitConfirm/Main-Content/btn-quit");
+        WaitFor("LevelTournament_5_LevelFailed");
+        Tap("LevelTournament_5_LevelFailed/Main-Content/btn-close");
+
+        foreach (int left in new[] { 5, 4, 3 })
+        {
+            WaitFor("LevelTournament_5_Boost", 15f);
+            Assert.Equal(left + " levels left", Scene.Canvas.Find("LevelTournament_5_Boost/Main-Content/img-Header/txt-Title").GetComponent<Text>().text);
+            Assert.Equal(6 - left, UserProfile.CurrentLevel);
+            if (left > 3) TournamentWorld.Win("LevelTournament_5_Boost");
+        }
+        Tap("LevelTournament_5_Boost/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+        Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/btn-previous", "wait 3");
+        Assert.Equal(string.Empty, UserProfile.instance.GetCurrentRunningSpecialTheme());
+        Assert.Null(GameObject.Find("EpisodeScreen-Content-1-Level_5"));
+        Assert.NotNull(GameObject.Find("EpisodeScreen-Content-1"));
+    }
+
     // A tournament joined before whose end comes while the player is on its map: the closed screen, and closed,
     // the episode's map again.
     [Fact]
@@ -575,6 +642,7 @@ public class TournamentTests : GameTest
         WaitFor("CrownTournamentStatus", 10f);
         Assert.Equal(1, PlayerPrefs.GetInt("CrownTournamentLevel"));
         EngineLoop.Run(3f);
+        Assert.True(Scene.Canvas.Find("CrownTournamentStatus/CrownRewardClaim").gameObject.activeSelf); // the first crown's claim, the status shown before
         Tap("CrownTournamentStatus/Main-Content/btn-close");
         WaitFor("EpisodeScreen");
 
