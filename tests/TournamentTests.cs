@@ -366,13 +366,14 @@ public class TournamentTests : GameTest
     {
         TournamentWorld.Build(40);
         LeaderBoardManager_LC.LeaderBoardDetails.Clear();
-        PlayerPrefs.SetInt("LeaderBoard_LevelSlot", 3); // the cloud constants
-        PlayerPrefs.SetInt("LeaderBoard_UserCount", 20);
+        TournamentWorld.LeaderBoardConstants();
+        Constants.isAgeAbove13 = true;
+        DataBaseManager.Instance.CallOnSessionUpdate(); // a test player's new session reads the cloud constants
+        EngineLoop.Run(1f);
         foreach ((string uid, int level) in new[] { ("u1", 43), ("u2", 45), ("u3", 47) })
             TournamentWorld.Row("bubble_userprofile", "Unique_Id", ("Unique_Id", uid), ("UserName", uid.ToUpperInvariant()), ("LastUnlockedLevel", level), ("AvatarId", 3));
         foreach ((string uid, int level, int score) in new[] { ("u1", 41, 2500), ("u1", 42, 1800), ("u2", 41, 3100), ("u2", 40, 900), ("u3", 41, 4000) })
             TournamentWorld.Row("bubble_leveldata", "Unique_Id/LevelNo", ("Unique_Id", uid), ("LevelNo", level), ("LevelScore", score));
-        Constants.isAgeAbove13 = true;
         DataBaseManager.Instance.CheckForTournaments();
         Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.GetInt("LeaderBoard_LastLevelFetched") == 42, 5f));
         DataBaseManager.Instance.CheckForTournaments(); // the next sync's check fetches the players ahead again
@@ -405,22 +406,24 @@ public class TournamentTests : GameTest
         Assert.False(DataBaseManager.Instance.isFetchingDataOnLaunch);
     }
 
-    // A won level's complete screen lists the level's board: the players ahead that the start's sync fetched (up
-    // to the level slot of the cloud constants beyond the player) with their scores on the level, and the player's
-    // own row with the score just made (level 36's one shot: 800), all ranked by score.
+    // A won level's complete screen lists the level's board: the players ahead that the sync fetched (up to the
+    // level slot of the cloud constants beyond the player; a test player reads them as a new session starts, after
+    // the app was away longer than the session length) with their scores on the level, and the player's own row with
+    // the score just made (level 36's one shot: 800), all ranked by score.
     [Fact]
     public void TheLevelCompleteScreenRanksThePlayerAmongThePlayersAheadOnTheLevel()
     {
         StartServer();
+        AtTheOffice();
         TournamentWorld.Live();
-        PlayerPrefs.SetInt("LeaderBoard_LevelSlot", 3); // the cloud constants
+        TournamentWorld.LeaderBoardConstants();
         foreach ((string uid, int level, int score) in new[] { ("u1", 39, 2500), ("u2", 40, 3100), ("u3", 41, 400) })
         {
             TournamentWorld.Row("bubble_userprofile", "Unique_Id", ("Unique_Id", uid), ("UserName", uid.ToUpperInvariant()), ("LastUnlockedLevel", level), ("AvatarId", 3));
             TournamentWorld.Row("bubble_leveldata", "Unique_Id/LevelNo", ("Unique_Id", uid), ("LevelNo", 36), ("LevelScore", score));
         }
         TournamentWorld.Map(36);
-        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-36");
+        Play("background 400", "wait 5", "tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-36");
         TournamentWorld.Win("Boost");
         WaitFor("LevelCompleteFinish", 10f);
 
@@ -839,7 +842,8 @@ static class TournamentWorld
     }
 
     // The player, named Dana, plays live (the region of the rows the test writes next; the stand-in server
-    // answers the address lookup) with the sync on and today's daily reward taken.
+    // answers the address lookup), or as a test player if at the office, with the sync on and today's daily
+    // reward taken.
     public static void Live()
     {
         Constants.AWSSync = true;
@@ -872,7 +876,8 @@ static class TournamentWorld
 
     public static InMemoryTable Table(string name)
     {
-        return InMemoryTables.Table(PlayerPrefs.HasKey("NonPersonalizedAds") ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2, name);
+        bool live = PlayerPrefs.HasKey("NonPersonalizedAds") && Environment.GetEnvironmentVariable(GameServer.PlayerAddressSetting) == null;
+        return InMemoryTables.Table(live ? RegionEndpoint.USWest2 : RegionEndpoint.APNortheast2, name);
     }
 
     // A row of the non-live players' table keyed on "hash" or "hash/range", strings as S and numbers as N.
@@ -884,6 +889,13 @@ static class TournamentWorld
         foreach ((string name, object value) in attributes)
             row[name] = value is string s ? new AttributeValue { S = s } : new AttributeValue { N = Convert.ToString(value, CultureInfo.InvariantCulture) };
         Table(table).Put(row);
+    }
+
+    // The cloud constants of the per-level board, as in the sample: 3 levels beyond the player's, 20 players.
+    public static void LeaderBoardConstants()
+    {
+        Row("bubble_constants", "ConstantName", ("ConstantName", "LCLeaderBoardLevelSlot"), ("ConstantValue", "3"));
+        Row("bubble_constants", "ConstantName", ("ConstantName", "LCLeaderBoardUserCount"), ("ConstantValue", "20"));
     }
 
     public static void Crown(int id, string rewards)
