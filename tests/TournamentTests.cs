@@ -433,6 +433,18 @@ public class TournamentTests : GameTest
         Assert.Equal(new[] { "1", "2", "3", "4" }, TournamentWorld.Column(board, "txt-rank"));
     }
 
+    // A live player at level 40 joins the running level tournament of five on its start screen.
+    void JoinTheLevelTournamentOfFive()
+    {
+        StartServer();
+        TournamentWorld.Live();
+        SeedLevelTournament("Level_5");
+        TournamentWorld.Map(40);
+        WaitFor("LevelTournament_5_Start");
+        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
+        WaitFor("EpisodeScreen");
+    }
+
     static void SeedLevelTournament(string type)
     {
         // The player finished a level tournament of this kind before, so the next one shuffles its levels.
@@ -499,13 +511,7 @@ public class TournamentTests : GameTest
     [Fact]
     public void ACompletedLevelTournamentPaysItsRewardsAndOffersTheRematch()
     {
-        StartServer();
-        TournamentWorld.Live();
-        SeedLevelTournament("Level_5");
-        TournamentWorld.Map(40);
-        WaitFor("LevelTournament_5_Start");
-        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
-        WaitFor("EpisodeScreen");
+        JoinTheLevelTournamentOfFive();
         Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/RewardButton");
         WaitFor("LevelTournament_5_Reward");
         Tap("LevelTournament_5_Reward/Main-Content/btn-close");
@@ -549,13 +555,7 @@ public class TournamentTests : GameTest
     [Fact]
     public void AfterALevelTournamentLevelIsQuitTheTournamentStartsAgainAndEachWinCountsOnce()
     {
-        StartServer();
-        TournamentWorld.Live();
-        SeedLevelTournament("Level_5");
-        TournamentWorld.Map(40);
-        WaitFor("LevelTournament_5_Start");
-        Tap("LevelTournament_5_Start/Main-Content/btn-ok");
-        WaitFor("EpisodeScreen");
+        JoinTheLevelTournamentOfFive();
         Play("tap EpisodeScreen-Content-1-Level_5/EpisodeContainer/LevelContainer/Level-1");
         TournamentWorld.Win("LevelTournament_5_Boost");
         WaitFor("LevelTournament_5_Boost", 15f);

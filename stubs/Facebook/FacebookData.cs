@@ -6,9 +6,7 @@
 // finds no account, so it is cancelled).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 
 namespace Facebook.Unity
 {
@@ -61,7 +59,6 @@ namespace Facebook.Unity
 
         static FacebookData current;
         string file;
-        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
         // The records, read from the server folder at first use.
         public static FacebookData Current
@@ -69,9 +66,7 @@ namespace Facebook.Unity
             get
             {
                 if (current != null) return current;
-                string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
-                string path = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "Facebook.json");
-                current = path != null && File.Exists(path) ? JsonSerializer.Deserialize<FacebookData>(File.ReadAllText(path), json) : new FacebookData();
+                current = StandInServer.ServerFolder.Read<FacebookData>("Facebook.json", out string path);
                 current.file = path;
                 return current;
             }
@@ -79,9 +74,7 @@ namespace Facebook.Unity
 
         public void Store()
         {
-            if (file == null) return;
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, JsonSerializer.Serialize(this, json));
+            StandInServer.ServerFolder.Write(file, this);
         }
 
         public Account Find(string id)

@@ -6,8 +6,6 @@
 // Callbacks come on the engine loop.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using UnityEngine;
 
 namespace TwitterKit.Unity
@@ -48,16 +46,13 @@ namespace TwitterKit.Unity
 
         static TwitterData current;
         string file;
-        static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
         public static TwitterData Current
         {
             get
             {
                 if (current != null) return current;
-                string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
-                string path = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, "Twitter.json");
-                current = path != null && File.Exists(path) ? JsonSerializer.Deserialize<TwitterData>(File.ReadAllText(path), json) : new TwitterData();
+                current = StandInServer.ServerFolder.Read<TwitterData>("Twitter.json", out string path);
                 current.file = path;
                 return current;
             }
@@ -65,9 +60,7 @@ namespace TwitterKit.Unity
 
         public void Store()
         {
-            if (file == null) return;
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, JsonSerializer.Serialize(this, json));
+            StandInServer.ServerFolder.Write(file, this);
         }
     }
 
