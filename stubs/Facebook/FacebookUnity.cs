@@ -60,14 +60,10 @@ namespace Facebook.Unity
         internal AccessToken(FacebookData.Login login)
         {
             UserId = login.UserId;
-            TokenString = login.Token;
-            ExpirationTime = login.Expires;
             Permissions = login.Permissions.ToArray();
         }
 
         public string UserId { get; private set; }
-        public string TokenString { get; private set; }
-        public DateTime ExpirationTime { get; private set; }
         public IEnumerable<string> Permissions { get; private set; }
     }
 

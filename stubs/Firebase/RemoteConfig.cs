@@ -12,10 +12,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -72,10 +70,8 @@ namespace Firebase.RemoteConfig
         // The server's values now: the folder's file when the setting names a folder (none while it has no file).
         static Dictionary<string, string> Server()
         {
-            string folder = Environment.GetEnvironmentVariable(Amazon.DynamoDBv2.InMemoryTables.FolderSetting);
-            if (string.IsNullOrEmpty(folder)) return ServerValues;
-            string file = Path.Combine(folder, "RemoteConfig.json");
-            return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+            Dictionary<string, string> kept = StandInServer.ServerFolder.Read<Dictionary<string, string>>("RemoteConfig.json", out string file);
+            return file == null ? ServerValues : kept;
         }
 
         static Dictionary<string, string> fetched;

@@ -1,6 +1,6 @@
-// Part of the stand-ins for the sign-in services (Facebook, Twitter): their records are kept in a file of the
-// server folder, "<GAME_SERVER_FOLDER>/<name>", read at first use and written whole after each change; with the
-// setting unset there is no file and the records live in memory.
+// Part of the stand-ins that keep their records in a file of the server folder, "<GAME_SERVER_FOLDER>/<name>"
+// (the sign-in services, read at first use and written whole after each change; the remote config, read at each
+// fetch); with the setting unset there is no file and the records live in memory.
 using System;
 using System.IO;
 using System.Text.Json;
