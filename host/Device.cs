@@ -14,7 +14,10 @@
 //   show [path]             the texts the top screen (or the object at the path) shows, by their path in it
 //
 // wait and background take their seconds, show none, the others one frame each; a path with no active object
-// there prints one line and the run goes on.
+// there prints one line and the run goes on. As the event system gives a tap to what is drawn on top, tap, type
+// and pick reach only the top screen (GameController.PeekScreen) and what the canvas draws above it, and the
+// scene's own objects (the map's levels) only while no popup is over the full screen; one beneath prints one
+// line (tap <path>: under <top screen>) and nothing else happens.
 // As the engine's event system does, a control's handler that throws is logged and the run goes on; each error
 // and exception the game logs is printed to standard error, a line each, as the player's log has it.
 using System;
@@ -76,14 +79,16 @@ public class Device
                 return false;
             case "tap":
                 GameObject target = At(rest, line);
-                if (target != null) Tap(target, rest);
+                if (target != null && !Under(target, "tap " + rest)) Tap(target, rest);
                 return target != null;
             case "type":
                 // The path is the longest run of words that names an object; the text is what follows.
                 for (int n = words.Length; n > 1; n--)
                 {
-                    GameObject go = Find(string.Join(" ", words, 1, n - 1));
+                    string fieldPath = string.Join(" ", words, 1, n - 1);
+                    GameObject go = Find(fieldPath);
                     if (go == null) continue;
+                    if (Under(go, "type " + fieldPath)) return true;
                     InputField field = Control<InputField>(go, line);
                     if (field == null) return false;
                     field.text = string.Join(" ", words, n, words.Length - n);
@@ -94,7 +99,9 @@ public class Device
                 return false;
             case "pick":
                 if (words.Length < 3 || !int.TryParse(words[words.Length - 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int option)) break;
-                GameObject list = At(rest.Substring(0, rest.LastIndexOf(' ')), line);
+                string listPath = rest.Substring(0, rest.LastIndexOf(' '));
+                GameObject list = At(listPath, line);
+                if (list != null && Under(list, "pick " + listPath)) return true;
                 Dropdown dropdown = list != null ? Control<Dropdown>(list, line) : null;
                 if (dropdown != null) Send(() => dropdown.value = option);
                 return dropdown != null;
@@ -127,6 +134,28 @@ public class Device
         GameObject go = Find(path);
         if (go == null) Say(line + ": no active object at " + path);
         return go;
+    }
+
+    // True, said, when the object is beneath the top screen: on a screen under it on the canvas, or out in the scene
+    // while a popup is over the full screen.
+    static bool Under(GameObject go, string what)
+    {
+        GameController game = GameController.instance;
+        GameObject top = game != null ? game.PeekScreen() : null;
+        if (top == null) return false;
+        Transform canvas = game.UICanvas.transform, layer = go.transform;
+        while (layer.parent != null && layer.parent != canvas) layer = layer.parent;
+        Canvas own = layer.GetComponent<Canvas>();
+        bool onTop = layer.parent == null ? game.GameWindowStack.Count == 1 : own != null && own.overrideSorting && own.sortingOrder > 0;
+        // The canvas draws its children in order (a nested canvas sorted above them last): the top screen, then what
+        // comes after it.
+        for (int i = canvas.childCount - 1; i >= 0 && layer.parent == canvas && !onTop; i--)
+        {
+            onTop = canvas.GetChild(i) == layer;
+            if (canvas.GetChild(i) == top.transform) break;
+        }
+        if (!onTop) Say(what + ": under " + top.name);
+        return !onTop;
     }
 
     static GameObject Find(string path)

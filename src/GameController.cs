@@ -1,7 +1,7 @@
 /*
- * Runs the UI screen flow. Screens are prefabs under "Prefabs/UIScreens 1", kept as children of
- * UICanvas under their plain name: a full screen is shown again on its next spawn, a popup comes as a
- * new copy once it has been switched off. The shown ones
+ * Runs the UI screen flow. Screens are prefabs under "Prefabs/UIScreens 1", made as children of
+ * UICanvas under their plain name: a full screen is kept and shown again on its next spawn, a popup is
+ * destroyed once it has closed and comes as a new copy. The shown ones
  * sit on StackManager's popup stack: a spawn pushes, a despawn pops the top and lets its
  * UIScreenTransition play out before the screen is switched off. A full screen (the episode map,
  * gameplay) clears the stack under a loading cover. Every spawn and finished despawn is announced
@@ -92,6 +92,7 @@ public class GameController : MonoBehaviour
 
     string loadingScreenName = string.Empty;
     float loadingScreenTime;
+    readonly List<string> fullScreenNames = new List<string>();
 
     public Stack<GameObject> GameWindowStack
     {
@@ -137,6 +138,10 @@ public class GameController : MonoBehaviour
 
         if (isFullScreen)
         {
+            if (!fullScreenNames.Contains(screenName))
+            {
+                fullScreenNames.Add(screenName);
+            }
             while (PeekScreen() != null)
             {
                 OnUIScreenScreenDespawnDone(PopScreeen());
@@ -144,9 +149,10 @@ public class GameController : MonoBehaviour
         }
 
         Transform loaded = UICanvas.transform.Find(screenName);
-        // A popup no longer shown comes again as a new copy of its prefab: the popups do their work as they
-        // are made (a board fills once, the crown status plays its progress in Start). The full screens (the
-        // map, the gameplay) keep theirs, with what other screens handed them while they were hidden.
+        // A popup no longer shown (closed this frame, or switched off without a despawn) comes again as a new
+        // copy of its prefab: the popups do their work as they are made (a board fills once, the crown status
+        // plays its progress in Start). The full screens (the map, the gameplay) keep theirs, with what other
+        // screens handed them while they were hidden.
         if (loaded != null && !isFullScreen && !loaded.gameObject.activeSelf)
         {
             DestroyImmediate(loaded.gameObject);
@@ -304,12 +310,20 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The end of a despawn: the screen is switched off (it stays under UICanvas for the next
-    /// spawn) and the status events go out. The stack is left as it is.
+    /// The end of a despawn: the screen is switched off and the status events go out. A full screen
+    /// stays under UICanvas for its next spawn; a popup is done with: it is destroyed on the next
+    /// frame, once what it handed on as it was switched off has run (the coin shop's next offer, an
+    /// Invoke at no delay), and with it what it still had going (the spot ad's carousel). The quit
+    /// confirmation alone stays switched off, as it leaves the game 0.15 s after it has closed. The
+    /// stack is left as it is.
     /// </summary>
     public void OnUIScreenScreenDespawnDone(GameObject screen)
     {
         screen.SetActive(false);
+        if (!fullScreenNames.Contains(screen.name) && screen.name != QuitScreenName)
+        {
+            StartCoroutine(DestroyClosedPopup(screen));
+        }
         if (EpisodeScreenStatusUpdateEvent != null)
         {
             EpisodeScreenStatusUpdateEvent(false, screen);
@@ -317,6 +331,15 @@ public class GameController : MonoBehaviour
         if (GameplayScreenStatusUpdateEvent != null)
         {
             GameplayScreenStatusUpdateEvent(false, screen.name);
+        }
+    }
+
+    IEnumerator DestroyClosedPopup(GameObject screen)
+    {
+        yield return null;
+        if (screen != null && !screen.activeSelf)
+        {
+            Destroy(screen);
         }
     }
 

@@ -34,12 +34,22 @@ public static class EpisodeMap
         return EpisodeScrollManager.Instance.levelContainer.transform.Find("Level-" + level);
     }
 
-    // The player taps a level button on the map.
+    // The player taps a level button on the map, once the day's daily reward that covers it (from level 6, at the
+    // day's first start) is closed with the back key: a tap beneath a popup does not reach the map.
     public static void Press(int level)
     {
+        CloseTheDailyReward();
         EngineLoop.RunUntil(() => LannoLin.Controllers.InputController.canInput, 5f);
         Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-" + level);
         EngineLoop.Run(1.5f);
+    }
+
+    public static void CloseTheDailyReward()
+    {
+        if (Top != "DailyRewards") return;
+        Ready();
+        Play("back");
+        WaitFor("EpisodeScreen");
     }
 
     // Past level 12 the booster screen serves a video, which loads 5 s after the ads start; its help comes over the

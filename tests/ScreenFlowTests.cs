@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using LannoLin.Controllers;
 using UnityEngine;
 using Xunit;
@@ -34,6 +36,30 @@ public class ScreenFlowTests : GameTest
         Assert.Equal("EpisodeScreen", Scene.Top);
         PressBack();
         Assert.Equal("QuitConfirmGame", Scene.Top);
+    }
+
+    // The device gives a tap to what is drawn on top: a level tapped beneath the daily reward is not taken (a line
+    // says so), the popup stays and its own close works, and then the level opens its booster screen.
+    [Fact]
+    public void ATapBeneathAPopupIsNotTakenAndThePopupsOwnCloseWorks()
+    {
+        const string level = "EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-6";
+        EpisodeMap.Launch(6);
+        Scene.WaitFor("DailyRewards");
+        TextWriter console = Console.Out;
+        StringWriter said = new StringWriter();
+        Console.SetOut(said);
+        try { Scene.Play("tap " + level); } finally { Console.SetOut(console); }
+        EngineLoop.Run(1.5f);
+
+        Assert.EndsWith("tap " + level + ": under DailyRewards", said.ToString().Trim());
+        Assert.Equal("DailyRewards", Scene.Top);
+        Scene.Tap("DailyRewards/Main-Content/Boxes/Box-3/Box-3");
+        EngineLoop.Run(5f);
+        Scene.Tap("DailyRewards/Main-Content/Top-Panel/btn-close");
+        Scene.WaitFor("EpisodeScreen");
+        EpisodeMap.Press(6);
+        Assert.Equal("Boost", Scene.Top);
     }
 
     [Fact]

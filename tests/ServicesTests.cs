@@ -402,6 +402,10 @@ public class ServicesTests : GameTest
         StartServer();
         OtherGames("Farm,Cakes", "Cakes", "Farm");
         LaunchWithSpotAd();
+        WaitFor("FreeGiftRewardPopup"); // level 4's gift and the spot ad's popup close first
+        Press("FreeGiftRewardPopup/btn-ok");
+        WaitFor("TryOtherGameScreenLC");
+        Press("TryOtherGameScreenLC/Main-Content/btn-close");
 
         // The player has seen the popup before: the row of counts exists.
         InMemoryTables.Save(RegionEndpoint.USWest2, new SpotAdIndividualData { UniqueId = UserProfile.uniqueId });
@@ -413,7 +417,7 @@ public class ServicesTests : GameTest
 
         Press("TryOtherGameScreen/Main-Content/Scroll/GamePanel/Cakes/btn-download", 2f);
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.cakes", Assert.Single(Application.OpenedUrls));
-        Assert.False(Scene.Canvas.Find("TryOtherGameScreen").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("TryOtherGameScreen"));
         EngineLoop.Run(1f);
         Dictionary<string, AttributeValue> counts = Table("bubble_spot_ad_individual_data").Items
             .Single(r => r["UniqueId"].S == UserProfile.uniqueId);
@@ -437,9 +441,30 @@ public class ServicesTests : GameTest
         EngineLoop.Run(6f);
         Press("TryOtherGameScreenLC/Main-Content/btn-download", 2f);
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.cakes", Assert.Single(Application.OpenedUrls));
-        Assert.False(Scene.Canvas.Find("TryOtherGameScreenLC").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("TryOtherGameScreenLC"));
         EpisodeMap.Press(4);
         Press("Boost/Main-Content/btn-close", 5f);
         Assert.Equal("EpisodeScreen", Top);
+    }
+
+    // A closed popup is done with: once the spot ad's popup has closed, its carousel no longer takes the input away
+    // every five seconds, and a level tapped later is taken the first time.
+    [Fact]
+    public void OnceTheSpotAdsPopupHasClosedTheInputIsNeverTakenAway()
+    {
+        StartServer();
+        OtherGames("Farm,Cakes", "Cakes", "Farm");
+        LaunchWithSpotAd();
+        WaitFor("FreeGiftRewardPopup");
+        Press("FreeGiftRewardPopup/btn-ok");
+        WaitFor("TryOtherGameScreenLC");
+        Press("TryOtherGameScreenLC/Main-Content/btn-close");
+        Assert.Equal("EpisodeScreen", Top);
+        Ready();
+
+        Assert.False(EngineLoop.RunUntil(() => !LannoLin.Controllers.InputController.canInput, 11f));
+        Play("tap EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-4");
+        EngineLoop.Run(1.5f);
+        Assert.Equal("Boost", Top);
     }
 }

@@ -220,6 +220,7 @@ public class ShopTests : GameTest
         Shop.Launch(30);
         StartupOfferController startup = Singleton<StartupOfferController>.Instance;
         EngineLoop.Run(1f);
+        EpisodeMap.CloseTheDailyReward();
         Shop.OpenCoinShop();
 
         Tap("SilverCoinShop_2/Main-Content/btn-close");
@@ -278,7 +279,7 @@ public class ShopTests : GameTest
 
         // When the offer starts, the map shows its popup.
         Assert.True(EngineLoop.RunUntil(() => offers.isOfferAvailable, 15f));
-        Assert.False(Scene.Canvas.Find("PreviousOfferScreen").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("PreviousOfferScreen"));
         EngineLoop.Step();
         Assert.Equal("OfferScreen", Top);
         Assert.Equal(1, offers.CurrentOfferShowCount);
@@ -286,7 +287,7 @@ public class ShopTests : GameTest
         Assert.True(EngineLoop.RunUntil(() => !offers.isOfferAvailable, 4f));
         EngineLoop.Step();
         Assert.Equal("EpisodeScreen", Top);
-        Assert.False(Scene.Canvas.Find("OfferScreen").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("OfferScreen"));
         Assert.Contains("00:00:00", shown);
     }
 
@@ -359,7 +360,7 @@ public class ShopTests : GameTest
         EngineLoop.Run(1f);
 
         Assert.Equal("EpisodeScreen", Top);
-        Assert.False(Scene.Canvas.Find("SubscriptionBlue1").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("SubscriptionBlue1"));
         Assert.False(VipOn);
     }
 
@@ -478,7 +479,7 @@ public class ShopTests : GameTest
         Tap("SubscriptionRewardAnim1/Main-Content/SubscriptionRewardAnim/btn-great");
         EngineLoop.Run(1.5f);
 
-        Assert.False(Scene.Canvas.Find("SubscriptionRewardAnim1").gameObject.activeSelf);
+        Assert.Null(Scene.Canvas.Find("SubscriptionRewardAnim1"));
         Assert.Equal(5, UserProfile.CoinBalance);
         Assert.Equal(new[] { powers[0] + 2, powers[1] + 1, powers[2] + 2 }, new[] { 4, 6, 7 }.Select(UserProfile.instance.GetPowerCount));
         Assert.False(Singleton<SubscriptionController>.Instance.isRewardAvailable);
