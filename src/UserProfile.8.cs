@@ -135,7 +135,7 @@ public partial class UserProfile : MonoBehaviour
 	private static bool _isRuntimeEpisode=false;
 	private static List<SessionData> _sessionDetails = new List<SessionData>();
 	private static int _CurrentLevel = 1;
-	private static int _TotalLevels = 1000;
+	private static int _TotalLevels = 80;
 	private static int _TotalThemeLevles = 25;
 	public static int UnlockLevelForTheme = 0;
 	private static int _CoinBalance = 0;

@@ -347,6 +347,31 @@ public class EpisodeTests : GameTest
         EpisodeMap.AssertRanClean();
     }
 
+    // Level 80 is the last level that ships (UserProfile's total): won, it stays the last unlocked level, Next
+    // brings no next level, and the map shows the last level's end, at once and at the next start.
+    [Fact]
+    public void ThePlayerWinsTheLastLevelAndTheMapShowsItsEnd()
+    {
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected();
+        EpisodeMap.Launch(80, won: true);
+        EpisodeMap.Press(80);
+
+        TournamentWorld.Win("Boost");
+        WaitFor("LevelCompleteFinish", 10f);
+        Assert.True(LevelCompleteFinish.IsCalledCongartulations);
+        Tap("LevelCompleteFinish/Main-Content/btn-next");
+        WaitFor("EpisodeScreen", 10f);
+        EngineLoop.Run(8f);
+
+        Assert.Equal(80, UserProfile.LastUnlokedLevel);
+        Assert.Equal(UserProfile.instance.GetLevelData(80).LevelStar, EpisodeMap.LevelButton(80).Find("Level-Content/enable/star").Cast<Transform>().Count(s => s.gameObject.activeSelf));
+        EngineLoop.Quit();
+        Scene.Launch();
+        EngineLoop.Run(5f);
+        Assert.Equal(80, UserProfile.LastUnlokedLevel);
+        EpisodeMap.AssertRanClean();
+    }
+
     // A gift level's booster screen (13 gives the rainbow fusion, power 6) points its help at the gifted booster: the
     // other boosters and Continue take no input until the player picks it, then Continue starts the level with it.
     [Fact]
