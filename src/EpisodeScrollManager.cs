@@ -85,11 +85,11 @@ public class EpisodeScrollManager : MonoBehaviour
     {
         bool isRuntimeEpisode = false;
         int loopEpisodeNumber = 0;
-        if (episodeNumber>10)
+        if (episodeNumber>UserProfile.instance.staticEpisodes)
         {
             isRuntimeEpisode = true;
-            loopEpisodeNumber = episodeNumber%10;
-            if (loopEpisodeNumber == 0)loopEpisodeNumber = 10;
+            loopEpisodeNumber = episodeNumber%UserProfile.instance.staticEpisodes;
+            if (loopEpisodeNumber == 0)loopEpisodeNumber = UserProfile.instance.staticEpisodes;
         }
         
         var startLevel = (((episodeNumber - 1)*40)+1);
@@ -300,6 +300,7 @@ public class EpisodeScrollManager : MonoBehaviour
         if (!IsInvoking("ObserveEpisodeScroll"))
             InvokeRepeating("ObserveEpisodeScroll", 0.1f, 0.3f);
 
+        PrepareRuntimeEpisodes();
         SyncMapProgress(false);
 
         if(!isStoryAnim){

@@ -182,6 +182,7 @@ public class UpdateManager : Singleton<UpdateManager>
                 EpisodeScreenManager.instance.StopCoroutine("StateManager");
                 EpisodeScrollManager.Instance.PrepareRuntimeEpisodes();
                 EpisodeScreenManager.instance.StartCoroutine("StateManager");
+                EpisodeScrollManager.Instance.SyncMapProgress(true);
                 EpisodeScrollManager.Instance.SetcurrentUnlockParticle_sync();
             }
         }

@@ -239,28 +239,41 @@ public class CloudTests : GameTest
         Assert.Equal(new[] { "2", "1" }, new[] { row["PlayedTotalLevels"].N, row["CompletedLevels"].N });
     }
 
-    // A test player (office address) who has passed the game's own episodes comes back after a while: the
-    // session update asks the episode table of this version, and the new episode's files are downloaded from
-    // the test bucket and added to the map.
+    // A test player (office address) who has won the last level that ships comes back after a while, once the episode
+    // table of this version names 120 levels: the session update downloads episode 3's files (the sample's, on the
+    // test bucket), the map builds its buttons, and level 81 opens and plays from its downloaded file.
     [Fact]
-    public void ANewEpisodeIsDownloadedWhenATestPlayerPastTheLastEpisodeComesBack()
+    public void ANewEpisodeIsDownloadedAndItsFirstLevelPlayedWhenATestPlayerAtTheLastLevelComesBack()
     {
-        string folder = Path.Combine(DataPath, "S3", "bubble-shooter-test", "runtime-episodes", "episode-26-xmls");
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "Episode-26.xml"), "<Episode><TotalLevels value=\"40\"/><EpisodeNumber value=\"26\"/>"
-            + "<EpisodeName value=\"Isle\"/><Frequencies><RateButton value=\"1010\"/><RatePopup value=\"1020\"/><FbLogin value=\"1030\"/>"
-            + "</Frequencies><HardLevelDetails value=\"1005\"/><LevelSymbols><symbol LevelNos=\"1001\" id=\"1\" hardLevel=\"0\"/></LevelSymbols></Episode>");
-        for (int i = 1001; i <= 1040; i++)
-            File.WriteAllText(Path.Combine(folder, "Level-" + i + ".xml"), "<Level><No>" + i + "</No></Level>");
+        string sample = Path.Combine(AppContext.BaseDirectory, "Server", "Sample", "S3");
+        foreach (string file in Directory.GetFiles(Path.Combine(sample, "bubble-shooter-test"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(DataPath, "S3", Path.GetRelativePath(sample, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
         AtTheOffice();
-        CloudWorld.ReachedOnAnotherDevice(961);
+        Singleton<DailyRewardManager>.Instance.DailyRewardCollected();
+        CloudWorld.Launch(before: profile =>
+        {
+            CloudWorld.Played(profile, 80, 3000);
+            LevelData last = profile.GetLevelData(80);
+            last.LevelScore = 3000;
+            profile.UpdateLevelData(last);
+        });
+        CloudWorld.Synced();
         InMemoryTables.Save(RegionEndpoint.APNortheast2, new EpisodeUpdateData
-            { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 1040 });
-        Play("background 301", "wait 5");
+            { AppVersion = UserProfile.instance.AppVersion, Platform = UserProfile.instance.PlatForm, TotalLevels = 120 });
+        Play("background 401", "wait 5");
 
-        Assert.Equal(1040, UserProfile.TotalLevels);
-        Assert.Equal("Isle", Assert.Single(UpdateManager.Instance.EpisodeDetails).EpisodeName);
-        HasElement(UserProfile.instance.CheckIfLevelExists("Level-1040", "Episodelevels"), "No");
+        Assert.Equal(120, UserProfile.TotalLevels);
+        Assert.Equal(81, UserProfile.LastUnlokedLevel);
+        Assert.True(EpisodeMap.LevelButton(81).Find("Level-Content/enable").gameObject.activeInHierarchy);
+        EpisodeMap.Press(81);
+        Assert.Equal("Level 81", EpisodeMap.Boost.levelTitle.text);
+        EpisodeMap.PlayOnBoost();
+        Assert.Equal(new[] { 1, 1, 1 }, LevelInfo.instance._BubbleList[0].Take(3).Select(b => b._BubbleType));
+        EpisodeMap.AssertRanClean();
     }
 
     // The IP lookup decides who plays Live: an address on the game's office list is a Local (test) player,
