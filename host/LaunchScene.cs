@@ -74,7 +74,10 @@ public static class LaunchScene
         GameObject subscription = Inactive("SubscriptionController");
         subscription.AddComponent<SubscriptionController>();
 
-        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, levelData, leaderBoard, inApp, subscription })
+        GameObject update = Inactive("UpdateManager");
+        update.AddComponent<UpdateManager>();
+
+        foreach (GameObject root in new[] { canvas, controller, ui, camera, profile, firebase, input, hardLevels, levelData, leaderBoard, inApp, subscription, update })
             root.SetActive(true);
     }
 

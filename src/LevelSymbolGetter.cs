@@ -77,7 +77,7 @@ public class LevelSymbolGetter : MonoBehaviour
 				}
 			}
 		}
-		else if (UserProfile.isRuntimeEpisode && episodeNo != 0)
+		else if (UserProfile.isRuntimeEpisode && episodeNo > UserProfile.instance.staticEpisodes)
 		{
 			List<LevelSymbolData> levelSymbollevels = Singleton<UpdateManager>.Instance.EpisodeDetails.Find(o => o.EpisodeNumber == episodeNo).levelsymbols;
 			
