@@ -421,8 +421,8 @@ public class ServicesTests : GameTest
         Assert.Equal("1", counts["Banner_Cakes_1.png"].N);
     }
 
-    // Once the spot ad's pictures are there, the map offers the other games once a start, one at a time: every five
-    // seconds the next one slides in, and the download button opens the one shown. Back on the map it comes no more.
+    // Once the spot ad's pictures are there, the map offers the other games once a start, one at a time (no
+    // congratulations before the last level): every five seconds the next one slides in, and the download button opens the one shown. Back on the map it comes no more.
     [Fact]
     public void TheMapOffersTheOtherGamesOnceTheyTakeTurnsAndDownloadOpensTheOneShown()
     {
@@ -433,6 +433,7 @@ public class ServicesTests : GameTest
         Press("FreeGiftRewardPopup/btn-ok");
         WaitFor("TryOtherGameScreenLC", ready: false);
         Assert.Equal(2, Scene.Canvas.Find("TryOtherGameScreenLC/Main-Content/Circles").childCount);
+        Assert.Equal("", Scene.Canvas.Find("TryOtherGameScreenLC/Main-Content/Top-Panel/Image-Header/Text").GetComponent<Text>().text);
 
         EngineLoop.Run(6f);
         Press("TryOtherGameScreenLC/Main-Content/btn-download", 2f);
