@@ -387,7 +387,7 @@ public class SocialTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The daily reward's shares, once a box is opened: the Twitter share signs in as the device's account and
+    // The daily reward's shares, hidden until a box is opened: the Twitter share signs in as the device's account and
     // tweets, paying 5 coins; the Facebook share of a logged-out player connects first (the first login's 10
     // coins), and the connection screen closes itself and the reward posts.
     [Fact]
@@ -396,6 +396,7 @@ public class SocialTests : GameTest
         Sample();
         CloudWorld.ReachedOnAnotherDevice(6);
         WaitFor("DailyRewards");
+        Assert.False(Scene.Canvas.Find("DailyRewards/Main-Content/Bottom-Panel").gameObject.activeSelf);
         Tap("DailyRewards/Main-Content/Boxes/Box-3/Box-3");
         EngineLoop.Run(5f);
         int coins = UserProfile.CoinBalance;
