@@ -136,8 +136,9 @@ public class Device
         return go;
     }
 
-    // True, said, when the object is beneath the top screen: on a screen under it on the canvas, or out in the scene
-    // while a popup is over the full screen.
+    // True, said, when the object is beneath the top screen: on a screen under it on the canvas, before it in the screen
+    // it is nested in (the star tournament's help on its booster screen), or out in the scene while a popup is over the
+    // full screen.
     static bool Under(GameObject go, string what)
     {
         GameController game = GameController.instance;
@@ -146,16 +147,30 @@ public class Device
         Transform canvas = game.UICanvas.transform, layer = go.transform;
         while (layer.parent != null && layer.parent != canvas) layer = layer.parent;
         Canvas own = layer.GetComponent<Canvas>();
-        bool onTop = layer.parent == null ? game.GameWindowStack.Count == 1 : own != null && own.overrideSorting && own.sortingOrder > 0;
-        // The canvas draws its children in order (a nested canvas sorted above them last): the top screen, then what
-        // comes after it.
-        for (int i = canvas.childCount - 1; i >= 0 && layer.parent == canvas && !onTop; i--)
-        {
-            onTop = canvas.GetChild(i) == layer;
-            if (canvas.GetChild(i) == top.transform) break;
-        }
+        bool onTop = layer.parent == null ? game.GameWindowStack.Count == 1
+            : own != null && own.overrideSorting && own.sortingOrder > 0 || !DrawnBefore(go.transform, top.transform);
         if (!onTop) Say(what + ": under " + top.name);
         return !onTop;
+    }
+
+    // A parent draws its children in order (a nested canvas sorted above them last): true when the object is in a
+    // branch that comes before the top screen's where the two branches meet.
+    static bool DrawnBefore(Transform go, Transform top)
+    {
+        for (Transform t = top; t.parent != null; t = t.parent)
+            for (Transform d = go; d != null; d = d.parent)
+            {
+                if (d == t) return false;
+                if (d.parent == t.parent) return Index(d) < Index(t);
+            }
+        return false;
+    }
+
+    static int Index(Transform t)
+    {
+        int i = 0;
+        while (t.parent.GetChild(i) != t) i++;
+        return i;
     }
 
     static GameObject Find(string path)

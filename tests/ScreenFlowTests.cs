@@ -46,13 +46,10 @@ public class ScreenFlowTests : GameTest
         const string level = "EpisodeScreen-Content-1/EpisodeContainer/LevelContainer/Level-6";
         EpisodeMap.Launch(6);
         Scene.WaitFor("DailyRewards");
-        TextWriter console = Console.Out;
-        StringWriter said = new StringWriter();
-        Console.SetOut(said);
-        try { Scene.Play("tap " + level); } finally { Console.SetOut(console); }
+        string said = Said("tap " + level);
         EngineLoop.Run(1.5f);
 
-        Assert.EndsWith("tap " + level + ": under DailyRewards", said.ToString().Trim());
+        Assert.EndsWith("tap " + level + ": under DailyRewards", said);
         Assert.Equal("DailyRewards", Scene.Top);
         Scene.Tap("DailyRewards/Main-Content/Boxes/Box-3/Box-3");
         EngineLoop.Run(5f);
@@ -60,6 +57,33 @@ public class ScreenFlowTests : GameTest
         Scene.WaitFor("EpisodeScreen");
         EpisodeMap.Press(6);
         Assert.Equal("Boost", Scene.Top);
+    }
+
+    // A screen nested in another is drawn over what comes before it there: beneath the star tournament's help on a won
+    // level's booster screen, Play is not taken until the help is closed.
+    [Fact]
+    public void ATapBeneathAHelpOnItsScreenIsNotTaken()
+    {
+        EpisodeMap.Launch(3, won: true);
+        PlayerPrefs.SetInt("Show_PreviousLevel_Help", 0); // as a star tournament's start sets it
+        EpisodeMap.Press(2);
+        Scene.WaitFor("Tournament_Help");
+
+        Assert.EndsWith("tap Boost/Main-Content/btn-play: under Tournament_Help", Said("tap Boost/Main-Content/btn-play"));
+        EngineLoop.Run(1.5f);
+        Assert.Equal("Tournament_Help", Scene.Top);
+        Scene.Tap("Boost/Tournament_Help/Main-Content/btn-close");
+        Scene.WaitFor("Boost");
+    }
+
+    // What the device prints for the input line.
+    static string Said(string line)
+    {
+        TextWriter console = Console.Out;
+        StringWriter said = new StringWriter();
+        Console.SetOut(said);
+        try { Scene.Play(line); } finally { Console.SetOut(console); }
+        return said.ToString().Trim();
     }
 
     [Fact]
