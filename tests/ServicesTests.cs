@@ -426,7 +426,8 @@ public class ServicesTests : GameTest
     }
 
     // Once the spot ad's pictures are there, the map offers the other games once a start, one at a time (no
-    // congratulations before the last level): every five seconds the next one slides in, and the download button opens the one shown. Back on the map it comes no more.
+    // congratulations before the last level): every five seconds the next one slides in, and the download button
+    // opens the one shown. Back on the map it comes no more.
     [Fact]
     public void TheMapOffersTheOtherGamesOnceTheyTakeTurnsAndDownloadOpensTheOneShown()
     {
