@@ -245,13 +245,7 @@ public class CloudTests : GameTest
     [Fact]
     public void ANewEpisodeIsDownloadedAndItsFirstLevelPlayedWhenATestPlayerAtTheLastLevelComesBack()
     {
-        string sample = Path.Combine(AppContext.BaseDirectory, "Server", "Sample", "S3");
-        foreach (string file in Directory.GetFiles(Path.Combine(sample, "bubble-shooter-test"), "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(DataPath, "S3", Path.GetRelativePath(sample, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        StandInServer.GameServer.KeepDataIn(DataPath);
         AtTheOffice();
         Singleton<DailyRewardManager>.Instance.DailyRewardCollected();
         CloudWorld.Launch(before: profile =>
