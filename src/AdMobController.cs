@@ -189,11 +189,11 @@ using GoogleMobileAds.Api;
             }
             else if (lastAdPlacement == AdPlacement.Rescue)
             {
-                Singleton<AdMobController_RescueScreen>.Instance.ShowRewardedVideo();
+                return Singleton<AdMobController_RescueScreen>.Instance.ShowRewardedVideo();
             }
             else if (lastAdPlacement == AdPlacement.BoostScreen)
             {
-                Singleton<AdMobController_BoostScreen>.Instance.ShowRewardedVideo();
+                return Singleton<AdMobController_BoostScreen>.Instance.ShowRewardedVideo();
             }
         }
         return false;
