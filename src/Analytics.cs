@@ -223,6 +223,7 @@ public class Analytics : MonoBehaviour
 
             int Adsum = 0;
             int adSessions = 0;
+            int adDataSessions = 0;
             bool HasAdData = false;
             foreach (KeyValuePair<int, int> key in sessionAdData)
             {
@@ -230,9 +231,10 @@ public class Analytics : MonoBehaviour
                 if (key.Value > -1)
                 {
                     HasAdData = true;
+                    Adsum = Adsum + key.Value;
+                    adDataSessions++;
                 }
-                Adsum = Adsum + key.Value;
-                if (HasAdData && adSessions == 3)
+                if (HasAdData && adSessions >= 3)
                 {
                     break;
                 }
@@ -248,7 +250,7 @@ public class Analytics : MonoBehaviour
             }
             else
             {
-                float adavgvalue = (float)Adsum / (float)adSessions;
+                float adavgvalue = (float)Adsum / (float)adDataSessions;
 
                 if (adavgvalue >= 2)
                 {
