@@ -35,5 +35,9 @@ public class BGAspect : MonoBehaviour
 			float scaleRatio = aspectRatio/1.77f;
 			transform.localScale = new Vector3(currentScale.x * scaleRatio,currentScale.y * scaleRatio,currentScale.z);
 		}
+		else
+		{
+			transform.localScale = currentScale;
+		}
 	}
 }
