@@ -15,6 +15,11 @@ public class BlinkImage : MonoBehaviour {
         StartCoroutine(StartBlinking());
     }
 
+    void OnDisable()
+    {
+        StopAllCoroutines();
+    }
+
     IEnumerator StartBlinking()
     {
         yield return new WaitForSeconds(0.5f);
