@@ -361,14 +361,14 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                 break;
                             // This piece covers three cells: both cells below the anchor and the
                             // cell two rows down in the anchor's column. An even anchor is
-                            // rejected at row 0, at columns 0 and 10, or when row+2 equals the
-                            // count. An odd anchor is rejected only on the last row.
+                            // rejected at row 0, at columns 0 and 10, or when row+2 reaches the
+                            // count. An odd anchor is rejected only when row+2 reaches the count.
                             case 51: //For Boss 1
                                 if (row_number % 2 == 0) {
-                                    if (row_number == 0 || column_number == 0 || column_number == 10 || row_number + 2 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                    if (row_number == 0 || column_number == 0 || column_number == 10 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                         flag = false;
                                     }
-                                } else if (row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                } else if (row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                     flag = false;
                                 }
 
@@ -415,10 +415,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // and 10 on even rows, and 0 and 9 on odd rows.
                             case 52: //For Boss 2
                                 if (row_number % 2 == 0) {
-                                    if (row_number <= 2 || column_number == 0 || column_number == 10 || row_number + 2 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                    if (row_number <= 2 || column_number == 0 || column_number == 10 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                         flag = false;
                                     }
-                                } else if (row_number <= 2 || column_number == 0 || column_number == 9 || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                } else if (row_number <= 2 || column_number == 0 || column_number == 9 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                     flag = false;
                                 }
 
@@ -843,9 +843,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                         // every seed cell falls outside the grid.
                         LevelCreator.instance.SetLog ("Seed Added to " + child_gameObject.name);
 
-                        // For three-digit names, Substring(5) gives the same number as
-                        // Substring(4,3) does elsewhere: Row-023 gives 23.
-                        int row_number = int.Parse (child_gameObject.transform.parent.parent.name.Substring (5)); //Row-023
+                        // The row number is parsed with Substring(4,3) as it is elsewhere:
+                        // Row-023 gives 23.
+                        int row_number = int.Parse (child_gameObject.transform.parent.parent.name.Substring (4, 3)); //Row-023
                         int column_number = int.Parse (child_gameObject.transform.name.Substring (6)); //block-1
 
                         // flip is true when the clicked row is even, and it decides whether seed
@@ -1070,14 +1070,14 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                                 }
                                                 break;
                                             // An even target is rejected at the edge columns or
-                                            // when row+2 equals the count, and an odd target only
-                                            // on the last row.
+                                            // when row+2 reaches the count, and an odd target only
+                                            // when row+2 reaches the count.
                                             case 51: //For Boss 1
                                                 if (targetID % 2 == 0) {
-                                                    if (targetColumn == 0 || targetColumn == 10 || targetID + 2 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                                    if (targetColumn == 0 || targetColumn == 10 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                                         flag = false;
                                                     }
-                                                } else if (targetID + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                                } else if (targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                                     flag = false;
                                                 }
 
@@ -1115,10 +1115,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             // edge columns and bottom rows.
                                             case 52: //For Boss 2
                                                 if (targetID % 2 == 0) {
-                                                    if (targetID <= 2 || targetColumn == 0 || targetColumn == 10 || targetID + 2 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                                    if (targetID <= 2 || targetColumn == 0 || targetColumn == 10 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                                         flag = false;
                                                     }
-                                                } else if (targetID <= 2 || targetColumn == 9 || targetID + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
+                                                } else if (targetID <= 2 || targetColumn == 0 || targetColumn == 9 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
                                                     flag = false;
                                                 }
 
@@ -1704,7 +1704,7 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                     // entry back to the unselected colour.
                     Color backupColor = new Color (0.9f, 0.5f, 0.5f, 0.8f);
                     child_gameObject.GetComponent<Image> ().color = backupColor;
-                    if (CurrentSelectedSeed != null) {
+                    if (CurrentSelectedSeed != null && CurrentSelectedSeed != child_gameObject) {
                         Color oldColor = new Color (0.416f, 0.596f, 0.558f, 1f);
                         CurrentSelectedSeed.GetComponent<Image> ().color = oldColor;
                     }
