@@ -50,7 +50,7 @@ public class BombTracker : MonoBehaviour
 	{
 		if (transform.parent.name == "Board")  //if parent is board, keep rotation at zero, so that tweener will work
 		{
-			transform.localRotation = Quaternion.Euler(new Vector3(transform.parent.localRotation.x, transform.parent.localRotation.y, transform.parent.localRotation.z));
+			transform.localRotation = Quaternion.identity;
 		}
 	}
 }
