@@ -174,6 +174,7 @@ public class BossAnimationVillan : MonoBehaviour
 				}
 				else if (entry.animation.name.ToString().Equals("Hit_B1"))
 				{
+					BossIdleCounter = 0;
 					skeletonAnimation.state.ClearTracks();
 					skeletonAnimation.state.SetAnimation(0, "Idle", false);
 				}
