@@ -29,6 +29,7 @@ public class CrownTournamentStatus : MonoBehaviour
     [SerializeField] private Text OkText,RewardContent;
     private Transform PowerPanel;
     private bool IsOkButtonClick;
+    private bool IsContinueLabel;
 
     IEnumerator Start()
     {
@@ -52,6 +53,7 @@ public class CrownTournamentStatus : MonoBehaviour
             if(EpisodeScreenManager.instance.EpisodeData._callBoostScreen || EpisodeScreen.instance.IsCrownTournamentButtonPress)
             {
                 OkText.setTextWithID("txtContinue");    
+                IsContinueLabel = true;
             }
             else
             {
@@ -262,7 +264,7 @@ public class CrownTournamentStatus : MonoBehaviour
     }
     private void OnDisable ()
     {
-       if((PlayerPrefs.GetInt("CurrentProgressStatus",0) != PlayerPrefs.GetInt("CrownTournamentLevel",0))|| OkText.GetComponent<Text>().text == "Continue")
+       if((PlayerPrefs.GetInt("CurrentProgressStatus",0) != PlayerPrefs.GetInt("CrownTournamentLevel",0))|| IsContinueLabel)
        {
            if(!EpisodeScreen.instance.IsCrownTournamentButtonPress)
            {
