@@ -12,7 +12,7 @@ public class CrownTournament_TxtTimer : MonoBehaviour {
         {
             txtTimer = GetComponent<Text>();
         }
-        if (CrownTournamentTimer.Instance.RemainingTime < 0)
+        if (CrownTournamentTimer.Instance.RemainingTime <= 0)
         {
             txtTimer.text = "00:00:00";
         }
@@ -37,6 +37,7 @@ public class CrownTournamentTimer : Singleton<CrownTournamentTimer>
     private float pauseTime;
     private float resumeTime;
     bool isPauseCalled;
+    bool wasTicking = false;
     public void StartTimer()
     {
       
@@ -54,7 +55,7 @@ public class CrownTournamentTimer : Singleton<CrownTournamentTimer>
 
      void CalculateTimer()
     {
-         RemainingTime--;
+         RemainingTime = Math.Max(0, RemainingTime - 1);
           UpdateTimer();
         if (RemainingTime <= 0)
         {
@@ -133,10 +134,17 @@ public class CrownTournamentTimer : Singleton<CrownTournamentTimer>
        {
         resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
         RemainingTime -= (resumeTime - pauseTime);
+        if (wasTicking)
+        {
+            wasTicking = false;
+            InvokeRepeating("CalculateTimer", 1, 1);
+        }
        }
        else
        {
            pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
+           wasTicking = IsInvoking("CalculateTimer");
+           CancelInvoke("CalculateTimer");
        }
       
     }
