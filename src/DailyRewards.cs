@@ -79,11 +79,11 @@ public class DailyRewards : MonoBehaviour
 
     private void OnDisable()
     {
-        if (EpisodeScreenManager.instance.EpisodeData._callBoostScreen)
+        if (EpisodeScreenManager.instance != null && EpisodeScreenManager.instance.EpisodeData._callBoostScreen)
         {
             EpisodeScreenManager.instance.GetComponent<EpisodeScreen>().OpenBoostScreen(UserProfile.CurrentLevel);
         }
-        else
+        else if (EpisodeScreenManager.instance != null)
         {
             if (EpisodeScreenManager.instance.CallBoostAfterDailyReward)
             {
