@@ -468,6 +468,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                             {
                                 conditionalOfferData = new ConditionalOfferData
                                 {
+                                    UniqueId = UserProfile.uniqueId,
                                     Condition_Id = conditionId,
                                     Offer_Id = offerId,
                                     OfferDate = Singleton<IpAddressManager>.Instance.GetCurrentServerTime().ToString("yyyy-MM-dd"),
