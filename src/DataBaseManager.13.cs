@@ -462,8 +462,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     #endregion
 
     /// <summary>
-    /// Compares versions by removing every dot and parsing the remaining digits as one integer:
-    /// "2.1.4" becomes 214 and beats a current "2.1.3" at 213. A newer remote version is stored in
+    /// Compares versions part by part as integers: "2.1.4" beats a current "2.1.3", and "2.10.0"
+    /// beats a current "2.9.9". A newer remote version is stored in
     /// AvailableAppVersion, UpdateAvailable is set to 1, and the update screen is requested. None
     /// of these flags is cleared here when the versions are equal.
     /// </summary>
@@ -471,22 +471,27 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
     {
         if (retrievedVersion != null)
         {
-            int temp = 0;
-            // A string that does not parse leaves 0. An unparsable remote version therefore never
-            // triggers an update, while an unparsable current version makes any positive remote
-            // number count as newer.
-            int.TryParse(retrievedVersion.Replace(".", string.Empty), out temp);
-
-            int tempCurrentVersion = 0;
-            int.TryParse(UserProfile.instance.AppVersion.Replace(".", string.Empty), out tempCurrentVersion);
-
-            if (tempCurrentVersion < temp)
+            if (CompareVersionParts(UserProfile.instance.AppVersion, retrievedVersion) < 0)
             {
                 PlayerPrefs.SetString("AvailableAppVersion", retrievedVersion);
                     PlayerPrefs.SetInt("UpdateAvailable", 1);
                     UserProfile.instance.doShowUpdateScreen = true;
             }
         }
+    }
+
+    private int CompareVersionParts(string a, string b)
+    {
+        string[] pa = a.Split('.');
+        string[] pb = b.Split('.');
+        for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+        {
+            int x = 0, y = 0;
+            if (i < pa.Length) int.TryParse(pa[i], out x);
+            if (i < pb.Length) int.TryParse(pb[i], out y);
+            if (x != y) return x.CompareTo(y);
+        }
+        return 0;
     }
 
     #endregion
@@ -772,7 +777,6 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
         {
             url = "https://offers.example/dev/GetServerTime.php";
         }
-        url = "https://offers.example/dev/GetServerTime.php";
 
         var www = new WWW(url);
 
