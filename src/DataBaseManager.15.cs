@@ -21,6 +21,7 @@ using Amazon.Runtime;
 using Amazon.DynamoDBv2.Model;
 using Facebook.MiniJSON;
 using System.Collections;
+using System.Globalization;
 
 public partial class DataBaseManager : Singleton<DataBaseManager>
 {
@@ -290,7 +291,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     data.CompTime = value.S;
                     break;
                 case "SpentAmount":
-                    data.SpentAmount = float.Parse(value.N);
+                    data.SpentAmount = float.Parse(value.N, CultureInfo.InvariantCulture);
                     break;
                 case "StartTime":
                     data.StartTime = value.S;
@@ -311,7 +312,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     data.TotalSpentCoins = value.N.TryParseInt(0);
                     break;
                 case "GameLoadingTime":
-                    data.GameLoadingTime = value.N.TryParseFloat(0f);
+                    float.TryParse(value.N, NumberStyles.Float, CultureInfo.InvariantCulture, out data.GameLoadingTime);
                     break;
                 case "ScreenFlow":
                     data.ScreenFlow = value.S;
@@ -419,7 +420,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 // as unfinished.
                 sessionAttributes.Add("StartTime", new AttributeValue { S = string.IsNullOrEmpty(lstNewAddedSessions[i].StartTime) ? "0" : lstNewAddedSessions[i].StartTime });
                 sessionAttributes.Add("CompTime", new AttributeValue { S = string.IsNullOrEmpty(lstNewAddedSessions[i].CompTime) ? "0" : lstNewAddedSessions[i].CompTime });
-                sessionAttributes.Add("SpentAmount", new AttributeValue { N = (lstNewAddedSessions[i].SpentAmount.ToString()) });
+                sessionAttributes.Add("SpentAmount", new AttributeValue { N = (lstNewAddedSessions[i].SpentAmount.ToString(CultureInfo.InvariantCulture)) });
                 sessionAttributes.Add("TotalPurchase", new AttributeValue { N = lstNewAddedSessions[i].TotalPurchase.ToString() });
                 sessionAttributes.Add("InterSessionTime", new AttributeValue { S = string.IsNullOrEmpty(lstNewAddedSessions[i].InterSessionTime) ? "0" : lstNewAddedSessions[i].InterSessionTime });
                 sessionAttributes.Add("SessionDuration", new AttributeValue { S = string.IsNullOrEmpty(lstNewAddedSessions[i].SessionDuration) ? "0" : lstNewAddedSessions[i].SessionDuration });
@@ -428,7 +429,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 sessionAttributes.Add("CompletedLevels", new AttributeValue { N = lstNewAddedSessions[i].CompletedLevels.ToString() });
                 sessionAttributes.Add("TotalRetries", new AttributeValue { N = lstNewAddedSessions[i].TotalRetries.ToString() });
                 sessionAttributes.Add("TotalSpentCoins", new AttributeValue { N = lstNewAddedSessions[i].TotalSpentCoins.ToString() });
-                sessionAttributes.Add("GameLoadingTime", new AttributeValue { N = lstNewAddedSessions[i].GameLoadingTime.ToString() });
+                sessionAttributes.Add("GameLoadingTime", new AttributeValue { N = lstNewAddedSessions[i].GameLoadingTime.ToString(CultureInfo.InvariantCulture) });
                 sessionAttributes.Add("ScreenFlow", new AttributeValue { S = string.IsNullOrEmpty(lstNewAddedSessions[i].ScreenFlow) ? "NA" :
                     lstNewAddedSessions[i].ScreenFlow });
                 // Both update stamps use the server clock from IpAddressManager rather than the
@@ -451,6 +452,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             {
                 if (result.Exception == null)
                 {
+                    if (result.Response.UnprocessedItems != null && result.Response.UnprocessedItems.Count > 0)
+                        RetryUnprocessedWrites(result.Response.UnprocessedItems);
                     if (loopEnd < lstNewAddedSessions.Count)
                         UploadSessionDataHelper(lstNewAddedSessions, loopEnd);
                 }
@@ -474,6 +477,20 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 }
             }));
         }
+    }
+
+    private void RetryUnprocessedWrites(Dictionary<string, List<WriteRequest>> unprocessedItems)
+    {
+        _client.BatchWriteItemAsync(unprocessedItems, (result) =>
+        {
+            if (result.Exception == null)
+            {
+                if (result.Response.UnprocessedItems != null && result.Response.UnprocessedItems.Count > 0)
+                    RetryUnprocessedWrites(result.Response.UnprocessedItems);
+            }
+            else if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.Live)
+                DebugLogs("RetryUnprocessedWrites", result.Exception.Message);
+        });
     }
 
     /// <summary>

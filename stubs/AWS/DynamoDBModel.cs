@@ -134,8 +134,10 @@ namespace Amazon.DynamoDBv2.Model
         public Dictionary<string, List<WriteRequest>> RequestItems { get; set; }
     }
 
+    // The stand-in writes every put of a batch, so nothing is ever left unprocessed.
     public class BatchWriteItemResponse
     {
+        public Dictionary<string, List<WriteRequest>> UnprocessedItems { get; set; } = new Dictionary<string, List<WriteRequest>>();
     }
 
     public class KeysAndAttributes
@@ -152,5 +154,7 @@ namespace Amazon.DynamoDBv2.Model
     public class BatchGetItemResponse
     {
         public Dictionary<string, List<Dictionary<string, AttributeValue>>> Responses { get; set; } = new Dictionary<string, List<Dictionary<string, AttributeValue>>>();
+        // The stand-in reads every key of a batch, so none is ever left unprocessed.
+        public Dictionary<string, KeysAndAttributes> UnprocessedKeys { get; set; } = new Dictionary<string, KeysAndAttributes>();
     }
 }
