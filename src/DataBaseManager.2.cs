@@ -166,6 +166,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
                 }
                 else
                 {
+                    DebugLogs("GetOnFireTournamentDetailsHelper", result.Exception.ToString());
                 }
             });
 	}
@@ -442,8 +443,25 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
                 if (result.Exception == null)
                 {
                     updatedata = result.Result;
-                    updatedata.UserCount = updatedata.UserCount + 1;
-                    Context.SaveAsync(updatedata, (res) =>
+                    if (updatedata == null)
+                    {
+                        DebugLogs("UpdateOnFireTournamentUserCount", "Tournament not found: " + tournamentId);
+                        return;
+                    }
+                    UpdateItemRequest request = new UpdateItemRequest
+                    {
+                        TableName = "bubble_onfire_tournament",
+                        Key = new Dictionary<string, AttributeValue>() { { "Tournament_Id", new AttributeValue { S = tournamentId } } },
+                        UpdateExpression = "ADD #a :val",
+                        ExpressionAttributeNames = new Dictionary<string, string>
+                        {
+                            {"#a", "UserCount"}
+                        },
+                        ExpressionAttributeValues = new Dictionary<string, AttributeValue> {
+                            {":val",new AttributeValue {N = "1"}}
+                        }
+                    };
+                    _client.UpdateItemAsync(request, (res) =>
                     {
                         if (res.Exception != null)
                         {
@@ -521,7 +539,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
                     {
                         if (res.Exception != null)
                         {
-
+                            DebugLogs("UpdateOnFireTournamentUserClaimStatus", res.Exception.ToString());
                         }
                         else
                         {
@@ -620,7 +638,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
             }
             else
             {
-
+                DebugLogs("GetOnFireTournamentListHelper", result.Exception.ToString());
+                OnfireTournamentController.Instance.InvokeOnTournamentUserListFetched();
             }
         });
 	}
