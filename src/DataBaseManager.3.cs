@@ -41,6 +41,10 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     CheckForValentineTournamentSlotDetails(ValentineTournamentDetailsList[0]);
                 }
             }
+            else
+            {
+                Debug.LogError("Error==" + result.Exception.Message.ToString());
+            }
         }, null);
     }
     public void FillValentineTournamentData(Dictionary<string, AttributeValue> attributeList)
@@ -162,7 +166,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     }
                     if (isTournamentValid)
                     {
-                        if (valentineTournamentDetails.UserCount <= valentineTournamentDetails.UserLimit)
+                        if (valentineTournamentDetails.UserCount < valentineTournamentDetails.UserLimit)
                         {
                             InsertValentineTournamentSlotDetails(valentineTournamentDetails);
                         }
