@@ -496,9 +496,16 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
         }
     }
 
+    private Dictionary<string, List<FriendsAllData>> pendingFriendProfileData = new Dictionary<string, List<FriendsAllData>>();
+
     public void GetFriendsLastUnlockedLevelsHelper(Amazon.DynamoDBv2.Model.QueryRequest request, Dictionary<string, AttributeValue> lastKeyEvaluated, string FB_Id, int totalFriends)
     {
-        List<FriendsAllData> lstFriendProfileData = new List<FriendsAllData>();
+        List<FriendsAllData> lstFriendProfileData;
+        if (lastKeyEvaluated == null || !pendingFriendProfileData.TryGetValue(FB_Id, out lstFriendProfileData))
+        {
+            lstFriendProfileData = new List<FriendsAllData>();
+            pendingFriendProfileData[FB_Id] = lstFriendProfileData;
+        }
         request.TableName = UserProfileTableName;
         request.IndexName = "FB_Id-index";
         string keyConditionExpression;
@@ -552,6 +559,14 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live)
                 {
                     DebugLogs("GetFriendsLastUnlockedLevelsHelper Query", result.Exception.Message);
+                }
+                totalFetchedFriendsCounter++;
+                if (totalFetchedFriendsCounter == totalFriends)
+                {
+                    if (OnFriendsLastUnlockedLevelFetched != null)
+                    {
+                        OnFriendsLastUnlockedLevelFetched();
+                    }
                 }
             }
         });
@@ -628,6 +643,10 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             if (result.Exception == null)
             {
                 fetchedUserProfileData = result.Result;
+                if (fetchedUserProfileData == null)
+                {
+                    return;
+                }
 
                 UserProfile.ResetCoin(fetchedUserProfileData.Coin, false);
                 UserProfile.ResetFreeCoin(fetchedUserProfileData.FreeCoin, false);
