@@ -33,7 +33,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 				if (Singleton<IpAddressManager>.Instance.gameUserType == IpAddressManager.GameUser.None) {
 					StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser((IpAddressManager.GameUser type) => {
                         if (type != IpAddressManager.GameUser.None) {
-                            UpdateUserProfileData();
+                            UpdateUserProfileData(shouldUpdateRequest, callback, updateLastUnlockedLevelForcefully);
                         }
                     }));
 				}
@@ -170,6 +170,10 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 										if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live) {
 											DebugLogs("UpdateUserProfileData SaveAsync", res.Exception.Message);
 										}
+										if (shouldUpdateRequest) {
+											DecreaseRequestCounter();
+											DisableCommonSync(false);
+										}
 										if (callback != null) {
 											callback(RequestStatus.Exception);
 										}
@@ -290,6 +294,10 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 				if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live) {
 					DebugLogs("GetUserFriendsLevelsScoreHelper", result.Exception.Message);
 				}
+				fetchedFriendsScoreCounter++;
+				if (fetchedFriendsScoreCounter == totalLevelFriends && OnFriendsLevelScoreCompleted != null) {
+					OnFriendsLevelScoreCompleted(true);
+				}
 			}
 		}, null);
 	}
@@ -375,6 +383,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 							profilePlayerData.LastUnlockedLevel = subItem.Value.N.TryParseInt(0);
 						} else if (subItem.Key == "Coin") {
 							profilePlayerData.Coin = subItem.Value.N.TryParseInt(0);
+						} else if (subItem.Key == "FB_Id") {
+							profilePlayerData.FB_Id = subItem.Value.S;
 						}
 					}
 
@@ -389,7 +399,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 				}
 				else {
 					// #3010 >>
-					if (result.Response.Items.Count == 0) {
+					if (ProfileDatalist.Count == 0) {
 						GetUserProfileData(null);
 					}
 					else {
@@ -407,6 +417,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 				if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Live) {
 					DebugLogs("GetUserAdId retrived", result.Exception.Message);
 				}
+				DisableCommonSync(false);
+				GetUserProfileData(null);
 			}
 		}, null);
 	}
