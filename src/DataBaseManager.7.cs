@@ -312,7 +312,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                                 RequestItems = dictionaryTableKeys
                             };
 
-                            _client.BatchGetItemAsync(request, (result) =>
+                            AmazonServiceCallback<BatchGetItemRequest, BatchGetItemResponse> onBatchResult = null;
+                            onBatchResult = (result) =>
                             {
                                 if (result.Exception == null)
                                 {
@@ -325,7 +326,11 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                                         }
                                     }
 
-                                    if (EndPoint < UploadLevelListFromPref.Count)
+                                    if (result.Response.UnprocessedKeys != null && result.Response.UnprocessedKeys.Count > 0)
+                                    {
+                                        _client.BatchGetItemAsync(new BatchGetItemRequest { RequestItems = result.Response.UnprocessedKeys }, onBatchResult, null);
+                                    }
+                                    else if (EndPoint < UploadLevelListFromPref.Count)
                                     {
                                         GetUserLevelDataHelperWithBatchGetItemRequest(UserProfile.uniqueId, EndPoint);
                                     }
@@ -342,7 +347,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                                 {
                                     DisableCommonSync(false);
                                 }
-                            }, null);
+                            };
+                            _client.BatchGetItemAsync(request, onBatchResult, null);
                         }
                         else
                         {
