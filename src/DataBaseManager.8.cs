@@ -251,12 +251,12 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
 								string strStarVal = LevelDocument.Root.Element("Level-Main").Element("Stars").Value;
 
 								//Getting star value
-								int[] StarArray = new int[3];
+								int[] StarArray = new int[0];
 								if (!string.IsNullOrEmpty(strStarVal))
 								{
 									// Stars holds comma-separated thresholds read as the 1, 2 and
 									// 3-star scores. StarArray[2] is read, so at least three
-									// values are needed. Empty text leaves three zeros.
+									// values are needed. Empty text leaves the array empty.
 									StarArray = LevelDocument.Root.Element("Level-Main").Element("Stars").Value.Split(',')
 										.Select(s => s.TryParseInt()).ToArray();
 								}
@@ -360,7 +360,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
 								string strStarVal = LevelDocument.Root.Element("Level-Main").Element("Stars").Value;
 
 								//Getting star value
-								int[] StarArray = new int[3];
+								int[] StarArray = new int[0];
 								if (!string.IsNullOrEmpty(strStarVal))
 								{
 									StarArray = LevelDocument.Root.Element("Level-Main").Element("Stars").Value.Split(',')
