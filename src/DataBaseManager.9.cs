@@ -65,7 +65,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             {
                 LevelData tempLevelsData = new LevelData
                 {
-                    EpisodeNumber = UserProfile.instance.GetEpisodeNumberFromLevelNumber(i),
+                    EpisodeNumber = UserProfile.instance.GetEpisodeNumberFromLevelNumber(UploadLevelListFromPref[i]),
                     Unique_Id = UserProfile.uniqueId,
                     FB_Id = FacebookManager.Instance.MeId,
                     LevelNo = UploadLevelListFromPref[i],
@@ -514,7 +514,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     (
                         delegate (string advertisingId, bool trackingEnabled, string error)
                         {
-                            if (error != null)
+                            if (string.IsNullOrEmpty(error))
                             {
                                 getLocalTestDeviceStatus(advertisingId);
                             }
