@@ -427,7 +427,7 @@ public class DrawLine3 : MonoBehaviour
                     //leaf Triggers
                     if (leafloopActive)
                     {
-                        if (leafCollider.collider.gameObject.layer == LayerMask.NameToLayer("Leaf"))
+                        if (leafCollider.collider != null && leafCollider.collider.gameObject.layer == LayerMask.NameToLayer("Leaf"))
                         {
                             isLeaf = true;
                             leafwaypoints[leafLoopCount] = leafCollider.point;
@@ -517,14 +517,14 @@ public class DrawLine3 : MonoBehaviour
     {
         var HitThings = 18292737;
         HitThings = ~HitThings;
-        Physics2D.RaycastNonAlloc(lastLaserPosition, laserDirection, hitCollider, laserDistance, HitThings);
-        if (hitCollider != null && hitCollider.Length > 1)
+        int count = Physics2D.RaycastNonAlloc(lastLaserPosition, laserDirection, hitCollider, laserDistance, HitThings);
+        if (hitCollider != null && count > 0)
         {
             if (Vector2.Distance(lastLaserPosition, hitCollider[0].point) > 0.001f)
             {
                 return hitCollider[0];
             }
-            else
+            else if (count > 1)
             {
                 return hitCollider[1];
             }
@@ -538,14 +538,14 @@ public class DrawLine3 : MonoBehaviour
         var HitThings = 1515521;
 
         HitThings = ~HitThings;
-        Physics2D.RaycastNonAlloc(lastLaserPosition, laserDirection, hitCollider, laserDistance, HitThings);
-        if (hitCollider != null && hitCollider.Length > 1)
+        int count = Physics2D.RaycastNonAlloc(lastLaserPosition, laserDirection, hitCollider, laserDistance, HitThings);
+        if (hitCollider != null && count > 0)
         {
             if (Vector2.Distance(lastLaserPosition, hitCollider[0].point) > 0.001f)
             {
                 return hitCollider[0];
             }
-            else
+            else if (count > 1)
             {
                 return hitCollider[1];
             }
