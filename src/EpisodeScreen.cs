@@ -324,7 +324,8 @@ public class EpisodeScreen : MonoBehaviour, INavigationController
         }
         else
         {
-            OfferContainer.SetActive(false);
+            if (OfferContainer != null)
+                OfferContainer.SetActive(false);
 
             Singleton<OfferController>.Instance.OfferCountdownCompleted = true;
         }
@@ -618,7 +619,7 @@ public class EpisodeScreen : MonoBehaviour, INavigationController
 
     public void OnFireTournamentLeaderBoardOnLaunch(bool isOnSync = false)
     {
-        if ((UserProfile.instance.isInternetAvailable()) && GameController.instance.PeekScreen().name.Equals("EpisodeScreen"))
+        if ((UserProfile.instance.isInternetAvailable()) && GameController.instance.PeekScreen() != null && GameController.instance.PeekScreen().name.Equals("EpisodeScreen"))
         {
             if (!isOnSync)
             {
@@ -636,7 +637,7 @@ public class EpisodeScreen : MonoBehaviour, INavigationController
     }
     public void ValentineTournamentLeaderBoardOnLaunch(bool isOnSync = false)
     {
-        if ((UserProfile.instance.isInternetAvailable()) && GameController.instance.PeekScreen().name.Equals("EpisodeScreen"))
+        if ((UserProfile.instance.isInternetAvailable()) && GameController.instance.PeekScreen() != null && GameController.instance.PeekScreen().name.Equals("EpisodeScreen"))
         {
             if (!isOnSync)
             {
