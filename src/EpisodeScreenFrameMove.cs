@@ -65,10 +65,11 @@ public class EpisodeScreenFrameMove : MonoBehaviour
             LevelObject.Find("enable").Find("star").gameObject.SetActive(EpisodeScreenManager.instance.EpisodeData._unlockLevel == false);
             yield return new WaitForSeconds(1.5f);
                 yield return EpisodeScreenManager.instance._container_episodeLevel.GetComponent<EpisodeStarAnim>().StartCoroutine("StartStarAnimation", LevelObject.Find("enable/star"));
-                yield return StartCoroutine("SetLevelUnlockParticle", LevelObject);
+                yield return StartCoroutine(SetLevelUnlockParticle(LevelObject, true));
                 LevelUnlockParticle.gameObject.SetActive(false);
             	yield return new WaitForSeconds(1f);
             
+            EpisodeScrollManager.Instance.episodeScroll.GetComponent<ScrollRect>().enabled = true;
             MovePath = false;
         }
 
@@ -405,9 +406,9 @@ public class EpisodeScreenFrameMove : MonoBehaviour
     private void OnLogoutCompleted(bool status)
     {
         Transform user_content = EpisodeScreenManager.instance.isEventLevel ? this.transform.Find("Container/Content") : this.transform.Find("Content");
-        user_content.Find("regular-frame").gameObject.SetActive(false);
-        user_content.Find("Frame").gameObject.SetActive(true);
-        user_content.Find("user_fb_Image").gameObject.SetActive(true);
+        user_content.Find("regular-frame").gameObject.SetActive(true);
+        user_content.Find("Frame").gameObject.SetActive(false);
+        user_content.Find("user_fb_Image").gameObject.SetActive(false);
     }
 
     void OnDisable()
