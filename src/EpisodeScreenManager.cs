@@ -229,7 +229,7 @@ public class EpisodeScreenManager : MonoBehaviour
 
     private void OnDisable()
     {
-        if (DOTween.IsTweening(CurrentScrollContent != null && CurrentScrollContent.transform))
+        if (CurrentScrollContent != null && DOTween.IsTweening(CurrentScrollContent))
         {
             DOTween.Kill(CurrentScrollContent);
         }
@@ -248,6 +248,7 @@ public class EpisodeScreenManager : MonoBehaviour
         LevelGiftEventController.OnLevelGiftEventStarted -= LevelGiftEventController_OnLevelGiftEventStarted;
         ValentineTournamentController.ValentineTournamentScreenStatus -= ValentineTournamentController_ValentineTournamentScreenStatus;
         LevelGiftEventController.OnLevelGiftEventCompleted -= HandleOnLevelGiftEventCompleted;
+        OnfireTournamentController.OnFireTournamentScreenStatus -= OnFireTournamentController_OnFireTournamentScreenStatus;
         FirebaseController.OnFirebaseRemoteConfigServiceReady -= OnFirebaseRemoteConfigServiceReadyEvent;
     }
 
@@ -982,7 +983,7 @@ public class EpisodeScreenManager : MonoBehaviour
             }
             if (LevelTournamentManager.Instance.CurrentLevelProgress <= LevelTournamentManager.Instance.CurrentTournamentDetails.totalLevels)
             {
-                if (UserProfile.ThemelevelDetails.FindAll(o => o.Theme == UserProfile.instance.GetCurrentRunningSpecialTheme()).Count < LevelTournamentManager.Instance.CurrentLevelProgress)
+                if (UserProfile.ThemelevelDetails == null || UserProfile.ThemelevelDetails.FindAll(o => o.Theme == UserProfile.instance.GetCurrentRunningSpecialTheme()).Count < LevelTournamentManager.Instance.CurrentLevelProgress)
                 {
                     UserProfile.instance.GetThemeLevelDetails(UserProfile.instance.GetCurrentRunningSpecialTheme());
                 }
@@ -1890,6 +1891,10 @@ public class EpisodeScreenManager : MonoBehaviour
                 if (_container_episodeContent != null)
                 {
                     Destroy(_container_episodeContent.gameObject);
+                    if (RegularEpisode == null)
+                    {
+                        _container_episodeContent = LoadEpisodeObject(NewEpisodeNumber).transform;
+                    }
                 }
                 else
                 {
