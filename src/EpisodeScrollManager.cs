@@ -210,7 +210,7 @@ public class EpisodeScrollManager : MonoBehaviour
             
             if (!newEvoke.episodeBg.Contains(bgNew.gameObject))
                 newEvoke.episodeBg.Add(bgNew.gameObject);
-            newCS.transform.SetAsLastSibling();
+            if (newCS != null) newCS.transform.SetAsLastSibling();
             
             levelContainer.transform.Find("MovingObject").GetComponent<RectTransform>().SetAsLastSibling();
             levelContainer.transform.Find("level_unlock_particle").GetComponent<RectTransform>().SetAsLastSibling();
@@ -922,8 +922,7 @@ public class EpisodeScrollManager : MonoBehaviour
                         break;
                     case 3:
                         CrownObject.SetActive(true);
-                        CrownObject.GetComponent<Image>().sprite = silver;
-                        if(CrownObject.GetComponent<Image>().sprite){
+                        if(CrownObject.GetComponent<Image>().sprite && CrownObject.GetComponent<Image>().sprite != silver){
                             CrownObject.transform.DOScale(new Vector2(0f,0f), 0.15f).OnComplete(()=>{
                                 setStartCrownParticles();
                                 CrownObject.transform.DOScale(new Vector2(0.35f,0.35f), 0.35f);
@@ -931,6 +930,7 @@ public class EpisodeScrollManager : MonoBehaviour
                         }else{
                         CrownObject.GetComponent<RectTransform>().localScale = new Vector2(0.35f,0.35f);
                         }
+                        CrownObject.GetComponent<Image>().sprite = silver;
                         break;
                     case 4:
                         CrownObject.SetActive(true);
