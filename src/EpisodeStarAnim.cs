@@ -1,6 +1,7 @@
 using DG.Tweening;
 using LannoLin.Controllers;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -26,6 +27,7 @@ public class EpisodeStarAnim : MonoBehaviour
             }
         }
         _containerStar.gameObject.SetActive(true);
+        List<GameObject> spawnedParticles = new List<GameObject>();
         for (int i = 1; i <= 3; i++)
         {
 
@@ -36,6 +38,7 @@ public class EpisodeStarAnim : MonoBehaviour
                 if (UserProfile.instance.GetCurrentRunningSpecialTheme() == string.Empty || i == 1)
                 {
                     Starparticle = Instantiate(starParticle.gameObject);
+                    spawnedParticles.Add(Starparticle);
                     Starparticle.transform.SetParent(_containerStar.Find("star-" + i));
 
                     RectTransform rectTransform = Starparticle.GetComponent<RectTransform>();
@@ -81,7 +84,10 @@ public class EpisodeStarAnim : MonoBehaviour
             }
         }
         yield return new WaitForSeconds(1.0f);
-        Destroy(Starparticle);
+        foreach (GameObject particle in spawnedParticles)
+        {
+            Destroy(particle);
+        }
     }
 
 
