@@ -112,6 +112,7 @@ public class ExtraMoves : MonoBehaviour
         if (doOpenShop == true)
         {
             GameController.instance.OpenShopScreen(1f, 0.2f, false);
+            doOpenShop = false;
         }
     }
 }
