@@ -17,7 +17,8 @@ public class FaceFollow: MonoBehaviour
 	void Update ()
 	{
 		float v = (Mathf.Atan2(transform.position.y - oldY, transform.position.x - oldX)) * 57.2957795f - 180f;
-		transform.rotation = Quaternion.Euler(new Vector3(0,0, v + 90));
+		if (transform.position.x != oldX || transform.position.y != oldY)
+			transform.rotation = Quaternion.Euler(new Vector3(0,0, v + 90));
 		oldX = transform.position.x;
 		oldY = transform.position.y;
 	}
