@@ -193,7 +193,7 @@ public class FacebookInbox : MonoBehaviour
 				temp.gameObject.SetActive (true);
 
 
-				fIndex = lstAppRequestData.FindIndex (f => (f.sender_uid == data.sender_uid) && f.data == data.data);
+				fIndex = lstAppRequestData.IndexOf (data);
 				temp.name = (temp.name + "_" + fIndex).Replace ("(Clone)", string.Empty);
 			}
 			ToggleSelectAll.isOn = true;
