@@ -100,6 +100,15 @@ public class FacebookInviteFriends : MonoBehaviour
 
 	void OnInvitableFriendsListReceivedEvent (List<InvitableFriendsData> InvitableFriendsList)
 	{
+		lstAllFriendsData.Clear ();
+		if (FriendDataPanelTemplate != null) {
+			foreach (Transform child in FriendsDataPanel) {
+				if (child != FriendDataPanelTemplate && child.name.StartsWith (FriendDataPanelTemplate.name + "_")) {
+					child.gameObject.SetActive (false);
+					Destroy (child.gameObject);
+				}
+			}
+		}
 		int index = 0;
 		foreach (InvitableFriendsData data in InvitableFriendsList) {			
 			if (FriendDataPanelTemplate != null) {
@@ -223,7 +232,7 @@ public class FacebookInviteFriends : MonoBehaviour
 	void OnSuccessfulSent (bool isRequestSent,List<object> lstFriendIds)
 	{
 		if (isRequestSent) {
-			if (lstSendFriendData.Count < 0) {
+			if (lstSendFriendData.Count == 0) {
 				OnSelectAllButtonPressed (true);
 			}
 		} else {
