@@ -134,6 +134,7 @@ public class FacebookLives : MonoBehaviour
 
     private void OnInvitableFriendsListReceivedEvent(List<InvitableFriendsData> InvitableFriendsList)
     {
+        lstAllFriendsData.Clear();
 
 
         int Count = 0;
@@ -209,6 +210,7 @@ public class FacebookLives : MonoBehaviour
 
     private void OnPlayingFriendsListReceivedEvent(List<PlayingFriendsData> playingFriendsList)
     {
+        lstPlayingFriendsData.Clear();
         int Count = 0;
 
 
@@ -368,6 +370,7 @@ public class FacebookLives : MonoBehaviour
             AllFriend.SetActive(false);
             GameFriendPanel.SetActive(true);
             AllfriendPanel.SetActive(false);
+            currentActiveTab = PlayingFriendsDataPanel;
             button.transform.parent.Find("btn-allfriends").gameObject.SetActive(true);
             button.gameObject.SetActive(false);
         }
@@ -383,6 +386,7 @@ public class FacebookLives : MonoBehaviour
             GameFriend.SetActive(false);
             GameFriendPanel.SetActive(false);
             AllfriendPanel.SetActive(true);
+            currentActiveTab = AllFriendsDataPanel;
             button.transform.parent.Find("btn-playingfriends").gameObject.SetActive(true);
             button.gameObject.SetActive(false);
         }
