@@ -423,6 +423,7 @@ public class FacebookManager : Singleton<FacebookManager>
 			isEmailPermission = false;
 			if (FB.IsLoggedIn) 
 			{
+				permissionList.Clear ();
 
                 OnLoginCompleted.Invoke(FB.IsLoggedIn);
                 if (FB.IsLoggedIn) 
@@ -1158,7 +1159,8 @@ public class FacebookManager : Singleton<FacebookManager>
 	{
 		for (int i=0; i < lstPlayingFriendsImage.Count; i++) 
 		{            
-				WWW www = new WWW(lstPlayingFriendsImage[i].userUrl);
+				ImageUrlDownload item = lstPlayingFriendsImage[i];
+				WWW www = new WWW(item.userUrl);
 				yield return www;
 				if (string.IsNullOrEmpty(www.error)) 
 				{
@@ -1166,14 +1168,14 @@ public class FacebookManager : Singleton<FacebookManager>
 				// is in progress.
 				if(lstPlayingFriendsImage.Count>i)
 				{
-					int index= lstPlayingFriendsData.FindIndex((PlayingFriendsData f )=>{return f.id == lstPlayingFriendsImage[i].uid;});
+					int index= lstPlayingFriendsData.FindIndex((PlayingFriendsData f )=>{return f.id == item.uid;});
 					if (index > -1) 
 					{						
 						lstPlayingFriendsData [index].sprite = Sprite.Create (www.texture, new Rect (0.0f, 0.0f, www.texture.width, www.texture.height), Vector2.one);
 						lstPlayingFriendsData [index].isImageDownloaded = true;
 						if (OnImageDownloadCompleted != null) 
 						{
-							OnImageDownloadCompleted.Invoke (lstPlayingFriendsImage[i].uid);
+							OnImageDownloadCompleted.Invoke (item.uid);
 						}
 					}
 				}
@@ -1202,11 +1204,12 @@ public class FacebookManager : Singleton<FacebookManager>
 	{
 		for (int i=0; i < lstInvitableFriendsImage.Count; i++) 
 		{	            
-        WWW www = new WWW(lstInvitableFriendsImage[i].userUrl);
+        ImageUrlDownload item = lstInvitableFriendsImage[i];
+        WWW www = new WWW(item.userUrl);
         yield return www;
         if (string.IsNullOrEmpty(www.error)) 
 			{
-            int index= lstInvitableFriendsData.FindIndex((InvitableFriendsData f )=>{return f.id == lstInvitableFriendsImage[i].uid;});
+            int index= lstInvitableFriendsData.FindIndex((InvitableFriendsData f )=>{return f.id == item.uid;});
             if (index > -1) 
 			{						
                  lstInvitableFriendsData[index].sprite = Sprite.Create (www.texture, new Rect (0.0f, 0.0f, www.texture.width, www.texture.height), Vector2.one);
