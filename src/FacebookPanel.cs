@@ -485,7 +485,8 @@ public class FacebookPanel : MonoBehaviour {
 				else
 				{
 					FacebookFriendsPanelClone.Find("Text-name").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetTextFromID("txtYou");
-					FacebookFriendsPanelClone.Find("Text-score").GetComponent<Text>().text = UserProfile.instance.GetLevelData(UserProfile.CurrentLevel).LevelScore.ToString();
+					LevelData levelData = UserProfile.instance.GetLevelData(UserProfile.CurrentLevel);
+					FacebookFriendsPanelClone.Find("Text-score").GetComponent<Text>().text = levelData != null ? levelData.LevelScore.ToString() : "0";
 				}
 
 				FacebookFriendsPanelClone.Find("Image-Life").gameObject.SetActive(false);
