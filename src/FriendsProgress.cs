@@ -20,6 +20,8 @@ public class FriendsProgress : MonoBehaviour {
 	[SerializeField]
 	Transform maplevel;
 
+	private List<GameObject> spawnedMarkers = new List<GameObject> ();
+
 	/// <summary>
 	/// The tap is ignored unless input is allowed. Input is then blocked for half a second so
 	/// repeated taps are dropped, and OnClose runs 0.3 seconds later through Invoke.
@@ -223,6 +225,11 @@ public class FriendsProgress : MonoBehaviour {
 	}
 
 	void HandleOnFriendsLastUnlockedLevelFetched (){
+		foreach (GameObject marker in spawnedMarkers) {
+			if (marker != null)
+				Destroy (marker);
+		}
+		spawnedMarkers.Clear ();
 		// With a signed-in user and playing friends, the local entry is set to the local level,
 		// entries above the level count are dropped, and the copies are sorted by level. One
 		// marker is made per distinct level.
@@ -259,12 +266,12 @@ public class FriendsProgress : MonoBehaviour {
 							// is shown again at the end.
 							mlevel.gameObject.SetActive (false);
 							int numberOfMySelfInLevel = lstPlayingFriendsData.FindAll (data => data.LastUnlockedLevel == playerData.LastUnlockedLevel && data.id == FacebookManager.Instance.MeId).Count;
-							if (numberOfMySelfInLevel > 0 && numberOfPlayersInLevel > 1) {
-								// When OverwriteUserImage is unset or 0, the chosen in-game avatar
+							if (numberOfMySelfInLevel > 0) {
+								// When OverwriteUserImage is set (by SelectAvatar), the chosen in-game avatar
 								// is shown. Otherwise the player's Facebook picture is used,
 								// either the downloaded sprite or a FacebookImageUpdator attached
 								// to load it.
-								if (PlayerPrefs.GetInt ("OverwriteUserImage", 0) == 0) {
+								if (PlayerPrefs.GetInt ("OverwriteUserImage", 0) != 0) {
 									mlevel.Find ("image").GetComponent<Image> ().sprite = UserProfile.instance.AvatarDetails.lst_avatarImages.Find (o => o.avatarId == UserProfile.avatarId).avatarImage;
 								
 								} else {
@@ -338,6 +345,7 @@ public class FriendsProgress : MonoBehaviour {
 			Vector3 pos = paths.GetPoint (mTime);
 
 			GameObject markerObj = Instantiate (maplevel.gameObject);
+			spawnedMarkers.Add (markerObj);
 			markerObj.transform.SetParent (paths.transform.parent);
 			// The marker is placed last among the episode's children, so it draws over the path.
 			markerObj.transform.SetAsLastSibling();
