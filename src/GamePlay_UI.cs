@@ -2549,10 +2549,11 @@ public class GamePlay_UI : MonoBehaviour  {
         LevelData ldata = UserProfile.instance.GetLevelData(UserProfile.CurrentLevel, UserProfile.instance.GetCurrentRunningSpecialTheme());
         if (ldata.LevelStar <= StarCount)
         {
-            ldata.LevelStar = StarCount - 1;
+            ldata.LevelStar = StarCount;
         }
         ldata.LevelNo = UserProfile.CurrentLevel;
-        ldata.LevelScore = (int)Score;
+        if (ldata.LevelScore < (int)Score)
+            ldata.LevelScore = (int)Score;
         UserProfile.instance.UpdateXmlData(ldata, true, UserProfile.instance.GetCurrentRunningSpecialTheme());
     }
     #endregion
