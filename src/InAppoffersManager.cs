@@ -42,6 +42,10 @@ public class InAppoffersManager : Singleton<InAppoffersManager>
 
     void CallCalculateSession()
     {
+        if (isApplaunchDone)
+        {
+            return;
+        }
         CalculateSession(true);
         isApplaunchDone = true;
     }
@@ -93,6 +97,7 @@ public class InAppoffersManager : Singleton<InAppoffersManager>
             else
             {
                 CalculateSession(true);
+                isApplaunchDone = true;
             }
         }
         else
