@@ -18,6 +18,7 @@ public class InstantOnfire : MonoBehaviour
 	{
 		FirebaseController.analytics.LogScreenName(ScreenName.instant_onfire_gameplay.ToString());
 		powerpanel.Find("Power_" + GamePlay_UI.OnFireId).gameObject.SetActive(value: true);
+		RequiredCoinvalue = 9;
 		if (GamePlay_UI.OnFireId == 1)
 		{
 			Titletext.GetComponent<LocaleText_uGUI>().txtID = "OnfireFireball_Title";
@@ -83,8 +84,10 @@ public class InstantOnfire : MonoBehaviour
 
 	private void OnDisable()
 	{
+		powerpanel.Find("Power_" + GamePlay_UI.OnFireId).gameObject.SetActive(value: false);
 		if (doOpenShop)
 		{
+			doOpenShop = false;
 			Singleton<SubscriptionController>.Instance.isShopFrom = "gameplay-onfire";
 			GameController.instance.OpenShopScreen(1f, 0.2f);
 		}
