@@ -110,6 +110,7 @@ namespace LannoLin.Controllers
           this.UIBGMusic.GetComponent<AudioSource>().clip = this.BGMusic[2];
         else
         {
+          this.UIBGMusic.GetComponent<AudioSource>().clip = this.BGMusic[0];
           if (UserProfile.LastUnlokedLevel == 1)
             this.UIBGMusic.GetComponent<AudioSource>().clip = this.BGMusic[2];
           for (int index = 0; index < GameController.instance.objectivesList.Length; ++index)
