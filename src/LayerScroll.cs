@@ -68,6 +68,7 @@ public class LayerScroll : MonoBehaviour {
 	{
 		StartPos = 0;
         isScrollEnable = true;
+        LayerScroller.onValueChanged.RemoveListener(SetActivateSpine);
         LayerScroller.onValueChanged.AddListener(SetActivateSpine);
         OnValueChange(new Vector2(0,0));
 	}
