@@ -138,11 +138,8 @@ public class LeaderBoardContainer : MonoBehaviour {
 			}
 
 			if(GetComponent<Button>()) {
-				transform.GetComponent<Button>().onClick.AddListener(
-					() => {
-						OpenAvatarPopup();
-					}
-				);
+				transform.GetComponent<Button>().onClick.RemoveListener(OpenAvatarPopup);
+				transform.GetComponent<Button>().onClick.AddListener(OpenAvatarPopup);
 			}
 		}
 		else {
