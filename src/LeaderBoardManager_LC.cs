@@ -686,7 +686,7 @@ public class LeaderBoardManager_LC : Singleton<LeaderBoardManager_LC>
                     }
                 });
             }
-            scoreDetails = CurrentLevelScoreDetails[levelNumber];
+            scoreDetails.AddRange(CurrentLevelScoreDetails[levelNumber]);
             scoreDetails.Add(new LevelScoreDetails(UserProfile.instance.GetUserName(), UserProfile.avatarId, currentScore, 0, UserProfile.uniqueId));
             scoreDetails = scoreDetails.OrderByDescending(o => o.score).ToList();
         }
