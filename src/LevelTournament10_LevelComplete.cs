@@ -179,6 +179,8 @@ public class LevelTournament10_LevelComplete : MonoBehaviour
         }
         StarCount = 0;
 
+        FacebookManager.OnLoginCompleted -= OnLoginCompleted;
+
         GamePlay.IsLevelComplete = false;
     }
 
