@@ -21,7 +21,8 @@ public class LevelTournament10_LevelFail : MonoBehaviour
         GameController.IsfirstLevelUnlock = false;
         LevelData ld = UserProfile.instance.GetLevelData(UserProfile.CurrentLevel, string.Empty);
 
-        transform.Find("FaceBook-FriendList/FriendList-Panel/FB_Connect/Text-score").gameObject.GetComponent<Text>().text = ld.LevelScore.ToString();
+        if (ld != null)
+            transform.Find("FaceBook-FriendList/FriendList-Panel/FB_Connect/Text-score").gameObject.GetComponent<Text>().text = ld.LevelScore.ToString();
 
         LevelFailMusic = GameUIController.instance.transform.GetComponent<AudioSource>();
 
@@ -72,7 +73,7 @@ public class LevelTournament10_LevelFail : MonoBehaviour
             transform.Find("Main-Content/HeartPatterm").GetChild(i).GetChild(1).gameObject.SetActive(false);
         }
 
-        if (!LifeController.Instance.isInfiniteTimer || LifeController.Instance.livesCount != 5)
+        if (!LifeController.Instance.isInfiniteTimer && LifeController.Instance.livesCount != 5)
         {
             StartCoroutine("HeartFailAnim");
         }
