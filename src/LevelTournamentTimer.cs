@@ -22,6 +22,7 @@ public class LevelTournamentTimer : Singleton<LevelTournamentTimer>
     float resumeTime;
 
     bool isPauseCalled = false;
+    bool wasTicking = false;
 
     public static event Action<string> OnLevelTournamentTimerUpdateEvent;
 
@@ -40,7 +41,7 @@ public class LevelTournamentTimer : Singleton<LevelTournamentTimer>
 
     void CalculateTimer()
     {
-        RemainingTime -= 1;
+        RemainingTime = Math.Max(0, RemainingTime - 1);
         UpdateTimer();
         if (RemainingTime <= 0)
         {
@@ -153,10 +154,17 @@ public class LevelTournamentTimer : Singleton<LevelTournamentTimer>
         {
             resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
             RemainingTime -= (resumeTime - pauseTime);
+            if (wasTicking)
+            {
+                wasTicking = false;
+                InvokeRepeating("CalculateTimer", 1, 1);
+            }
         }
         else
         {
             pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
+            wasTicking = IsInvoking("CalculateTimer");
+            CancelInvoke("CalculateTimer");
 
         }
     }
