@@ -157,7 +157,7 @@ public class LevelTournament_LevelFailed : MonoBehaviour
 	public IEnumerator HeartFailAnim()
 	{
 		yield return new WaitForSeconds(0.3f);
-		if (!Singleton<LifeController>.Instance.isInfiniteTimer)
+		if (!Singleton<LifeController>.Instance.isInfiniteTimer && Singleton<LifeController>.Instance.livesCount < 5)
 		{
 			base.transform.Find("Main-Content/HeartPatterm").GetChild(Singleton<LifeController>.Instance.livesCount).GetChild(0)
 				.gameObject.SetActive(false);
