@@ -110,7 +110,7 @@ public class LevelTournament_Rematch : MonoBehaviour
 					list.Add(item.gameObject);
 				}
 			}
-			GameObject gameObject = list[list.Count - 1];
+			GameObject gameObject = (list.Count > 0) ? list[list.Count - 1] : null;
 			if (gameObject != null && gameObject.transform.Find("Image-plus") != null)
 			{
 				gameObject.transform.Find("Image-plus").gameObject.SetActive(false);
