@@ -111,7 +111,7 @@ public class LevelTournament_Status : MonoBehaviour
 					activeRewards.Add (item.gameObject);
 				}
 			}
-			if (activeRewards [activeRewards.Count - 1] != null) {
+			if (activeRewards.Count > 0 && activeRewards [activeRewards.Count - 1] != null) {
 				GameObject rewardOjb = activeRewards [activeRewards.Count - 1];
 				if (rewardOjb != null && rewardOjb.transform.Find("Image-plus") != null) {
 					rewardOjb.transform.Find("Image-plus").gameObject.SetActive(false);
@@ -219,7 +219,9 @@ public class LevelTournament_Status : MonoBehaviour
 
 					Destroy (coin);
 
-					IsAnimationRunningCount--;
+					if (coinCount == ((CoinsToAdd > 10) ? 10 : CoinsToAdd)) {
+						IsAnimationRunningCount--;
+					}
 				});
 
 				yield return new WaitForSeconds (0.05f);
