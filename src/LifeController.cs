@@ -138,6 +138,11 @@ public class LifeController : Singleton<LifeController> {
             }
         } else if ( refillLifeCount > 0 ) {
             AddLife( refillLifeCount, true );
+            // Keep the partial refill already earned by dating the stamp back by the remainder.
+            if ( _livesCount < _maxLivesCount ) {
+                WriteTimestamp( "LastLifeRefillTime", UnbiasedTime.Instance.Now().AddSeconds( -ss ) );
+                PlayerPrefs.Save();
+            }
         }
         if ( _livesCount < _maxLivesCount ) {
             StartTimer( lifeRefillTime.TotalSeconds - ss );
