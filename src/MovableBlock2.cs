@@ -599,7 +599,7 @@ public class MovableBlock2 : MonoBehaviour {
         main_bubble._Bubble.transform.Find("bolt").gameObject.SetActive(false);
         foreach (var com in ball.GetComponents<Component>())
         {
-            if ((com is Transform) == false && (com is MovableBlock) == false)
+            if ((com is Transform) == false && (com is MovableBlock2) == false)
             {
                 Destroy(com);
             }
