@@ -231,9 +231,9 @@ public class NoLifeLeft : MonoBehaviour
             if (LifeController.Instance.livesCount == LifeController.Instance.maxLivesCount)
             {
                 txt_full.setTextWithID("txt_full");
+                txt_timer.enabled = false;
+                return;
             }
-
-            txt_timer.enabled = false;
         }
         txt_timer.enabled = true;
     }
