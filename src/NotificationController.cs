@@ -133,7 +133,7 @@ public class NotificationController : Singleton<NotificationController>
         {
             if (isChangeTime)
             {
-                if (Hours < 23)
+                if (Hours < 23 && timeToRun + (3600 * (20 - Hours)) > 0)
                 {
                     extraHR = 20 - Hours;
                 }
