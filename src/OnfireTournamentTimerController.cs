@@ -11,6 +11,7 @@ public class OnfireTournamentTimerController<T> : Singleton<T> where T : Compone
     public double TournamentRemainingTime;
     private float pauseTime;
     private float resumeTime;
+    private bool wasTicking = false;
 
     public Text txtTimer;
     public void StartTimer()
@@ -27,7 +28,7 @@ public class OnfireTournamentTimerController<T> : Singleton<T> where T : Compone
     }
     void CalculateTimer()
     {
-        TournamentRemainingTime--;
+        TournamentRemainingTime = Math.Max(0, TournamentRemainingTime - 1);
 
         //Update Timer
         UpdateTimer();
@@ -62,11 +63,19 @@ public class OnfireTournamentTimerController<T> : Singleton<T> where T : Compone
         if (!isFocus)
         {
             pauseTime = (float)Math.Floor(Time.realtimeSinceStartup);
+            wasTicking |= IsInvoking("CalculateTimer");
+            CancelInvoke("CalculateTimer");
         }
         else
         {
             resumeTime = (float)Math.Floor(Time.realtimeSinceStartup);
             TournamentRemainingTime -= (resumeTime - pauseTime);
+            pauseTime = resumeTime;
+            if (wasTicking)
+            {
+                wasTicking = false;
+                InvokeRepeating("CalculateTimer", 1f, 1f);
+            }
         }
     }
 
@@ -75,11 +84,19 @@ public class OnfireTournamentTimerController<T> : Singleton<T> where T : Compone
         if (isPause)
         {
             pauseTime = (float)Math.Floor(Time.realtimeSinceStartup);
+            wasTicking |= IsInvoking("CalculateTimer");
+            CancelInvoke("CalculateTimer");
         }
         else
         {
             resumeTime = (float)Math.Floor(Time.realtimeSinceStartup);
             TournamentRemainingTime -= (resumeTime - pauseTime);
+            pauseTime = resumeTime;
+            if (wasTicking)
+            {
+                wasTicking = false;
+                InvokeRepeating("CalculateTimer", 1f, 1f);
+            }
         }
     }
 
