@@ -43,7 +43,7 @@ public class PopUp_image_animation : MonoBehaviour
         // When animateOnEnable is false, the first Enter comes from Start instead; OnDisable sets
         // the flag back to true, so later enables animate from OnEnable.
         if (!animateOnEnable)
-            Invoke("EnterInitState", initDelay);
+            StartCoroutine(EnterInitStateAfterDelay());
     }
 
     void OnEnable()
@@ -51,7 +51,7 @@ public class PopUp_image_animation : MonoBehaviour
         transform.localScale = new Vector3(0, 0, 1);
         animator.updateMode = AnimatorUpdateMode.UnscaledTime;
         if (animateOnEnable)
-            Invoke("EnterInitState", initDelay);
+            StartCoroutine(EnterInitStateAfterDelay());
         Pause.OnPopUpObjectPauseScreenDespawn += Pause_OnPopUpObjectPauseScreenDespawn;
     }
 
@@ -95,6 +95,12 @@ public class PopUp_image_animation : MonoBehaviour
     {
         animator.updateMode = AnimatorUpdateMode.UnscaledTime;
         TriggerState("Enter");
+    }
+
+    private IEnumerator EnterInitStateAfterDelay()
+    {
+        yield return new WaitForSecondsRealtime(initDelay);
+        EnterInitState();
     }
 
     void TriggerState(string state)

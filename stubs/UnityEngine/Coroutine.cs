@@ -96,6 +96,14 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
+    // Waits in unscaled time, so a paused game (timeScale 0) does not hold it.
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float end;
+        public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
+        public override bool keepWaiting { get { return Time.realtimeSinceStartup + 1e-4f < end; } }
+    }
+
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
