@@ -197,6 +197,11 @@ public class QuitLevelNew : MonoBehaviour
                             case 6: //missingthreeTile
                                 if (GamePlay.instance.objectivesCountList[i] <= 1)
                                 {
+                                    tempObj.Find("Object_6").gameObject.SetActive(true);
+                                    tempObj.Find("Text").GetComponent<Text>().text = GamePlay.instance.objectivesCountList[i].ToString();
+                                }
+                                else
+                                {
                                     Content.Find("ObjectiveContent").gameObject.SetActive(false);
                                 }
                                 break;
