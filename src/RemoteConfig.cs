@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Firebase;
+using Firebase.Extensions;
 using Firebase.RemoteConfig;
 using UnityEngine;
 
@@ -122,7 +123,7 @@ public  class RemoteConfig : MonoBehaviour
     public System.Threading.Tasks.Task FetchDataAsync()
     {
         Task fetchTask = FirebaseRemoteConfig.FetchAsync(dataRefreshTimeSpan);
-        return fetchTask.ContinueWith(FetchComplete);
+        return fetchTask.ContinueWithOnMainThread(FetchComplete);
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Amazon;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
@@ -107,7 +106,6 @@ public class ServicesTests : GameTest
         Launch();
         config = FirebaseController.remoteConfig;
         Assert.True(EngineLoop.RunUntil(() => FirebaseRemoteConfig.Info.LastFetchStatus == LastFetchStatus.Success, 10f));
-        Thread.Sleep(200); // the fetch's continuation runs on the thread pool, as with the SDK
         Assert.True(EngineLoop.RunUntil(() => ready, 5f));
 
         Assert.Equal(24, config.GetLongValue("spin_timer", 48));
@@ -133,7 +131,6 @@ public class ServicesTests : GameTest
             StartServer();
             Launch();
             Assert.True(EngineLoop.RunUntil(() => FirebaseRemoteConfig.Info.LastFetchStatus == LastFetchStatus.Success, 10f));
-            Thread.Sleep(200); // the fetch's continuation runs on the thread pool, as with the SDK
             Assert.True(EngineLoop.RunUntil(() => Singleton<SubscriptionController>.Instance.doShowRedSubscription, 5f));
             Assert.Equal(15, FirebaseController.remoteConfig.spin_purchase_coin);
         }

@@ -5,9 +5,8 @@
 // FetchFailureReason.Error, the task faults) and the game keeps its defaults; with values it succeeds (Info:
 // Success) and keeps them as fetched, and ActivateFetched makes them the active values that Keys and GetValue
 // give. A key with no active value gives the static default: "", 0, false.
-// RemoteConfig.cs continues the fetch with a plain Task.ContinueWith on a Task-typed variable, so the
-// continuation runs on the thread pool, as with the SDK; on success it starts a coroutine. A test that brings
-// values therefore waits for the task RemoteConfig.FetchDataAsync returns before it steps the loop again.
+// RemoteConfig.cs continues the fetch with ContinueWithOnMainThread (Extensions.cs), so the continuation runs
+// on the engine loop a frame after the fetch; on success it starts a coroutine.
 // Reset() (tests) forgets the server values, the fetched and active values and the last fetch.
 using System;
 using System.Collections.Generic;
