@@ -22,6 +22,7 @@ public class RepeatLevelTournamentTimer : Singleton<RepeatLevelTournamentTimer>
     float resumeTime;
 
     bool isPauseCalled = false;
+    bool wasTimerRunning = false;
 
     public static event Action<string> OnLevelRepeatTournamentTimerUpdateEvent;
 
@@ -40,7 +41,7 @@ public class RepeatLevelTournamentTimer : Singleton<RepeatLevelTournamentTimer>
 
     void CalculateTimer()
     {
-        RemainingTime -= 1;
+        RemainingTime = Math.Max(0, RemainingTime - 1);
         UpdateTimer();
         if (RemainingTime <= 0)
         {
@@ -113,11 +114,17 @@ public class RepeatLevelTournamentTimer : Singleton<RepeatLevelTournamentTimer>
         {
             resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
             RemainingTime -= (resumeTime - pauseTime);
+            if (wasTimerRunning)
+            {
+                wasTimerRunning = false;
+                InvokeRepeating("CalculateTimer", 1, 1);
+            }
         }
         else
         {
             pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
-
+            wasTimerRunning = IsInvoking("CalculateTimer");
+            CancelInvoke("CalculateTimer");
         }
     }
 
