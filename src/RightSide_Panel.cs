@@ -251,6 +251,7 @@ public class RightSide_Panel : MonoBehaviour
         TestSound = true;
         yield return new WaitForSeconds(0f);
         managePanel(obj, true);
+        TestSound = false;
     }
 
     public void SetPanelActive(Button clickedButton)
