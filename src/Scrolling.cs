@@ -84,6 +84,11 @@ public class Scrolling : MonoBehaviour
         offset -= velocity * scrollDirection;
         uvRect_front.y = -offset;
         uvRect_back.y = -offset;
+        if (UpdateOffset)
+        {
+            waveFront.uvRect = uvRect_front;
+            waveBack.uvRect = uvRect_back;
+        }
     }
 }
 
