@@ -34,6 +34,7 @@ public class SeedExplorer : MonoBehaviour
         if (instance == null)
         {
             instance = this;
+            seedLibraryPathLocal = Application.persistentDataPath + "/SeedLibrary.xml";
         }
         else
         {
@@ -72,9 +73,9 @@ public class SeedExplorer : MonoBehaviour
         }
         else
         {
-            if (File.Exists(seedLibraryPath))
+            if (!string.IsNullOrEmpty(seedLibraryPath))
             {
-                XDocument document = XDocument.Parse(File.ReadAllText(seedLibraryPath).ToString());
+                XDocument document = XDocument.Parse(new WWW(seedLibraryPath).text);
                 return document;
             }
         }
@@ -561,6 +562,12 @@ public class SeedExplorer : MonoBehaviour
         if (isSeedLibraryLocal)
         {
             document.Save(seedLibraryPathLocal);
+            Transform t = ((Transform)transform.Find("Objects-Root/Objects-Content")).transform;
+            foreach (Transform child in t)
+            {
+                Destroy(child.gameObject);
+            }
+            DisplaySeedLibrary();
         }
         else
         {
@@ -592,6 +599,13 @@ public class SeedExplorer : MonoBehaviour
         WWW localFile = new WWW("http://192.168.0.242/Test-Levels/BubbleShooter/Tester/upload1.php", form);
 
         yield return localFile;
+        string uploadError = localFile.error;
+        localFile.Dispose();
+        if (!string.IsNullOrEmpty(uploadError))
+        {
+            SetLog("Seed delete failed: " + uploadError);
+            yield break;
+        }
         Transform t = ((Transform)transform.Find("Objects-Root/Objects-Content")).transform;
         foreach (Transform child in t)
         {
