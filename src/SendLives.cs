@@ -124,6 +124,7 @@ public class SendLives : MonoBehaviour
 
     private void OnInvitableFriendsListReceivedEvent(List<InvitableFriendsData> InvitableFriendsList)
     {
+        lstAllFriendsData.Clear();
         int index = 0;
 
         foreach (PlayingFriendsData playingFriendsData in Singleton<FacebookManager>.Instance.lstPlayingFriendsData)
@@ -190,6 +191,7 @@ public class SendLives : MonoBehaviour
 
     private void OnPlayingFriendsListReceivedEvent(List<PlayingFriendsData> playingFriendsList)
     {
+        lstPlayingFriendsData.Clear();
         int index = 0;
         foreach (PlayingFriendsData playingFriendsData in playingFriendsList)
         {
@@ -345,6 +347,7 @@ public class SendLives : MonoBehaviour
         {
             Singleton<InputController>.Instance.DisableInputForDelay();
             GameUIController.instance.OnButtonTap(button, GameUIController.ButtonType.Orange_type_1, true);
+            currentActiveTab = PlayingFriendsDataPanel;
             GameFriend.SetActive(true);
             AllFriend.SetActive(false);
             GameFriendPanel.SetActive(true);
@@ -360,6 +363,7 @@ public class SendLives : MonoBehaviour
         {
             Singleton<InputController>.Instance.DisableInputForDelay();
             GameUIController.instance.OnButtonTap(button, GameUIController.ButtonType.Orange_type_1, true);
+            currentActiveTab = AllFriendsDataPanel;
             AllFriend.SetActive(true);
             GameFriend.SetActive(false);
             GameFriendPanel.SetActive(false);
