@@ -77,10 +77,15 @@ public class SetUserImage : MonoBehaviour
 					else
 					{
 						// When the photo isn't downloaded yet, a FacebookImageUpdator for the
-						// player's id is attached; OnImageDownloadCompleted later re-runs
-						// setImage.
-						imgUser.gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = Singleton<FacebookManager>.Instance.MeId;
-						imgUser.GetComponent<FacebookImageUpdator>().isMapProgress = false;
+						// player's id is attached if none is present; OnImageDownloadCompleted
+						// later re-runs setImage.
+						FacebookImageUpdator updator = imgUser.GetComponent<FacebookImageUpdator>();
+						if (updator == null)
+						{
+							updator = imgUser.gameObject.AddComponent<FacebookImageUpdator>();
+						}
+						updator.Fb_Id = Singleton<FacebookManager>.Instance.MeId;
+						updator.isMapProgress = false;
 					}
 				}
 			}
