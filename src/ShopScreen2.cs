@@ -260,6 +260,7 @@ public class ShopScreen2 : MonoBehaviour
 
     private void OnDisable()
     {
+        DataBaseManager.OnUserCoinDetailFetched -= DataBaseManager_OnUserGoldDetailFetched;
         if(GameController.instance.LastScreen_Object != string.Empty)
         {
             GameController.instance.SpawnUIScreen(GameController.instance.LastScreen_Object, false, 1.75f);
