@@ -41,7 +41,7 @@ public class singleton<T> : MonoBehaviour where T : MonoBehaviour
             }
         }
 
-        _instance = FindObjectOfType<T>();
+        _instance = this as T;
         DontDestroyOnLoad(this.gameObject);
     }
 }
