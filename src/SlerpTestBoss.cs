@@ -46,6 +46,7 @@ public class SlerpTestBoss : MonoBehaviour {
 
 			yield return new WaitForSeconds (0.0001f);
 			}
+		transform.position = new Vector3(endPosition.x,endPosition.y,transform.position.z);
 	}
 
 	void OnDisable(){
