@@ -30,6 +30,7 @@ public class SlerpTestButterfly : MonoBehaviour {
 
 	IEnumerator MoveToPosition (float delay) {
 		yield return new WaitForSeconds (delay);
+		isStartRotation = true;
 		startPosition = startPos;
 
 		// Each flight gets its own random bend of up to 1.6 on each axis, so repeated flights
@@ -63,7 +64,7 @@ public class SlerpTestButterfly : MonoBehaviour {
 		// Atan2 gives the heading from last frame's position in degrees. Minus 180 here and plus
 		// 90 below turns it by -90 overall, so moving right gives a z rotation of -90.
 		float angle = Mathf.Atan2 (this.transform.position.y - oldY, this.transform.position.x -oldX) * 180 / Mathf.PI - 180;
-		if (isStartRotation == true) {
+		if (isStartRotation == true && (this.transform.position.x != oldX || this.transform.position.y != oldY)) {
 			this.transform.rotation = Quaternion.Euler (new Vector3 (0, 0, angle + 90));
 		}
 		oldX = this.transform.position.x;
