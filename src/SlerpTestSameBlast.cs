@@ -54,6 +54,8 @@ public class SlerpTestSameBlast : MonoBehaviour {
 
 			yield return new WaitForSeconds (0.0001f);
 			}
+		currentPos = (targetObj != null) ? targetObj.transform.position : endPosition;
+		transform.position = new Vector3(currentPos.x,currentPos.y,transform.position.z);
 	}
 
 	void OnDisable(){
