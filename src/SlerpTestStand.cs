@@ -38,7 +38,7 @@ public class SlerpTestStand : MonoBehaviour
 		Vector3 currentPos = Vector3.zero;
 		float CalculationValue = 0f;
 
-		while (this.transform.position.x != endPosition.x && this.transform.position.y != endPosition.y) {
+		while (Time.time - timeStamp < timeToTravel) {
 			currentPos = Vector3.Lerp (startPosition, endPosition, (Time.time - timeStamp) / timeToTravel);
 			CalculationValue = Mathf.Sin (Mathf.Clamp01 ((Time.time - timeStamp) / timeToTravel) * Mathf.PI);
 			currentPos.x += bending.x * CalculationValue;
@@ -50,6 +50,7 @@ public class SlerpTestStand : MonoBehaviour
 
 			yield return new WaitForSeconds (0.0001f);
 		}
+		transform.position = new Vector3 (endPosition.x, endPosition.y, transform.position.z);
 	}
 
 	void OnDisable ()
