@@ -87,6 +87,7 @@ public class SpinScreen : MonoBehaviour
     private bool isOpenShopScreen;
     void OnDisable()
     {
+        Time.fixedDeltaTime = 0.01f;
         if (!isOpenShopScreen && !isSpinRewardClamed)
         {
             GameController.instance.LastScreen_Object = transform.name;
