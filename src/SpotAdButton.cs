@@ -66,6 +66,7 @@ public class SpotAdButton : MonoBehaviour {
     }
     public void CallinMainScreen() {
         SpotAdsManager.Instance.DisplayIndexinScreen(false);
+        SpotAdsManager.OnSpotAdsUpdate -= SpotAdsManager_OnSpotAdsUpdate;
         SpotAdsManager.OnSpotAdsUpdate += SpotAdsManager_OnSpotAdsUpdate;
         ChangeSpotAds();
     }
@@ -97,7 +98,9 @@ public class SpotAdButton : MonoBehaviour {
                     }
                     string gamename = SpotAdsManager.Instance.lstSpotAdsDisplay[NavigateURLIndex].ApplicationName;
                     int index = spotadIcons.FindIndex(f => f.GameName == gamename);
+                    if (index < 0) return;
                     int indexofEnabled = spotadIcons[index].ImageList.FindIndex(f => f.name.Contains("Disabled"));
+                    if (indexofEnabled < 0) return;
                     Sprite imageToBeLoaded = spotadIcons[index].ImageList[indexofEnabled];
                     int indexofMaterial = spotAdParticleMaterial.FindIndex(a => a.name.Contains(gamename));
                     if (indexofMaterial >= 0 && indexofMaterial < spotAdParticleMaterial.Count) {
