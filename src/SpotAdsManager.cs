@@ -86,6 +86,9 @@ public class SpotAdsManager : Singleton<SpotAdsManager>
                     }
                     lstSpotAdsDisplay[i].isApplicationInstall = res;
                 }
+                _activity.Dispose();
+                jc.Dispose();
+                cls.Dispose();
                 DisplayIndexinScreen();
             }
         }
@@ -111,7 +114,7 @@ public class SpotAdsManager : Singleton<SpotAdsManager>
         }
         else
         {
-            DisplaySpotAdIndex = 0;
+            DisplaySpotAdIndex = -1;
         }
 
         if (isResponse && OnSpotAdsUpdate != null)

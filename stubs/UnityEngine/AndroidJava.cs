@@ -7,10 +7,13 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
         public AndroidJavaObject(string className) { this.className = className; }
+
+        // No native reference is held on this side, so there is nothing to release.
+        public void Dispose() { }
 
         public T Call<T>(string methodName, params object[] args)
         {
