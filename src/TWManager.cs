@@ -122,13 +122,13 @@ public class TWManager
 		// Composes with the session stored by Init or login rather than one passed in.
 		Twitter.Compose(twsession, imgPath, Messages, null,
 			(tweetId) => {
-				postDialogHandlerInstance(true);
+				postDialogHandlerInstance?.Invoke(true);
 			},
 			error => {
-				postDialogHandlerInstance(false);
+				postDialogHandlerInstance?.Invoke(false);
 			},
 			() => {
-				postDialogHandlerInstance(false);
+				postDialogHandlerInstance?.Invoke(false);
 			}
 		);
 	}
