@@ -81,7 +81,10 @@ public class TimerController : MonoBehaviour
 #if ENABLE_LOGS
             DebugLogConsole.AddDebugLog("Application Resume");
 #endif
-            OfferRemainingTime -= Mathf.Floor(resumeTime - pauseTime);
+            if (pauseTime > 0)
+            {
+                OfferRemainingTime -= Mathf.Floor(resumeTime - pauseTime);
+            }
         }
     }
 
