@@ -13,20 +13,22 @@ public class Touch3DButton : MonoBehaviour
     private void OnEnable()
     {
         AudioManager.On3DTouchStatusChangedEvent += On3DTouchStatusChanged;
-        btn3dTouch.onClick.AddListener(() =>
-        {
-            if (InputController.canInput)
-            {
-                GameUIController.instance.OnButtonTap(btn3dTouch,GameUIController.ButtonType.Orange_Circle, true);
-                Singleton<LannoLin.Controllers.InputController>.Instance.DisableInputForDelay(0.5f);
-                AudioManager.Toggle3DTouchStatus();
-            }
-        });
+        btn3dTouch.onClick.AddListener(On3DTouchButtonClicked);
         init3DTouchStatus();
     }
     private void OnDisable()
     {
         AudioManager.On3DTouchStatusChangedEvent -= On3DTouchStatusChanged;
+        btn3dTouch.onClick.RemoveListener(On3DTouchButtonClicked);
+    }
+    private void On3DTouchButtonClicked()
+    {
+        if (InputController.canInput)
+        {
+            GameUIController.instance.OnButtonTap(btn3dTouch,GameUIController.ButtonType.Orange_Circle, true);
+            Singleton<LannoLin.Controllers.InputController>.Instance.DisableInputForDelay(0.5f);
+            AudioManager.Toggle3DTouchStatus();
+        }
     }
     private void init3DTouchStatus()
     {
