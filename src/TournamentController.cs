@@ -549,6 +549,10 @@ public class TournamentController : Singleton<TournamentController>
                 callback.Invoke(DataBaseManager.RequestStatus.Exception);
             }
         }
+        else
+        {
+            callback.Invoke(DataBaseManager.RequestStatus.Exception);
+        }
         yield return new WaitForSeconds(0);
     }
 
