@@ -119,7 +119,8 @@ public class TournamentManager : Singleton<TournamentManager> {
                     int PartId = PlayerPrefs.GetString("lastplayed_" + lasrPlayedKey, "1_1").Split('_')[1].TryParseInt(0);
                     if (PartId != 0)
                     {
-                        data = MatchedSlots.lstSlotDetails.Find(o => o.slotId == PartId && o.tournamentType == currentType);
+                        TournamentLevelSlots savedSlots = TournamentLevelSlotDetails.lstAllSlots.Find(o => o.seqId == lastPlayedSeqNo) ?? MatchedSlots;
+                        data = savedSlots.lstSlotDetails.Find(o => o.slotId == PartId && o.tournamentType == currentType);
                         SetHardLevelData.instance.AddThemeHardLevelData(data);
                     }
 
@@ -301,7 +302,8 @@ public class TournamentManager : Singleton<TournamentManager> {
 
                     }
                     LevelSlotsDetails data = null;
-                    data = tempLevelDetails[0];
+                    int chosenSlotId = slotId.Split('_')[1].TryParseInt(0);
+                    data = tempLevelDetails.Find(o => o.slotId == chosenSlotId) ?? tempLevelDetails[0];
                     SetHardLevelData.instance.AddThemeHardLevelData(data);
 
 
