@@ -69,8 +69,8 @@ public class TournamentScreen : MonoBehaviour
     public RectTransform mainContainer;
     public int numberOfChild;
     /// <summary>
-    /// Sibling indices, not ranks: selectedChildNumber is oldRank - 1 and finalChildNumber is
-    /// ownRank - 1.
+    /// Sibling indices, not ranks: selectedChildNumber is oldRank - 1, capped at the last child,
+    /// and finalChildNumber is ownRank - 1.
     /// </summary>
     public int selectedChildNumber;
     public int finalChildNumber;
@@ -143,11 +143,11 @@ public class TournamentScreen : MonoBehaviour
                             Transform g;
                             TournamentPlayersDetails item = Singleton<TournamentController>.Instance.lstTournamentPlayersDetails[it];
 
-                            // Score changed from the current group: move to the next distinct
+                            // Score changed from the current group: move to this entry's distinct
                             // score and set the rank to this entry's 1-based position.
                             if (scoreList[it1] != Singleton<TournamentController>.Instance.lstTournamentPlayersDetails[it].Score)
                             {
-                                it1++;
+                                it1 = scoreList.IndexOf(Singleton<TournamentController>.Instance.lstTournamentPlayersDetails[it].Score);
                                 i = it + 1;
                             }
 
@@ -306,9 +306,9 @@ public class TournamentScreen : MonoBehaviour
             // shows no animation.
             oldRank = PlayerPrefs.GetInt("StarTournamentUserRank", ownRank);
 
-            // A changed rank starts the climb: the row goes back to its old slot and shows its old
-            // rank before it moves.
-            if (ownRank != oldRank)
+            // A changed rank starts the climb when the user has a row: the row goes back to its
+            // old slot and shows its old rank before it moves.
+            if (ownRank != oldRank && playerMainContiner != null)
             {
                 // Sibling index oldRank - 1 is the slot the row held last time; with old rank 8 it
                 // becomes the ninth child... index 7.
@@ -322,7 +322,7 @@ public class TournamentScreen : MonoBehaviour
                 height = mainContainer.parent.GetComponent<RectTransform>().sizeDelta.y / 2;
                 spacing = mainContainer.GetComponent<VerticalLayoutGroup>().spacing;
                 numberOfChild = mainContainer.childCount;
-                selectedChildNumber = oldRank - 1;
+                selectedChildNumber = Mathf.Min(oldRank - 1, numberOfChild - 1);
                 finalChildNumber = ownRank - 1;
                 // Scroll range: (children - 1) row heights plus (children - 2) gaps, less the
                 // viewport height; every row is taken to be as tall as PlayerContainer.
@@ -511,6 +511,10 @@ public class TournamentScreen : MonoBehaviour
     IEnumerator Waitting()
     {
         CheckForBottomPanel();
+        // The panel and the row's visibility animation stay off until the climb ends.
+        PlayerContainer.GetComponent<Tournament_PlayerContent>().StopCoroutine("CheckVisibility");
+        PlayerContainer.GetComponent<Tournament_PlayerContent>().doAnimation = false;
+        BottomPanel.SetActive(false);
         // A climb of four ranks or fewer pulses the row at every step and pauses slightly longer;
         // larger climbs run faster, with one stretch at the start and a release at the end.
         int rankDiff = Mathf.Abs(oldRank - ownRank);
@@ -574,13 +578,14 @@ public class TournamentScreen : MonoBehaviour
                 // The two rows trade anchored positions by tween, and each swaps sibling order
                 // only when its tween completes, so the hierarchy matches the new ranks once the
                 // move has been seen.
+                int stepIndex = i;
                 tempTransform1.GetComponent<RectTransform>().DOAnchorPos(tempPos2, effectTime).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    tempTransform1.SetSiblingIndex(i - 1);
+                    tempTransform1.SetSiblingIndex(stepIndex - 1);
                 });
                 tempTransform2.GetComponent<RectTransform>().DOAnchorPos(tempPos1, effectTime).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    tempTransform2.SetSiblingIndex(i);
+                    tempTransform2.SetSiblingIndex(stepIndex);
                 });
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = true;
 
@@ -606,7 +611,7 @@ public class TournamentScreen : MonoBehaviour
                 RectTransform tempTransform2 = mainContainer.GetChild(i + 1).GetComponent<RectTransform>();
                 Vector2 tempPos1 = tempTransform1.anchoredPosition;
                 Vector2 tempPos2 = tempTransform2.anchoredPosition;
-                UpdateUserData(tempTransform1, i + 1);
+                UpdateUserData(tempTransform1, i + 2);
 
                 if (i == selectedChildNumber || rankDiff <= 4)
                 {
@@ -638,13 +643,14 @@ public class TournamentScreen : MonoBehaviour
 
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = false;
                 PlaySound(a_stepup);
+                int stepIndex = i;
                 tempTransform1.GetComponent<RectTransform>().DOAnchorPos(tempPos2, effectTime).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    tempTransform1.SetSiblingIndex(i + 1);
+                    tempTransform1.SetSiblingIndex(stepIndex + 1);
                 });
                 tempTransform2.GetComponent<RectTransform>().DOAnchorPos(tempPos1, effectTime).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    tempTransform2.SetSiblingIndex(i);
+                    tempTransform2.SetSiblingIndex(stepIndex);
                 });
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = true;
 
@@ -689,6 +695,11 @@ public class TournamentScreen : MonoBehaviour
     /// </summary>
     void CheckForBottomPanel()
     {
+        if (Singleton<TournamentController>.Instance.lstTournamentPlayersDetails == null)
+        {
+            return;
+        }
+
         int index = Singleton<TournamentController>.Instance.lstTournamentPlayersDetails.FindIndex(f => f.Unique_Id == UserProfile.uniqueId);
 
         if (index > -1)//if user in results
