@@ -15,6 +15,7 @@ public class TournamentTimerController : Singleton<TournamentTimerController>
 	public double TournamentRemainingTime;
 	float pauseTime;
 	float resumeTime;
+	bool wasTicking = false;
 
 	public Text txtTimer;
 
@@ -37,7 +38,7 @@ public class TournamentTimerController : Singleton<TournamentTimerController>
 
 	void CalculateTimer()
 	{
-		TournamentRemainingTime -= 1;
+		TournamentRemainingTime = Math.Max(0, TournamentRemainingTime - 1);
 		UpdateTimer();
 		if (TournamentRemainingTime <= 0)
 		{
@@ -65,12 +66,20 @@ public class TournamentTimerController : Singleton<TournamentTimerController>
 		if (!isFocus)
 		{
 			pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
+			wasTicking |= IsInvoking("CalculateTimer");
+			CancelInvoke("CalculateTimer");
 		}
 		else
 		{
 			resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
 			// Subtracts the whole seconds that passed while the app was unfocused.
 			TournamentRemainingTime -= (resumeTime - pauseTime);
+			pauseTime = resumeTime;
+			if (wasTicking)
+			{
+				wasTicking = false;
+				InvokeRepeating("CalculateTimer", 1, 1f);
+			}
 		}
 	}
 
@@ -79,11 +88,19 @@ public class TournamentTimerController : Singleton<TournamentTimerController>
 		if (isPause)
 		{
 			pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
+			wasTicking |= IsInvoking("CalculateTimer");
+			CancelInvoke("CalculateTimer");
 		}
 		else
 		{
 			resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
 			TournamentRemainingTime -= (resumeTime - pauseTime);
+			pauseTime = resumeTime;
+			if (wasTicking)
+			{
+				wasTicking = false;
+				InvokeRepeating("CalculateTimer", 1, 1f);
+			}
 		}
 	}
 }
