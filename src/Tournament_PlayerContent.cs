@@ -10,13 +10,18 @@ public class Tournament_PlayerContent : MonoBehaviour
     [SerializeField] Transform BottomPanel;
     [SerializeField] RectTransform DragContent;
     Vector2 initialSize;
+    bool initialSizeSaved = false;
     public bool doAnimation = false;
 
     float disctance = 0.4f;
 
     private void OnEnable()
     {
-        initialSize = DragContent.sizeDelta;
+        if (!initialSizeSaved)
+        {
+            initialSize = DragContent.sizeDelta;
+            initialSizeSaved = true;
+        }
         StartCoroutine(CheckVisibility());
     }
 
