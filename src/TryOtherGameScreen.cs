@@ -209,6 +209,10 @@ public class TryOtherGameScreen : MonoBehaviour
                 LannoLin.Controllers.GameUIController.instance.OnButtonTap(clickedButton.GetChild(0), LannoLin.Controllers.GameUIController.ButtonType.Green_Circle, true);
                 Click_Index = Singleton<SpotAdsManager>.Instance.lstSpotAdsDisplay.FindIndex(f => f.ApplicationName == clickedButton.name);
             }
+            if (Click_Index < 0)
+            {
+                return;
+            }
             string name = Singleton<SpotAdsManager>.Instance.lstSpotAdsDisplay[Click_Index].ApplicationName;
             if (transform.name == "TryOtherGameScreenLC")
             {
