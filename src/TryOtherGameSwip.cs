@@ -54,6 +54,7 @@ public class TryOtherGameSwip : MonoBehaviour, IDragHandler, IBeginDragHandler
         {
             btnDownload.transform.Find("Text").GetComponent<Text>().setTextWithID("txtPlayNow");
         }
+        CancelInvoke("StartAnimation");
         Invoke("StartAnimation", 5f);
     }
 
