@@ -199,7 +199,7 @@ public class UpdateManager : Singleton<UpdateManager>
     {
         if (XMLParser.DirectoryExists(XMLParser.PersistantDirectory.Episodelevels.ToString()) && UserProfile.instance.staticEpisodes > LastStaticEpisodes)
         {
-            for (int i = LastStaticEpisodes + 1; i < UserProfile.instance.staticEpisodes; i++)
+            for (int i = LastStaticEpisodes + 1; i <= UserProfile.instance.staticEpisodes; i++)
             {
                 XMLParser.DeleteFile(Episode_XML_Name + i + ".xml", XMLParser.PersistantDirectory.Episodelevels.ToString());
                 int firstlevel = (i - 1) * TotalLevelInEpisode + 1;
