@@ -454,15 +454,18 @@ public partial class UserProfile: MonoBehaviour
         if (PlayerPrefs.GetInt("AvatarID", 0) == 0)
         {
             avatarId = AvatarDetails.lst_avatarImages.OrderBy(o=>UnityEngine.Random.value).ToList()[0].avatarId;
-            PlayerPrefs.SetInt("AvatarID", avatarId);
             if(avatarId > 32)
                 avatarId = UnityEngine.Random.Range(1,32);
+            PlayerPrefs.SetInt("AvatarID", avatarId);
         }
         else
         {
             avatarId = PlayerPrefs.GetInt("AvatarID",avatarId);
             if(avatarId > 32)
+            {
                 avatarId = UnityEngine.Random.Range(1,32);
+                PlayerPrefs.SetInt("AvatarID", avatarId);
+            }
         }
         
         UserName = PlayerPrefs.GetString("GameUserName",string.Empty);
