@@ -223,6 +223,9 @@ public partial class UserProfile : MonoBehaviour {
                 allSkuPrices.Add(skuData.baseprice.TryParseFloat(0.99f));
             }
         }
+        if (allSkuPrices.Count == 0) {
+            return;
+        }
 
         int countOfLastIaps = 0;
         float offerPercent = 0;
@@ -600,6 +603,7 @@ public partial class UserProfile : MonoBehaviour {
                     PlayerPrefs.SetInt("FetchDeferredAppLinkData", 2);
                 }
             }
+            www.Dispose();
         }
     }
 
