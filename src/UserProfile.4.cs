@@ -91,13 +91,17 @@ public partial class UserProfile : MonoBehaviour
             }
             else
             {
-                todayStr = firstPlayingDay.AddDays(1).ToString("yyyy-MM-dd");
+                todayStr = session.StartTime.TryParseDateTime(firstPlayingDay).ToString("yyyy-MM-dd");
                 if (totalSessionPerDay > totalSessions)
                 {
                     totalSessions = totalSessionPerDay;
                 }
                 totalSessionPerDay = 1;
             }
+        }
+        if (totalSessionPerDay > totalSessions)
+        {
+            totalSessions = totalSessionPerDay;
         }
         return totalSessions;
     }
@@ -401,10 +405,10 @@ public partial class UserProfile : MonoBehaviour
                     CompTime = e.Attribute("CompTime").Value,
                     EndSession = e.Attribute("EndSession").Value.TryParseInt(0),
                     LevelNo = LevelNo,
-                    LevelScore = e.Attribute("LevelStar").Value.TryParseInt(0),
+                    LevelScore = e.Attribute("LevelScore").Value.TryParseInt(0),
                     LevelStar = e.Attribute("LevelStar").Value.TryParseInt(0),
                     LevelType = e.Attribute("LevelType").Value,
-                    RemainingMoves = e.Attribute("EndSession").Value.TryParseInt(0),
+                    RemainingMoves = e.Attribute("RemainingMoves").Value.TryParseInt(0),
                     RemainingObjectives = e.Attribute("RemainingObjectives").Value,
                     StartSession = e.Attribute("StartSession").Value.TryParseInt(0),
                     StartTime = e.Attribute("StartTime").Value,
