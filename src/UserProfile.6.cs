@@ -258,6 +258,7 @@ public partial class UserProfile : MonoBehaviour
         LevelElement.Attribute("LevelStar").Value = data.LevelStar + string.Empty;
         LevelElement.Attribute("LevelType").Value = data.LevelType + string.Empty;
         LevelElement.Attribute("RemainingMoves").Value = data.RemainingMoves + string.Empty;
+        LevelElement.SetAttributeValue("Status", data.status + string.Empty);
         LevelElement.Attribute("CompTime").Value = data.CompTime + string.Empty;
         LevelElement.Attribute("StartTime").Value = data.StartTime + string.Empty;
         LevelElement.Attribute("RemainingObjectives").Value = data.RemainingObjectives + string.Empty;
