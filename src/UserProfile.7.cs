@@ -21,7 +21,7 @@ public partial class UserProfile : MonoBehaviour
             if (Theme_currentLevelStats == null)
             {
                 CreatenodeWithDefaultValue(LevelNumber, ThemeName);
-                Theme_currentLevelStats = Theme_xdoc_levelData.Root.Descendants("level").Where(o => o.Attribute("LevelNo").Value.TryParseInt() == LevelNumber).FirstOrDefault();
+                Theme_currentLevelStats = Theme_xdoc_levelData.Root.Descendants("level").Where(o => o.Attribute("LevelNo").Value.TryParseInt() == LevelNumber && o.Attribute("Theme").Value == ThemeName).FirstOrDefault();
 
                 int HighScore = (Theme_currentLevelStats.Attribute("LevelScore").Value).TryParseInt();
                 if (HighScore == 0)
