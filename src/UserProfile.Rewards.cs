@@ -321,8 +321,10 @@ public partial class UserProfile : MonoBehaviour
         form.AddField("isPaying", purchaseStatus);
         form.AddField("Comment", Comment);
 
-        WWW www = new WWW(ServerUrl, form);
-        yield return www;
+        using (WWW www = new WWW(ServerUrl, form))
+        {
+            yield return www;
+        }
     }
     #endregion SERVER_COMMENTS
 
