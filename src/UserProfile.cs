@@ -336,7 +336,13 @@ public partial class UserProfile : MonoBehaviour
         yield return www;
         if (www.error == null)
         {
-            Dictionary<string, object> result1 = (Dictionary<string, object>)Json.Deserialize(www.text);
+            Dictionary<string, object> result1 = Json.Deserialize(www.text) as Dictionary<string, object>;
+            if (result1 == null)
+            {
+                SetSequence_level(0, true);
+                www.Dispose();
+                yield break;
+            }
             foreach (var kvp in result1)
             {
                 switch (kvp.Key)
@@ -361,6 +367,7 @@ public partial class UserProfile : MonoBehaviour
         {
             SetSequence_level(0, true);
         }
+        www.Dispose();
     }
 
     public static int GetLevelSequence()
