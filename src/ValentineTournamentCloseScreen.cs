@@ -17,6 +17,7 @@ public class ValentineTournamentCloseScreen : MonoBehaviour
     // Store object to delete
     List<GameObject> lstObjects = new List<GameObject>();
     public RectTransform DragContent;
+    private bool dragContentExtended;
     // populate all tournament data
     private void FillData()
     {
@@ -58,6 +59,13 @@ public class ValentineTournamentCloseScreen : MonoBehaviour
                     else
                     {
                         parentObj = PlayerContainer;
+                        for (int b = 1; b <= 4; b++)
+                        {
+                            PlayerDetails.Find("badge-" + b).gameObject.SetActive(false);
+                            PlayerContainer.Find("badge-" + b).gameObject.SetActive(false);
+                        }
+                        PlayerDetails.Find("img-frame").gameObject.SetActive(true);
+                        PlayerContainer.Find("img-frame").gameObject.SetActive(true);
                         if (serialNo < 4)
                         {
                             PlayerDetails.Find("badge-" + serialNo).gameObject.SetActive(true);
@@ -126,12 +134,22 @@ public class ValentineTournamentCloseScreen : MonoBehaviour
         if (playerRank < 5)
         {
             BottomPanel.SetActive(false);
-            Vector2 size = DragContent.sizeDelta;
-            DragContent.sizeDelta = new Vector2(size.x, size.y + 100);
+            if (!dragContentExtended)
+            {
+                Vector2 size = DragContent.sizeDelta;
+                DragContent.sizeDelta = new Vector2(size.x, size.y + 100);
+                dragContentExtended = true;
+            }
         }
         else
         {
             BottomPanel.SetActive(true);
+            if (dragContentExtended)
+            {
+                Vector2 size = DragContent.sizeDelta;
+                DragContent.sizeDelta = new Vector2(size.x, size.y - 100);
+                dragContentExtended = false;
+            }
         }
 
 
@@ -179,10 +197,9 @@ public class ValentineTournamentCloseScreen : MonoBehaviour
         Debug.LogError("Close Screen Disable Calling...");
         ValentineTournamentController.ValentineTournamentUserListFetched -= ValentineTournamentController_OnTournamentUserListFetched;
         ValentineTournamentController.ValentineTournamentDataFetched -= ValentineTournamentController_OnTournamentDataFetched;
-        ValentineTournamentController.Instance.ResetTournamentData();
-
         if (ValentineTournamentController.Instance != null)
         {
+            ValentineTournamentController.Instance.ResetTournamentData();
             ValentineTournamentController.Instance.CallValentineClaim(refreshStatus => { });
         }
 
