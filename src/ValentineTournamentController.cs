@@ -249,7 +249,7 @@ public class ValentineTournamentController : Singleton<ValentineTournamentContro
         if (isValentineTournamentCompleted)
         {
             Debug.LogError("ValentineTournamentWinnerFinalize===");
-            int rank = 1;
+            int rank = ValentineTournamentPlayersDetails.Count > 0 ? 1 : 0;
             if (ValentineTournamentPlayersDetails.Count > 0)
             {
                 if (ValentineTournamentPlayersDetails.Count > 1)
@@ -272,7 +272,7 @@ public class ValentineTournamentController : Singleton<ValentineTournamentContro
                 }
                 else
                 {
-                    rank = 1;
+                    rank = ValentineTournamentPlayersDetails[0].Unique_Id == UserProfile.uniqueId ? 1 : 0;
                 }
             }
 
