@@ -81,7 +81,7 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
                             }
                             else
                             {
-                                counter++;
+                                counter = scorelist.IndexOf(Singleton<ValentineTournamentController>.Instance.ValentineTournamentPlayersDetails[i].Score);
                                 user_rank = i + 1;
                             }
                             if (temp.Unique_Id != UserProfile.uniqueId)
@@ -209,7 +209,7 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
                     t.Find("reward-panel/txt-reward").GetComponent<Text>().text = Singleton<ValentineTournamentController>.Instance.ValentineTournamentPlayersDetails[0].Score.ToString();
                 }
                 oldRank = PlayerPrefs.GetInt("ValentineTournamentUserRank", ownRank);
-                if (ownRank != oldRank)
+                if (ownRank != oldRank && playerMainContiner != null && oldRank > 0 && oldRank <= mainContainer.childCount)
                 {
                     playerMainContiner.SetSiblingIndex(oldRank - 1);
                     BottomPanel.SetActive(false);
@@ -360,6 +360,9 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
     IEnumerator Waitting()
     {
         CheckForBottomPanel();
+        PlayerContainer.GetComponent<Tournament_PlayerContent>().StopCoroutine("CheckVisibility");
+        PlayerContainer.GetComponent<Tournament_PlayerContent>().doAnimation = false;
+        BottomPanel.SetActive(false);
         int rankDiff = Mathf.Abs(oldRank - ownRank);
         yield return new WaitForSeconds(delay);
         PlayerContainer.gameObject.AddComponent<Canvas>();
@@ -395,13 +398,14 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
 
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = false;
                 PlaySound(a_stepup);
+                int idx = i;
                 trans_1.GetComponent<RectTransform>().DOAnchorPos(pos_2, effectTime).SetEase(Ease.InQuad).OnComplete(() =>
                 {
-                    trans_1.SetSiblingIndex(i - 1);
+                    trans_1.SetSiblingIndex(idx - 1);
                 });
                 trans_2.GetComponent<RectTransform>().DOAnchorPos(pos_1, effectTime).SetEase(Ease.InQuad).OnComplete(() =>
                 {
-                    trans_2.SetSiblingIndex(i);
+                    trans_2.SetSiblingIndex(idx);
                 });
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = true;
                 if (rankDiff <= 4)
@@ -422,7 +426,7 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
                 RectTransform trans_2 = mainContainer.GetChild(i + 1).GetComponent<RectTransform>();
                 Vector2 pos_1 = trans_1.anchoredPosition;
                 Vector2 pos_2 = trans_2.anchoredPosition;
-                UpdateUserData(trans_1, i + 1);
+                UpdateUserData(trans_1, i + 2);
                 if (i == selectedChildNumber || rankDiff <= 4)
                 {
                     trans_1.DOScale(new Vector3(1.05f, 1.15f, 1), effectTime / 2).OnComplete(() =>
@@ -441,13 +445,14 @@ public class ValentineTournamentLeaderBoard : MonoBehaviour
                     mainContainer.DOAnchorPosY(totalHeight, effectTime).SetEase(Ease.InQuad);
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = false;
                 PlaySound(a_stepup);
+                int idx = i;
                 trans_1.GetComponent<RectTransform>().DOAnchorPos(pos_2, effectTime).SetEase(Ease.InQuad).OnComplete(() =>
                 {
-                    trans_1.SetSiblingIndex(i + 1);
+                    trans_1.SetSiblingIndex(idx + 1);
                 });
                 trans_2.GetComponent<RectTransform>().DOAnchorPos(pos_1, effectTime).SetEase(Ease.InQuad).OnComplete(() =>
                 {
-                    trans_2.SetSiblingIndex(i);
+                    trans_2.SetSiblingIndex(idx);
                 });
                 mainContainer.GetComponent<VerticalLayoutGroup>().enabled = true;
                 if (rankDiff <= 4)
