@@ -12,7 +12,7 @@ public class ValentineTournament_TxtTimer : MonoBehaviour
         {
             txtTimer = GetComponent<Text>();
         }
-        double time = Singleton<OnfireTournamentTimerController>.Instance.TournamentRemainingTime;
+        double time = Singleton<ValentineTournamentTimerController>.Instance.TournamentRemainingTime;
 
         OnTournamentTimerUpdateEvent(((int)time / 3600).ToString("00") + ":" + ((int)(time % 3600) / 60).ToString("00") + ":" + ((int)(time % 3600) % 60).ToString("00"));
     }
