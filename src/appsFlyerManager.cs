@@ -138,6 +138,8 @@ public class appsFlyerManager : MonoBehaviour
             if (!DataBaseManager.Instance.isTestDevice())
             {
                 Dictionary<string, string> eventValues = new Dictionary<string, string>();
+                if (!string.IsNullOrEmpty(eventValue))
+                    eventValues.Add(eventName, eventValue);
                 AppsFlyer.trackRichEvent(eventName, eventValues);
             }
         }
