@@ -107,6 +107,7 @@ public class Settings_Screen : MonoBehaviour
         if (!Singleton<FacebookManager>.Instance.isUserLoggedIn())
         {
             AvatarPanel.gameObject.SetActive(true);
+            SelectAvatar.OnDataChanged -= OnAvatarChanged;
             SelectAvatar.OnDataChanged += OnAvatarChanged;
         }
         else
