@@ -199,6 +199,23 @@ public class DesignerTests : GameTest, IDisposable
         Assert.Equal(!placed, Editor.Find(Cell(row, column)).GetComponent<Image>().enabled);
     }
 
+    // A boss covers cells down to two rows below its anchor, so neither boss goes on the level's last two rows: Boss 1
+    // on an odd row above the last, Boss 2 on an even last row.
+    [Theory]
+    [InlineData(51, 5)]
+    [InlineData(52, 6)]
+    public void ABossIsNotPlacedOnTheLevelsLastTwoRows(int boss, int row)
+    {
+        Designer();
+        TypeIn("txtRowCount", "7");
+
+        Press("ObjectsContent/Obj-" + boss);
+        Press(Cell(row, 4));
+
+        Assert.Equal(0, Block(Cell(row, 4)).typeID);
+        Assert.True(Editor.Find(Cell(row, 4)).GetComponent<Image>().enabled);
+    }
+
     // A seed picked in the explorer is stamped with its first row on the tapped cell; tapped on an odd row, the
     // seed's rows that land on even rows move one column right to keep the stagger.
     [Theory]
