@@ -50,6 +50,8 @@ public class SlerpTestBoss2 : MonoBehaviour {
 
 			yield return new WaitForSeconds (0.0001f);
 			}
+		currentPos = (targetObj != null) ? targetObj.transform.position : endPosition;
+		transform.position = new Vector3(currentPos.x,currentPos.y,transform.position.z);
 	}
 
 	void OnDisable(){
