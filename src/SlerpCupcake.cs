@@ -78,6 +78,8 @@ public class SlerpCupcake : MonoBehaviour
             // delay it a bit
             yield return new WaitForSeconds(0.0001f);
         }
+        currentPos = (targetObj != null) ? targetObj.transform.position : endPosition;
+        transform.position = new Vector3(currentPos.x, currentPos.y, transform.position.z);
     }
     void OnDisable()
     {
