@@ -35,5 +35,9 @@ public class BGAspect_Tournament : MonoBehaviour
             float scaleRatio = 1.85f / aspectRatio;
             transform.localScale = new Vector3(currentScale.x * scaleRatio, currentScale.y, currentScale.z);
         }
+        else
+        {
+            transform.localScale = currentScale;
+        }
     }
 }
