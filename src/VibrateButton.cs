@@ -11,21 +11,24 @@ public class VibrateButton : MonoBehaviour
     private void OnEnable()
     {
         AudioManager.OnVibrateStatusChangedEvent += OnVibrateStatusChanged;
-        btnVibrate.onClick.AddListener(() =>
-        {
-            if(InputController.canInput)
-            {
-                GameUIController.instance.OnButtonTap(btnVibrate, LannoLin.Controllers.GameUIController.ButtonType.Orange_Circle, true);
-                Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
-                AudioManager.ToggleVibrateStatus();
-            }
-        });
+        btnVibrate.onClick.AddListener(OnVibrateButtonClicked);
         initVibrateStatus();
     }
 
     private void OnDisable()
     {
         AudioManager.OnVibrateStatusChangedEvent -= OnVibrateStatusChanged;
+        btnVibrate.onClick.RemoveListener(OnVibrateButtonClicked);
+    }
+
+    private void OnVibrateButtonClicked()
+    {
+        if(InputController.canInput)
+        {
+            GameUIController.instance.OnButtonTap(btnVibrate, LannoLin.Controllers.GameUIController.ButtonType.Orange_Circle, true);
+            Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
+            AudioManager.ToggleVibrateStatus();
+        }
     }
 
     private void initVibrateStatus()
