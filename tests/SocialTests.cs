@@ -301,7 +301,8 @@ public class SocialTests : GameTest
     }
 
     // The login holds across starts (the map shows the friends again); the settings' button, which then says log
-    // out, logs out: the friends leave the map, its picture is the avatar again, and the next start finds the guest.
+    // out, logs out: the friends leave the map, its picture is the avatar again, the player's marker has its plain
+    // frame back, and the next start finds the guest.
     [Fact]
     public void TheLoginHoldsAcrossStartsUntilTheSettingsLogOut()
     {
@@ -317,6 +318,8 @@ public class SocialTests : GameTest
         Assert.Equal(2, Social.MapFrames().Length);
         SetUserImage map = Scene.Canvas.Find("EpisodeScreen/Top-Panel/img-user").GetComponent<SetUserImage>();
         Assert.NotEqual("avatar_" + UserProfile.avatarId, map.imgUser.sprite.name);
+        GameObject marker = EpisodeScreenManager.instance._movingObject.transform.Find("Content/regular-frame").gameObject;
+        Assert.False(marker.activeSelf);
         Social.OpenPanel<Settings_Screen>("btn-settings-main", "Setting");
         Text button = Scene.Canvas.Find(Social.Panel + "Setting/Main-Content/btn-Facebook/txt-ConnectTofb").GetComponent<Text>();
         Assert.Equal("Log Out", button.text);
@@ -327,6 +330,7 @@ public class SocialTests : GameTest
         Assert.Equal("Connect", button.text);
         Assert.Empty(Social.MapFrames());
         Assert.Equal("avatar_" + UserProfile.avatarId, map.imgUser.sprite.name);
+        Assert.True(marker.activeSelf);
         EngineLoop.Quit();
 
         CloudWorld.Launch();
