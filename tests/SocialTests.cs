@@ -300,6 +300,27 @@ public class SocialTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Signed in, an avatar picked (the avatar screen as a tournament's start opens it) marks the player's level on
+    // the friends' progress, the player alone there (level 1).
+    [Fact]
+    public void TheAvatarPickedWhileSignedInMarksThePlayersLevelOnTheFriendsProgress()
+    {
+        Sample();
+        CloudWorld.Launch();
+        CloudWorld.Synced();
+        Social.Connect();
+        GameController.instance.SpawnUIScreen("UserAvatarSelection", false, 1.75f);
+        WaitFor("UserAvatarSelection");
+        Tap("UserAvatarSelection/Main-Content/btn-save");
+        WaitFor("EpisodeScreen");
+
+        Social.OpenPanel<FriendsProgress>("btn-map-list", "FriendsProgress");
+        EngineLoop.Run(1f);
+        Transform me = Scene.Canvas.Find(Social.Panel + "FriendsProgress/Episodes/Episode_1/FBLevelFRImg_1_1/image");
+        Assert.Equal("avatar_" + UserProfile.avatarId, me.GetComponent<Image>().sprite.name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // The login holds across starts (the map shows the friends again); the settings' button, which then says log
     // out, logs out: the friends leave the map, its picture is the avatar again, the player's marker has its plain
     // frame back, and the next start finds the guest.
