@@ -205,6 +205,7 @@ public class InGamePowerPurchase : MonoBehaviour
 		DataBaseManager.OnUserCoinDetailFetched -= OnUserCoinReceived;
 		if (ShopOpen)
 		{
+			ShopOpen = false;
 			GameController.instance.LastScreen_Object = "InGamePowerPurchase";
 			Singleton<SubscriptionController>.Instance.isShopFrom = "gameplay-power";
 			GameController.instance.OpenShopScreen();
