@@ -50,6 +50,24 @@ public class LivesOverTimeTests : GameTest
         Assert.Equal("FULL", timerText);
     }
 
+    // A life earned while the game was closed keeps the part of the next refill already waited, also after a
+    // further restart.
+    [Fact]
+    public void ThePartOfTheNextRefillAlreadyWaitedIsKeptAcrossRestarts()
+    {
+        PlayerPrefs.SetInt("StoredLivesCount", 2);
+        PlayerPrefs.SetString("LastLifeRefillTime", Ago(1800 + 1000));
+        LifeController life = Start();
+        Assert.Equal(3, life.livesCount);
+        Assert.Matches("^13:[12][0-9]$", timerText);
+        EngineLoop.Quit();
+
+        timerText = null;
+        life = Start();
+        Assert.Equal(3, life.livesCount);
+        Assert.Matches("^13:[12][0-9]$", timerText);
+    }
+
     [Fact]
     public void ALifeLostFromFullStartsACountdownThatGoesOnAfterARestart()
     {
