@@ -85,6 +85,31 @@ public class TournamentTests : GameTest
         Assert.Equal(new[] { "20", "18", "0" }, TournamentWorld.Column("Tournament/Main-Content/Scroll/List", "reward-panel/txt-reward"));
     }
 
+    // The rank saved on the player's last look at the board lies past the rows the board has now: the board moves
+    // the player's row from the last row up to its new rank, and scrolls again after.
+    [Fact]
+    public void TheStarTournamentsBoardMovesThePlayersRowUpFromARankPastItsRows()
+    {
+        GameServer server = StartServer();
+        int id = server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(5));
+        for (int i = 1; i <= 6; i++)
+            Player(server, "p" + i, "P" + i, id, 70 - 10 * i);
+        Player(server, TournamentWorld.Uid, "Dana", id, 100);
+        TournamentWorld.Live();
+        TournamentWorld.Map(40);
+        WaitFor("TournamentStartScreen");
+        Tap("TournamentStartScreen/Main-Content/btn-close");
+        WaitFor("EpisodeScreen");
+        PlayerPrefs.SetInt("StarTournamentUserRank", 9);
+
+        Tap("EpisodeScreen/left-side-panel/btn-tournament");
+        WaitFor("Tournament");
+        EngineLoop.Run(5f);
+
+        Assert.Equal(new[] { "Dana", "P1", "P2", "P3", "P4", "P5", "P6" }, TournamentWorld.Column("Tournament/Main-Content/Scroll/List", "txt-name"));
+        Assert.True(Scene.Canvas.Find("Tournament/Main-Content/Scroll").GetComponent<ScrollRect>().enabled);
+    }
+
     // The tournament ends while the player is on the map: the final board says so and, closed, gives way to the
     // winner's screen, which claims the rank's reward into the profile (first place: an hour of unlimited
     // lives and two of each booster); below the first ten, the closed screen comes instead and closes.
