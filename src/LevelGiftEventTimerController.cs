@@ -12,6 +12,7 @@ public class LevelGiftEventTimerController : Singleton<LevelGiftEventTimerContro
     private float pauseTime;
     private float resumeTime;
     private bool isPauseCalled = false;
+    private bool wasTicking = false;
 
     #endregion
 
@@ -28,7 +29,7 @@ public class LevelGiftEventTimerController : Singleton<LevelGiftEventTimerContro
 
     private void CalculateTimer()
     {
-        RemainingTime--;
+        RemainingTime = Math.Max(0, RemainingTime - 1);
         UpdateTimer();
         if (RemainingTime <= 0)
         {
@@ -91,10 +92,17 @@ public class LevelGiftEventTimerController : Singleton<LevelGiftEventTimerContro
         {
             resumeTime = Mathf.Floor(Time.realtimeSinceStartup);
             RemainingTime -= (resumeTime - pauseTime);
+            if (wasTicking)
+            {
+                wasTicking = false;
+                InvokeRepeating("CalculateTimer", 1f, 1f);
+            }
         }
         else
         {
             pauseTime = Mathf.Floor(Time.realtimeSinceStartup);
+            wasTicking = IsInvoking("CalculateTimer");
+            CancelInvoke("CalculateTimer");
         }
     }
 
