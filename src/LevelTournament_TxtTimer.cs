@@ -14,7 +14,7 @@ public class LevelTournament_TxtTimer : MonoBehaviour {
 			txtTimer = GetComponent<Text>();
 		}
 
-		if (Singleton<LevelTournamentTimer>.Instance.RemainingTime < 0)
+		if (Singleton<LevelTournamentTimer>.Instance.RemainingTime <= 0)
 		{
 			txtTimer.text = "00:00:00";
 		}
