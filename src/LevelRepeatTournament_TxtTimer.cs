@@ -9,7 +9,7 @@ public class LevelRepeatTournament_TxtTimer : MonoBehaviour
     {
         RepeatLevelTournamentTimer.OnLevelRepeatTournamentTimerUpdateEvent += LevelTournamentTimer_OnLevelTournamentTimerUpdateEvent;
         if (txtTimer == null) txtTimer = GetComponent<Text>();
-        if (Singleton<RepeatLevelTournamentTimer>.Instance.RemainingTime < 0)
+        if (Singleton<RepeatLevelTournamentTimer>.Instance.RemainingTime <= 0)
         {
             txtTimer.text = "00:00:00";
         }
