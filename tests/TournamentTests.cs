@@ -470,13 +470,13 @@ public class TournamentTests : GameTest
         WaitFor("EpisodeScreen");
     }
 
-    static void SeedLevelTournament(string type)
+    static void SeedLevelTournament(string type, string rewards = "Coin_50,InfiniteLife_1")
     {
         // The player finished a level tournament of this kind before, so the next one shuffles its levels.
         PlayerPrefs.SetInt("firstTimeUser_" + type, 1);
         PlayerPrefs.SetString("Slot_" + type + "_1", "1_1");
         TournamentWorld.Row("bubble_level_tournament", "Id", ("Id", 7), ("EventType", type), ("StartDate", TournamentWorld.Time(-1)),
-            ("EndDate", TournamentWorld.Time(20)), ("Rewards", "Coin_50,InfiniteLife_1"));
+            ("EndDate", TournamentWorld.Time(20)), ("Rewards", rewards));
     }
 
     [Fact]
@@ -571,6 +571,22 @@ public class TournamentTests : GameTest
         Tap("LevelTournament_5_Boost/Main-Content/btn-play");
         Assert.True(EngineLoop.RunUntil(() => GamePlay.isFire, 10f));
         Assert.Equal(18 + TournamentManager.Instance.RandomlevelDetails[1], TournamentWorld.MovesShown());
+    }
+
+    // Offline the complete screen leaves out a coin reward, which needs the connection; with no other reward it
+    // still hands the input back.
+    [Fact]
+    public void OfflineTheCompleteScreenOfALevelTournamentWithOnlyCoinsHandsTheInputBack()
+    {
+        TournamentWorld.Build(40);
+        SeedLevelTournament("Level_5", "Coin_50");
+        DataBaseManager.Instance.CheckForTournaments();
+        EngineLoop.Run(1f);
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        GameController.instance.SpawnUIScreen("LevelTournament_5_Complete");
+        WaitFor("LevelTournament_5_Complete");
+        Assert.False(Scene.Canvas.Find("LevelTournament_5_Complete/Main-Content/Rewards/Coin").gameObject.activeSelf);
     }
 
     // A level quit in its pause (home, then the quit warning) ends on the failed screen, and closed, the map takes
