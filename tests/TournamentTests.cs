@@ -500,6 +500,22 @@ public class TournamentTests : GameTest
         Assert.Equal(order, Enumerable.Range(1, 5).Select(n => TournamentManager.Instance.RandomlevelDetails[n]));
     }
 
+    // Time the app spends in the background counts once against the tournament's end.
+    [Fact]
+    public void TheLevelTournamentsCountdownCountsATimeInTheBackgroundOnce()
+    {
+        TournamentWorld.Build(40);
+        SeedLevelTournament("Level_5");
+        DataBaseManager.Instance.CheckForTournaments();
+        EngineLoop.Run(1f);
+        double before = LevelTournamentTimer.Instance.RemainingTime;
+
+        Play("background 10");
+        EngineLoop.Run(2f);
+
+        Assert.InRange(before - LevelTournamentTimer.Instance.RemainingTime, 10, 13);
+    }
+
     // The map shows the tournament's start screen; OK swaps the episode for the tournament's own levels, whose
     // first opens the tournament's booster screen, and Play starts the level the shuffle put first (each
     // tournament level file has its own moves, 24 + its number).
