@@ -149,6 +149,23 @@ public class TournamentTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("TournamentId"));
     }
 
+    // A claim the server does not answer ends the winner screen's wait and says so.
+    [Fact]
+    public void AStarTournamentClaimLostOnTheNetworkSaysSo()
+    {
+        GameServer server = StartServer();
+        server.Tournaments.AddTournament(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddSeconds(15));
+        TournamentWorld.Live();
+        TournamentWorld.Map(40);
+        WaitFor("TournamentStartScreen");
+        Tap("TournamentStartScreen/Main-Content/btn-close");
+        WaitFor("Tournament", 20f);
+
+        server.Stop();
+        Tap("Tournament/Main-Content/btn-close");
+        WaitFor("NoInternetAvailable");
+    }
+
     // The host's start on the shipped sample of the server's data: a player past the events' minimum levels
     // finds the star, on-fire, season, crown, level and gift events running, with the sample's other players.
     [Fact]
