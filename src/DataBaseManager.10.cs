@@ -106,6 +106,10 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             {
                 if (result.Exception == null)
                 {
+                    if (result.Response.UnprocessedItems != null && result.Response.UnprocessedItems.Count > 0)
+                    {
+                        RetryUnprocessedWrites(result.Response.UnprocessedItems);
+                    }
                     if (loopEnd < lstserverLevelNo.Count)
                     {
                         UploadUserLevelDataHelper(lstserverLevelNo, lstLocalData, loopEnd);
