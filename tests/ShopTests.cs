@@ -134,6 +134,29 @@ public class ShopTests : GameTest
         Assert.Equal(0, UserProfile.CoinBalance);
     }
 
+    // The gold shop opened a second time takes a pack's price once, as it does the first time.
+    [Fact]
+    public void AGoldPackFromTheShopOpenedAgainIsPaidOnce()
+    {
+        StartServer();
+        PlayerPrefs.SetInt("NonPersonalizedAds", 1);
+        Rewards.OutOfLives(5);
+        UserProfile.AddCoins(100);
+        Ready();
+        Tap("NoLifeLeft/TotalCoin");
+        WaitFor("Shop_2");
+        Tap("Shop_2/Main-Content/btn-close");
+        WaitFor("NoLifeLeft");
+        Tap("NoLifeLeft/TotalCoin");
+        WaitFor("Shop_2");
+
+        Tap("Shop_2/Main-Content/Bg-Contain/Gold-2/btn-BuyCoin");
+        EngineLoop.Run(3f);
+
+        Assert.Equal(50, UserProfile.GetSpentCoin());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Remove ads from the shop's row or the map's button; its message closes the shop too.
     [Theory]
     [InlineData("SilverCoinShop_2/Main-Content/RemoveAds/btn-BuyCoin")]
