@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Firebase.RemoteConfig;
 using Firebase;
+using Firebase.Extensions;
 using Firebase.Analytics;
 using UnityEngine.SceneManagement;
 
@@ -48,7 +49,7 @@ public class FirebaseController : MonoBehaviour
     {
         if (Singleton<IpAddressManager>.Instance.gameUserType == IpAddressManager.GameUser.Live)
         {
-            Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+            Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
             {
 
                 dependencyStatus = task.Result;

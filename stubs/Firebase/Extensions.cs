@@ -19,5 +19,10 @@ namespace Firebase.Extensions
             }));
             return done.Task;
         }
+
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return ContinueWithOnMainThread((Task)task, ended => continuation(task));
+        }
     }
 }

@@ -1,10 +1,7 @@
 // Stand-in for the Firebase Unity SDK's core (namespace Firebase): the dependency check reports
-// DependencyStatus.Available. FirebaseController continues it with a plain ContinueWith and then
-// touches Unity objects (Invoke); a real Task would run that continuation on the thread pool, so the
-// task returned here runs ContinueWith continuations on the engine loop (next frame) instead.
-using System;
+// DependencyStatus.Available. FirebaseController continues it with ContinueWithOnMainThread (Extensions.cs),
+// so its continuation, which touches Unity objects (Invoke), runs on the engine loop (next frame).
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace Firebase
 {
@@ -12,25 +9,9 @@ namespace Firebase
 
     public static class FirebaseApp
     {
-        public static LoopTask<DependencyStatus> CheckAndFixDependenciesAsync()
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
-            return new LoopTask<DependencyStatus>(DependencyStatus.Available);
-        }
-    }
-
-    // A completed Task<T> whose ContinueWith(Action<Task<T>>) runs the continuation on the engine loop.
-    public sealed class LoopTask<T> : Task<T>
-    {
-        internal LoopTask(T result) : base(() => result)
-        {
-            RunSynchronously();
-        }
-
-        public new Task ContinueWith(Action<Task<T>> continuationAction)
-        {
-            Task continuation = new Task(() => continuationAction(this));
-            EngineLoop.Post(() => continuation.RunSynchronously());
-            return continuation;
+            return Task.FromResult(DependencyStatus.Available);
         }
     }
 }
