@@ -328,6 +328,22 @@ public class TournamentTests : GameTest
         Assert.Equal(2, ValentineTournamentController.Instance.UserRank);
     }
 
+    // A season tournament that already holds its limit of players takes no more: the check enters the player nowhere.
+    [Fact]
+    public void AFullValentineTournamentTakesNoMorePlayers()
+    {
+        TournamentWorld.Build(40);
+        TournamentWorld.Row("bubble_seasontournaments", "Tournament_Id", ("Tournament_Id", "9"), ("StartDate", TournamentWorld.Time(-1)), ("EndDate", TournamentWorld.Time(5)),
+            ("UserCount", 2), ("UserLimit", 2), ("SlotLimit", 50));
+
+        DataBaseManager.Instance.CheckForTournaments();
+        EngineLoop.Run(1f);
+
+        Assert.False(ValentineTournamentController.Instance.IsValentineTournamentRunning);
+        Assert.False(PlayerPrefs.HasKey("Valent_TournamentId"));
+        Assert.Equal("2", TournamentWorld.Table("bubble_seasontournaments").Get(new Dictionary<string, AttributeValue> { { "Tournament_Id", new AttributeValue { S = "9" } } })["UserCount"].N);
+    }
+
     static void Season(string end)
     {
         TournamentWorld.Row("bubble_seasontournaments", "Tournament_Id", ("Tournament_Id", "9"), ("StartDate", TournamentWorld.Time(-1)), ("EndDate", end),
