@@ -1,7 +1,7 @@
 /*
  * One player's cross-promotion counters, one row per player keyed by UniqueId. The two popup
  * columns are created at 0; the banner-click columns are added by name through ADD updates
- * (DataBaseManager.13.cs).
+ * (DataBaseManager.ConstantsAndOffer.cs).
  */
 using Amazon.DynamoDBv2.DataModel;
 
