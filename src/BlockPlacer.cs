@@ -135,10 +135,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                         // gives 10.
                         int column_number = int.Parse (child_gameObject.transform.name.Substring (6));
 
-                        // Each case clears flag when the anchor would put part of the piece
+                        // Each case clears placementAllowed when the anchor would put part of the piece
                         // outside the grid. A rejected placement changes nothing and logs no
                         // reason, though the closing placement log still runs.
-                        bool flag = true;
+                        bool placementAllowed = true;
 
                         // Every neighbour lookup follows the stagger. From even row r, column c,
                         // the two cells below are row r+1, columns c-1 and c; from an odd row they
@@ -156,9 +156,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                 // The row count is parsed from txtRowCount on every check; with a
                                 // count of 20, row 19 is the last row and is rejected here.
                                 if ((row_number % 2 == 0 && (row_number == 0 || column_number == 0 || column_number == 10)) || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     // The prefab is loaded by name from a Resources folder on each
                                     // placement. Unity names the copy Frobble(Clone), and the
                                     // revert branches find it again through that prefix with
@@ -211,10 +211,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // (where the right neighbour would be column 10), and on the last row.
                             case 37: //Middle Left Frobble Block Creator
                                 if (column_number == 0 || column_number == 10 || row_number <= 1 || (row_number % 2 != 0 && column_number == 9 || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     // The Frobble3 prefab is what the revert branch recognises
                                     // when it frees all six covered cells.
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble3"));
@@ -275,10 +275,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // are also rejected.
                             case 38: //Middle Right Frobble Block Creator
                                 if (column_number == 0 || column_number == 10 || row_number == 0 || (row_number % 2 != 0 && column_number == 9 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble4"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -328,9 +328,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // pair would reach column -1 or column 10 of an odd row.
                             case 39: //Middle Right Frobble Block Creator
                                 if ((row_number % 2 == 0 && (column_number == 0 || column_number == 10)) || (row_number == 0 || row_number == 1)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble5"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -366,13 +366,13 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             case 51: //For Boss 1
                                 if (row_number % 2 == 0) {
                                     if (row_number == 0 || column_number == 0 || column_number == 10 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                        flag = false;
+                                        placementAllowed = false;
                                     }
                                 } else if (row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     // The boss prefab is matched by the lowercase boss prefix in
                                     // the revert branches, which is distinct from the capitalised
                                     // Boss2Pin names.
@@ -416,13 +416,13 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             case 52: //For Boss 2
                                 if (row_number % 2 == 0) {
                                     if (row_number <= 2 || column_number == 0 || column_number == 10 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                        flag = false;
+                                        placementAllowed = false;
                                     }
                                 } else if (row_number <= 2 || column_number == 0 || column_number == 9 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Boss = (GameObject) Instantiate (Resources.Load ("boss2"));
                                     Boss.transform.SetParent (child_gameObject.transform, false);
 
@@ -489,14 +489,14 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             case 99: //Warper Left
                                 if (row_number % 2 == 0) {
                                     if (column_number <= 1 || column_number >= 9) {
-                                        flag = false;
+                                        placementAllowed = false;
                                     }
                                 } else if (column_number <= 1 || column_number >= 8) {
-                                    flag = false;
+                                    placementAllowed = false;
 
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -505,9 +505,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // that is rows 2 to 17.
                             case 98: //Warper Middle Left
                                 if (row_number <= 1 || row_number + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -517,14 +517,14 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             case 97: //Warper Middle Right
                                 if (row_number % 2 == 0) {
                                     if (column_number <= 0 || column_number >= 10) {
-                                        flag = false;
+                                        placementAllowed = false;
                                     }
                                 } else if (column_number <= 0 || column_number >= 9) {
-                                    flag = false;
+                                    placementAllowed = false;
 
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -533,9 +533,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // 18.
                             case 96: //Warper Right
                                 if (row_number <= 0 || row_number + 1 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -545,14 +545,14 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             case 95: //Inversion Miliniar
                                 if (row_number % 2 == 0) {
                                     if (column_number <= 2 || column_number >= 8) {
-                                        flag = false;
+                                        placementAllowed = false;
                                     }
                                 } else if (column_number <= 2 || column_number >= 7) {
-                                    flag = false;
+                                    placementAllowed = false;
 
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -561,9 +561,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // 16.
                             case 94: //Bowl Miliniar
                                 if (row_number <= 2 || row_number + 3 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     child_gameObject.GetComponent<Image> ().sprite = CurrentSelectedObject.GetComponent<Image> ().sprite;
                                     child_gameObject.GetComponent<Block> ().typeID = typeID;
                                 }
@@ -575,9 +575,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // rows 0 and 1 are rejected.
                             case 193: //Boss2Pin2_R
                                 if ((row_number % 2 == 0 && column_number == 10) || (row_number == 0 || row_number == 1)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     // The local is named Frobble in every case, but what is
                                     // spawned is the prefab named in Resources.Load, and its clone
                                     // name is what the revert branches test.
@@ -608,9 +608,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // For that reason column 0 of an even row is rejected.
                             case 194: //Boss2Pin2_L
                                 if ((row_number % 2 == 0 && column_number == 0) || (row_number == 0 || row_number == 1)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin2_L"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -636,11 +636,11 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // rejected.
                             case 195: //Boss2Pin2
                                 if ((row_number % 2 == 0 && column_number == 10) || row_number == 0) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 } else if ((row_number % 2 != 0 && column_number == 9) || row_number == 0) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin2"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -664,9 +664,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // columns 0 and 10 of even rows are rejected.
                             case 196: //Boss2Pin3_R
                                 if (row_number % 2 == 0 && (column_number == 0 || column_number == 10) || (row_number == 0 || row_number == 1 || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin3_R"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -698,9 +698,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // lower-right, with the same position rules.
                             case 197: //Boss2Pin3_L
                                 if (row_number % 2 == 0 && (column_number == 0 || column_number == 10) || (row_number == 0 || row_number == 1 || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin3_L"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -731,11 +731,11 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // either parity are rejected, and so is row 0.
                             case 198: //Boss2Pin3
                                 if ((row_number % 2 == 0 && (column_number == 0 || column_number == 10)) || row_number == 0) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 } else if ((row_number % 2 != 0 && (column_number == 0 || column_number == 9)) || row_number == 0) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin3"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -762,10 +762,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // two cells below the anchor, but spawns its own prefab.
                             case 199: //Boss2Pin4
                                 if (row_number % 2 == 0 && (row_number == 0 || column_number == 0 || column_number == 10) || row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin4"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -796,10 +796,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                             // parity, and on even rows so are row 0 and columns 0 and 10.
                             case 200: //Boss2Pin5
                                 if (row_number % 2 == 0 && (row_number == 0 || column_number == 0 || column_number == 10) || (row_number + 1 == int.Parse (LevelCreator.instance.txtRowCount.text) || row_number + 2 == int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                    flag = false;
+                                    placementAllowed = false;
                                 }
 
-                                if (flag) {
+                                if (placementAllowed) {
                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Boss2Pin5"));
                                     Frobble.transform.SetParent (child_gameObject.transform, false);
 
@@ -901,7 +901,7 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                         int targetID = int.Parse (targetBlock.transform.parent.parent.name.Substring (4, 3));
                                         int targetColumn = int.Parse (targetBlock.transform.name.Substring (6)); //block-1
 
-                                        bool flag = true;
+                                        bool placementAllowed = true;
 
                                         // Cases 34 to 52 repeat the direct-placement footprints,
                                         // but the covered cells only have their Images hidden;
@@ -913,9 +913,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                                 // An even target is rejected at columns 0 and 10,
                                                 // and any target on the last row is rejected.
                                                 if ((targetID % 2 == 0 && (targetColumn == 0 || targetColumn == 10)) || targetID + 1 == int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     // The piece is parented to the target cell just as
                                                     // in direct placement, so a later click on it
                                                     // reaches the Frobble revert branch.
@@ -951,10 +951,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             // column 9 of an odd row, or on the last row.
                                             case 37: //Middle Left Frobble Block Creator
                                                 if (targetColumn == 0 || targetColumn == 10 || targetID <= 1 || (targetID % 2 != 0 && targetColumn == 9 || targetID + 1 == int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
 
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble3"));
                                                     Frobble.transform.SetParent (targetBlock.transform, false);
 
@@ -999,10 +999,10 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             // the edge columns, or at column 9 of an odd row.
                                             case 38: //Middle Right Frobble Block Creator
                                                 if (targetColumn == 0 || targetColumn == 10 || targetID == 0 || (targetID % 2 != 0 && targetColumn == 9 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text))) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
 
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble4"));
                                                     Frobble.transform.SetParent (targetBlock.transform, false);
 
@@ -1042,9 +1042,9 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             // an even row.
                                             case 39: //Middle Right Frobble Block Creator
                                                 if ((targetID % 2 == 0 && (targetColumn == 0 || targetColumn == 10)) || (targetID == 0 || targetID == 1)) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     var Frobble = (GameObject) Instantiate (Resources.Load ("Frobble5"));
                                                     Frobble.transform.SetParent (targetBlock.transform, false);
 
@@ -1075,13 +1075,13 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             case 51: //For Boss 1
                                                 if (targetID % 2 == 0) {
                                                     if (targetColumn == 0 || targetColumn == 10 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                                        flag = false;
+                                                        placementAllowed = false;
                                                     }
                                                 } else if (targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
 
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     var Boss = (GameObject) Instantiate (Resources.Load ("boss"));
                                                     Boss.transform.SetParent (targetBlock.transform, false);
 
@@ -1116,13 +1116,13 @@ public class BlockPlacer : MonoBehaviour, IPointerClickHandler {
                                             case 52: //For Boss 2
                                                 if (targetID % 2 == 0) {
                                                     if (targetID <= 2 || targetColumn == 0 || targetColumn == 10 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                                        flag = false;
+                                                        placementAllowed = false;
                                                     }
                                                 } else if (targetID <= 2 || targetColumn == 0 || targetColumn == 9 || targetID + 2 >= int.Parse (LevelCreator.instance.txtRowCount.text)) {
-                                                    flag = false;
+                                                    placementAllowed = false;
                                                 }
 
-                                                if (flag) {
+                                                if (placementAllowed) {
                                                     var Boss = (GameObject) Instantiate (Resources.Load ("boss2"));
                                                     Boss.transform.SetParent (targetBlock.transform, false);
 
