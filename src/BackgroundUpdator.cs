@@ -110,22 +110,22 @@ public class BackgroundUpdator : MonoBehaviour {
 
 	public IEnumerator EnablePowerBacklay(int id)
 	{
-		GameObject obj1 = null;
-		GameObject obj2 = null;
+		GameObject powerAtmos = null;
+		GameObject otherAtmos = null;
 		if(id== 1)
 		{
-			obj1 = transform.Find("rainbow_atmos").gameObject;
-			obj2 = transform.Find("bomb_atmos").gameObject;
+			powerAtmos = transform.Find("rainbow_atmos").gameObject;
+			otherAtmos = transform.Find("bomb_atmos").gameObject;
 		}
 		else
 		{
-			obj1 = transform.Find("bomb_atmos").gameObject;
-			obj2 = transform.Find("rainbow_atmos").gameObject;
+			powerAtmos = transform.Find("bomb_atmos").gameObject;
+			otherAtmos = transform.Find("rainbow_atmos").gameObject;
 		}
-		DOTween.Kill(obj1.transform.Find("black").gameObject,false);
-		obj1.SetActive(true);
-		DG.Tweening.ShortcutExtensions43.DOFade(obj1.transform.Find("black").GetComponent<SpriteRenderer>(),0.8f,0.2f); 
-		obj2.SetActive(false);
+		DOTween.Kill(powerAtmos.transform.Find("black").gameObject,false);
+		powerAtmos.SetActive(true);
+		DG.Tweening.ShortcutExtensions43.DOFade(powerAtmos.transform.Find("black").GetComponent<SpriteRenderer>(),0.8f,0.2f); 
+		otherAtmos.SetActive(false);
 		yield return new WaitForSeconds(0f);
 	}
 
@@ -137,23 +137,23 @@ public class BackgroundUpdator : MonoBehaviour {
 			if(GamePlay.IsLevelComplete == true)
 				break;
 		}
-		GameObject obj1 = null;
-		GameObject obj2 = null;
+		GameObject powerAtmos = null;
+		GameObject otherAtmos = null;
 		if(id== 1)
 		{
-			obj1 = transform.Find("rainbow_atmos").gameObject;
-			obj2 = transform.Find("bomb_atmos").gameObject;
+			powerAtmos = transform.Find("rainbow_atmos").gameObject;
+			otherAtmos = transform.Find("bomb_atmos").gameObject;
 		}
 		else
 		{
-			obj1 = transform.Find("bomb_atmos").gameObject;
-			obj2 = transform.Find("rainbow_atmos").gameObject;
+			powerAtmos = transform.Find("bomb_atmos").gameObject;
+			otherAtmos = transform.Find("rainbow_atmos").gameObject;
 		}
-		DG.Tweening.ShortcutExtensions43.DOFade(obj1.transform.Find("black").GetComponent<SpriteRenderer>(),0f,0.3f); 
+		DG.Tweening.ShortcutExtensions43.DOFade(powerAtmos.transform.Find("black").GetComponent<SpriteRenderer>(),0f,0.3f); 
 		GamePlay_UI.instance.PowerUsed=0;
 		yield return new WaitForSeconds(0.3f);
-		obj1.SetActive(false);
-		obj2.SetActive(false);
+		powerAtmos.SetActive(false);
+		otherAtmos.SetActive(false);
 		GamePlay.instance.StartGameplayBGAfterPower();
 		GamePlay_UI.instance.DeactivateBottomPower();
 	}
