@@ -64,20 +64,20 @@ public class LevelTournament_Rematch : MonoBehaviour
 			{
 				if ((rewards[i].Id == GameRewardType.Coin && UserProfile.instance.isInternetAvailable()) || rewards[i].Id != GameRewardType.Coin)
 				{
-					int num = PowerContainer.FindIndex((GameObject f) => f.name == rewards[i].Id.ToString());
-					if (num > -1)
+					int rewardIndex = PowerContainer.FindIndex((GameObject f) => f.name == rewards[i].Id.ToString());
+					if (rewardIndex > -1)
 					{
-						PowerContainer[num].SetActive(true);
-						if (PowerContainer[num].name == "InfiniteLife")
+						PowerContainer[rewardIndex].SetActive(true);
+						if (PowerContainer[rewardIndex].name == "InfiniteLife")
 						{
-							PowerContainer[num].transform.Find("Image/Text").GetComponent<Text>().text = rewards[i].Value + " hr";
+							PowerContainer[rewardIndex].transform.Find("Image/Text").GetComponent<Text>().text = rewards[i].Value + " hr";
 						}
 						else
 						{
-							PowerContainer[num].transform.Find("Image/Text").gameObject.SetActive(true);
-							PowerContainer[num].transform.Find("Image/Text").GetComponent<Text>().text = rewards[i].Value.ToString();
+							PowerContainer[rewardIndex].transform.Find("Image/Text").gameObject.SetActive(true);
+							PowerContainer[rewardIndex].transform.Find("Image/Text").GetComponent<Text>().text = rewards[i].Value.ToString();
 						}
-						PowerContainer[num].transform.SetAsLastSibling();
+						PowerContainer[rewardIndex].transform.SetAsLastSibling();
 					}
 					if (IsCompletePopup)
 					{
@@ -85,11 +85,11 @@ public class LevelTournament_Rematch : MonoBehaviour
 						{
 							totalCoins = UserProfile.CoinBalance;
 							CoinsToAdd = rewards[i].Value;
-							StartCoroutine("StartCoinAnimation", PowerContainer[num]);
+							StartCoroutine("StartCoinAnimation", PowerContainer[rewardIndex]);
 						}
 						if (rewards[i].Id == GameRewardType.InfiniteLife)
 						{
-							StartCoroutine("StartLifeAnimation", PowerContainer[num]);
+							StartCoroutine("StartLifeAnimation", PowerContainer[rewardIndex]);
 						}
 						if (rewards[i].Id != GameRewardType.InfiniteLife)
 						{
@@ -98,7 +98,7 @@ public class LevelTournament_Rematch : MonoBehaviour
 					}
 				}
 			}
-			List<GameObject> list = new List<GameObject>();
+			List<GameObject> activeRewards = new List<GameObject>();
 			if (rewardsContainer.Find("InfiniteLife") != null && rewardsContainer.Find("InfiniteLife").gameObject.activeSelf)
 			{
 				rewardsContainer.Find("InfiniteLife").SetAsLastSibling();
@@ -107,13 +107,13 @@ public class LevelTournament_Rematch : MonoBehaviour
 			{
 				if (item.gameObject.activeSelf)
 				{
-					list.Add(item.gameObject);
+					activeRewards.Add(item.gameObject);
 				}
 			}
-			GameObject gameObject = (list.Count > 0) ? list[list.Count - 1] : null;
-			if (gameObject != null && gameObject.transform.Find("Image-plus") != null)
+			GameObject lastActiveReward = (activeRewards.Count > 0) ? activeRewards[activeRewards.Count - 1] : null;
+			if (lastActiveReward != null && lastActiveReward.transform.Find("Image-plus") != null)
 			{
-				gameObject.transform.Find("Image-plus").gameObject.SetActive(false);
+				lastActiveReward.transform.Find("Image-plus").gameObject.SetActive(false);
 			}
 		}
 	}
