@@ -65,13 +65,13 @@ public class LevelTournament_QuitConfirmLevel : MonoBehaviour
 			{
 				continue;
 			}
-			int num = item.name.Split('-')[1].TryParseInt(0);
-			if (num != 0)
+			int levelNumber = item.name.Split('-')[1].TryParseInt(0);
+			if (levelNumber != 0)
 			{
-				if (SetHardLevelData.instance.HardThemeLevelList.Contains(num) && num <= UserProfile.Theme_LastUnlokedLevel)
+				if (SetHardLevelData.instance.HardThemeLevelList.Contains(levelNumber) && levelNumber <= UserProfile.Theme_LastUnlokedLevel)
 				{
 					item.Find("enable").gameObject.SetActive(true);
-					if (num == UserProfile.Theme_LastUnlokedLevel)
+					if (levelNumber == UserProfile.Theme_LastUnlokedLevel)
 					{
 						item.Find("checkMark").gameObject.SetActive(false);
 					}
@@ -82,14 +82,14 @@ public class LevelTournament_QuitConfirmLevel : MonoBehaviour
 					item.Find("enable").GetComponent<Image>().sprite = icon_HardLevel;
 					item.Find("txt-level").GetComponent<Outline>().effectColor = new Color(0.20392157f, 0f, 0.42352942f);
 				}
-				else if (num < UserProfile.Theme_LastUnlokedLevel)
+				else if (levelNumber < UserProfile.Theme_LastUnlokedLevel)
 				{
 					item.Find("enable").gameObject.SetActive(true);
 					item.Find("checkMark").gameObject.SetActive(true);
 					item.Find("enable").GetComponent<Image>().sprite = icon_CompletedLevel;
 					item.Find("txt-level").GetComponent<Outline>().effectColor = new Color(0.5803922f, 0.35686275f, 0f);
 				}
-				else if (num == UserProfile.Theme_LastUnlokedLevel)
+				else if (levelNumber == UserProfile.Theme_LastUnlokedLevel)
 				{
 					item.Find("enable").gameObject.SetActive(true);
 					item.Find("checkMark").gameObject.SetActive(false);
