@@ -93,13 +93,13 @@ public class LevelTournament_LevelFailed : MonoBehaviour
 			{
 				continue;
 			}
-			int num = item.name.Split('-')[1].TryParseInt(0);
-			if (num != 0)
+			int levelNumber = item.name.Split('-')[1].TryParseInt(0);
+			if (levelNumber != 0)
 			{
-				if (SetHardLevelData.instance.HardThemeLevelList.Contains(num) && num < UserProfile.CurrentLevel)
+				if (SetHardLevelData.instance.HardThemeLevelList.Contains(levelNumber) && levelNumber < UserProfile.CurrentLevel)
 				{
 					item.Find("enable").gameObject.SetActive(true);
-					if (num == UserProfile.CurrentLevel)
+					if (levelNumber == UserProfile.CurrentLevel)
 					{
 						item.Find("checkMark").gameObject.SetActive(false);
 					}
@@ -110,14 +110,14 @@ public class LevelTournament_LevelFailed : MonoBehaviour
 					item.Find("enable").GetComponent<Image>().sprite = icon_HardLevel;
 					item.Find("txt-level").GetComponent<Outline>().effectColor = new Color(0.20392157f, 0f, 0.42352942f);
 				}
-				else if (num < UserProfile.CurrentLevel)
+				else if (levelNumber < UserProfile.CurrentLevel)
 				{
 					item.Find("enable").gameObject.SetActive(true);
 					item.Find("enable").GetComponent<Image>().sprite = icon_CompletedLevel;
 					item.Find("checkMark").gameObject.SetActive(true);
 					item.Find("txt-level").GetComponent<Outline>().effectColor = new Color(0.5803922f, 0.35686275f, 0f);
 				}
-				else if (num == UserProfile.CurrentLevel)
+				else if (levelNumber == UserProfile.CurrentLevel)
 				{
 					item.Find("enable").gameObject.SetActive(false);
 					((RectTransform)LevelContainer.Find("Level-Back").Find("failParticle")).anchoredPosition = ((RectTransform)item).anchoredPosition;
