@@ -17,32 +17,32 @@ public class ColorClone : MonoBehaviour
 
 	private void OnColorCloneChanged(List<int> idListOnScreen)
 	{
-		List<int> list = new List<int>();
+		List<int> otherColors = new List<int>();
 		int typeID = base.GetComponent<Block>().typeID;
 		for (int i = 0; i < idListOnScreen.Count; i++)
 		{
 			if (idListOnScreen[i] != typeID)
 			{
-				list.Add(idListOnScreen[i]);
+				otherColors.Add(idListOnScreen[i]);
 			}
 		}
-		if (list.Count <= 0)
+		if (otherColors.Count <= 0)
 		{
 			return;
 		}
-		int num = list[Random.Range(0, list.Count)];
+		int newColor = otherColors[Random.Range(0, otherColors.Count)];
 		int rowID = base.GetComponent<Block>().rowID;
 		int columnID = base.GetComponent<Block>().columnID;
 		if (base.transform.parent.name.Contains("Board"))
 		{
 			BubbleManager bubbleManager = base.transform.parent.name == "Board" ? LevelInfo.instance._BubbleList[rowID][columnID] : LevelInfo.instance._BubbleList2[rowID][columnID];
-			bubbleManager._BubbleType = num;
+			bubbleManager._BubbleType = newColor;
 			Transform transform = bubbleManager._Bubble.transform.GetChild(0);
 			foreach (Transform item in transform)
 			{
 				item.gameObject.SetActive(false);
 			}
-			switch (num)
+			switch (newColor)
 			{
 			case 1:
 				bubbleManager._Bubble.GetComponent<SpriteRenderer>().sprite = GamePlay.instance.bubble_clone_blue;
@@ -65,32 +65,32 @@ public class ColorClone : MonoBehaviour
 				bubbleManager._Bubble.transform.Find("ball_shine/color_clone_yellow_idle").gameObject.SetActive(true);
 				break;
 			}
-			base.GetComponent<Block>().typeID = num;
-			base.transform.name = "block-" + num + "(Clone)";
+			base.GetComponent<Block>().typeID = newColor;
+			base.transform.name = "block-" + newColor + "(Clone)";
 		}
 	}
 
 	private void OnColorCloneChanged1(List<int> idListOnScreen)
 	{
-		List<int> list = new List<int>();
+		List<int> otherColors = new List<int>();
 		int typeID = base.GetComponent<Block>().typeID;
 		for (int i = 0; i < LevelInfo.instance.usedIDs.Count; i++)
 		{
 			if (LevelInfo.instance.usedIDs[i] != typeID)
 			{
-				list.Add(LevelInfo.instance.usedIDs[i]);
+				otherColors.Add(LevelInfo.instance.usedIDs[i]);
 			}
 		}
-		if (list.Count <= 0)
+		if (otherColors.Count <= 0)
 		{
 			return;
 		}
-		int num = list[Random.Range(0, list.Count)];
+		int newColor = otherColors[Random.Range(0, otherColors.Count)];
 		int rowID = base.GetComponent<Block>().rowID;
 		int columnID = base.GetComponent<Block>().columnID;
 		BubbleManager bubbleManager = base.transform.parent.name == "Board" ? LevelInfo.instance._BubbleList[rowID][columnID] : LevelInfo.instance._BubbleList2[rowID][columnID];
-		bubbleManager._BubbleType = num;
-		switch (num)
+		bubbleManager._BubbleType = newColor;
+		switch (newColor)
 		{
 		case 1:
 			bubbleManager._Bubble.GetComponent<SpriteRenderer>().sprite = GamePlay.instance.bubble_clone_blue;
@@ -108,7 +108,7 @@ public class ColorClone : MonoBehaviour
 			bubbleManager._Bubble.GetComponent<SpriteRenderer>().sprite = GamePlay.instance.bubble_clone_yellow;
 			break;
 		}
-		base.GetComponent<Block>().typeID = num;
-		base.transform.name = "block-" + num + "(Clone)";
+		base.GetComponent<Block>().typeID = newColor;
+		base.transform.name = "block-" + newColor + "(Clone)";
 	}
 }
