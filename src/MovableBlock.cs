@@ -685,16 +685,16 @@ public class MovableBlock : MonoBehaviour {
 			if ((rowID % 2 == 0 && (colID >=0 && colID <=  10)) || ((rowID % 2 == 1 && (colID >= 0 && colID <= 9))) ) {
 				BubbleManager current_block = LevelInfo.instance._BubbleList [rowID] [colID];
 				if (current_block._Bubble == null) {
-						int abc = UnityEngine.Random.Range(0, LevelInfo.instance.usedIDs.Count);
+						int colorIndex = UnityEngine.Random.Range(0, LevelInfo.instance.usedIDs.Count);
 
-						GameObject obj1 = Instantiate (Resources.Load ("block-"+LevelInfo.instance.usedIDs[abc])) as GameObject;
-						obj1.GetComponent<Block> ().typeID = LevelInfo.instance.usedIDs[abc];
-						obj1.GetComponent<Block> ().rowID = rowID;
-						obj1.GetComponent<Block> ().columnID = colID;
-						current_block._Bubble = obj1;
+						GameObject newBubble = Instantiate (Resources.Load ("block-"+LevelInfo.instance.usedIDs[colorIndex])) as GameObject;
+						newBubble.GetComponent<Block> ().typeID = LevelInfo.instance.usedIDs[colorIndex];
+						newBubble.GetComponent<Block> ().rowID = rowID;
+						newBubble.GetComponent<Block> ().columnID = colID;
+						current_block._Bubble = newBubble;
 						current_block._RowID = rowID;
 						current_block._ColumnID = colID;
-						current_block._BubbleType = LevelInfo.instance.usedIDs[abc];
+						current_block._BubbleType = LevelInfo.instance.usedIDs[colorIndex];
 						current_block._Bubble.transform.SetParent (main_bubble._Bubble.transform.parent);
 						current_block._Bubble.transform.localPosition = new Vector2 (current_block._PosX, current_block._PosY);
 					iTween.MoveFrom(current_block._Bubble,iTween.Hash("x",main_bubble._Bubble.transform.position.x,"y",main_bubble._Bubble.transform.position.y,"time",0.5f,"easetype",iTween.EaseType.easeOutBack));
