@@ -258,8 +258,8 @@ namespace LannoLin.Controllers
     {
       ((Component)this).transform.audioSource().clip = this.Button;
       ((Component)this).transform.audioSource().loop = false;
-      int num = PlayTapSound ? 1 : 0;
-      if (num == 0)
+      int playSound = PlayTapSound ? 1 : 0;
+      if (playSound == 0)
         return;
       if (buttontype == GameUIController.ButtonType.close_button || buttontype == GameUIController.ButtonType.Blue_Circle || (buttontype == GameUIController.ButtonType.Orange_Circle || buttontype == GameUIController.ButtonType.Red_Circle))
       {
@@ -279,8 +279,8 @@ namespace LannoLin.Controllers
     {
       ((Component)this).transform.audioSource().clip = this.Button;
       ((Component)this).transform.audioSource().loop = false;
-      int num = PlayTapSound ? 1 : 0;
-      if (num == 0)
+      int playSound = PlayTapSound ? 1 : 0;
+      if (playSound == 0)
         return;
       if (buttontype == GameUIController.ButtonType.close_button || buttontype == GameUIController.ButtonType.Blue_Circle || (buttontype == GameUIController.ButtonType.Orange_Circle || buttontype == GameUIController.ButtonType.Red_Circle))
       {
@@ -298,10 +298,10 @@ namespace LannoLin.Controllers
 
     private bool GetScreen()
     {
-      float num1 = (float) Screen.height / Screen.dpi;
-      float num2 = (float) Screen.width / Screen.dpi;
-      float num3 = Mathf.Sqrt((float) ((double) num1 * (double) num1 + (double) num2 * (double) num2));
-      if ((double) num3 < 6.5)
+      float heightInches = (float) Screen.height / Screen.dpi;
+      float widthInches = (float) Screen.width / Screen.dpi;
+      float diagonalInches = Mathf.Sqrt((float) ((double) heightInches * (double) heightInches + (double) widthInches * (double) widthInches));
+      if ((double) diagonalInches < 6.5)
         this._isPhone = true;
       else
         this._isPhone = false;
