@@ -313,19 +313,19 @@ namespace LannoLin.Controllers
     {
       if (PlayerPrefs.GetInt("notificationsEnabled", 1) != 1 || Constants.withCreator)
         return;
-      double delay1 = 0.0;
+      double lifeNotificationDelay = 0.0;
       if (Singleton<LifeController>.Instance.livesCount < Singleton<LifeController>.Instance.maxLivesCount)
       {
         TimeSpan timeSpan = Singleton<LifeController>.Instance.refillTimer - UnbiasedTime.Instance.Now();
         if (Singleton<LifeController>.Instance.livesCount == 0)
         {
-          delay1 = timeSpan.TotalSeconds;
-          if (delay1 > 10.0)
-            Singleton<NotificationController>.Instance.setNotification((float) delay1, Constants.GameName, Singleton<LocaleManager>.Instance.GetTextFromID("txt1LifeNotification"), "ENERGY", "1", "L-Life", "lannolin_pastrypop", "Default", 1, false);
+          lifeNotificationDelay = timeSpan.TotalSeconds;
+          if (lifeNotificationDelay > 10.0)
+            Singleton<NotificationController>.Instance.setNotification((float) lifeNotificationDelay, Constants.GameName, Singleton<LocaleManager>.Instance.GetTextFromID("txt1LifeNotification"), "ENERGY", "1", "L-Life", "lannolin_pastrypop", "Default", 1, false);
         }
-        delay1 = timeSpan.TotalSeconds + (double) (Singleton<LifeController>.Instance.maxLivesCount - Singleton<LifeController>.Instance.livesCount - 1) * Singleton<LifeController>.Instance.lifeRefillTime.TotalSeconds;
-        if (delay1 > 10.0)
-          Singleton<NotificationController>.Instance.setNotification((float) delay1, Constants.GameName, Singleton<LocaleManager>.Instance.GetTextFromID("txt_localnotification"), "ENERGY", "1", "L-Life", "lannolin_pastrypop", "Default", 1, false);
+        lifeNotificationDelay = timeSpan.TotalSeconds + (double) (Singleton<LifeController>.Instance.maxLivesCount - Singleton<LifeController>.Instance.livesCount - 1) * Singleton<LifeController>.Instance.lifeRefillTime.TotalSeconds;
+        if (lifeNotificationDelay > 10.0)
+          Singleton<NotificationController>.Instance.setNotification((float) lifeNotificationDelay, Constants.GameName, Singleton<LocaleManager>.Instance.GetTextFromID("txt_localnotification"), "ENERGY", "1", "L-Life", "lannolin_pastrypop", "Default", 1, false);
       }
       if ((UnityEngine.Object) Singleton<RepeatLevelTournamentTimer>.Instance != (UnityEngine.Object) null && Singleton<RepeatLevelTournamentTimer>.Instance.RemainingTime > 0.0)
       {
