@@ -252,64 +252,64 @@ public class EpisodeScreenManager : MonoBehaviour
         FirebaseController.OnFirebaseRemoteConfigServiceReady -= OnFirebaseRemoteConfigServiceReadyEvent;
     }
 
-    private void TournamentController_OnTournamentScreenStatus(TournamentController.TournamentScreen obj)
+    private void TournamentController_OnTournamentScreenStatus(TournamentController.TournamentScreen screen)
     {
         if (!EpisodeScrollManager.isStoryAnim && !isEventLevel && !EpisodeData._callBoostScreen && !isGiftAnimationRunning && UserProfile.instance.GetCurrentRunningSpecialTheme() == string.Empty)
         {
             EpisodeScreen.instance.SpotAdContainer.SetActive(false);
 
-            if (obj == TournamentController.TournamentScreen.Start)
+            if (screen == TournamentController.TournamentScreen.Start)
             {
                 ShowTournamentStartScreen();
             }
-            else if (obj == TournamentController.TournamentScreen.Close)
+            else if (screen == TournamentController.TournamentScreen.Close)
             {
                 ShowTournamentCloseScreen();
             }
-            else if (obj == TournamentController.TournamentScreen.Win)
+            else if (screen == TournamentController.TournamentScreen.Win)
             {
                 EpisodeScreen.instance.OnTournamentLeaderboardOnLaunch(false);
             }
         }
     }
 
-    private void OnFireTournamentController_OnFireTournamentScreenStatus(OnfireTournamentController.OnFireTournamentScreen obj)
+    private void OnFireTournamentController_OnFireTournamentScreenStatus(OnfireTournamentController.OnFireTournamentScreen screen)
     {
         if (!EpisodeScrollManager.isStoryAnim && !isEventLevel && !EpisodeData._callBoostScreen && !isGiftAnimationRunning && UserProfile.instance.GetCurrentRunningSpecialTheme() == string.Empty)
         {
             EpisodeScreen.instance.SpotAdContainer.SetActive(false);
 
-            if (obj == OnfireTournamentController.OnFireTournamentScreen.Start)
+            if (screen == OnfireTournamentController.OnFireTournamentScreen.Start)
             {
                 ShowOnFireTournamentStartScreen();
             }
-            else if (obj == OnfireTournamentController.OnFireTournamentScreen.Close)
+            else if (screen == OnfireTournamentController.OnFireTournamentScreen.Close)
             {
                 ShowOnFireTournamentCloseScreen();
             }
-            else if (obj == OnfireTournamentController.OnFireTournamentScreen.Win)
+            else if (screen == OnfireTournamentController.OnFireTournamentScreen.Win)
             {
                 EpisodeScreen.instance.OnFireTournamentLeaderBoardOnLaunch(false);
             }
         }
     }
 
-    private void ValentineTournamentController_ValentineTournamentScreenStatus(ValentineTournamentController.ValentineTournamentScreen obj)
+    private void ValentineTournamentController_ValentineTournamentScreenStatus(ValentineTournamentController.ValentineTournamentScreen screen)
     {
         if (!EpisodeScrollManager.isStoryAnim && !isEventLevel && !EpisodeData._callBoostScreen && !isGiftAnimationRunning && UserProfile.instance.GetCurrentRunningSpecialTheme() == string.Empty)
         {
             Debug.LogError("ValentineTournamentController_ValentineTournamentScreenStatus////");
             EpisodeScreen.instance.SpotAdContainer.SetActive(false);
 
-            if (obj == ValentineTournamentController.ValentineTournamentScreen.Start)
+            if (screen == ValentineTournamentController.ValentineTournamentScreen.Start)
             {
                 ShowValentineTournamentStartScreen();
             }
-            else if (obj == ValentineTournamentController.ValentineTournamentScreen.Close)
+            else if (screen == ValentineTournamentController.ValentineTournamentScreen.Close)
             {
                 ShowValentineTournamentCloseScreen();
             }
-            else if (obj == ValentineTournamentController.ValentineTournamentScreen.Win)
+            else if (screen == ValentineTournamentController.ValentineTournamentScreen.Win)
             {
                 EpisodeScreen.instance.ValentineTournamentLeaderBoardOnLaunch(false);
             }
@@ -1922,7 +1922,7 @@ public class EpisodeScreenManager : MonoBehaviour
         }
     }
 
-    IEnumerator MoveEpisodeContainer(Transform obj2, bool doUnlockScroll = true, float time = 1.5f)
+    IEnumerator MoveEpisodeContainer(Transform level, bool doUnlockScroll = true, float time = 1.5f)
     {
         if (DOTween.IsTweening(CurrentScrollContent))
         {
@@ -1930,8 +1930,8 @@ public class EpisodeScreenManager : MonoBehaviour
         }
 
         Vector3 objPos = CurrentScrollContent.position;
-        var direction = objPos.y > objPos.y - obj2.transform.position.y ? 1 : -1;
-        objPos.y = objPos.y - obj2.transform.position.y;
+        var direction = objPos.y > objPos.y - level.transform.position.y ? 1 : -1;
+        objPos.y = objPos.y - level.transform.position.y;
 
         CurrentScrollContent.DOMoveY(objPos.y, time).SetEase(Ease.Linear).OnUpdate(() =>
         {
