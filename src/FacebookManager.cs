@@ -599,10 +599,10 @@ public class FacebookManager : Singleton<FacebookManager>
 						// MiniJSON returns dictionaries and lists of objects. The casts expect
 						// every friend to carry a string id and name, and any other shape throws
 						// inside the callback.
-						var obj = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
-						if (obj.ContainsKey ("data")) 
+						var responseJson = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
+						if (responseJson.ContainsKey ("data")) 
 						{
-							var datalist = (List<object>) obj["data"];
+							var datalist = (List<object>) responseJson["data"];
 							foreach (Dictionary<string, object> data in datalist) 
 							{                                    
 								PlayingFriendsData playingFriend = new PlayingFriendsData((string)data["id"], (string)data["name"], "https://graph.facebook.com/" + (string)data["id"]+ "/picture?type=large");
@@ -667,8 +667,8 @@ public class FacebookManager : Singleton<FacebookManager>
 						}
 						if (isResponseCorrect && !string.IsNullOrEmpty (fbResult.RawResult)) 
 						{
-							var obj = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
-							var datalist = (List<object>) obj["data"];
+							var responseJson = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
+							var datalist = (List<object>) responseJson["data"];
 							foreach (Dictionary<string, object> data in datalist) 
 							{
 								// Each entry nests its picture as picture.data with is_silhouette
@@ -749,9 +749,9 @@ public class FacebookManager : Singleton<FacebookManager>
 					// Captured before MeId is overwritten, because the sync branches below compare
 					// the old and new ids.
 					string previousId = MeId;
-					var obj = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
-					MeName = obj["name"].ToString();
-					MeId = obj["id"].ToString();
+					var responseJson = (Dictionary<string, object>) Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
+					MeName = responseJson["name"].ToString();
+					MeId = responseJson["id"].ToString();
 
 					PlayingFriendsData playingFriend = new PlayingFriendsData(MeId, MeName, "https://graph.facebook.com/" + MeId+ "/picture?type=large");
 					if (!lstPlayingFriendsData.Any(friendData => friendData.id == playingFriend.id))
@@ -847,8 +847,8 @@ public class FacebookManager : Singleton<FacebookManager>
                     }
                     if (isResponseCorrect && !string.IsNullOrEmpty(fbResult.RawResult))
                     {
-                        var obj = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
-                        var datalist = (List<object>)obj["data"];
+                        var responseJson = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
+                        var datalist = (List<object>)responseJson["data"];
                         foreach (Dictionary<string, object> data in datalist)
                         {
                             Dictionary<string, object> fromData = (Dictionary<string, object>)data["from"];
