@@ -376,8 +376,8 @@ public class UpdateManager : Singleton<UpdateManager>
         {
             foreach (RuntimeEpisodeDetails.LoadingTip item in HintData)
             {
-                List<int> array = item.LevelDetails.Split(',').Select(int.Parse).ToArray().ToList();
-                foreach (int level in array)
+                List<int> tipLevels = item.LevelDetails.Split(',').Select(int.Parse).ToArray().ToList();
+                foreach (int level in tipLevels)
                 {
                     LevelHintDetails.Add(new TipData(item.TipId, level));
                 }
