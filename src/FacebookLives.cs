@@ -143,12 +143,12 @@ public class FacebookLives : MonoBehaviour
         {
             if ((PlayingFriendDataPanelTemplate != null) && data.id != Singleton<FacebookManager>.Instance.MeId)
             {
-                Transform obj = GameObject.Instantiate<Transform>(PlayingFriendDataPanelTemplate);
-                obj.SetParent(AllFriendsDataPanel, false);
-                obj.localScale = Vector3.one;
-                obj.Find("Text-name").GetComponent<Text>().text = data.name;
+                Transform friendPanel = GameObject.Instantiate<Transform>(PlayingFriendDataPanelTemplate);
+                friendPanel.SetParent(AllFriendsDataPanel, false);
+                friendPanel.localScale = Vector3.one;
+                friendPanel.Find("Text-name").GetComponent<Text>().text = data.name;
 
-                obj.name = (obj.name + "_" + Count).Replace("(Clone)", string.Empty);
+                friendPanel.name = (friendPanel.name + "_" + Count).Replace("(Clone)", string.Empty);
 
                 int tempIndex = Singleton<FacebookManager>.Instance.lstPlayingFriendsData.FindIndex(f => f.id == data.id);
 
@@ -156,18 +156,18 @@ public class FacebookLives : MonoBehaviour
                 {
                     if (Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].isImageDownloaded)
                     {
-                        obj.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].sprite;
+                        friendPanel.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].sprite;
                     }
                     else
                     {
-                        obj.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = data.id;
+                        friendPanel.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = data.id;
                     }
                 }
 
 
 
 
-                obj.gameObject.SetActive(true);
+                friendPanel.gameObject.SetActive(true);
 
                 lstAllFriendsData.Add(new FriendsData(1, Count, data.id, data.name));
                 Count++;
@@ -177,14 +177,14 @@ public class FacebookLives : MonoBehaviour
         {
             if (AllFriendDataPanelTemplate != null)
             {
-                Transform obj = GameObject.Instantiate<Transform>(AllFriendDataPanelTemplate);
-                obj.SetParent(AllFriendsDataPanel, false);
-                obj.localScale = Vector3.one;
-                obj.name = (obj.name + "_" + Count).Replace("(Clone)", string.Empty);
+                Transform friendPanel = GameObject.Instantiate<Transform>(AllFriendDataPanelTemplate);
+                friendPanel.SetParent(AllFriendsDataPanel, false);
+                friendPanel.localScale = Vector3.one;
+                friendPanel.name = (friendPanel.name + "_" + Count).Replace("(Clone)", string.Empty);
 
 
-                obj.Find("Text-name").GetComponent<Text>().text = data.name;
-                obj.gameObject.SetActive(true);
+                friendPanel.Find("Text-name").GetComponent<Text>().text = data.name;
+                friendPanel.gameObject.SetActive(true);
 
                 int tempIndex = Singleton<FacebookManager>.Instance.lstInvitableFriendsData.FindIndex(f => f.id == data.id);
 
@@ -192,11 +192,11 @@ public class FacebookLives : MonoBehaviour
                 {
                     if (Singleton<FacebookManager>.Instance.lstInvitableFriendsData[tempIndex].isImageDownloaded)
                     {
-                        obj.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstInvitableFriendsData[tempIndex].sprite;
+                        friendPanel.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstInvitableFriendsData[tempIndex].sprite;
                     }
                     else
                     {
-                        obj.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = Singleton<FacebookManager>.Instance.lstInvitableFriendsData[tempIndex].id;
+                        friendPanel.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = Singleton<FacebookManager>.Instance.lstInvitableFriendsData[tempIndex].id;
                     }
                 }
 
@@ -218,12 +218,12 @@ public class FacebookLives : MonoBehaviour
         {
             if ((PlayingFriendDataPanelTemplate != null) && data.id != Singleton<FacebookManager>.Instance.MeId)
             {
-                Transform obj = GameObject.Instantiate<Transform>(PlayingFriendDataPanelTemplate);
-                obj.SetParent(PlayingFriendsDataPanel, false);
-                obj.localScale = Vector3.one;
-                obj.Find("Text-name").GetComponent<Text>().text = data.name;
+                Transform friendPanel = GameObject.Instantiate<Transform>(PlayingFriendDataPanelTemplate);
+                friendPanel.SetParent(PlayingFriendsDataPanel, false);
+                friendPanel.localScale = Vector3.one;
+                friendPanel.Find("Text-name").GetComponent<Text>().text = data.name;
 
-                obj.name = (obj.name + "_" + Count).Replace("(Clone)", string.Empty);
+                friendPanel.name = (friendPanel.name + "_" + Count).Replace("(Clone)", string.Empty);
 
                 int tempIndex = Singleton<FacebookManager>.Instance.lstPlayingFriendsData.FindIndex(f => f.id == data.id);
 
@@ -231,18 +231,18 @@ public class FacebookLives : MonoBehaviour
                 {
                     if (Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].isImageDownloaded)
                     {
-                        obj.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].sprite;
+                        friendPanel.Find("Friend-image/Image-Profilepic").GetComponent<Image>().sprite = Singleton<FacebookManager>.Instance.lstPlayingFriendsData[tempIndex].sprite;
                     }
                     else
                     {
-                        obj.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = data.id;
+                        friendPanel.Find("Friend-image/Image-Profilepic").gameObject.AddComponent<FacebookImageUpdator>().Fb_Id = data.id;
                     }
                 }
 
 
 
 
-                obj.gameObject.SetActive(true);
+                friendPanel.gameObject.SetActive(true);
 
                 lstPlayingFriendsData.Add(new FriendsData(1, Count, data.id, data.name));
                 Count++;
