@@ -108,8 +108,8 @@ public partial class LevelInfo : MonoBehaviour
 	{
 		if (UserProfile.CurrentLevel == 1 && Constants.isStory && UserProfile.instance.GetCurrentRunningSpecialTheme() == "")
 		{
-			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/UIScreens 1/Story1"));
-			obj.transform.SetParent(GamePlay_UI.instance.transform.parent, false);
+			GameObject story = (GameObject)Instantiate(Resources.Load("Prefabs/UIScreens 1/Story1"));
+			story.transform.SetParent(GamePlay_UI.instance.transform.parent, false);
 		}
 	}
 
