@@ -121,8 +121,8 @@ public class EpisodeStarAnim : MonoBehaviour
         }
         else if (InputController.canInput && levelButton.Find("FreeGiftBox") != null)
         {
-            var obj = GameController.instance.SpawnUIScreen("BoostFreePower", false, 1.75f);
-            obj.GetComponent<BoostFreePower>().LevelNo = int.Parse(levelButton.name.Remove(0, 6).ToString());
+            var boostFreePowerScreen = GameController.instance.SpawnUIScreen("BoostFreePower", false, 1.75f);
+            boostFreePowerScreen.GetComponent<BoostFreePower>().LevelNo = int.Parse(levelButton.name.Remove(0, 6).ToString());
         }
     }
 
