@@ -308,8 +308,8 @@ public class LevelGiftEventWinner : MonoBehaviour, INavigationController
 
 	void OnSuccessfullyTwittwePost(TwitterSession twsession)
 	{
-		string text = "txtRewardTwMsgGift" + levelGift;
-		string msg = Singleton<LocaleManager>.Instance.GetTextFromID(text) + string.Empty;
+		string messageTextId = "txtRewardTwMsgGift" + levelGift;
+		string msg = Singleton<LocaleManager>.Instance.GetTextFromID(messageTextId) + string.Empty;
 		Singleton<FacebookManager>.Instance.twitterInstance.PostDialog(msg + " " +  Singleton<FacebookManager>.Instance.TWStoreLink, twsession, (isShare) =>
 		{
 			if (isShare)
