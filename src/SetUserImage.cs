@@ -52,10 +52,10 @@ public class SetUserImage : MonoBehaviour
 			txtUserName.text = UserProfile.instance.GetUserName();
 			if (doWrapName)
 			{
-				string text = txtUserName.text;
+				string fullName = txtUserName.text;
 				// Names over 7 characters are cut to 7 plus "..", so "Alexandra" becomes
 				// "Alexand..".
-				txtUserName.text = ((text.Length > 7) ? (text.Substring(0, 7) + "..") : text);
+				txtUserName.text = ((fullName.Length > 7) ? (fullName.Substring(0, 7) + "..") : fullName);
 			}
 		}
 	}
