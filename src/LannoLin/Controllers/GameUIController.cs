@@ -196,21 +196,21 @@ namespace LannoLin.Controllers
     {
       if (!AudioManager.isSoundEnabled)
         return;
-      ((Component)this).transform.audioSource().PlayOneShot(this.PopupTransition);
+      this.transform.audioSource().PlayOneShot(this.PopupTransition);
     }
 
     public void PlaySidePanelPopupSound()
     {
       if (!AudioManager.isSoundEnabled)
         return;
-      ((Component)this).transform.audioSource().PlayOneShot(this.SidePanelPopupSound);
+      this.transform.audioSource().PlayOneShot(this.SidePanelPopupSound);
     }
 
     public void PlayLevelFailPopupSound()
     {
       if (!AudioManager.isSoundEnabled)
         return;
-      ((Component)this).transform.audioSource().PlayOneShot(this.LevelFailTransition);
+      this.transform.audioSource().PlayOneShot(this.LevelFailTransition);
     }
 
     public void showLoadingHintScreen(float loadTime, bool FadeinLoading = false)
@@ -256,8 +256,8 @@ namespace LannoLin.Controllers
 
     public void OnButtonTap(UnityEngine.UI.Button Clickedbutton, GameUIController.ButtonType buttontype, bool PlayTapSound = true)
     {
-      ((Component)this).transform.audioSource().clip = this.Button;
-      ((Component)this).transform.audioSource().loop = false;
+      this.transform.audioSource().clip = this.Button;
+      this.transform.audioSource().loop = false;
       int playSound = PlayTapSound ? 1 : 0;
       if (playSound == 0)
         return;
@@ -265,20 +265,20 @@ namespace LannoLin.Controllers
       {
         if (!AudioManager.isSoundEnabled)
           return;
-        ((Component)this).transform.audioSource().Play();
+        this.transform.audioSource().Play();
       }
       else
       {
         if (!AudioManager.isSoundEnabled)
           return;
-        ((Component)this).transform.audioSource().Play();
+        this.transform.audioSource().Play();
       }
     }
 
     public void OnButtonTap(UnityEngine.Transform Clickedbutton, GameUIController.ButtonType buttontype, bool PlayTapSound = true)
     {
-      ((Component)this).transform.audioSource().clip = this.Button;
-      ((Component)this).transform.audioSource().loop = false;
+      this.transform.audioSource().clip = this.Button;
+      this.transform.audioSource().loop = false;
       int playSound = PlayTapSound ? 1 : 0;
       if (playSound == 0)
         return;
@@ -286,13 +286,13 @@ namespace LannoLin.Controllers
       {
         if (!AudioManager.isSoundEnabled)
           return;
-        ((Component)this).transform.audioSource().PlayOneShot(this.Button);
+        this.transform.audioSource().PlayOneShot(this.Button);
       }
       else
       {
         if (!AudioManager.isSoundEnabled)
           return;
-        ((Component)this).transform.audioSource().Play();
+        this.transform.audioSource().Play();
       }
     }
 
