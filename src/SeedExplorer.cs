@@ -562,7 +562,7 @@ public class SeedExplorer : MonoBehaviour
         if (isSeedLibraryLocal)
         {
             document.Save(seedLibraryPathLocal);
-            Transform t = ((Transform)transform.Find("Objects-Root/Objects-Content")).transform;
+            Transform t = transform.Find("Objects-Root/Objects-Content");
             foreach (Transform child in t)
             {
                 Destroy(child.gameObject);
@@ -606,7 +606,7 @@ public class SeedExplorer : MonoBehaviour
             SetLog("Seed delete failed: " + uploadError);
             yield break;
         }
-        Transform t = ((Transform)transform.Find("Objects-Root/Objects-Content")).transform;
+        Transform t = transform.Find("Objects-Root/Objects-Content");
         foreach (Transform child in t)
         {
             Destroy(child.gameObject);
