@@ -248,12 +248,12 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
         {
             // A stored "3,5,3" parses to 3, 5, 3, and the loop below keeps the first of each,
             // giving [3, 5].
-            List<int> temp2 = PlayerPrefs.GetString("UploadRemainLevelNo").Split(',').Select(int.Parse).ToList();
-            for (int i = 0; i < temp2.Count; i++)
+            List<int> storedLevels = PlayerPrefs.GetString("UploadRemainLevelNo").Split(',').Select(int.Parse).ToList();
+            for (int i = 0; i < storedLevels.Count; i++)
             {
-                if (!UploadLevelListFromPref.Contains(temp2[i]))
+                if (!UploadLevelListFromPref.Contains(storedLevels[i]))
                 {
-                    UploadLevelListFromPref.Add(temp2[i]);
+                    UploadLevelListFromPref.Add(storedLevels[i]);
                 }
             }
         }
