@@ -188,9 +188,9 @@ public class TournamentManager : Singleton<TournamentManager> {
                             Dictionary<int, LevelDifficulty> difficultiesdata = new Dictionary<int, LevelDifficulty>();
                             foreach (LevelDifficultiesData obj in temp.lstLevelDifficulties)
                             {
-                                List<int> temp1 = obj.Levels.Split(',').Select(s => s.TryParseInt(0)).ToArray().ToList();
-                                temp1=temp1.FindAll(o => o != 0).ToList();
-                                foreach (int i in temp1)
+                                List<int> difficultyLevels = obj.Levels.Split(',').Select(s => s.TryParseInt(0)).ToArray().ToList();
+                                difficultyLevels=difficultyLevels.FindAll(o => o != 0).ToList();
+                                foreach (int i in difficultyLevels)
                                 {
 
                                     if (!difficultiesdata.ContainsKey(i))
@@ -256,11 +256,11 @@ public class TournamentManager : Singleton<TournamentManager> {
                                 if (difficulties != LevelDifficulty.EasyMedium)
                                 {
 
-                                    List<int> temp1 = difficultiesdata.Where(o => o.Value == LevelDifficulty.EasyMedium).Select(k => k.Key).ToList();
-                                    if (temp1.Count > 0)
+                                    List<int> easyMediumLevels = difficultiesdata.Where(o => o.Value == LevelDifficulty.EasyMedium).Select(k => k.Key).ToList();
+                                    if (easyMediumLevels.Count > 0)
                                     {
-                                        int dataIndex = UnityEngine.Random.Range(0, temp1.Count);
-                                        int levelNo = temp1[dataIndex];
+                                        int dataIndex = UnityEngine.Random.Range(0, easyMediumLevels.Count);
+                                        int levelNo = easyMediumLevels[dataIndex];
                                         
                                         int index = levelsData.FindIndex(o => o == levelNo);
                                         int itemToMove = levelsData[0];
