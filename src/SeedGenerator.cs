@@ -156,11 +156,11 @@ public class SeedGenerator : MonoBehaviour
             if (item.name.StartsWith("Row-") && item.Find("Row-Content") != null)
             {
                 string strRowId = string.Empty;
-                foreach (Transform item2 in item.Find("Row-Content"))
+                foreach (Transform cell in item.Find("Row-Content"))
                 {
-                    if (item2.GetComponent<Block>() != null)
+                    if (cell.GetComponent<Block>() != null)
                     {
-                        strRowId = strRowId + item2.GetComponent<Block>().typeID + ",";
+                        strRowId = strRowId + cell.GetComponent<Block>().typeID + ",";
                     }
                 }
                 strRowId = strRowId.Remove(strRowId.Length - 1, 1);
@@ -272,9 +272,9 @@ public class SeedGenerator : MonoBehaviour
             {
                 List<int> blockRow = list[row];
                 int column = 0;
-                foreach (Transform item2 in item.Find("Row-Content"))
+                foreach (Transform cell in item.Find("Row-Content"))
                 {
-                    if (item2.GetComponent<Block>() != null)
+                    if (cell.GetComponent<Block>() != null)
                     {
                         int blockID = -1;
                         if (column >= blockRow.Count)
@@ -298,8 +298,8 @@ public class SeedGenerator : MonoBehaviour
                         {
                             case 34:
                                 frobble = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Frobble"));
-                                frobble.transform.SetParent(item2,false);
-                                item2.GetComponent<Image>().enabled = false;
+                                frobble.transform.SetParent(cell,false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if (row % 2 == 0)
@@ -322,12 +322,12 @@ public class SeedGenerator : MonoBehaviour
                                 secondElement.GetComponent<Image>().enabled = false;
                                 thirdElement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             case 37:
                                 frobble = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Frobble3"));
-                                frobble.transform.SetParent(item2, false);
-                                item2.GetComponent<Image>().enabled = false;
+                                frobble.transform.SetParent(cell, false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if (row % 2 == 0)
@@ -373,12 +373,12 @@ public class SeedGenerator : MonoBehaviour
                                 seventhElement.GetComponent<Image>().enabled = false;
                                 eightEelement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             case 38:
                                 frobble = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Frobble4"));
-                                frobble.transform.SetParent(item2, false);
-                                item2.GetComponent<Image>().enabled = false;
+                                frobble.transform.SetParent(cell, false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if (row % 2 == 0)
@@ -413,12 +413,12 @@ public class SeedGenerator : MonoBehaviour
                                 fourthDownElement.GetComponent<Image>().enabled = false;
                                 fifthElement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             case 39:
                                 frobble = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Frobble5"));
-                                frobble.transform.SetParent(item2, false);
-                                item2.GetComponent<Image>().enabled = false;
+                                frobble.transform.SetParent(cell, false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if (row % 2 == 0)
@@ -441,12 +441,12 @@ public class SeedGenerator : MonoBehaviour
                                 secondElement.GetComponent<Image>().enabled = false;
                                 thirdElement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             case 51:
                                 bossLeft = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("boss"));
-                                bossLeft.transform.SetParent(item2, false);
-                                item2.GetComponent<Image>().enabled = false;
+                                bossLeft.transform.SetParent(cell, false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if ((row) % 2 == 0)
@@ -476,12 +476,12 @@ public class SeedGenerator : MonoBehaviour
                                 thirdElement.GetComponent<Image>().enabled = false;
                                 fourthElement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             case 52:
                                 bossLeft = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("boss"));
-                                bossLeft.transform.SetParent(item2, false);
-                                item2.GetComponent<Image>().enabled = false;
+                                bossLeft.transform.SetParent(cell, false);
+                                cell.GetComponent<Image>().enabled = false;
 
                                 //adjacent block handling
                                 if ((row) % 2 == 0)
@@ -542,11 +542,11 @@ public class SeedGenerator : MonoBehaviour
                                 eightEelement.GetComponent<Image>().enabled = false;
                                 ninthElement.GetComponent<Image>().enabled = false;
 
-                                item2.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Block>().typeID = blockID;
                                 break;
                             default:
-                                item2.GetComponent<Block>().typeID = blockID;
-                                item2.GetComponent<Image>().sprite = LevelCreator.instance.getBlockSpriteFromID(blockRow[column]);
+                                cell.GetComponent<Block>().typeID = blockID;
+                                cell.GetComponent<Image>().sprite = LevelCreator.instance.getBlockSpriteFromID(blockRow[column]);
                                 break;
                         }
                     }
