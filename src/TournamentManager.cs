@@ -186,9 +186,9 @@ public class TournamentManager : Singleton<TournamentManager> {
                             levelsData = ShuffleGenericList(levelsData);
                             List<int> TempKeyData = new List<int>();
                             Dictionary<int, LevelDifficulty> difficultiesdata = new Dictionary<int, LevelDifficulty>();
-                            foreach (LevelDifficultiesData obj in temp.lstLevelDifficulties)
+                            foreach (LevelDifficultiesData difficultyData in temp.lstLevelDifficulties)
                             {
-                                List<int> difficultyLevels = obj.Levels.Split(',').Select(s => s.TryParseInt(0)).ToArray().ToList();
+                                List<int> difficultyLevels = difficultyData.Levels.Split(',').Select(s => s.TryParseInt(0)).ToArray().ToList();
                                 difficultyLevels=difficultyLevels.FindAll(o => o != 0).ToList();
                                 foreach (int i in difficultyLevels)
                                 {
@@ -196,7 +196,7 @@ public class TournamentManager : Singleton<TournamentManager> {
                                     if (!difficultiesdata.ContainsKey(i))
                                     {
                                         TempKeyData.Add(i);
-                                        difficultiesdata.Add(i, obj.levelDifficulty);
+                                        difficultiesdata.Add(i, difficultyData.levelDifficulty);
                                     }
 
 
