@@ -258,8 +258,7 @@ namespace LannoLin.Controllers
     {
       this.transform.audioSource().clip = this.Button;
       this.transform.audioSource().loop = false;
-      int playSound = PlayTapSound ? 1 : 0;
-      if (playSound == 0)
+      if (!PlayTapSound)
         return;
       if (buttontype == GameUIController.ButtonType.close_button || buttontype == GameUIController.ButtonType.Blue_Circle || (buttontype == GameUIController.ButtonType.Orange_Circle || buttontype == GameUIController.ButtonType.Red_Circle))
       {
@@ -279,8 +278,7 @@ namespace LannoLin.Controllers
     {
       this.transform.audioSource().clip = this.Button;
       this.transform.audioSource().loop = false;
-      int playSound = PlayTapSound ? 1 : 0;
-      if (playSound == 0)
+      if (!PlayTapSound)
         return;
       if (buttontype == GameUIController.ButtonType.close_button || buttontype == GameUIController.ButtonType.Blue_Circle || (buttontype == GameUIController.ButtonType.Orange_Circle || buttontype == GameUIController.ButtonType.Red_Circle))
       {
