@@ -202,6 +202,10 @@ public class SeedGenerator : MonoBehaviour
         #endregion
 
         yield return localFile;
+        if (!string.IsNullOrEmpty(localFile.error))
+        {
+            SetLog("Seed save failed: " + localFile.error);
+        }
     }
 
     private static string GetDocumentAsString(XDocument document)
@@ -238,6 +242,11 @@ public class SeedGenerator : MonoBehaviour
         if (xDocument == null)
         {
             xDocument = XDocument.Parse(Resources.Load("Seed-Template").ToString());
+        }
+        if (xDocument.Root.Elements("Seed").ToList<XElement>().Find((XElement o) => o.Attribute("ID").Value == string.Empty + this.SeedID) == null)
+        {
+            SetLog("Seed " + this.SeedID + " not found");
+            return;
         }
         List<List<int>> list = new List<List<int>>();
         List<XElement> seedRows = ((from o in (from o in xDocument.Root.Elements("Seed")

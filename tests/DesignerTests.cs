@@ -327,6 +327,9 @@ public class DesignerTests : GameTest, IDisposable
     {
         StartServer().LevelFiles.StoreSeedLibrary(Library(Seed(3, 1, "1,1", "1"), Seed(7, 2, "0,5,0,0", "0,0,6", "1,0,0,0")));
         Designer();
+        TypeIn("SeedGenerator/txtSeedID", "5");
+        Press("SeedGenerator/btn-edit");
+        Assert.EndsWith("Seed 5 not found", Editor.Find("SeedGenerator/txtLog").GetComponent<Text>().text);
         TypeIn("SeedGenerator/txtSeedID", "7");
 
         Press("SeedGenerator/btn-edit");
