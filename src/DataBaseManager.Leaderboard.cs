@@ -307,6 +307,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             Singleton<LeaderBoardManager_LC>.Instance.ReferenceUserList.Clear();
             OtherUserLastUnlockedLevelData.Clear();
             CheckExistingUserLastUnlockedLevel();
+            // Offline the refresh does not start, and the flag is not left set to skip the next one.
+            isFetchingDataOnLaunch = isFetchingDataOnLevelComplete;
         }
     }
 
@@ -591,8 +593,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                 isScoreFetched = false;
                 GetLevelScoreFronUIDHelper(new QueryRequest(), null, Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].UniqueId);
                 // Waits until this player's query chain has reported its last page through
-                // isScoreFetched.
-                yield return new WaitWhile(() => isScoreFetched == false);
+                // isScoreFetched, or until a failed query has cancelled the run.
+                yield return new WaitWhile(() => isScoreFetched == false && (isFetchingDataOnLaunch || isFetchingDataOnLevelComplete));
                 tempData.uId = Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].UniqueId;
                 tempData.userName = Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].userName;
                 tempData.avatarId = Singleton<LeaderBoardManager_LC>.Instance.FinalUserList[i].avatarId;

@@ -434,6 +434,11 @@ public class TournamentTests : GameTest
             TournamentWorld.Row("bubble_leveldata", "Unique_Id/LevelNo", ("Unique_Id", uid), ("LevelNo", level), ("LevelScore", score));
         DataBaseManager.Instance.CheckForTournaments();
         Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.GetInt("LeaderBoard_LastLevelFetched") == 42, 5f));
+        NetworkReachability reachability = Application.internetReachability;
+        Application.internetReachability = NetworkReachability.NotReachable;
+        DataBaseManager.Instance.CheckForTournaments(); // offline the refresh does not start, nor stop the next one
+        Application.internetReachability = reachability;
+        Assert.False(DataBaseManager.Instance.isFetchingDataOnLaunch);
         DataBaseManager.Instance.CheckForTournaments(); // the next sync's check fetches the players ahead again
         EngineLoop.Run(3f);
         Constants.isAgeAbove13 = false;
