@@ -233,7 +233,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
 
             GetObjectResponse response = responseObj.Response;
 
-            if (response.ResponseStream != null)
+            if (responseObj.Exception == null && response.ResponseStream != null)
             {
                 using (StreamReader reader = new StreamReader(response.ResponseStream))
                 {
@@ -246,14 +246,16 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                     string name = DataEncryptor.Encrypt(xmlname).Replace('/', '#');
                     SaveXMLToDataPathForEpisode(name, doc);
                     totalXMLToBeDownloaded--;
-                    // Fires only when the last outstanding file is saved; a file with no response
-                    // stream stays counted.
+                    // Fires only when the last outstanding file is saved; a failed file is counted
+                    // off without firing.
                     if (totalXMLToBeDownloaded == 0 && OnEpisodeXMLDownloaded != null)
                         OnEpisodeXMLDownloaded(episodebucket, xmlname);
                 }
             }
             else
             {
+                // A failed download is no longer pending, so the files still in flight can end the batch.
+                totalXMLToBeDownloaded--;
                 if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.Live)
                 {
                     DebugLogs("UpdateManager DownloadEpisodeXML Exception", null);
