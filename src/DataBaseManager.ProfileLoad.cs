@@ -467,7 +467,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
                         {
                             if (callback != null)
                             {
-                                callback(RequestStatus.Success);
+                                callback(RequestStatus.Exception);
                             }
                             // The save error is logged only for user types other than Live.
                             if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.Live)

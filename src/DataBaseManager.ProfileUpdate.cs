@@ -43,7 +43,7 @@ public partial class DataBaseManager : Singleton<DataBaseManager> {
 						if (result.Exception == null) {
 							usersProfileDataRetrieved = result.Result;
 							if (usersProfileDataRetrieved == null) {
-								InsertUserProfileData(shouldUpdateRequest);
+								InsertUserProfileData(shouldUpdateRequest, callback);
 							}
 							else {
 								
