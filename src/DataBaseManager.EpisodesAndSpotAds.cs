@@ -254,7 +254,8 @@ public partial class DataBaseManager : Singleton<DataBaseManager>
             }
             else
             {
-                // A failed download is no longer pending, so the files still in flight can end the batch.
+                // A failed download is no longer pending, so the files still in flight can end the
+                // batch.
                 totalXMLToBeDownloaded--;
                 if (IpAddressManager.Instance.gameUserType != IpAddressManager.GameUser.Live)
                 {
